@@ -1,0 +1,21 @@
+using Braletor.Common.Xml;
+
+namespace Braletor.BRITETIX.Core
+{
+    public class BRITETIXCustomMacroDefXMLWriter
+    {
+        /// <summary>
+        /// Writes one custom macro definition onto the node the caller has already created.
+        /// </summary>
+        public static void Write(IXMLNode AXMLNode, IGSPCustomMacroDef ACustomMacroDef)
+        {
+            XmlConfigWriter.WriteChild(AXMLNode, "a:Code", ACustomMacroDef.Code, null);
+            XmlConfigWriter.WriteChild(AXMLNode, "a:AliasCode", ACustomMacroDef.AliasCode, null);
+            XmlConfigWriter.WriteChild(AXMLNode, "a:Description", ACustomMacroDef.Description, null);
+            XmlConfigWriter.WriteChild(AXMLNode, "a:ValueExpr", ACustomMacroDef.ValueExpr, null);
+            // ExtData is filled from Code, so the written ExtData always matches the macro code.
+            XmlConfigWriter.WriteChild(AXMLNode, "a:ExtData", ACustomMacroDef.Code, null);
+            XmlConfigWriter.WriteChild(AXMLNode, "a:Remark", ACustomMacroDef.Remark, null);
+        }
+    }
+}

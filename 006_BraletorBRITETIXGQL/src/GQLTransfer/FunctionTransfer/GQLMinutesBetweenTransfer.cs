@@ -1,0 +1,14 @@
+using Braletor.GEP.Core;
+
+namespace Braletor.BRITETIX.GQL.GQLTransfer.FunctionTransfer
+{
+    internal class GQLMinutesBetweenTransfer : GQLFunctionTransfer
+    {
+        public override string DoExecute(IGEPFunctionNode ANode, GQLExprParser AParser)
+        {
+            // Counts minute boundaries crossed from the first argument to the second.
+            return string.Format("DATEDIFF(MINUTE, {0}, {1})", AParser.DoGetTransExpr(ANode.Params[0], GQLReturnType.rtAny, false),
+                AParser.DoGetTransExpr(ANode.Params[1], GQLReturnType.rtAny, false));
+        }
+    }
+}

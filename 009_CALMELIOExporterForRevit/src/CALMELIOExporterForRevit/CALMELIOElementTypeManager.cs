@@ -1,0 +1,715 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using GeoPool;
+using CALMELIOExporterUtil;
+using CALMELIOExporterUtil.Properties;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Windows.Forms;
+using cliext;
+using MessageBox = System.Windows.Forms.MessageBox;
+
+namespace CALMELIOExporterForRevit
+{
+    public partial class CALMELIOElementTypeManager : CALMELIOElementTypeManagerBase
+    {
+        protected CALMELIOExporterUtil.ElementTypeSet m_dlgEleTypeSet;
+        protected CALMELIOExporterUtil.MainForm m_dlgMainForm;
+        protected CALMELIOExporterUtil.PolysemyConfigure m_dlgConfig;
+        protected CALMELIOExporterUtil.MepConfigure m_dlgConfigMep;
+        protected CALMELIOExporterUtil.ElementSystemType_Spec m_dlgEleType_Spe;
+        protected CALMELIOExporterUtil.SelectFloorForm m_dlgFloor;
+
+        private readonly cliext.MetaMap m_mapMeta=new cliext.MetaMap();
+        private readonly cliext.ElementObjectMap m_mapElementRes=new cliext.ElementObjectMap();
+        private readonly cliext.ElementStringMap m_mapElement_SystemType = new cliext.ElementStringMap();
+        private readonly cliext.ElementObjectMap m_mapElement_Mep= new cliext.ElementObjectMap();
+        private readonly cliext.ElementObjectMap m_mapElement_Simlar = new cliext.ElementObjectMap();
+        private string m_strFilePath;
+        private ProgressWorker m_progress;
+        private readonly cliext.ElementDataVector m_vecElementData=new cliext.ElementDataVector();
+
+        /// <summary>
+        /// Entry point for each run of the command. Returns true in all cases; if the wizard window
+        /// is already visible it returns at once and keeps the current session.
+        /// </summary>
+        public bool Handle(string calmelioFilePath, ref ExternalCommandData commandData)
+        {
+            App.InitBRITETIX();
+            // A pending metadata change reloads the rule set and drops saved expand data so stale
+            // choices are not reused.
+            if (MetaConfigForm.isNeedReLoad) {
+                App.reInitBRITETIX();
+                MetaConfigForm.isNeedReLoad = false;
+                App.Manager.ClearExpand();
+            }
+
+            if (m_dlgMainForm != null && m_dlgMainForm.Visible) {
+                return true;
+            }
+
+            Document curdoc = commandData.Application.ActiveUIDocument.Document;
+            // The closing and idling handlers are attached only once per session, guarded by the
+            // shared flag.
+            if (Module1.cqs) {
+                curdoc.DocumentClosing+=doc_Closing;
+                Module1.cqs = false;
+               commandData.Application.Idling+=IdlingHandler;
+            }
+            FileLog.Instance.WriteLine(string.Format("StartLOG - {0}", curdoc.PathName));
+            Begin(commandData);
+
+            if (calmelioFilePath!=null) {
+                string value = calmelioFilePath;
+                // The extension check is case sensitive, so a path ending in lowercase ".e5d"
+                // still gets ".E5D" appended.
+                if (!calmelioFilePath.EndsWith(".E5D")) {
+                    value=calmelioFilePath+".E5D";
+                }
+                m_strFilePath=value;
+            }
+
+            // The floor dialog is always recreated so it lists the levels of the current document.
+            CALMELIOExporterUtil.SelectFloorForm selectFloorForm = m_dlgFloor;
+            if (selectFloorForm != null) {
+                selectFloorForm.Dispose();
+                m_dlgFloor = null;
+            }
+            initDlg();
+            m_dlgEleTypeSet.SetUiDoc(commandData.Application.ActiveUIDocument);
+            m_dlgConfigMep.SetUiDoc(commandData.Application.ActiveUIDocument);
+            m_dlgMainForm.ClearStep();
+            execCurStep();
+            return true;
+        }
+
+        public override ulong HandlePerRule(Element e, CALMELIOElementTypeMatchingRule rule, ref ElementGeometryCache bodies)
+        {
+            return 0uL;
+        }
+
+        protected ElementHandler GetCALMELIOHandler(ElementTypeEnum calmelioElementType)
+        {
+            return HandlerRegistry.Instance.GetCALMELIOHandler(calmelioElementType);
+        }
+
+        /// <summary>
+        /// Counts first so the progress bar gets its total, then handles the same elements in the
+        /// same order. Grids, known elements and elements with a resolved rule are handled here;
+        /// the unknown pass takes the rest.
+        /// </summary>
+        protected void HandlKnownElements()
+        {
+            int num = 0;
+            for (int i = 0; i < (int)m_vecElementData._Mysize; i++) {
+                ElementData elementData = m_vecElementData[i];
+                if (elementData.IsExport) {
+                    if (elementData.IsGrid()) {
+                        num++;
+                    } else if (elementData.IsKnow() || elementData.ResRule != null) {
+                        num++;
+                    }
+                }
+            }
+            // The count is stored in a shared static for use outside this class; 0 returns before
+            // the progress bar is touched.
+            ElementData.s_nKnowElementCount=num;
+            if (num == 0) {
+                return;
+            }
+            m_progress.SetCount(num, Resources.export_processknowelement);
+            for (int j = 0; j < m_vecElementData._Mysize; j++) {
+                ElementData elementData2 = m_vecElementData[j];
+                if (elementData2.IsExport) {
+                    if (elementData2.IsGrid()) {
+                        m_progress.UpdateProgressBar();
+                        elementData2.Handle(m_isSite, m_isMep);
+                    } else if (elementData2.IsKnow() || elementData2.ResRule != null) {
+                        m_progress.UpdateProgressBar();
+                        elementData2.Handle(m_isSite, m_isMep);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Handles exported elements that are neither grids, known, nor resolved by a rule: the
+        /// exact complement of the known pass among exported elements.
+        /// </summary>
+        protected void HandleUnknownElements()
+        {
+            int num = 0;
+            for (int i = 0; i < m_vecElementData._Mysize; i++) {
+                ElementData elementData = m_vecElementData[i];
+                if (elementData.IsExport && !elementData.IsGrid() && !elementData.IsKnow() && elementData.ResRule == null) {
+                    num++;
+                }
+            }
+            ElementData.s_nUnknowElementCount = num;
+            if (num == 0) {
+                return;
+            }
+            m_progress.SetCount(num, Resources.export_processunknowelement);
+            for (int j = 0; j < m_vecElementData._Mysize; j++) {
+                ElementData elementData2 = m_vecElementData[j];
+                if (elementData2.IsExport && !elementData2.IsGrid() && !elementData2.IsKnow() && elementData2.ResRule == null) {
+                    m_progress.UpdateProgressBar();
+                    elementData2.Handle(m_isSite, m_isMep);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Returns an empty string for an invalid element or before the element-type dialog exists.
+        /// </summary>
+        public string GetElementExpandData(Element e)
+        {
+            if (!e.IsValidObject) {
+                return "";
+            }
+            CALMELIOExporterUtil.ElementTypeSet dlgEleTypeSet = m_dlgEleTypeSet;
+            if (dlgEleTypeSet == null) {
+                return "";
+            }
+            return dlgEleTypeSet.GetEleType(e);
+        }
+
+        /// <summary>
+        /// Drops the saved expand data held by each dialog that has been created.
+        /// </summary>
+        public void ClearExpand()
+        {
+            CALMELIOExporterUtil.PolysemyConfigure dlgConfig = m_dlgConfig;
+            if (dlgConfig != null) {
+                dlgConfig.ClearExpand();
+            }
+            CALMELIOExporterUtil.ElementSystemType_Spec dlgEleType_Spe = m_dlgEleType_Spe;
+            if (dlgEleType_Spe != null) {
+                dlgEleType_Spe.ClearExpand();
+            }
+            CALMELIOExporterUtil.ElementTypeSet dlgEleTypeSet = m_dlgEleTypeSet;
+            if (dlgEleTypeSet != null) {
+                dlgEleTypeSet.ClearExpand();
+            }
+        }
+
+        /// <summary>
+        /// Runs the wizard step reported by the main form: 0 shows floor selection, 1 collects and
+        /// matches elements, 2 maps system types, 3 settles MEP elements. Each step docks its
+        /// dialog inside the main form.
+        /// </summary>
+        protected void execCurStep()
+        {
+            Document document = m_commandData.Application.ActiveUIDocument.Document;
+            int m_currStep=m_dlgMainForm.CurStep();
+            switch (m_currStep) {
+            case 0:
+                {
+                    ((Form)m_dlgFloor).TopLevel = false;
+                    ((Form)m_dlgFloor).FormBorderStyle = FormBorderStyle.None;
+                    m_dlgFloor.Dock = DockStyle.Fill;
+                    m_dlgMainForm.AddChildForm((Control)m_dlgFloor);
+                    ((Control)m_dlgFloor).Show();
+                    ((Control)m_dlgFloor).BringToFront();
+                    // The main form is shown only once, owned by the Revit main window, so later
+                    // steps reuse the same window.
+                    if (!((Control)m_dlgMainForm).Visible) {
+                        CALMELIOExporterUtil.WindowWrapper owner = new CALMELIOExporterUtil.WindowWrapper(Process.GetCurrentProcess().MainWindowHandle);
+                        ((Form)m_dlgMainForm).Show(owner);
+                    }
+                    return;
+                }
+            case 1:
+                {
+                    m_dlgFloor.OkSet();
+                    m_levels.clear();
+                    IEnumerator<Level> enumerator=m_dlgFloor.GetSelectedLevels().GetEnumerator();
+                    try {
+                        while (enumerator.MoveNext()) {
+                            Level item = enumerator.Current;
+                            m_levels.push_back(item);
+                        }
+                    } finally {
+                        if (enumerator != null) {
+                            enumerator.Dispose();
+                        }
+                    }
+                    // With no floor selected the wizard goes back to the first step and nothing is
+                    // collected.
+                    if (m_levels.empty()) {
+                        Module1.PrintDebug(Resources.export_selectfloor);
+                        m_dlgMainForm.ClearStep();
+                        break;
+                    }
+                    // A new floor selection starts matching from scratch, so all per-element maps
+                    // and the matching table are emptied first.
+                    m_mapMeta.clear();
+                    m_mapElementRes.clear();
+                    m_mapElement_SystemType.clear();
+                    m_mapElement_Mep.clear();
+                    m_mapElement_Simlar.clear();
+                    Stopwatch stopwatch = new Stopwatch();
+                    IsMep=m_dlgFloor.IsMEP();
+                    IsSite=m_dlgFloor.IsSite();
+                    m_dlgMainForm.SetMep(IsMep);
+                    App.Rules.ElementsMatching.Clear();
+                    SaveFileDialog saveFileDialog = Module1.NewSaveFileDialog(document);
+                    if (saveFileDialog.ShowDialog() == DialogResult.OK) {
+                        m_strFilePath=saveFileDialog.FileName;
+                    }
+                    // If the user cancels the save dialog, the path given to Handle is reused; the
+                    // extension is forced to .E5D either way.
+                    if (!m_strFilePath.EndsWith(".E5D")) {
+                        m_strFilePath=m_strFilePath+".E5D";
+                    }
+                    CALMELIOWriter.Instance.OpenCALMELIOFile(m_strFilePath);
+                    MakeCALMELIOMetaData(null);
+                    stopwatch.Start();
+                    stopwatch.Stop();
+                    long elapsedMilliseconds = stopwatch.ElapsedMilliseconds;
+                    stopwatch.Reset();
+                    Document document2 = m_commandData.Application.ActiveUIDocument.Document;
+                    m_progress = new ProgressWorker(m_dlgMainForm);
+                    m_progress.SetCount(1, Resources.export_collecting);
+                    m_progress.UpdateProgressBar();
+                    List<CALMELIOExporterUtil.ElementCollectorUtil.CollectedItem> list = CALMELIOExporterUtil.ElementCollectorUtil.Collect(document2, m_levels.to_array(), UserOptions.ExportAxisGrid);
+                    int count = list.Count;
+                    m_progress.SetCount(count, Resources.export_matching);
+                    cliext.ScopeGuard scopeGuard = new cliext.ScopeGuard();
+                    try {
+                        // Releases element data from a previous run before refilling the vector.
+                        Clear();
+                        double num = Module1.clock();
+                        foreach (CALMELIOExporterUtil.ElementCollectorUtil.CollectedItem item2 in list) {
+                            m_progress.UpdateProgressBar();
+                            Element element = item2.Element;
+                            Level level = item2.Level;
+                            if (element!=null && element.IsValidObject) {
+                                // Each element is tagged with the floor id of its level; an id of
+                                // 0 marks a level without a floor, so the element is not matched.
+                                ulong floorId=App.Rules.ElementsMatching.LevelToFloorMap[level];
+                                App.Rules.ElementsMatching.ElementToFloorMap[element]=floorId;
+                                if (floorId!=0uL) {
+                                    // A null result means no rule produced data for the element,
+                                    // so it is dropped.
+                                    ElementData elementData = App.Rules.HandleRule(element);
+                                    if (elementData!=null) {
+                                        elementData.OwnerFloor = floorId;
+                                        m_vecElementData.push_back(elementData);
+                                    }
+                                }
+                            }
+                        }
+                        // The shared level list is rebuilt from this run's selected levels, in
+                        // selection order.
+                        CALMELIOExporterUtil.ElementCalculator.s_levels.Clear();
+                        cliext.LevelListIterator iterEnd = m_levels.end();
+                        cliext.LevelListIterator iter = m_levels.begin();
+                        while (!iter.equal_to(ref iterEnd)) {
+                            Level item3 = cliext.LevelListIterator.op_PointerDereference(ref iter);
+                            CALMELIOExporterUtil.ElementCalculator.s_levels.Add(item3);
+                            iter = cliext.LevelListIterator.op_Increment(ref iter);
+                        }
+                        double num2 = Module1.clock() - num;
+                        string text = string.Format(Resources.export_matchingusetime, num2);
+                        FileLog.Instance.WriteLine(text);
+                        if (m_isMep) {
+                            m_dlgEleTypeSet.Clear();
+                            int i2=(int)m_vecElementData._Mysize;
+                            m_progress.SetCount(i2, Resources.export_generating);
+                            for (int j = 0; j < (int)m_vecElementData._Mysize; j++) {
+                                m_progress.UpdateProgressBar();
+                                ElementData elementData2 = m_vecElementData[j];
+                                elementData2.InitMepSystem();
+                                Element element_D=elementData2.Element_D;
+                                // Elements with no system type or with type -1 are skipped. Type 1
+                                // goes to the element-type dialog only when its system type lists
+                                // several values split by comma or semicolon, so the user must
+                                // choose one.
+                                if (!(elementData2.SystemType=="") && elementData2.GetType()!=-1) {
+                                    if (elementData2.GetType()==1) {
+                                        int num3=element_D.Id.IntegerValue;
+                                        string key=elementData2.FamilyName+"_"+$"{num3}";
+                                        var splited=elementData2.SystemType.Split(',');
+                                        if (splited.Length > 1) {
+                                            m_dlgEleTypeSet.AddFamilyType(element_D, key, elementData2.SystemType);
+                                        } else if (elementData2.SystemType.Split(';').Length > 1) {
+                                            m_dlgEleTypeSet.AddFamilyType(element_D, key, elementData2.SystemType);
+                                        }
+                                    } else {
+                                        // Every other type adds its single system type to the spec
+                                        // mapping list.
+                                        m_dlgEleType_Spe.AddFamilyType(elementData2.SystemType);
+                                    }
+                                }
+                            }
+                            if (m_progress != null) {
+                                m_progress.Dispose();
+                            }
+                            ((Form)m_dlgEleTypeSet).TopLevel = false;
+                            ((Form)m_dlgEleTypeSet).FormBorderStyle = FormBorderStyle.None;
+                            m_dlgEleTypeSet.Dock = DockStyle.Fill;
+                            m_dlgMainForm.AddChildForm((Control)m_dlgEleTypeSet);
+                            ((Control)m_dlgEleTypeSet).Show();
+                            ((Control)m_dlgEleTypeSet).BringToFront();
+                        } else {
+                            m_dlgConfig.Clear();
+                            bool isSite=m_isSite;
+                            m_dlgConfig.SetIsSite(isSite);
+                            int i = (int)m_vecElementData._Mysize;
+                            m_progress.SetCount(i, Resources.export_generating);
+                            for (int k = 0; k < (int)m_vecElementData._Mysize; k++) {
+                                m_progress.UpdateProgressBar();
+                                ElementData elementData3 = m_vecElementData[k];
+                                // Grids, grid types and multi-segment grids are never put in the
+                                // configuration dialog; they are always exported as known
+                                // elements.
+                                if (!(((object)elementData3.Element_D).GetType()==typeof(Grid)) && !(((object)elementData3.Element_D).GetType()==typeof(GridType)) && !(((object)elementData3.Element_D).GetType()==typeof(MultiSegmentGrid))) {
+                                    if (elementData3.IsKnow()) {
+                                        // Only elements flagged 2 by the rules are listed with a
+                                        // suggested spec and element name.
+                                        if (elementData3.GetFlagRule()==2) {
+                                            cliext.RuleVector vecRule=elementData3.VecRule;
+                                            if (vecRule.size()!=0) {
+                                                // Among several rules, the one with the longest spec
+                                                // name wins; on a tie the earlier rule is kept.
+                                                CALMELIOElementTypeMatchingRule calmeLioElementTypeMatchingRule=vecRule[0];
+                                                for (int l = 1; l < (int)vecRule.size(); l++) {
+                                                    if (vecRule[l].m_specName.Length > calmeLioElementTypeMatchingRule.m_specName.Length) {
+                                                        calmeLioElementTypeMatchingRule = vecRule[l];
+                                                    }
+                                                }
+                                                m_dlgConfig.AddFamilyTypeAndSpecAndElement(elementData3.FamilyName, elementData3.TypeName, calmeLioElementTypeMatchingRule.m_specName, calmeLioElementTypeMatchingRule.m_ElementName);
+                                            }
+                                        }
+                                    } else if (IsSite) {
+                                        // Site exports label unknown elements with the fixed site
+                                        // labels instead of the generic unknown label.
+                                        m_dlgConfig.AddUnKnowElementFamily(elementData3.FamilyName, elementData3.TypeName, "场地", "场地构件");
+                                    } else {
+                                        m_dlgConfig.AddUnKnowElementFamily(elementData3.FamilyName, elementData3.TypeName, Resources.mainForm_unknow, Resources.mainForm_unknow);
+                                    }
+                                }
+                            }
+                            if (m_progress!=null) {
+                                m_progress.Dispose();
+                            }
+                            m_progress = null;
+                            m_dlgConfig.InitUi();
+                            ((Form)m_dlgConfig).TopLevel = false;
+                            ((Form)m_dlgConfig).FormBorderStyle = FormBorderStyle.None;
+                            m_dlgConfig.Dock = DockStyle.Fill;
+                            m_dlgMainForm.AddChildForm((Control)m_dlgConfig);
+                            ((Control)m_dlgConfig).Show();
+                            ((Control)m_dlgConfig).BringToFront();
+                        }
+                    } finally {
+                        ((IDisposable)scopeGuard).Dispose();
+                    }
+                    break;
+                }
+            case 2:
+                // Non-MEP exports have no system-type mapping, so step 2 does nothing.
+                if (!IsMep) {
+                    break;
+                }
+                m_dlgEleTypeSet.OkSet();
+                m_dlgEleType_Spe.Clear();
+                int count2=(int)m_vecElementData.size();
+                m_progress=new ProgressWorker(m_dlgMainForm);
+                m_progress.SetCount(count2, Resources.export_generating);
+                for (int m = 0; m < (int)m_vecElementData._Mysize; m++) {
+                    m_progress.UpdateProgressBar();
+                    ElementData elementData4 = m_vecElementData[m];
+                    Element element_D2=elementData4.Element_D;
+                    // Elements of type -1 have no system type to map.
+                    if (elementData4.GetType()!=-1) {
+                        string elementExpandData=GetElementExpandData(element_D2);
+                        // The user's choice from the element-type dialog replaces the system type;
+                        // an empty string from that dialog also overwrites it.
+                        if (elementExpandData!=null) {
+                            elementData4.SystemType=elementExpandData;
+                        }
+                        if (!(elementData4.SystemType=="")) {
+                            m_dlgEleType_Spe.AddFamilyType(elementData4.SystemType);
+                        }
+                    }
+                }
+                if (m_progress!=null) {
+                    m_progress.Dispose();
+                }
+                ((Form)m_dlgEleType_Spe).TopLevel = false;
+                ((Form)m_dlgEleType_Spe).FormBorderStyle = FormBorderStyle.None;
+                m_dlgEleType_Spe.Dock = DockStyle.Fill;
+                m_dlgMainForm.AddChildForm((Control)m_dlgEleType_Spe);
+                ((Control)m_dlgEleType_Spe).Show();
+                ((Control)m_dlgEleType_Spe).BringToFront();
+                break;
+            case 3:
+                m_dlgEleType_Spe.OkSet();
+                m_dlgConfigMep.Clear();
+                int count3=(int)m_vecElementData.size();
+                m_progress=new ProgressWorker(m_dlgMainForm);
+                m_progress.SetCount(count3, Resources.export_generating);
+                for (int n = 0; n < (int)m_vecElementData._Mysize; n++) {
+                    ElementData elementData5 = m_vecElementData[n];
+                    m_progress.UpdateProgressBar();
+                    Element element_D3=elementData5.Element_D;
+                    cliext.RuleVector vecRule2=elementData5.VecRule;
+                    if (!(((object)element_D3).GetType()==typeof(Grid)) && !(((object)elementData5.Element_D).GetType()==typeof(GridType)) && !(((object)elementData5.Element_D).GetType()==typeof(MultiSegmentGrid))) {
+                        int num4;
+                        // Unknown elements fall back to the unknown label when no spec dialog is
+                        // present or it maps the system type to an empty string.
+                        if (!elementData5.IsKnow()) {
+                            string unknow=Resources.mainForm_unknow;
+                            CALMELIOExporterUtil.ElementSystemType_Spec dlgEleType_Spe = m_dlgEleType_Spe;
+                            if (dlgEleType_Spe!=null) {
+                                unknow=dlgEleType_Spe.GetEleType(elementData5.SystemType);
+                            }
+                            if (unknow=="") {
+                                unknow=Resources.mainForm_unknow;
+                            }
+                            num4=element_D3.Id.IntegerValue;
+                            // The key joins family name and element id, so two instances of one
+                            // family stay separate rows. Example: family "Pipe" with id 1234 gives
+                            // "Pipe_1234".
+                            string familyName=elementData5.FamilyName+"_"+$"{num4}";
+                            m_dlgConfigMep.AddUnKnowElementFamily(element_D3, familyName, elementData5.SystemType, unknow, Resources.mainForm_unknow);
+                            continue;
+                        }
+                        // Cleared so that only this step's matching decides whether the element
+                        // counts as resolved; a non-null ResRule makes it handled as a known
+                        // element.
+                        elementData5.ResRule=null;
+                        string text2="";
+                        CALMELIOExporterUtil.ElementSystemType_Spec dlgEleType_Spe2 = m_dlgEleType_Spe;
+                        if (dlgEleType_Spe2!=null) {
+                            text2=dlgEleType_Spe2.GetEleType(elementData5.SystemType);
+                        }
+                        // With one candidate rule, its spec name is overwritten by the user's
+                        // system-type choice; an empty choice leaves the element out of the
+                        // dialog.
+                        if (vecRule2.size()==1) {
+                            vecRule2[0].m_specName=text2;
+                            if (text2==null || text2=="") {
+                                continue;
+                            }
+                            num4=element_D3.Id.IntegerValue;
+                            string text3=elementData5.FamilyName+"_"+$"{num4}";
+                            m_dlgConfigMep.AddFamilyTypeAndSpec(element_D3, text3, elementData5.FamilyName, elementData5.SystemType, text2);
+                            m_dlgConfigMep.AddFamilyTypeAndSpec(element_D3, text3, elementData5.FamilyName, elementData5.SystemType, vecRule2[0].m_specName, vecRule2[0].m_ElementName);
+                        }
+                        string text4=null;
+                        string text5=null;
+                        string text6=text5;
+                        bool flag=false;
+                        if (m_dlgEleType_Spe!=null) {
+                            int num5=0;
+                            int num2 = -1;
+                            // Pick the single rule whose spec name equals the chosen system-type
+                            // spec. The counter stays at 1 while every match has the same element
+                            // name; a second, different element name raises it to 2 and later
+                            // matches are skipped.
+                            for (int num6 = 0; num6 < (int)vecRule2.size(); num6++) {
+                                if (text2 != null && text2 != "" && vecRule2[num6].m_specName==text2) {
+                                    flag=true;
+                                    if (num5>=1 && vecRule2[num6].m_ElementName!=text4) {
+                                        num5++;
+                                    }
+                                    if (num5==0) {
+                                        num5=1;
+                                    } else if (num5!=1) {
+                                        continue;
+                                    }
+                                    text4=vecRule2[num6].m_ElementName;
+                                    num2=num6;
+                                    text6=text2;
+                                    text5=vecRule2[num6].m_ElementName;
+                                }
+                            }
+                            // Exactly one distinct element name under the chosen spec settles the
+                            // element automatically, so it is not offered in the MEP configuration
+                            // dialog.
+                            if (num5==1) {
+                                elementData5.ResRule=vecRule2[num2];
+                                continue;
+                            }
+                        }
+                        // Otherwise the element stays ambiguous: its rule vector and system type
+                        // are kept, keyed by element, for the later export step.
+                        num4=element_D3.Id.IntegerValue;
+                        text4=elementData5.FamilyName+"_"+$"{num4}";
+                        m_mapElementRes[element_D3]=vecRule2;
+                        m_mapElement_SystemType[element_D3]=elementData5.SystemType;
+                        // The chosen spec has no matching rule, so it is offered as a spec-only
+                        // row.
+                        if (text2!="" && !flag) {
+                            m_dlgConfigMep.AddFamilyTypeAndSpec(element_D3, text4, elementData5.FamilyName, elementData5.SystemType, text2);
+                        }
+                        // Only set when exactly the earlier loop found a match, so the matched
+                        // pair is listed ahead of the full rule list.
+                        if (text6!=null && text5!=null && vecRule2.size() > 0) {
+                            m_dlgConfigMep.AddFamilyTypeAndSpec(element_D3, text4, elementData5.FamilyName, elementData5.SystemType, text6, text5);
+                        }
+                        for (int num7 = 0; num7 < (int)vecRule2.size(); num7++) {
+                            m_dlgConfigMep.AddFamilyTypeAndSpec(element_D3, text4, elementData5.FamilyName, elementData5.SystemType, vecRule2[num7].m_specName, vecRule2[num7].m_ElementName);
+                        }
+                    }
+                }
+                if (m_progress!=null) {
+                    m_progress.Dispose();
+                }
+                ((Form)m_dlgConfigMep).TopLevel = false;
+                ((Form)m_dlgConfigMep).FormBorderStyle = FormBorderStyle.None;
+                m_dlgConfigMep.Dock = DockStyle.Fill;
+                m_dlgMainForm.AddChildForm((Control)m_dlgConfigMep);
+                ((Control)m_dlgConfigMep).Show();
+                ((Control)m_dlgConfigMep).BringToFront();
+                break;
+            }
+        }
+
+        /// <summary>
+        /// Saves each dialog's expand data into the document on every idle cycle.
+        /// </summary>
+        protected void IdlingHandler(object sender, Autodesk.Revit.UI.Events.IdlingEventArgs e)
+        {
+            Document document = m_commandData.Application.ActiveUIDocument.Document;
+            m_dlgEleTypeSet?.SaveExpandData(document);
+            m_dlgEleType_Spe?.SaveExpandData(document);
+            m_dlgConfig?.SaveExpandData(document);
+        }
+
+        /// <summary>
+        /// Disposes all dialogs when the document closes and nulls them so initDlg creates fresh
+        /// ones next time.
+        /// </summary>
+        protected void doc_Closing(object sender, Autodesk.Revit.DB.Events.DocumentClosingEventArgs e)
+        {
+            m_dlgMainForm?.Dispose();
+            m_dlgMainForm = null;
+            m_dlgFloor?.Dispose();
+            m_dlgFloor = null;
+            m_dlgConfig?.Dispose();
+            m_dlgConfig = null;
+            m_dlgConfigMep?.Dispose();
+            m_dlgConfigMep = null;
+            m_dlgEleType_Spe?.Dispose();
+            m_dlgEleType_Spe = null;
+            m_dlgEleTypeSet?.Dispose();
+            m_dlgEleTypeSet = null;
+        }
+
+        protected void button_preStep_Click(object sender, EventArgs e)
+        {
+            m_dlgMainForm.PreStep();
+            execCurStep();
+        }
+
+        protected void button_NextStep_Click(object sender, EventArgs e)
+        {
+            // Going forward is blocked while the floor dialog reports type -1.
+            if (m_dlgFloor.TempType()==-1) {
+                MessageBox.Show(Resources.export_seltype, Resources.mepForm_prompt, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                return;
+            }
+            m_dlgMainForm.NextStep();
+            execCurStep();
+        }
+
+        protected void button_Close_Click(object sender, EventArgs e)
+        {
+            ((Control)m_dlgMainForm).Hide();
+            CALMELIOExporterUtil.SelectFloorForm selectFloorForm = m_dlgFloor;
+            if (selectFloorForm != null) {
+                selectFloorForm.StopTimer();
+            }
+            End();
+            // Forces a full collection after the session ends to release the large element data at
+            // once.
+            GC.Collect(2);
+        }
+
+        /// <summary>
+        /// Creates each dialog only if missing, but always rebinds it to the active document, so
+        /// reused dialogs follow a document switch.
+        /// </summary>
+        protected void initDlg()
+        {
+            if (m_dlgMainForm == null) {
+                m_dlgMainForm = new CALMELIOExporterUtil.MainForm();
+                m_dlgMainForm.button_preStep.Click+=button_preStep_Click;
+                m_dlgMainForm.button_NextStep.Click+=button_NextStep_Click;
+                m_dlgMainForm.button_Export.Click+=button_Exprot_Click;
+                m_dlgMainForm.button_Close.Click+=button_Close_Click;
+            }
+            if (m_dlgFloor == null) {
+                m_dlgFloor = new CALMELIOExporterUtil.SelectFloorForm();
+                m_dlgFloor.Init(m_commandData.Application.ActiveUIDocument.Document);
+            }
+            if (m_dlgConfig == null) {
+                m_dlgConfig=new CALMELIOExporterUtil.PolysemyConfigure(App.Rules.GetSpecName_ElementName(), App.Rules.GetElementName_ID());
+            }
+            m_dlgConfig.SetCommandData(m_commandData.Application.ActiveUIDocument.Document);
+            if (m_dlgConfigMep == null) {
+                m_dlgConfigMep=new CALMELIOExporterUtil.MepConfigure(App.Rules.GetSpecName_ElementNameMep(), App.Rules.GetElementName_ID());
+            }
+            m_dlgConfigMep.SetCommandData(m_commandData.Application.ActiveUIDocument.Document);
+            if (m_dlgEleType_Spe == null) {
+                m_dlgEleType_Spe = new CALMELIOExporterUtil.ElementSystemType_Spec();
+                m_dlgEleType_Spe.SetSpecToSystem(App.Rules.GetSpecToSystem());
+            }
+            m_dlgEleType_Spe.SetCommandData(m_commandData.Application.ActiveUIDocument.Document);
+            if (m_dlgEleTypeSet == null) {
+                m_dlgEleTypeSet = new CALMELIOExporterUtil.ElementTypeSet();
+            }
+            m_dlgEleTypeSet.Clear();
+        }
+
+        /// <summary>
+        /// Disposes each element entry before erasing, since erase does not release them.
+        /// </summary>
+        protected void Clear()
+        {
+            for (int i = 0; i < (int)m_vecElementData._Mysize; i++) {
+                if (m_vecElementData[i] is IDisposable disposable) {
+                    disposable.Dispose();
+                }
+            }
+            m_vecElementData.erase_n(0, m_vecElementData._Mysize);
+        }
+
+        public void EmptyHook()
+        {
+        }
+
+        /// <summary>
+        /// Base disposal runs first; the native containers are released in the finally block even
+        /// if it throws.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) {
+                try {
+                    base.Dispose(true);
+                } finally {
+                    IDisposable disposable = m_vecElementData;
+                    disposable.Dispose();
+                    disposable = m_mapElement_Simlar;
+                    disposable.Dispose();
+                    disposable = m_mapElement_Mep;
+                    disposable.Dispose();
+                    disposable = m_mapElement_SystemType;
+                    disposable.Dispose();
+                    disposable = m_mapElementRes;
+                    disposable.Dispose();
+                    disposable = m_mapMeta;
+                    disposable.Dispose();
+                }
+                return;
+            }
+            base.Dispose(false);
+        }
+    }
+}

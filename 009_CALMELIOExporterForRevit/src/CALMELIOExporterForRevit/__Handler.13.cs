@@ -1,0 +1,14 @@
+using Autodesk.Revit.DB;
+using RevitAPI = Autodesk.Revit;
+using GeoPool;
+using CALMELIOExporterUtil.ExporterUtilities;
+
+namespace CALMELIOExporterForRevit
+{
+    /// <summary>
+    /// Adds nothing to ElementHandler, so all of its behaviour comes from the base class.
+    /// </summary>
+    public class 散水ElementTypeHandler : ElementHandler
+    {
+    }
+}

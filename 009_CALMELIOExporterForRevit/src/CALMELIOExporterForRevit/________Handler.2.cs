@@ -1,0 +1,46 @@
+using System;
+
+using Autodesk.Revit.DB;
+using RevitAPI = Autodesk.Revit;
+using GeoPool;
+using CALMELIOExporterUtil.ExporterUtilities;
+namespace CALMELIOExporterForRevit
+{
+    /// <summary>
+    /// Adds nothing to ElementHandler.
+    /// </summary>
+    public class 基坑灰土回填单元ElementTypeHandler : ElementHandler
+    {
+    }
+}
+
+/// <summary>
+/// Disposing this unregisters the handler for _argType from the registry.
+/// </summary>
+public class FoundationPitLimeBackfillUnitHandlerHolder : IDisposable
+{
+    protected GeoPool.ElementTypeEnum _argType;
+    protected CALMELIOExporterForRevit.基坑灰土回填单元ElementTypeHandler _registry;
+
+    private void UnregisterElementType()
+    {
+        CALMELIOExporterForRevit.HandlerRegistry.Instance.UnregisterHandler(_argType);
+    }
+
+    /// <summary>
+    /// With disposing false, the registry is left untouched.
+    /// </summary>
+    protected virtual void Dispose(bool disposing)
+    {
+        if (disposing)
+        {
+            UnregisterElementType();
+        }
+    }
+
+    public void Dispose()
+    {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// Unregisters the handler for _argType from the shared HandlerRegistry on Dispose; the _registry
+/// field is never read here.
+/// </summary>
+public class ConstructionMachineryHandlerHolder : global::System.IDisposable
+{
+	protected global::GeoPool.ElementTypeEnum _argType;
+	protected global::CALMELIOExporterForRevit.施工机械ElementTypeHandler _registry;
+	private void UnregisterConstructionMachineryHandler()
+	{
+		global::CALMELIOExporterForRevit.HandlerRegistry.Instance.UnregisterHandler(_argType);
+	}
+	/// <summary>
+	/// Unregistration happens only when disposing is true, never from a finalizer path.
+	/// </summary>
+	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+	{
+		if (disposing)
+			global::CALMELIOExporterForRevit.HandlerRegistry.Instance.UnregisterHandler(_argType);
+	}
+	public void Dispose()
+	{
+		Dispose(true);
+		global::System.GC.SuppressFinalize(this);
+	}
+}
