@@ -395,7 +395,7 @@ namespace Braletor.Common
         }
 
         /// <summary>
-        /// Characters that encode to more than one byte in Encoding.Default are looked up in an
+        /// Characters that encode to more than one byte in GB2312 are looked up in an
         /// ascending table of code boundaries, and the index of the matching range becomes a
         /// lowercase letter from 'a'. Single-byte characters are copied as they are.
         /// </summary>
@@ -410,7 +410,7 @@ namespace Braletor.Common
                 {
                     break;
                 }
-                byte[] bytes = Encoding.Default.GetBytes(chArray[index].ToString());
+                byte[] bytes = Encoding.GetEncoding("GB2312").GetBytes(chArray[index].ToString());
                 if (bytes.Length > 1)
                 {
                     int num4 = bytes[0];
@@ -708,7 +708,7 @@ namespace Braletor.Common
             if (s[0] == '-')
             {
                 flag2 = true;
-                s = s.Substring(1, 0xfe);
+                s = s.Substring(1);
             }
             int index = s.IndexOf('.');
             if (index < 0)
@@ -728,11 +728,11 @@ namespace Braletor.Common
             int num4 = (chsNum_ConvertStr.Length - 1) / 4;
             while (startIndex <= num4)
             {
-                str4 = chsNum_ConvertStr.Substring(startIndex * 4, 4);
+                str4 = chsNum_ConvertStr.Substring(startIndex * 4, Math.Min(4, chsNum_ConvertStr.Length - startIndex * 4));
                 str5 = "";
                 for (int i = 1; i <= str4.Length; i++)
                 {
-                    int num5 = str4[i] - '0';
+                    int num5 = str4[i - 1] - '0';
                     if (num5 == 0)
                     {
                         if (!flag && (i != 1))
@@ -756,7 +756,7 @@ namespace Braletor.Common
                             str5 = "千" + str5;
                             break;
                     }
-                    str5 = "零一二三四五六七八九".Substring(2 * num5, 2) + str5;
+                    str5 = "零一二三四五六七八九".Substring(num5, 1) + str5;
                     flag = false;
                 }
                 // An all-zero group adds at most one 零 between the higher and lower nonzero
@@ -794,10 +794,10 @@ namespace Braletor.Common
             if (index > 0)
             {
                 str3 = str3 + "点";
-                for (int j = index + 1; j <= s.Length; j++)
+                for (int j = index + 1; j < s.Length; j++)
                 {
                     int num7 = s[j] - '0';
-                    str3 = str3 + "零一二三四五六七八九".Substring(2 * num7, 2);
+                    str3 = str3 + "零一二三四五六七八九".Substring(num7, 1);
                 }
             }
             if (str3.Length == 0)
@@ -805,9 +805,9 @@ namespace Braletor.Common
                 str3 = "零";
             }
             // A leading "一十" is shortened, following the usual reading of numbers such as 十五.
-            if (str3.Substring(0, 2) == "一十")
+            if (str3.StartsWith("一十"))
             {
-                str3 = str3.Substring(2, 0xfe);
+                str3 = str3.Substring(1);
             }
             if (str3.Substring(0, 1) == "点")
             {

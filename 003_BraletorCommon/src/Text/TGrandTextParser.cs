@@ -320,8 +320,12 @@ namespace Braletor.Common.Text
             while (_position < _length)
             {
                 char ch = Text[_position];
-                // Only CR ends the comment; a bare LF does not, so with LF-only line ends the
-                // comment runs to the end of the text.
+                // A bare LF ends the comment just after it; CR is handled below.
+                if (ch == '\n')
+                {
+                    _position++;
+                    return;
+                }
                 if (ch != '\r')
                 {
                     _position++;

@@ -195,20 +195,20 @@ namespace Braletor.Common.Xml
             bool aRet = false;
             try
             {
-                byte[] aBuffer = new byte[defXMLUtf8Header.Length];
-                int result = stream.Read(aBuffer, 0, defXMLUtf8Header.Length);
-                if (result != defXMLUtf8Header.Length)
+                byte[] aBuffer = new byte[Encoding.UTF8.GetByteCount(defXMLUtf8Header)];
+                int result = stream.Read(aBuffer, 0, aBuffer.Length);
+                if (result != aBuffer.Length)
                     stream.Position = aPos;
                 else
                 {
-                    string aStr = Encoding.ASCII.GetString(aBuffer);
+                    string aStr = Encoding.UTF8.GetString(aBuffer);
                     if (defXMLUtf8Header != aStr) stream.Position = aPos;
                 }
                 result = 0;
                 char c;
                 do
                 {
-                    c = Convert.ToChar(stream.ReadByte());
+                    c = (char)(result = stream.ReadByte());
                 } while (result > 0 && (c == '\r' || c == '\n' || c == '\t' || c == ' '));
                 stream.Position -= 1;
                 aBuffer = new byte[defXMLDataHeader.Length];

@@ -34,9 +34,26 @@ namespace Braletor.Common.Xml.Impl2
             set { _isUsed = value; }
         }
 
+        /// <summary>
+        /// XmlAttribute names cannot change, so the setter puts a new attribute with the same value
+        /// in place of the old one on the owner element.
+        /// </summary>
         public string Name
         {
             get { return _netXmlAttribute.Name; }
+            set
+            {
+                XmlAttribute attr = Xml2XML.CreateAttribute(_netXmlAttribute.OwnerDocument, value);
+                attr.Value = _netXmlAttribute.Value;
+                XmlElement owner = _netXmlAttribute.OwnerElement;
+                if (owner != null)
+                {
+                    owner.Attributes.InsertAfter(attr, _netXmlAttribute);
+                    owner.Attributes.Remove(_netXmlAttribute);
+                }
+                _netXmlAttribute = attr;
+                _hashCode = XMLUtils.HashOf(value);
+            }
         }
 
         public string Text

@@ -423,6 +423,26 @@ namespace Braletor.Common.Xml.Impl2
             return Xml2XML.ConvertNodeForNet(_netXmlNode.SelectSingleNode(path));
         }
 
+        /// <summary>
+        /// Same as the document version: tries each delimited path in order and returns the first
+        /// match not named "root", or null.
+        /// </summary>
+        public IXMLNode FindSingleChildByPath(string path, char delimiter)
+        {
+            TDelimiterStrings delimiterStrs = new TDelimiterStrings(delimiter, false, false);
+            delimiterStrs.AsString = path;
+            IXMLNode node = null;
+            for (int i = 0; i < delimiterStrs.Count; i++)
+            {
+                node = FindSingleChildByPath(delimiterStrs[i]);
+                if (node != null && !node.Name.Equals("root"))
+                {
+                    return node;
+                }
+            }
+            return null;
+        }
+
         public IXMLNode[] FindChildsByPath(string path)
         {
             return Xml2XML.ConvertNodeListForNet(_netXmlNode.SelectNodes(path));

@@ -1,0 +1,104 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using Braletor.Common;
+using Braletor.Common.IO;
+using Braletor.Common.Text;
+using Braletor.Common.Xml;
+using Xunit;
+
+public class CommonTests
+{
+    [Fact]
+    public void XmlDocument_ReadChangeWrite()
+    {
+        IXMLDocument doc = XMLUtils.LoadFromXmlString("<o:Model xmlns:o=\"object\" xmlns:a=\"attribute\" xmlns:c=\"collection\">"
+            + "<c:Tables><o:Table Name=\"t1\"/></c:Tables></o:Model>", true, false, false);
+        IXMLNode table = doc.FindSingleChildByPath("o:Model/c:Tables/o:Table");
+        Assert.Equal("t1", table.Attributes["Name"].AsString);
+        table.Attributes["Name"].AsString = "t2";
+        table.AddChild("o:Field").AddAttribute("a:Size").AsInteger = 10;
+
+        MemoryStream ms = new MemoryStream();
+        ms.Write(new byte[] { 0xEF, 0xBB, 0xBF }, 0, 3);
+        doc.SaveToStream(ms);
+        ms.Position = 0;
+        Assert.True(XMLUtils.IsXMLStream(ms));   // a BOM before the header is skipped
+        IXMLDocument doc2 = XMLUtils.LoadFromStream(ms, true, false, false);
+        Assert.True(doc2.Validate());
+        Assert.Equal("t2", doc2.FindSingleChildByPath("o:Model/c:Tables/o:Table").Attributes["Name"].AsString);
+        Assert.Equal(10, doc2.FindSingleChildByPath("//o:Field").Attributes["a:Size"].AsInteger);
+        Assert.False(XMLUtils.IsXMLStream(new MemoryStream(Encoding.ASCII.GetBytes("xyz"))));
+    }
+
+    [Fact]
+    public void TextParser_TokenizesAndTransforms()
+    {
+        IGrandTextParser parser = TGrandTextParser.CreateTextParser("a // c\n b[1] (x) 'q'", TGTPOption.tpoBracketBlock | TGTPOption.tpoSquareBracketBlock);
+        var tokens = new List<string>();
+        for (string s = parser.ReadNext(); parser.TokenKind != TGTPTokenKind.tkEof; s = parser.ReadNext())
+            tokens.Add(parser.TokenKind + ":" + s);
+        Assert.Equal(new[] { "tkSymbol:a", "tkLineComment:// c\n", "tkSymbol:b[1]", "tkBracketBlock:(x)", "tkStringConst:'q'" }, tokens);
+
+        parser = TGrandTextParser.CreateTextParser("begin x := @p; // @p\n end", TGTPOption.tpoSkipComment);
+        parser.SymbolPrefix = '@';
+        parser.TransTokens((sender, e) => e.Token = e.Token == "@p" ? "42" : e.Token);
+        Assert.Equal("begin x := 42; // @p\n end", parser.Text);
+    }
+
+    [Fact]
+    public void Compress_RoundTrip()
+    {
+        byte[] data = Encoding.UTF8.GetBytes(new string('x', 10000) + "end");
+        MemoryStream packed = new MemoryStream();
+        GrandCompressUtils.CompressStream(new MemoryStream(data), packed);
+        Assert.True(GrandCompressUtils.IsCompressData(packed.ToArray()));
+        MemoryStream unpacked = new MemoryStream();
+        packed.Position = 0;
+        GrandCompressUtils.DecompressStream(packed, unpacked);
+        Assert.Equal(data, unpacked.ToArray());
+
+        MemoryStream block = new MemoryStream();
+        IOUtility.SaveAndCompressStream(new MemoryStream(data), block);
+        IOUtility.SaveAndCompressStream(new MemoryStream(new byte[] { 1 }), block);
+        block.Position = 0;
+        IOUtility.LoadAndDecompressStream(block, unpacked);
+        Assert.Equal(data, unpacked.ToArray());
+        IOUtility.LoadAndDecompressStream(block, unpacked);
+        Assert.Equal(new byte[] { 1 }, unpacked.ToArray());
+    }
+
+    [Fact]
+    public void StrUtils_ChineseNumbersAndSpell()
+    {
+        Assert.Equal("十五", GrandStrUtils.Num2ChsNum(15));
+        Assert.Equal("一百零五", GrandStrUtils.Num2ChsNum(105));
+        Assert.Equal("一万零五", GrandStrUtils.Num2ChsNum(10005));
+        Assert.Equal("负三点五", GrandStrUtils.Num2ChsNum(-3.5));
+        Assert.Equal("零", GrandStrUtils.Num2ChsNum(0));
+        Assert.Equal("zg1", GrandStrUtils.GetHZPY("中国1"));
+    }
+
+    [Fact]
+    public void StreamReaderWriter_RoundTrip()
+    {
+        MemoryStream ms = new MemoryStream();
+        using (StreamReaderWriter w = new StreamReaderWriter(ms, false))
+        {
+            w.WriteInt32(-7); w.WriteString("表格"); w.WriteShortString("abc"); w.WriteBoolean(true);
+            w.WriteDouble(1.5); w.WriteByteArray(new byte[] { 9, 8 }); w.WriteInt64(1L << 40);
+        }
+        ms.Position = 0;   // the stream stays open after the writer is disposed
+        using (StreamReaderWriter r = new StreamReaderWriter(ms, false))
+        {
+            Assert.Equal(-7, r.ReadInt32());
+            Assert.Equal("表格", r.ReadString());
+            Assert.Equal("abc", r.ReadShortString());
+            Assert.True(r.ReadBoolean());
+            Assert.Equal(1.5, r.ReadDouble());
+            Assert.Equal(new byte[] { 9, 8 }, r.ReadByteArray());
+            Assert.Equal(1L << 40, r.ReadInt64());
+            Assert.Equal(r.Length, r.Position);
+        }
+    }
+}
