@@ -373,12 +373,18 @@ namespace Braletor.GEP.Core {
         /// 9007199254740993, lose precision.
         /// </summary>
         public override int AsInteger {
+            get {
+                return Convert.ToInt32(this.AsFloat);
+            }
             set {
                 this.AsFloat = value;
             }
         }
 
         public override Int64 AsInt64 {
+            get {
+                return Convert.ToInt64(this.AsFloat);
+            }
             set {
                 this.AsFloat = value;
             }
@@ -461,6 +467,15 @@ namespace Braletor.GEP.Core {
 
         }
 
+        /// <summary>
+        /// The day number, without the time of day.
+        /// </summary>
+        public override int AsInteger {
+            get {
+                return (int)Math.Truncate(this.AsFloat);
+            }
+        }
+
         public override byte DataType {
             get {
                 byte ret = 14;
@@ -518,6 +533,35 @@ namespace Braletor.GEP.Core {
                 } else {
                     this.IsNull = FValue == "";
                 }
+            }
+        }
+
+        // Blank or null text reads as 0 or false; other text must convert, or Convert throws.
+        public override int AsInteger {
+            get {
+                string s = this.AsString;
+                return s.Trim() == "" ? 0 : Convert.ToInt32(s);
+            }
+        }
+
+        public override Int64 AsInt64 {
+            get {
+                string s = this.AsString;
+                return s.Trim() == "" ? 0 : Convert.ToInt64(s);
+            }
+        }
+
+        public override double AsFloat {
+            get {
+                string s = this.AsString;
+                return s.Trim() == "" ? 0 : Convert.ToDouble(s);
+            }
+        }
+
+        public override bool AsBoolean {
+            get {
+                string s = this.AsString;
+                return s.Trim() != "" && Convert.ToBoolean(s);
             }
         }
 

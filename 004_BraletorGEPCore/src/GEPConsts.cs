@@ -60,6 +60,12 @@ namespace Braletor.GEP.Core
 
 		public const int fpOr = 20;
 
+		/// <summary>
+		/// The range operator To binds tighter than In and weaker than +, so x In 1+1 To 3 reads
+		/// as x In ((1+1) To 3).
+		/// </summary>
+		public const int fpTo = 25;
+
 		public const int fpAdd = 30;
 
 		public const int fpAnd = 40;

@@ -1,5 +1,4 @@
 using Braletor.Common;
-using Braletor.Common.DynammicCall;
 
 
 namespace Braletor.GEP.Core {

@@ -35,7 +35,7 @@ namespace Braletor.GEP.Core
 			if (AParamCount != 1)
 				vResultMatch = TGEPDataMatchType.dmtNone;
 			else
-				vResultMatch = DataTypeCenter.MatchDataType(AParams[0].DataType, (byte)EGEPDataType.dtFloat);
+				vResultMatch = DataTypeCenter.MatchDataType(AParams[0].DataType, (byte)TGEPDataType.dtFloat);
 			return vResultMatch;
 		}
 
@@ -75,7 +75,7 @@ namespace Braletor.GEP.Core
 			if (AParamCount != 1)
 				vResultMatch = TGEPDataMatchType.dmtNone;
 			else
-				vResultMatch = DataTypeCenter.MatchDataType(AParams[0].DataType, (byte)EGEPDataType.dtDateTime);
+				vResultMatch = DataTypeCenter.MatchDataType(AParams[0].DataType, (byte)TGEPDataType.dtDateTime);
 			return vResultMatch;
 		}
 
@@ -86,7 +86,7 @@ namespace Braletor.GEP.Core
 
 		public override byte ResultDataType
 		{
-			get { return (byte)EGEPDataType.dtDateTime; }
+			get { return (byte)TGEPDataType.dtDateTime; }
 		}
 	}
 	
@@ -112,7 +112,7 @@ namespace Braletor.GEP.Core
 			if (AParamCount != 1)
 				vResultMatch = TGEPDataMatchType.dmtNone;
 			else
-				vResultMatch = DataTypeCenter.MatchDataType(AParams[0].DataType, (byte)EGEPDataType.dtDateTime);
+				vResultMatch = DataTypeCenter.MatchDataType(AParams[0].DataType, (byte)TGEPDataType.dtDateTime);
 			return vResultMatch;
 		}
 
@@ -123,7 +123,7 @@ namespace Braletor.GEP.Core
 
 		public override byte ResultDataType
 		{
-			get { return (byte)EGEPDataType.dtInteger; }
+			get { return (byte)TGEPDataType.dtInteger; }
 		}	
 	}
 
@@ -147,7 +147,7 @@ namespace Braletor.GEP.Core
 			if (AParamCount != 1)
 				vResultMatch = TGEPDataMatchType.dmtNone;
 			else
-				vResultMatch = DataTypeCenter.MatchDataType(AParams[0].DataType, (byte)EGEPDataType.dtDateTime);
+				vResultMatch = DataTypeCenter.MatchDataType(AParams[0].DataType, (byte)TGEPDataType.dtDateTime);
 			return vResultMatch;
 		}
 
@@ -158,7 +158,7 @@ namespace Braletor.GEP.Core
 
 		public override byte ResultDataType
 		{
-			get { return (byte)EGEPDataType.dtInteger; }
+			get { return (byte)TGEPDataType.dtInteger; }
 		}	
 	}
 
@@ -182,7 +182,7 @@ namespace Braletor.GEP.Core
 			if (AParamCount != 1)
 				vResultMatch = TGEPDataMatchType.dmtNone;
 			else
-				vResultMatch = DataTypeCenter.MatchDataType(AParams[0].DataType, (byte)EGEPDataType.dtDateTime);
+				vResultMatch = DataTypeCenter.MatchDataType(AParams[0].DataType, (byte)TGEPDataType.dtDateTime);
 			return vResultMatch;
 		}
 
@@ -193,7 +193,7 @@ namespace Braletor.GEP.Core
 
 		public override byte ResultDataType
 		{
-			get { return (byte)EGEPDataType.dtInteger; }
+			get { return (byte)TGEPDataType.dtInteger; }
 		}	
 	}
 
@@ -217,7 +217,7 @@ namespace Braletor.GEP.Core
 			if (AParamCount != 1)
 				vResultMatch = TGEPDataMatchType.dmtNone;
 			else
-				vResultMatch = DataTypeCenter.MatchDataType(AParams[0].DataType, (byte)EGEPDataType.dtDateTime);
+				vResultMatch = DataTypeCenter.MatchDataType(AParams[0].DataType, (byte)TGEPDataType.dtDateTime);
 			return vResultMatch;
 		}
 
@@ -228,7 +228,7 @@ namespace Braletor.GEP.Core
 
 		public override byte ResultDataType
 		{
-			get { return (byte)EGEPDataType.dtInteger; }
+			get { return (byte)TGEPDataType.dtInteger; }
 		}	
 	}
 
@@ -252,7 +252,7 @@ namespace Braletor.GEP.Core
 			if (AParamCount != 1)
 				vResultMatch = TGEPDataMatchType.dmtNone;
 			else
-				vResultMatch = DataTypeCenter.MatchDataType(AParams[0].DataType, (byte)EGEPDataType.dtDateTime);
+				vResultMatch = DataTypeCenter.MatchDataType(AParams[0].DataType, (byte)TGEPDataType.dtDateTime);
 			return vResultMatch;
 		}
 
@@ -263,7 +263,7 @@ namespace Braletor.GEP.Core
 
 		public override byte ResultDataType
 		{
-			get { return (byte)EGEPDataType.dtInteger; }
+			get { return (byte)TGEPDataType.dtInteger; }
 		}	
 	}
 
@@ -287,7 +287,7 @@ namespace Braletor.GEP.Core
 			if (AParamCount != 1)
 				vResultMatch = TGEPDataMatchType.dmtNone;
 			else
-				vResultMatch = DataTypeCenter.MatchDataType(AParams[0].DataType, (byte)EGEPDataType.dtDateTime);
+				vResultMatch = DataTypeCenter.MatchDataType(AParams[0].DataType, (byte)TGEPDataType.dtDateTime);
 			return vResultMatch;
 		}
 
@@ -298,7 +298,7 @@ namespace Braletor.GEP.Core
 
 		public override byte ResultDataType
 		{
-			get { return (byte)EGEPDataType.dtInteger; }
+			get { return (byte)TGEPDataType.dtInteger; }
 		}	
 	}
 
@@ -322,7 +322,7 @@ namespace Braletor.GEP.Core
 			if (AParamCount != 1)
 				vResultMatch = TGEPDataMatchType.dmtNone;
 			else
-				vResultMatch = DataTypeCenter.MatchDataType(AParams[0].DataType, (byte)EGEPDataType.dtDateTime);
+				vResultMatch = DataTypeCenter.MatchDataType(AParams[0].DataType, (byte)TGEPDataType.dtDateTime);
 			return vResultMatch;
 		}
 
@@ -333,7 +333,7 @@ namespace Braletor.GEP.Core
 
 		public override byte ResultDataType
 		{
-			get { return (byte)EGEPDataType.dtInteger; }
+			get { return (byte)TGEPDataType.dtInteger; }
 		}	
 	}
 
@@ -357,7 +357,7 @@ namespace Braletor.GEP.Core
 			if (AParamCount != 1)
 				vResultMatch = TGEPDataMatchType.dmtNone;
 			else
-				vResultMatch = DataTypeCenter.MatchDataType(AParams[0].DataType, (byte)EGEPDataType.dtDateTime);
+				vResultMatch = DataTypeCenter.MatchDataType(AParams[0].DataType, (byte)TGEPDataType.dtDateTime);
 			return vResultMatch;
 		}
 
@@ -368,7 +368,7 @@ namespace Braletor.GEP.Core
 
 		public override byte ResultDataType
 		{
-			get { return (byte)EGEPDataType.dtInteger; }
+			get { return (byte)TGEPDataType.dtInteger; }
 		}	
 	}
 
@@ -385,9 +385,9 @@ namespace Braletor.GEP.Core
 		public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
 		{
 			var vResultMatch = DoMatchParams(new byte[]{
-				(byte)EGEPDataType.dtInteger,
-				(byte)EGEPDataType.dtInteger,
-				(byte)EGEPDataType.dtInteger
+				(byte)TGEPDataType.dtInteger,
+				(byte)TGEPDataType.dtInteger,
+				(byte)TGEPDataType.dtInteger
 			}, AParamCount, AParams);
 			return vResultMatch;
 		}
@@ -412,8 +412,8 @@ namespace Braletor.GEP.Core
 		public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
 		{
 			var vResultMatch = DoMatchParams(new byte[]{
-				(byte)EGEPDataType.dtDateTime,
-				(byte)EGEPDataType.dtInteger
+				(byte)TGEPDataType.dtDateTime,
+				(byte)TGEPDataType.dtInteger
 			}, AParamCount, AParams);
 			return vResultMatch;
 		}
@@ -559,7 +559,7 @@ namespace Braletor.GEP.Core
 			if (AParamCount != 1)
 				vResultMatch = TGEPDataMatchType.dmtNone;
 			else
-				vResultMatch = DataTypeCenter.MatchDataType(AParams[0].DataType, (byte)EGEPDataType.dtString);
+				vResultMatch = DataTypeCenter.MatchDataType(AParams[0].DataType, (byte)TGEPDataType.dtString);
 			return vResultMatch;
 		}
 
@@ -595,7 +595,7 @@ namespace Braletor.GEP.Core
 			if (AParamCount != 1)
 				vResultMatch = TGEPDataMatchType.dmtNone;
 			else
-				vResultMatch = DataTypeCenter.MatchDataType(AParams[0].DataType, (byte)EGEPDataType.dtDateTime);
+				vResultMatch = DataTypeCenter.MatchDataType(AParams[0].DataType, (byte)TGEPDataType.dtDateTime);
 			return vResultMatch;
 		}
 
@@ -606,7 +606,7 @@ namespace Braletor.GEP.Core
 
 		public override byte ResultDataType
 		{
-			get { return (byte)EGEPDataType.dtString; }
+			get { return (byte)TGEPDataType.dtString; }
 		}	
 	}
 
@@ -632,7 +632,7 @@ namespace Braletor.GEP.Core
 			if (AParamCount != 1)
 				vResultMatch = TGEPDataMatchType.dmtNone;
 			else
-				vResultMatch = DataTypeCenter.MatchDataType(AParams[0].DataType, (byte)EGEPDataType.dtInteger);
+				vResultMatch = DataTypeCenter.MatchDataType(AParams[0].DataType, (byte)TGEPDataType.dtInteger);
 			return vResultMatch;
 		}
 
@@ -648,7 +648,7 @@ namespace Braletor.GEP.Core
 
 		public override byte ResultDataType
 		{
-			get { return (byte)EGEPDataType.dtInteger; }
+			get { return (byte)TGEPDataType.dtInteger; }
 		}	
 	}
 
@@ -672,8 +672,8 @@ namespace Braletor.GEP.Core
 		public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
 		{
 			var vResultMatch = DoMatchParams(new byte[]{
-				(byte)EGEPDataType.dtInteger,
-				(byte)EGEPDataType.dtInteger
+				(byte)TGEPDataType.dtInteger,
+				(byte)TGEPDataType.dtInteger
 			}, AParamCount, AParams);
 			return vResultMatch;
 		}
@@ -690,7 +690,7 @@ namespace Braletor.GEP.Core
 
 		public override byte ResultDataType
 		{
-			get { return (byte)EGEPDataType.dtInteger; }
+			get { return (byte)TGEPDataType.dtInteger; }
 		}	
 	}
 
@@ -711,8 +711,8 @@ namespace Braletor.GEP.Core
 		public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
 		{
 			var vResultMatch = DoMatchParams(new byte[]{
-				(byte)EGEPDataType.dtInteger,
-				(byte)EGEPDataType.dtInteger
+				(byte)TGEPDataType.dtInteger,
+				(byte)TGEPDataType.dtInteger
 			}, AParamCount, AParams);
 			return vResultMatch;
 		}
@@ -746,8 +746,8 @@ namespace Braletor.GEP.Core
 		public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
 		{
 			var vResultMatch = DoMatchParams(new byte[]{
-				(byte)EGEPDataType.dtInteger,
-				(byte)EGEPDataType.dtInteger
+				(byte)TGEPDataType.dtInteger,
+				(byte)TGEPDataType.dtInteger
 			}, AParamCount, AParams);
 			return vResultMatch;
 		}
@@ -796,8 +796,8 @@ namespace Braletor.GEP.Core
 		public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
 		{
 			var vResultMatch = DoMatchParams(new byte[]{
-				(byte)EGEPDataType.dtString,
-				(byte)EGEPDataType.dtDateTime
+				(byte)TGEPDataType.dtString,
+				(byte)TGEPDataType.dtDateTime
 			}, AParamCount, AParams);
 			return vResultMatch;
 		}
@@ -814,7 +814,7 @@ namespace Braletor.GEP.Core
 	
 		public override byte ResultDataType
 		{
-			get { return (byte)EGEPDataType.dtString; }
+			get { return (byte)TGEPDataType.dtString; }
 		}	
 	}
 
@@ -826,8 +826,8 @@ namespace Braletor.GEP.Core
 		public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
 		{
 			var vResultMatch = DoMatchParams(new byte[]{
-				(byte)EGEPDataType.dtDateTime,
-				(byte)EGEPDataType.dtDateTime
+				(byte)TGEPDataType.dtDateTime,
+				(byte)TGEPDataType.dtDateTime
 			}, AParamCount, AParams);
 			return vResultMatch;
 		}
@@ -836,10 +836,26 @@ namespace Braletor.GEP.Core
 		{
 			return "ANow: Datetime, AThen: Datetime" ;
 		}
+
+		/// <summary>
+		/// Whole calendar months from the first date to the second, negative when the second is
+		/// earlier; 2010-01-15 to 2010-02-14 is 0 months.
+		/// </summary>
+		protected static int WholeMonthsBetween(List<IGEPNode> AParams)
+		{
+			DateTime vFrom = DateTime.FromOADate(AParams[0].AsFloat);
+			DateTime vTo = DateTime.FromOADate(AParams[1].AsFloat);
+			int vMonths = (vTo.Year - vFrom.Year) * 12 + vTo.Month - vFrom.Month;
+			if (vMonths > 0 && vFrom.AddMonths(vMonths) > vTo)
+				vMonths--;
+			else if (vMonths < 0 && vFrom.AddMonths(vMonths) < vTo)
+				vMonths++;
+			return vMonths;
+		}
 	
 		public override byte ResultDataType
 		{
-			get { return (byte)EGEPDataType.dtInteger; }
+			get { return (byte)TGEPDataType.dtInteger; }
 		}	
 	}
 
@@ -952,10 +968,7 @@ namespace Braletor.GEP.Core
 		protected override void DoExecute(int AParamCount, List<IGEPNode> AParams, IGEPData AResult)
 		{
 			base.DoExecute(AParamCount, AParams, AResult);
-			TimeSpan vSpan = DateTime.FromOADate(AParams[1].AsFloat) - DateTime.FromOADate(AParams[0].AsFloat);
-			// The days are truncated to int first and then divided by 30 with integer division,
-			// e.g. 59.9 days gives 59, then 1.
-			AResult.AsInteger = (int)vSpan.TotalDays / 30;
+			AResult.AsInteger = WholeMonthsBetween(AParams);
 		}
 
 		public override string Name
@@ -970,12 +983,8 @@ namespace Braletor.GEP.Core
 		protected override void DoExecute(int AParamCount, List<IGEPNode> AParams, IGEPData AResult)
 		{
 			base.DoExecute(AParamCount, AParams, AResult);
-			// This span is the first argument minus the second, the reverse of the other Between
-			// functions, so it is positive when the first date is later.
-			TimeSpan vSpan = DateTime.FromOADate(AParams[0].AsFloat) - DateTime.FromOADate(AParams[1].AsFloat);
-			// The days are truncated, then divided by 360 with integer division, e.g. 719.5 days
-			// gives 719, then 1.
-			AResult.AsInteger = (int)vSpan.TotalDays / 360;
+			// Whole years, in the same direction as the other Between functions.
+			AResult.AsInteger = WholeMonthsBetween(AParams) / 12;
 		}
 
 		public override string Name
@@ -994,9 +1003,9 @@ namespace Braletor.GEP.Core
 		public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
 		{
 			var vResultMatch = DoMatchParams(new byte[]{
-				(byte)EGEPDataType.dtDateTime,
-				(byte)EGEPDataType.dtDateTime,
-				(byte)EGEPDataType.dtInteger
+				(byte)TGEPDataType.dtDateTime,
+				(byte)TGEPDataType.dtDateTime,
+				(byte)TGEPDataType.dtInteger
 			}, AParamCount, AParams);
 			return vResultMatch;
 		}
@@ -1008,7 +1017,7 @@ namespace Braletor.GEP.Core
 
 		public override byte ResultDataType
 		{
-			get { return (byte)EGEPDataType.dtInteger; }
+			get { return (byte)TGEPDataType.dtInteger; }
 		}	
 	}
 

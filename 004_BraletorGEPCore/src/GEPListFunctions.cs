@@ -203,7 +203,7 @@ namespace Braletor.GEP.Core
             {
                 // This priority sets how tightly To binds compared with other operators in an
                 // expression.
-                return (byte)TGEPFuncPriority.fpTo;
+                return (byte)GEPConsts.fpTo;
             }
         }   
 

@@ -17,14 +17,14 @@ namespace Braletor.GEP.Core {
             {
               GEPUtils.GEPError("小数位数必须在0-8之间", 0);
             }
-            AResult.AsFloat = AParams[0].AsFloat.Round(tempDigits);
+            AResult.AsFloat = GrandSysUtils.Round(AParams[0].AsFloat, tempDigits);
         }
 
         /// <summary>
         /// Exactly two parameters are expected, a float value then an integer digit count.
         /// </summary>
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams) {
-            return DoMatchParams(new[] { DataTypeConst.FLOAT, DataTypeConst.INTEGER }, AParamCount, AParams);
+            return DoMatchParams(new[] { TGEPDataType.dtFloat, TGEPDataType.dtInteger }, AParamCount, AParams);
         }
 
         public override string Name {
@@ -55,7 +55,7 @@ namespace Braletor.GEP.Core {
             double tempSqrValue = AParams[0].AsFloat;
             // Negative input is rejected with an exception instead of letting Math.Sqrt return NaN
             // into the formula result.
-            if (tempSqrValue.CompareValue(0) == -1) {
+            if (GrandSysUtils.CompareValue(tempSqrValue, 0) == -1) {
                 throw new Exception("Invalid floating point operation");
             }
             AResult.AsFloat = Math.Sqrt(tempSqrValue);
@@ -81,7 +81,7 @@ namespace Braletor.GEP.Core {
         }
 
         public override byte ResultDataType {
-            get { return DataTypeConst.INTEGER; }
+            get { return TGEPDataType.dtInteger; }
         }
     }
 
@@ -101,7 +101,7 @@ namespace Braletor.GEP.Core {
         /// </summary>
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams) {
             return AParamCount == 1 ? 
-                DataTypeCenter.MatchDataType(AParams[0].DataType, DataTypeConst.INTEGER) : TGEPDataMatchType.dmtNone;
+                DataTypeCenter.MatchDataType(AParams[0].DataType, TGEPDataType.dtInteger) : TGEPDataMatchType.dmtNone;
         }
 
         public override string Name {
@@ -113,7 +113,7 @@ namespace Braletor.GEP.Core {
         }
 
         public override byte ResultDataType {
-            get { return DataTypeConst.INTEGER; }
+            get { return TGEPDataType.dtInteger; }
         }
     }
 

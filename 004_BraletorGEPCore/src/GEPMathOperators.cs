@@ -20,7 +20,7 @@ namespace Braletor.GEP.Core {
         }
 
         public override TGEPDataMatchType MatchParam(IGEPNode ALeftParam, IGEPNode ARightParam) {
-            return DoMatchParams(DataTypeConst.FLOAT, DataTypeConst.FLOAT, ALeftParam, ARightParam);
+            return DoMatchParams(TGEPDataType.dtFloat, TGEPDataType.dtFloat, ALeftParam, ARightParam);
         }
 
         public override string Name {
@@ -35,13 +35,13 @@ namespace Braletor.GEP.Core {
         }
 
         public override byte ResultDataType {
-            get { return DataTypeConst.FLOAT; }
+            get { return TGEPDataType.dtFloat; }
         }
     }
 
     public abstract class TGEPBitOperator : TGEPMathCustomOperator {
         public override byte ResultDataType {
-            get { return DataTypeConst.INTEGER; }
+            get { return TGEPDataType.dtInteger; }
         }
 
         /// <summary>
@@ -49,8 +49,8 @@ namespace Braletor.GEP.Core {
         /// are still unknown; otherwise both sides must match integer.
         /// </summary>
         public override TGEPDataMatchType MatchParam(IGEPNode ALeftParam, IGEPNode ARightParam) {
-            return ALeftParam.DataType == DataTypeConst.NULL && ARightParam.DataType == DataTypeConst.NULL ? 
-                TGEPDataMatchType.dmtNone : DoMatchParams(DataTypeConst.INTEGER, DataTypeConst.INTEGER, ALeftParam, ARightParam);
+            return ALeftParam.DataType == TGEPDataType.dtNone && ARightParam.DataType == TGEPDataType.dtNone ? 
+                TGEPDataMatchType.dmtNone : DoMatchParams(TGEPDataType.dtInteger, TGEPDataType.dtInteger, ALeftParam, ARightParam);
         }
     }
 
@@ -66,11 +66,11 @@ namespace Braletor.GEP.Core {
         }
 
         /// <summary>
-        /// And shares multiplication priority, so it binds tighter than Or and Xor, which share
-        /// addition priority.
+        /// The bitwise operators share the priorities of their logical namesakes: And, Shl and Shr
+        /// bind as the logical And, tighter than Or and Xor.
         /// </summary>
         public override byte Priority {
-            get { return TGEPOperatorPriorities.MUL; }
+            get { return (byte)GEPConsts.fpAnd; }
         }
     }
 
@@ -86,7 +86,7 @@ namespace Braletor.GEP.Core {
         }
 
         public override byte Priority {
-            get { return TGEPOperatorPriorities.ADD; }
+            get { return (byte)GEPConsts.fpOr; }
         }
     }
 
@@ -102,7 +102,7 @@ namespace Braletor.GEP.Core {
         }
 
         public override byte Priority {
-            get { return TGEPOperatorPriorities.ADD; }
+            get { return (byte)GEPConsts.fpOr; }
         }
     }
 
@@ -120,8 +120,8 @@ namespace Braletor.GEP.Core {
 
         public override TGEPDataMatchType MatchParam(IGEPNode AParam) {
             // A null operand never matches, otherwise the parameter must be integer-compatible.
-            return AParam.DataType == DataTypeConst.NULL ? 
-                TGEPDataMatchType.dmtNone : DataTypeCenter.MatchDataType(AParam.DataType, DataTypeConst.INTEGER);
+            return AParam.DataType == TGEPDataType.dtNone ? 
+                TGEPDataMatchType.dmtNone : DataTypeCenter.MatchDataType(AParam.DataType, TGEPDataType.dtInteger);
         }
 
         public override string Name {
@@ -129,7 +129,7 @@ namespace Braletor.GEP.Core {
         }
 
         public override byte ResultDataType {
-            get { return DataTypeConst.INTEGER; }
+            get { return TGEPDataType.dtInteger; }
         }
     }
 
@@ -145,7 +145,7 @@ namespace Braletor.GEP.Core {
         }
 
         public override byte Priority {
-            get { return TGEPOperatorPriorities.MUL; }
+            get { return (byte)GEPConsts.fpAnd; }
         }
     }
 
@@ -161,7 +161,7 @@ namespace Braletor.GEP.Core {
         }
 
         public override byte Priority {
-            get { return TGEPOperatorPriorities.MUL; }
+            get { return (byte)GEPConsts.fpAnd; }
         }
     }
 

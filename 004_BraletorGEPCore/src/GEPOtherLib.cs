@@ -36,7 +36,7 @@ namespace Braletor.GEP.Core {
         }
 
         public override byte ResultDataType {
-            get { return DataTypeConst.BOOLEAN; }
+            get { return TGEPDataType.dtBoolean; }
         }
     }
 
@@ -69,7 +69,7 @@ namespace Braletor.GEP.Core {
         }
 
         public override byte ResultDataType {
-            get { return DataTypeConst.BOOLEAN; }
+            get { return TGEPDataType.dtBoolean; }
         }
     }
 
@@ -106,7 +106,7 @@ namespace Braletor.GEP.Core {
         }
 
         public override byte ResultDataType {
-            get { return DataTypeConst.INTEGER; }
+            get { return TGEPDataType.dtInteger; }
         }
     }
 
@@ -123,7 +123,7 @@ namespace Braletor.GEP.Core {
         }
 
         public override byte ResultDataType {
-            get { return DataTypeConst.FLOAT; }
+            get { return TGEPDataType.dtFloat; }
         }
     }
 
@@ -140,7 +140,7 @@ namespace Braletor.GEP.Core {
         }
 
         public override byte ResultDataType {
-            get { return DataTypeConst.STRING; }
+            get { return TGEPDataType.dtString; }
         }
     }
 
@@ -157,7 +157,7 @@ namespace Braletor.GEP.Core {
         }
 
         public override byte ResultDataType {
-            get { return DataTypeConst.BOOLEAN; }
+            get { return TGEPDataType.dtBoolean; }
         }
     }
 
@@ -175,7 +175,7 @@ namespace Braletor.GEP.Core {
         }
 
         public override byte ResultDataType {
-            get { return DataTypeConst.DATETIME; }
+            get { return TGEPDataType.dtDateTime; }
         }
     }
 
@@ -210,7 +210,7 @@ namespace Braletor.GEP.Core {
         }
 
         public override byte ResultDataType {
-            get { return DataTypeConst.STRING; }
+            get { return TGEPDataType.dtString; }
         }
     }
 
@@ -282,7 +282,7 @@ namespace Braletor.GEP.Core {
         }
 
         public override byte ResultDataType {
-            get { return DataTypeConst.INTEGER; }
+            get { return TGEPDataType.dtInteger; }
         }
     }
 
@@ -293,7 +293,7 @@ namespace Braletor.GEP.Core {
         }
 
         public override byte ResultDataType {
-            get { return DataTypeConst.FLOAT; }
+            get { return TGEPDataType.dtFloat; }
         }
     }
 
@@ -304,7 +304,7 @@ namespace Braletor.GEP.Core {
         }
 
         public override byte ResultDataType {
-            get { return DataTypeConst.STRING; }
+            get { return TGEPDataType.dtString; }
         }
     }
 
@@ -315,7 +315,7 @@ namespace Braletor.GEP.Core {
         }
 
         public override byte ResultDataType {
-            get { return DataTypeConst.BOOLEAN; }
+            get { return TGEPDataType.dtBoolean; }
         }
     }
 
@@ -326,7 +326,7 @@ namespace Braletor.GEP.Core {
         }
 
         public override byte ResultDataType {
-            get { return DataTypeConst.DATETIME; }
+            get { return TGEPDataType.dtDateTime; }
         }
     }
 
@@ -363,7 +363,7 @@ namespace Braletor.GEP.Core {
         /// </summary>
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams) {
             return AParamCount == 1 ||
-                AParamCount == 2 && AParams[1].DataType == DataTypeConst.INTEGER ? TGEPDataMatchType.dmtExact : TGEPDataMatchType.dmtNone;
+                AParamCount == 2 && AParams[1].DataType == TGEPDataType.dtInteger ? TGEPDataMatchType.dmtExact : TGEPDataMatchType.dmtNone;
         }
 
         public override string ParamProposal() {
@@ -408,7 +408,7 @@ namespace Braletor.GEP.Core {
         }
 
         public override byte ResultDataType {
-            get { return DataTypeConst.INTEGER; }
+            get { return TGEPDataType.dtInteger; }
         }
 
     }
@@ -417,7 +417,7 @@ namespace Braletor.GEP.Core {
         protected override void DoSetResult(int AParamCount, List<IGEPNode> AParams, IGEPData AResult) {
             if (AParamCount == 2 && !AParams[1].IsNull) {
                 // The second parameter is used as a rounding digit count here, not a byte length.
-                AResult.AsFloat = AParams[0].AsFloat.Round(AParams[1].AsInteger);
+                AResult.AsFloat = GrandSysUtils.Round(AParams[0].AsFloat, AParams[1].AsInteger);
             } else {
                 AResult.AsFloat = AParams[0].AsFloat;
             }
@@ -430,7 +430,7 @@ namespace Braletor.GEP.Core {
         }
 
         public override byte ResultDataType {
-            get { return DataTypeConst.FLOAT; }
+            get { return TGEPDataType.dtFloat; }
         }
     }
 

@@ -261,7 +261,7 @@ namespace Braletor.GEP.Core
 			q = pos - AStartPos - 1;
 			if (complete == false)
 			{
-				GEPUtils.GEPErrorFmt("非法列表常量{0}", new[] {AExpr.Substring((AStartPos - 1), q)}, (AOffset - 1) + AStartPos);
+				GEPUtils.GEPErrorFmt("非法列表常量{0}", new[] {AExpr.Substring(AStartPos, q + 1)}, (AOffset - 1) + AStartPos);
 			}
 
 			return q;

@@ -621,7 +621,7 @@ namespace Braletor.GEP.Core
 			}
 			if (GrandStrUtils.IsNumeric(asString))
 			{
-				AResult.AsFloat = (double)Convert.ToSingle(asString);
+				AResult.AsFloat = Convert.ToDouble(asString);
 				return;
 			}
 			int num = 0;
@@ -650,8 +650,7 @@ namespace Braletor.GEP.Core
 				AResult.AsFloat = 0.0;
 				return;
 			}
-			// Goes through single precision like the full-text case, so long prefixes lose digits.
-			AResult.AsFloat = (double)Convert.ToSingle(asString);
+			AResult.AsFloat = Convert.ToDouble(asString);
 		}
 	}
 	public class TGEPAnsiStrToUniStrFunc : TGEP1StrParamCustomFunc

@@ -110,6 +110,17 @@ namespace Braletor.GEP.Core {
     }
 
     /// <summary>
+    /// 检查函数名: a letter or '_' first, then letters, digits or '_'.
+    /// </summary>
+    public static void CheckFuncName(string AFuncName, int APos) {
+      bool valid = !string.IsNullOrEmpty(AFuncName) && !char.IsDigit(AFuncName[0]);
+      for (int I = 0; valid && I < AFuncName.Length; I++)
+        valid = char.IsLetterOrDigit(AFuncName[I]) || AFuncName[I] == '_';
+      if (!valid)
+        GEPUtils.GEPErrorFmt(GEPStrings.SInvalidFuncName, new object[] { AFuncName }, APos);
+    }
+
+    /// <summary>
     /// 参数建议
     /// </summary>
     /// <returns>建议内容</returns>

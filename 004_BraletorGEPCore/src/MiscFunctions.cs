@@ -40,7 +40,7 @@ namespace Braletor.GEP.Core
         {
             get
             {
-                return GEPDataTypes.dtString;
+                return TGEPDataType.dtString;
             }
         }
     }
@@ -91,7 +91,7 @@ namespace Braletor.GEP.Core
         {
             get
             {
-                return GEPDataTypes.dtBoolean;
+                return TGEPDataType.dtBoolean;
             }
         }
     }
@@ -139,7 +139,7 @@ namespace Braletor.GEP.Core
         {
             get
             {
-                return GEPDataTypes.dtDatetime;
+                return TGEPDataType.dtDateTime;
             }
         }
     }

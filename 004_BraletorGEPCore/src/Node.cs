@@ -287,7 +287,7 @@ namespace Braletor.GEP.Core
             get
             {
                 string result = null;
-                if (FData.DataType == GEPDataTypes.dtNone)
+                if (FData.DataType == TGEPDataType.dtNone)
                 {
                     result = "Null";
                 }
@@ -301,13 +301,13 @@ namespace Braletor.GEP.Core
                     {
                         switch (FData.DataType)
                         {
-                            case GEPDataTypes.dtInteger:
+                            case TGEPDataType.dtInteger:
                                 result = "NullInteger";
                                 break;
-                            case GEPDataTypes.dtFloat:
+                            case TGEPDataType.dtFloat:
                                 result = "NullFloat";
                                 break;
-                            case GEPDataTypes.dtString:
+                            case TGEPDataType.dtString:
                                 // When AnsiNulls is off, a null string is written as an empty
                                 // literal '' rather than NullString.
                                 if (FData.AnsiNulls)
@@ -319,18 +319,18 @@ namespace Braletor.GEP.Core
                                     result = "''";
                                 }
                                 break;
-                            case GEPDataTypes.dtBoolean:
+                            case TGEPDataType.dtBoolean:
                                 result = "NullBoolean";
                                 break;
-                            case GEPDataTypes.dtDatetime:
+                            case TGEPDataType.dtDateTime:
                                 result = "NullDatetime";
                                 break;
-                            case GEPDataTypes.dtPointer:
-                            case GEPDataTypes.dtInterface:
+                            case TGEPDataType.dtPointer:
+                            case TGEPDataType.dtInterface:
                             default:
                                 result = "Null";
                                 break;
-                            case GEPDataTypes.dtInt64:
+                            case TGEPDataType.dtInt64:
                                 result = "NullInt64";
                                 break;
                         }
@@ -342,11 +342,11 @@ namespace Braletor.GEP.Core
                     // 'it''s'. Date-times go in double quotes and list text goes inside square
                     // brackets.
                     result = FData.AsString;
-                    if (FData.DataType == GEPDataTypes.dtString)
+                    if (FData.DataType == TGEPDataType.dtString)
                     {
                         result = GrandStrUtils.QuotedStr(result, '\'');
                     }
-                    else if (FData.DataType == GEPDataTypes.dtDatetime)
+                    else if (FData.DataType == TGEPDataType.dtDateTime)
                     {
                         result = '\"' + result + '\"';
                     }

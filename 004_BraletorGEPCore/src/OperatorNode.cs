@@ -450,13 +450,13 @@ namespace Braletor.GEP.Core
         {
             // And/Or are recognised by exact, case-sensitive name and a boolean result type. A
             // non-boolean operator named And is not treated as logical.
-            bool result = (FOperator.ResultDataType == GEPDataTypes.dtBoolean) && (FOperator.Name == "And");
+            bool result = (FOperator.ResultDataType == TGEPDataType.dtBoolean) && (FOperator.Name == "And");
             return result;
         }
 
         public override bool IsLogicalOrOp()
         {
-            bool result = (FOperator.ResultDataType == GEPDataTypes.dtBoolean) && (FOperator.Name == "Or");
+            bool result = (FOperator.ResultDataType == TGEPDataType.dtBoolean) && (FOperator.Name == "Or");
             return result;
         }
     }

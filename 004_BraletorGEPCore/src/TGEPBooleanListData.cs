@@ -9,8 +9,8 @@ namespace Braletor.GEP.Core
     public class TGEPBooleanListData : TGEPCustomListData
     {
         /// <summary>
-        /// Items are stored as these ints rather than as bools, so a null item (0) can be kept
-        /// apart from false (1) and true (2).
+        /// Items are stored as these ints rather than as bools; a null item is stored as null and
+        /// reads as code 0 through Convert.ToInt32, apart from false (1) and true (2).
         /// </summary>
         private const int c_NullValue = 0;
         private const int c_FalseValue = 1;
@@ -56,11 +56,11 @@ namespace Braletor.GEP.Core
 
             // A null item reads as false, so callers must check GetNullValues first if null
             // matters.
-            if ((int)FValues[AIndex] == c_NullValue)
+            if (Convert.ToInt32(FValues[AIndex]) == c_NullValue)
                 Result = false;
-            else if ((int)FValues[AIndex] == c_FalseValue)
+            else if (Convert.ToInt32(FValues[AIndex]) == c_FalseValue)
                 Result = false;
-            else if ((int)FValues[AIndex] == c_TrueValue)
+            else if (Convert.ToInt32(FValues[AIndex]) == c_TrueValue)
                 Result = true;
 
             return Result;
@@ -105,10 +105,9 @@ namespace Braletor.GEP.Core
                 String data = value.Trim();
 
                 int Len = 0;
-                // Parsing here is one-based: reading starts at 1 with mode 1 and runs while Index
-                // <= Length, unlike the string list.
-                int Index = 1;
-                while (Index <= data.Length)
+                // Parsing is zero-based, as in the other lists.
+                int Index = 0;
+                while (Index < data.Length)
                 {
                     String Item = GEPUtils.ReadListConstItem(data, Index, out Len, 1);
                     Index = Len + 1;
@@ -217,9 +216,9 @@ namespace Braletor.GEP.Core
             TCompareResult Result;
             // Items are compared by their stored codes, so null (0) sorts before false (1), and
             // false sorts before true (2).
-            if ((int)AItem1 == (int)AItem2)
+            if (Convert.ToInt32(AItem1) == Convert.ToInt32(AItem2))
                 Result = TCompareResult.crEqual;
-            else if ((int)AItem1 < (int)AItem2)
+            else if (Convert.ToInt32(AItem1) < Convert.ToInt32(AItem2))
                 Result = TCompareResult.crLessThan;
             else
                 Result = TCompareResult.crGreaterThan;
@@ -239,7 +238,7 @@ namespace Braletor.GEP.Core
             {
                 for (int I = 0; I < Count; I++)
                 {
-                    if ((int)FValues[I] == c_NullValue)
+                    if (Convert.ToInt32(FValues[I]) == c_NullValue)
                         return Result;
                 }
             }
@@ -247,7 +246,7 @@ namespace Braletor.GEP.Core
             {
                 for (int I = 0; I < Count; I++)
                 {
-                    if ((int)FValues[I] == c_FalseValue)
+                    if (Convert.ToInt32(FValues[I]) == c_FalseValue)
                         return Result;
                 }
             }
@@ -255,7 +254,7 @@ namespace Braletor.GEP.Core
             {
                 for (int I = 0; I < Count; I++)
                 {
-                    if ((int)FValues[I] == c_TrueValue)
+                    if (Convert.ToInt32(FValues[I]) == c_TrueValue)
                         return Result;
                 }
             }

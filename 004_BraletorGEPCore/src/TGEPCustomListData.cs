@@ -117,7 +117,7 @@ namespace Braletor.GEP.Core
                     }
                     else
                     {
-                        array[i] = FValues[i].ToString();
+                        array[i] = GetStringValues(i);
                     }
                 }
             }

@@ -604,7 +604,7 @@ namespace Braletor.GEP.Core
                 }
                 else if (AExpr[AStartPos] == ')')
                 {
-                    GEPUtils.GEPErrorFmt("括号不匹配", new object[] { AStartPos, AOffset - 1 + AStartPos });
+                    GEPUtils.GEPError("括号不匹配", AOffset - 1 + AStartPos);
                 }
                 else
                 {
@@ -785,7 +785,8 @@ namespace Braletor.GEP.Core
         }
         /// <summary>
         /// Recursive descent over one expression or subexpression. AOffset maps positions in this
-        /// substring back to the full text for error messages and map infos.
+        /// substring back to the full text for error messages and map infos: local index I lies at
+        /// AOffset - 1 + I of the full text, so the whole text is parsed with AOffset 1.
         /// </summary>
         protected virtual IGEPNode ParseExpr(string AExpr, IGEPQueryConstValueEvent AQueryConstValue, IGEPQueryFunctionEvent AQueryFunction, int AOffset, IGEPNodeMapInfos AMapInfos, object AInfo)
         {
@@ -829,7 +830,7 @@ namespace Braletor.GEP.Core
                             {
 
                                 string AParam = ParseExpr_DoReadParam(ABracketContent, ABegin, out AEnd, AOffset + AStartPos);
-                                IGEPNode tmpNode = ParseExpr(AParam, AQueryConstValue, AQueryFunction, AOffset - 1 + AStartPos - 1 + ABegin, AMapInfos, AInfo);
+                                IGEPNode tmpNode = ParseExpr(AParam, AQueryConstValue, AQueryFunction, AOffset + AStartPos + ABegin, AMapInfos, AInfo);
                                 ((TGEPFuncNode)oNode).AddParam(tmpNode);
                                 // Skips the comma that ended the argument.
                                 ABegin = AEnd + 1;
@@ -848,7 +849,7 @@ namespace Braletor.GEP.Core
                         }
                         // A plain bracket is parsed as a subtree and inserted as one operand,
                         // which keeps its inner grouping safe from operator priority.
-                        oBracketRootNode = ParseExpr(ABracketContent, AQueryConstValue, AQueryFunction, AOffset - 1 + AStartPos, AMapInfos, AInfo);
+                        oBracketRootNode = ParseExpr(ABracketContent, AQueryConstValue, AQueryFunction, AOffset + AStartPos, AMapInfos, AInfo);
                         ParseExpr_InsertTreeNode(oBracketRootNode, ref result, AType, oNode, oBracketRootNode);
                         oNode = oBracketRootNode;
                         AType = TGEPLastNodeType.lntBracket;
@@ -888,7 +889,7 @@ namespace Braletor.GEP.Core
         /// </summary>
         public void SetExpression(string AValue, IGEPQueryVarDataTypeEvent AQueryVarDataType = null, IGEPQueryConstValueEvent AQueryConstValue = null, object AInfo = null, IGEPNodeMapInfos AMapInfos = null, IGEPQueryFunctionEvent AQueryFunction = null)
         {
-            FRoot = ParseExpr(AValue, AQueryConstValue, AQueryFunction, 0, AMapInfos, AInfo);
+            FRoot = ParseExpr(AValue, AQueryConstValue, AQueryFunction, 1, AMapInfos, AInfo);
             if (FRoot != null && AQueryVarDataType != null)
             {
                 MatchFunc(FRoot, AQueryVarDataType, AInfo, AMapInfos);
@@ -1386,7 +1387,7 @@ namespace Braletor.GEP.Core
             // A word that fits none of the allowed kinds is an illegal identifier.
             if (Result == null)
             {
-                GEPUtils.GEPErrorFmt("非法标识符[{0}]", new object[] { AWord, AOffset });
+                GEPUtils.GEPErrorFmt("非法标识符[{0}]", new object[] { AWord }, AOffset);
             }
             return Result;
         }
@@ -1828,7 +1829,7 @@ namespace Braletor.GEP.Core
                     IGEPFunctionNode AFunc = (IGEPFunctionNode)ANode;
                     for (I = 0; I < AFunc.ParamCount; I++)
                     {
-                        AFunc.Params[I] = Simplify_DoTransNode(AFunc.Params[I], AAnsiNulls, oSimplifyOps);
+                        AFunc.SetParams(I, Simplify_DoTransNode(AFunc.Params[I], AAnsiNulls, oSimplifyOps));
                         if (AFunc.Params[I].NodeType != TGEPNodeType.ntConst)
                         {
                             AFlagConst = false;
@@ -2202,7 +2203,7 @@ namespace Braletor.GEP.Core
                 IGEPFunctionNode AFunc = (IGEPFunctionNode)ANode;
                 for (I = 0; I < AFunc.ParamCount; I++)
                 {
-                    AFunc.Params[I] = Simplify_DoSimplifyNotOp(AFunc.Params[I], oSimplifyOps);
+                    AFunc.SetParams(I, Simplify_DoSimplifyNotOp(AFunc.Params[I], oSimplifyOps));
                 }
             }
             else

@@ -64,8 +64,8 @@ namespace Braletor.GEP.Core
 			{
 				base.Clear();
 				string text = value.Trim();
-				int num = 1;
-				while (num <= text.Length)
+				int num = 0;
+				while (num < text.Length)
 				{
 					int num2;
 					string constItem = GEPUtils.ReadListConstItem(text, num, out num2, 1);
@@ -95,7 +95,7 @@ namespace Braletor.GEP.Core
 						{
 							// The quotes are removed and the inner text is trimmed before it is
 							// parsed as a date.
-							this.Add(GrandStrUtils.ChsStrToDateTime(constItem.Substring(1, constItem.Length - 2).Trim()));
+							this.Add(GrandStrUtils.ChsStrToDateTime(constItem.Substring(1, constItem.Length - 2).Trim()).ToOADate());
 						}
 					}
 				}

@@ -62,7 +62,7 @@ namespace Braletor.GEP.Core
 			this.FFuncName = AFuncName;
 			this.FCatalog = ACatalog;
 			this.FParamProposal = AParamProposal;
-			GEPCustomFunction.CheckFuncName(this.FFuncName, 0);
+			CheckFuncName(this.FFuncName, 0);
 			// The type list is copied, so later changes to the caller's array do not affect
 			// matching.
 			this.FParamDataTypes = new byte[AParamDataTypes.Length];

@@ -70,7 +70,7 @@ namespace Braletor.GEP.Core
         /// <summary>
         /// Every NullOr function yields a Boolean, whatever type its operands have.
         /// </summary>
-        public override byte ResultDataType => TGEPVariantDataType.vdBoolean;
+        public override byte ResultDataType => TGEPDataType.dtBoolean;
     }
     #region NullOrEqual
     /// <summary>
@@ -100,8 +100,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdInteger,
-                TGEPVariantDataType.vdInteger }, AParamCount, AParams);
+                TGEPDataType.dtInteger,
+                TGEPDataType.dtInteger }, AParamCount, AParams);
             return result;
         }
 
@@ -125,8 +125,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdBoolean,
-                TGEPVariantDataType.vdBoolean }, AParamCount, AParams);
+                TGEPDataType.dtBoolean,
+                TGEPDataType.dtBoolean }, AParamCount, AParams);
             return result;
         }
 
@@ -149,8 +149,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdFloat,
-                TGEPVariantDataType.vdFloat }, AParamCount, AParams);
+                TGEPDataType.dtFloat,
+                TGEPDataType.dtFloat }, AParamCount, AParams);
             return result;
         }
 
@@ -173,8 +173,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdDatetime,
-                TGEPVariantDataType.vdDatetime }, AParamCount, AParams);
+                TGEPDataType.dtDateTime,
+                TGEPDataType.dtDateTime }, AParamCount, AParams);
             return result;
         }
 
@@ -197,8 +197,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdString,
-                TGEPVariantDataType.vdString }, AParamCount, AParams);
+                TGEPDataType.dtString,
+                TGEPDataType.dtString }, AParamCount, AParams);
             return result;
         }
 
@@ -234,8 +234,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdBoolean,
-                TGEPVariantDataType.vdBoolean }, AParamCount, AParams);
+                TGEPDataType.dtBoolean,
+                TGEPDataType.dtBoolean }, AParamCount, AParams);
             return result;
         }
 
@@ -258,8 +258,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdDatetime,
-                TGEPVariantDataType.vdDatetime }, AParamCount, AParams);
+                TGEPDataType.dtDateTime,
+                TGEPDataType.dtDateTime }, AParamCount, AParams);
             return result;
         }
 
@@ -284,8 +284,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdFloat,
-                TGEPVariantDataType.vdFloat }, AParamCount, AParams);
+                TGEPDataType.dtFloat,
+                TGEPDataType.dtFloat }, AParamCount, AParams);
             return result;
         }
 
@@ -307,8 +307,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdInteger,
-                TGEPVariantDataType.vdInteger }, AParamCount, AParams);
+                TGEPDataType.dtInteger,
+                TGEPDataType.dtInteger }, AParamCount, AParams);
             return result;
         }
 
@@ -330,8 +330,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdString,
-                TGEPVariantDataType.vdString }, AParamCount, AParams);
+                TGEPDataType.dtString,
+                TGEPDataType.dtString }, AParamCount, AParams);
             return result;
         }
 
@@ -367,8 +367,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdInteger,
-                TGEPVariantDataType.vdInteger }, AParamCount, AParams);
+                TGEPDataType.dtInteger,
+                TGEPDataType.dtInteger }, AParamCount, AParams);
             return result;
         }
 
@@ -390,8 +390,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdFloat,
-                TGEPVariantDataType.vdFloat }, AParamCount, AParams);
+                TGEPDataType.dtFloat,
+                TGEPDataType.dtFloat }, AParamCount, AParams);
             return result;
         }
 
@@ -413,8 +413,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdDatetime,
-                TGEPVariantDataType.vdDatetime }, AParamCount, AParams);
+                TGEPDataType.dtDateTime,
+                TGEPDataType.dtDateTime }, AParamCount, AParams);
             return result;
         }
 
@@ -451,8 +451,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdDatetime,
-                TGEPVariantDataType.vdDatetime }, AParamCount, AParams);
+                TGEPDataType.dtDateTime,
+                TGEPDataType.dtDateTime }, AParamCount, AParams);
             return result;
         }
 
@@ -481,8 +481,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdFloat,
-                TGEPVariantDataType.vdFloat }, AParamCount, AParams);
+                TGEPDataType.dtFloat,
+                TGEPDataType.dtFloat }, AParamCount, AParams);
             return result;
         }
 
@@ -509,8 +509,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdInteger,
-                TGEPVariantDataType.vdInteger }, AParamCount, AParams);
+                TGEPDataType.dtInteger,
+                TGEPDataType.dtInteger }, AParamCount, AParams);
             return result;
         }
 
@@ -548,8 +548,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdDatetime,
-                TGEPVariantDataType.vdDatetime }, AParamCount, AParams);
+                TGEPDataType.dtDateTime,
+                TGEPDataType.dtDateTime }, AParamCount, AParams);
             return result;
         }
 
@@ -572,8 +572,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdFloat,
-                TGEPVariantDataType.vdFloat }, AParamCount, AParams);
+                TGEPDataType.dtFloat,
+                TGEPDataType.dtFloat }, AParamCount, AParams);
             return result;
         }
 
@@ -596,8 +596,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdInteger,
-                TGEPVariantDataType.vdInteger }, AParamCount, AParams);
+                TGEPDataType.dtInteger,
+                TGEPDataType.dtInteger }, AParamCount, AParams);
             return result;
         }
 
@@ -632,8 +632,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdDatetime,
-                TGEPVariantDataType.vdDatetime }, AParamCount, AParams);
+                TGEPDataType.dtDateTime,
+                TGEPDataType.dtDateTime }, AParamCount, AParams);
             return result;
         }
 
@@ -662,8 +662,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdFloat,
-                TGEPVariantDataType.vdFloat }, AParamCount, AParams);
+                TGEPDataType.dtFloat,
+                TGEPDataType.dtFloat }, AParamCount, AParams);
             return result;
         }
 
@@ -692,8 +692,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdInteger,
-                TGEPVariantDataType.vdInteger }, AParamCount, AParams);
+                TGEPDataType.dtInteger,
+                TGEPDataType.dtInteger }, AParamCount, AParams);
             return result;
         }
 
@@ -752,8 +752,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdInteger,
-                TGEPVariantDataType.vdIntegerList }, AParamCount, AParams);
+                TGEPDataType.dtInteger,
+                TGEPDataType.dtIntegerList }, AParamCount, AParams);
             return result;
         }
 
@@ -769,8 +769,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdBoolean,
-                TGEPVariantDataType.vdBooleanList }, AParamCount, AParams);
+                TGEPDataType.dtBoolean,
+                TGEPDataType.dtBooleanList }, AParamCount, AParams);
             return result;
         }
 
@@ -786,8 +786,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdFloat,
-                TGEPVariantDataType.vdFloatList }, AParamCount, AParams);
+                TGEPDataType.dtFloat,
+                TGEPDataType.dtFloatList }, AParamCount, AParams);
             return result;
         }
 
@@ -802,8 +802,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdString,
-                TGEPVariantDataType.vdStringList }, AParamCount, AParams);
+                TGEPDataType.dtString,
+                TGEPDataType.dtStringList }, AParamCount, AParams);
             return result;
         }
 
@@ -818,8 +818,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdDatetime,
-                TGEPVariantDataType.vdDatetimeList }, AParamCount, AParams);
+                TGEPDataType.dtDateTime,
+                TGEPDataType.dtDateTimeList }, AParamCount, AParams);
             return result;
         }
 
@@ -866,8 +866,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdBoolean,
-                TGEPVariantDataType.vdBooleanList }, AParamCount, AParams);
+                TGEPDataType.dtBoolean,
+                TGEPDataType.dtBooleanList }, AParamCount, AParams);
             return result;
         }
 
@@ -882,8 +882,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdDatetime,
-                TGEPVariantDataType.vdDatetimeList }, AParamCount, AParams);
+                TGEPDataType.dtDateTime,
+                TGEPDataType.dtDateTimeList }, AParamCount, AParams);
             return result;
         }
 
@@ -898,8 +898,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdFloat,
-                TGEPVariantDataType.vdFloatList }, AParamCount, AParams);
+                TGEPDataType.dtFloat,
+                TGEPDataType.dtFloatList }, AParamCount, AParams);
             return result;
         }
 
@@ -914,8 +914,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdInteger,
-                TGEPVariantDataType.vdIntegerList }, AParamCount, AParams);
+                TGEPDataType.dtInteger,
+                TGEPDataType.dtIntegerList }, AParamCount, AParams);
             return result;
         }
 
@@ -930,8 +930,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdString,
-                TGEPVariantDataType.vdStringList }, AParamCount, AParams);
+                TGEPDataType.dtString,
+                TGEPDataType.dtStringList }, AParamCount, AParams);
             return result;
         }
 
@@ -981,8 +981,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdBooleanList,
-                TGEPVariantDataType.vdBoolean }, AParamCount, AParams);
+                TGEPDataType.dtBooleanList,
+                TGEPDataType.dtBoolean }, AParamCount, AParams);
             return result;
         }
         public override string ParamProposal()
@@ -996,8 +996,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdDatetimeList,
-                TGEPVariantDataType.vdDatetime }, AParamCount, AParams);
+                TGEPDataType.dtDateTimeList,
+                TGEPDataType.dtDateTime }, AParamCount, AParams);
             return result;
         }
 
@@ -1012,8 +1012,8 @@ namespace Braletor.GEP.Core
         public override TGEPDataMatchType MatchParam(int AParamCount, List<IGEPNode> AParams)
         {
             TGEPDataMatchType result = DoMatchParams(new byte[] {
-                TGEPVariantDataType.vdFloatList,
-                TGEPVariantDataType.vdFloat }, AParamCount, AParams);
+                TGEPDataType.dtFloatList,
+                TGEPDataType.dtFloat }, AParamCount, AParams);
             return result;
         }
 

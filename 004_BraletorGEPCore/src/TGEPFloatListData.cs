@@ -79,8 +79,8 @@ namespace Braletor.GEP.Core
 			{
 				base.Clear();
 				string text = value.Trim();
-				int num = 1;
-				while (num <= text.Length)
+				int num = 0;
+				while (num < text.Length)
 				{
 					int num2;
 					string text2 = GEPUtils.ReadListConstItem(text, num, out num2, 1);
@@ -217,9 +217,9 @@ namespace Braletor.GEP.Core
 			}
 			else
 			{
-				// Matching uses CompareValue instead of ==, and the argument must be a boxed
-				// double.
-				double value = (double)AValue;
+				// Matching uses CompareValue instead of ==. A number or a date (a datetime list
+				// keeps OLE Automation dates) is taken as a double.
+				double value = AValue is DateTime ? ((DateTime)AValue).ToOADate() : Convert.ToDouble(AValue);
 				for (num = 0; num < base.Count; num++)
 				{
 					if (!base.GetNullValues(num) && (int)GEPUtils.CompareValue((double)this.FValues[num], value) == 0)

@@ -172,7 +172,7 @@ namespace Braletor.GEP.Core
             IGEPCustomFunction Result = null;
             foreach (IGEPCustomFunction Temp in List)
             {
-                if (Temp.GetType().FullName.Equals(AClassName))
+                if (Temp.GetType().Name.Equals(AClassName))
                 {
                     return Temp;
                 }

@@ -98,11 +98,11 @@ namespace Braletor.GEP.Core
 			set
 			{
 				base.Clear();
-				// Parsing starts at position 1 and runs while the position is at most the text
+				// Parsing starts at position 0 and runs while the position is below the text
 				// length. Only surrounding whitespace is trimmed, and a null string throws.
 				string text = value.Trim();
-				int num = 1;
-				while (num <= text.Length)
+				int num = 0;
+				while (num < text.Length)
 				{
 					int num2;
 					string text2 = GEPUtils.ReadListConstItem(text, num, out num2, 1);

@@ -76,8 +76,7 @@ namespace Braletor.GEP.Core
 
                 int Len = 0;
                 int Index = 0;
-                // Parsing here is zero-based: ReadListConstItem is started at 0 with mode 0,
-                // unlike the boolean list, which starts at 1 with mode 1.
+                // Parsing here is zero-based: ReadListConstItem is started at 0.
                 while (Index < data.Length)
                 {
                     String Item = GEPUtils.ReadListConstItem(data, Index, out Len, 0);
