@@ -13,7 +13,7 @@ namespace GeoPool
     /// callers are native pointers widened to UInt64, so they are only valid while the native model
     /// is alive.
     /// </summary>
-    public class CALMELIOWriter : IDisposable
+    public partial class CALMELIOWriter : IDisposable
     {
         private unsafe _IW_STRUCT* m_hModel = null;
         private unsafe _IW_STRUCT* m_hFile = null;

@@ -7,7 +7,7 @@ namespace GeoPool
     /// <summary>
     /// An object to create Geo objects from Revit's GeometryObject.
     /// </summary>
-    public class GeoBuilder
+    public partial class GeoBuilder
     {
         /// <summary>
         ///   Mask value to import all kinds of geometry.

@@ -95,7 +95,7 @@ namespace GeoPool
         }
     }
 
-    public class GeoInstance : Geo
+    public partial class GeoInstance : Geo
     {
         private ulong m_symbolId;
         private unsafe ggp.di* m_affine;
