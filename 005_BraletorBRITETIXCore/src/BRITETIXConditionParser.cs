@@ -33,9 +33,8 @@ namespace Braletor.BRITETIX.Core {
                         break;
                     }
                 case TGEPBaseDataType.bdtBoolean:
-                    // A boolean arrives boxed as an int and is true only when it equals
-                    // TGEPBoolean.True.
-                    AData.AsBoolean = (int)AParamValues[AIndex] == (int)TGEPBoolean.True;
+                    // A boolean arrives boxed as an int and is true only when it equals 1.
+                    AData.AsBoolean = (int)AParamValues[AIndex] == 1;
                     break;
                 case TGEPBaseDataType.bdtString:
                     // The null check above already returned, so this branch always takes the first
@@ -105,13 +104,12 @@ namespace Braletor.BRITETIX.Core {
                         }
                 }
             } else {
-                // Interface values and database object, object array or name-value variables
-                // cannot be written as a token and raise an exception.
+                // Interface values and database object or object array variables cannot be written
+                // as a token and raise an exception.
                 if (aVariable.Value.IsInterface)
                     throw new Exception("不支持的类型");
-                if (aVariable.DataType == TGEPBaseDataType.bdtDBObject ||
-                aVariable.DataType == TGEPBaseDataType.bdtDBObjectArray ||
-                aVariable.DataType == TGEPBaseDataType.bdtNameValue)
+                if ((aVariable.DataType >= TGSPDataTypes.gdModel && aVariable.DataType <= TGSPDataTypes.gdView) ||
+                (aVariable.DataType >= TGSPDataTypes.gdDBs && aVariable.DataType <= TGSPDataTypes.gdRecords))
                     throw new Exception("不支持的类型");
 
                 switch (aVariable.Value.DataType) {

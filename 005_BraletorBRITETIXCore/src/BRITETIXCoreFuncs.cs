@@ -68,10 +68,10 @@ namespace Braletor.BRITETIX.Core
                             || ((AParams[0].DataType == TGSPDataTypes.BRITETIX_FIELD)
                             || (AParams[0].DataType == TGSPDataTypes.BRITETIX_RECORD))))))))
                 {
-                    return TGEPDataMatchType.Strict;
+                    return TGEPDataMatchType.dmtExact;
                 }
             }
-            return TGEPDataMatchType.Unmatch;
+            return TGEPDataMatchType.dmtNone;
         }
 
         public override string Name

@@ -10,6 +10,14 @@ namespace Braletor.BRITETIX.Core
     {
         public IGEPParser Parser { get; private set; }
 
+        public BRITETIXCustomExprParser(IGEPEngine AGEPEngine, string AExpression,
+            IGEPQueryVarDataTypeEvent AOnQueryVarType, IGEPQueryConstValueEvent AOnQueryConstValue)
+        {
+            Parser = AGEPEngine.CreateParser();
+            Initialize();
+            DoSetExpression(AExpression, AOnQueryVarType, AOnQueryConstValue);
+        }
+
         public IGEPNode Root
         {
             get { return Parser.Root; }

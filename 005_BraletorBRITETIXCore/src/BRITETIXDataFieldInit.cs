@@ -1,6 +1,5 @@
 using Braletor.Common;
 using Braletor.GEP.Core;
-using Braletor.BRITETIX.Runtime;
 
 namespace Braletor.BRITETIX.Core
 {

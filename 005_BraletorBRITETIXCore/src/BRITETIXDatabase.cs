@@ -66,7 +66,7 @@ namespace Braletor.BRITETIX.Core
                 // An empty or blank name skips validation and is stored as an empty string.
                 if (!string.IsNullOrEmpty(NewName)) {
                     try {
-                        BRITETIXCommon.VerifyRefCode(NewName, "数据库名");
+                        BRITETIXHelper.VerifyRefCode(NewName, "数据库名");
                     } catch (Exception E) {
                         BRITETIXException.BRITETIXDatabaseError(E.Message, this, -1, E);
                     }
@@ -132,7 +132,7 @@ namespace Braletor.BRITETIX.Core
                 string NewAliasName = string.IsNullOrEmpty(value) ? "" : value.Trim();
                 if (!string.IsNullOrEmpty(NewAliasName)) {
                     try {
-                        BRITETIXCommon.VerifyRefCodeEx(NewAliasName, "数据库别名");
+                        BRITETIXHelper.VerifyRefCodeEx(NewAliasName, "数据库别名");
                     } catch (Exception E) {
                         BRITETIXException.BRITETIXDatabaseError(E.Message, this, -1, E);
                     }

@@ -1,7 +1,6 @@
 using System;
 using Braletor.Common;
 using Braletor.GEP.Core;
-using Braletor.BRITETIX.Runtime;
 
 namespace Braletor.BRITETIX.Core
 {

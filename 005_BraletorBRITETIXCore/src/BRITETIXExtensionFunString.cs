@@ -12,7 +12,7 @@ namespace Braletor.BRITETIX.Core {
     public class TGEPDataIsNullFunc : TGSPFunc {
         protected override void DoExecute(int AParamCount, System.Collections.Generic.List<IGEPNode> AParams, IGEPData AResult) {
             base.DoExecute(AParamCount, AParams, AResult);
-            if ( AParams[0].DataType == TGEPDataType.dtField ) {
+            if ( AParams[0].DataType == TGSPDataTypes.BRITETIX_FIELD ) {
                 AResult.AsBoolean = ((IGSPField)AParams[0].AsInterface).DataIsNull;
             } else {
                 // Old-style types carry a provider pointer. A null pointer counts as empty, a
@@ -32,11 +32,11 @@ namespace Braletor.BRITETIX.Core {
             TGEPDataMatchType Result;
             // One argument only: a field or any old-style type, which are read as provider
             // pointers.
-            if ( (AParamCount == 1) && ((AParams[0].DataType == TGEPDataType.dtOldInt) || (AParams[0].DataType == TGEPDataType.dtOldFloat) || (AParams[0].DataType == TGEPDataType.dtOldUInt64)
-                || (AParams[0].DataType == TGEPDataType.dtOldBoolean) || (AParams[0].DataType == TGEPDataType.dtOldVarString) || (AParams[0].DataType == TGEPDataType.dtField)) )
-                Result = TGEPDataMatchType.mtExactMatch;
+            if ( (AParamCount == 1) && ((AParams[0].DataType == TGSPDataTypes.gdIntegerProvider) || (AParams[0].DataType == TGSPDataTypes.gdFloatProvider) || (AParams[0].DataType == TGSPDataTypes.gdInt64Provider)
+                || (AParams[0].DataType == TGSPDataTypes.gdBooleanProvider) || (AParams[0].DataType == TGSPDataTypes.gdStringProvider) || (AParams[0].DataType == TGSPDataTypes.BRITETIX_FIELD)) )
+                Result = TGEPDataMatchType.dmtExact;
             else
-                Result = TGEPDataMatchType.mtNotMatch;
+                Result = TGEPDataMatchType.dmtNone;
 
             return Result;
         }
@@ -50,7 +50,7 @@ namespace Braletor.BRITETIX.Core {
 
         public override byte ResultDataType {
             get {
-                const TGEPDataType Result = TGEPDataType.dtBoolean;
+                const byte Result = TGEPDataType.dtBoolean;
                 return (byte)Result;
             }
         }
@@ -61,7 +61,7 @@ namespace Braletor.BRITETIX.Core {
     public class TGEPExtStatusFunc : TGSPFunc {
         protected override void DoExecute(int AParamCount, System.Collections.Generic.List<IGEPNode> AParams, IGEPData AResult) {
             base.DoExecute(AParamCount, AParams, AResult);
-            if ( AParams[0].DataType == TGEPDataType.dtField ) {
+            if ( AParams[0].DataType == TGSPDataTypes.BRITETIX_FIELD ) {
                 AResult.AsBoolean = ((IGSPField)AParams[0].Data.AsInterface).ExtStatus;
             } else {
                 TGSPProvider vProvider = (TGSPProvider)AParams[0].AsPointer;
@@ -76,11 +76,11 @@ namespace Braletor.BRITETIX.Core {
 
         public override TGEPDataMatchType MatchParam(int AParamCount, System.Collections.Generic.List<IGEPNode> AParams) {
             TGEPDataMatchType Result;
-            if ( (AParamCount == 1) && ((AParams[0].DataType == TGEPDataType.dtOldInt) || (AParams[0].DataType == TGEPDataType.dtOldFloat) || (AParams[0].DataType == TGEPDataType.dtOldUInt64)
-                || (AParams[0].DataType == TGEPDataType.dtOldBoolean) || (AParams[0].DataType == TGEPDataType.dtOldVarString) || (AParams[0].DataType == TGEPDataType.dtField)) )
-                Result = TGEPDataMatchType.mtExactMatch;
+            if ( (AParamCount == 1) && ((AParams[0].DataType == TGSPDataTypes.gdIntegerProvider) || (AParams[0].DataType == TGSPDataTypes.gdFloatProvider) || (AParams[0].DataType == TGSPDataTypes.gdInt64Provider)
+                || (AParams[0].DataType == TGSPDataTypes.gdBooleanProvider) || (AParams[0].DataType == TGSPDataTypes.gdStringProvider) || (AParams[0].DataType == TGSPDataTypes.BRITETIX_FIELD)) )
+                Result = TGEPDataMatchType.dmtExact;
             else
-                Result = TGEPDataMatchType.mtNotMatch;
+                Result = TGEPDataMatchType.dmtNone;
 
             return Result;
         }
@@ -94,7 +94,7 @@ namespace Braletor.BRITETIX.Core {
 
         public override byte ResultDataType {
             get {
-                const TGEPDataType Result = TGEPDataType.dtBoolean;
+                const byte Result = TGEPDataType.dtBoolean;
                 return (byte)Result;
             }
         }
@@ -111,11 +111,11 @@ namespace Braletor.BRITETIX.Core {
             AResult.AsBoolean = false;
             TGSPProvider vProvider;
             TGSPRecord vRecord;
-            if ( AParams[0].DataType == TGEPDataType.dtRecord ) {
+            if ( AParams[0].DataType == TGSPDataTypes.gdRecord ) {
                 // A record argument is mapped to its implementation object before use. A field
                 // argument is mapped the same way, and its owning record is used.
                 vRecord = ModelIntf2Obj.ImplObjOf((IGSPRecord)(TGSPRecord)AParams[0].AsInterface);
-            } else if ( AParams[0].DataType == TGEPDataType.dtField ) {
+            } else if ( AParams[0].DataType == TGSPDataTypes.BRITETIX_FIELD ) {
                 IGSPField vField = (IGSPField)AParams[0].AsInterface;
                 if (vField == null)
                     vRecord = null;
@@ -134,7 +134,7 @@ namespace Braletor.BRITETIX.Core {
 
             // A boolean second argument bypasses the table query and is passed straight to the
             // record's own HasDetailRecord; only a string second argument goes through QueryTable.
-            if ( (AParamCount == 2) && (AParams[1].DataType == TGEPDataType.dtBoolean || AParams[1].DataType == TGEPDataType.dtOldBoolean) ) {
+            if ( (AParamCount == 2) && (AParams[1].DataType == TGEPDataType.dtBoolean || AParams[1].DataType == TGSPDataTypes.gdBooleanProvider) ) {
                 AResult.AsBoolean = vRecord.HasDetailRecord(AParams[1].AsBoolean);
                 return;
             }
@@ -167,7 +167,7 @@ namespace Braletor.BRITETIX.Core {
                     // table. The assert only reports this, and a missing index still fails on the
                     // next line.
                     BRITETIXDebug.Assert(vIndexFile != null, "");
-                    TGSPIndexRecordNode vNode = vIndexFile.FindRecord(vID);
+                    TGSPRecord vNode = vIndexFile.FindRecord(vID);
                     if ( vNode != null ) {
                         AResult.AsBoolean = true;
                         break;
@@ -177,22 +177,22 @@ namespace Braletor.BRITETIX.Core {
         }
 
         public override TGEPDataMatchType MatchParam(int AParamCount, System.Collections.Generic.List<IGEPNode> AParams) {
-            TGEPDataMatchType Result = TGEPDataMatchType.mtNotMatch;
+            TGEPDataMatchType Result = TGEPDataMatchType.dmtNone;
             if ( (AParamCount != 1) && (AParamCount != 2) )
                 return Result;
             // The first argument must be a record, a field or an old-style type. The second, if
             // present, may be a string query or a boolean.
-            if ( (AParams[0].DataType != TGEPDataType.dtOldInt) && (AParams[0].DataType != TGEPDataType.dtOldFloat)
-              && (AParams[0].DataType != TGEPDataType.dtOldUInt64) && (AParams[0].DataType != TGEPDataType.dtOldBoolean)
-              && (AParams[0].DataType != TGEPDataType.dtOldVarString) && (AParams[0].DataType != TGEPDataType.dtRecord) && (AParams[0].DataType != TGEPDataType.dtField) )
+            if ( (AParams[0].DataType != TGSPDataTypes.gdIntegerProvider) && (AParams[0].DataType != TGSPDataTypes.gdFloatProvider)
+              && (AParams[0].DataType != TGSPDataTypes.gdInt64Provider) && (AParams[0].DataType != TGSPDataTypes.gdBooleanProvider)
+              && (AParams[0].DataType != TGSPDataTypes.gdStringProvider) && (AParams[0].DataType != TGSPDataTypes.gdRecord) && (AParams[0].DataType != TGSPDataTypes.BRITETIX_FIELD) )
                 return Result;
             if ( AParamCount == 1 ) {
-                Result = TGEPDataMatchType.mtExactMatch;
+                Result = TGEPDataMatchType.dmtExact;
                 return Result;
             }
-            if ( (AParams[1].DataType == TGEPDataType.dtVarString) || (AParams[1].DataType == TGEPDataType.dtOldVarString)
-                || (AParams[1].DataType == TGEPDataType.dtBoolean) || (AParams[1].DataType == TGEPDataType.dtOldBoolean) )
-                Result = TGEPDataMatchType.mtExactMatch;
+            if ( (AParams[1].DataType == TGEPDataType.dtString) || (AParams[1].DataType == TGSPDataTypes.gdStringProvider)
+                || (AParams[1].DataType == TGEPDataType.dtBoolean) || (AParams[1].DataType == TGSPDataTypes.gdBooleanProvider) )
+                Result = TGEPDataMatchType.dmtExact;
 
             return Result;
         }
@@ -206,7 +206,7 @@ namespace Braletor.BRITETIX.Core {
 
         public override byte ResultDataType {
             get {
-                const TGEPDataType Result = TGEPDataType.dtBoolean;
+                const byte Result = TGEPDataType.dtBoolean;
                 return (byte)Result;
             }
         }
@@ -224,7 +224,7 @@ namespace Braletor.BRITETIX.Core {
             TGSPProvider vProvider;
             TGSPField vTargetField;
             TGSPRecord vTargetRecord;
-            if ( AParams[0].DataType == TGEPDataType.dtRecord ) {
+            if ( AParams[0].DataType == TGSPDataTypes.gdRecord ) {
                 vTargetRecord = ModelIntf2Obj.ImplObjOf((IGSPRecord)(TGSPRecord)AParams[0].Data.AsInterface);
                 if ( vTargetRecord == null )
                     return;
@@ -240,7 +240,7 @@ namespace Braletor.BRITETIX.Core {
                 // FindField may return no field for an unknown name; the null check below then
                 // returns false.
                 vTargetField = ModelIntf2Obj.ImplObjOf(vField);
-            } else if ( AParams[0].DataType == TGEPDataType.dtField ) {
+            } else if ( AParams[0].DataType == TGSPDataTypes.BRITETIX_FIELD ) {
                 vTargetField = ModelIntf2Obj.ImplObjOf((IGSPField)AParams[0].Data.AsInterface);
             } else {
                 vProvider = (TGSPProvider)AParams[0].AsPointer;
@@ -263,7 +263,7 @@ namespace Braletor.BRITETIX.Core {
             int vID = vTargetField.Owner.ID;
             TGSPIndexFile vIndexFile = vTargetField.Table.IndexFiles.Find(vTargetField.Index);
             BRITETIXDebug.Assert(vIndexFile != null, "");
-            TGSPIndexIntNode vNode = vIndexFile.IntFind(vID);
+            TGSPIndexRecordNode vNode = vIndexFile.IntFind(vID);
             if ( vNode != null )
                 AResult.AsBoolean = true;
         }
@@ -272,12 +272,12 @@ namespace Braletor.BRITETIX.Core {
             TGEPDataMatchType vResult;
             // Old-style arguments are limited to the integer kind here. The two-argument form is
             // only allowed with a record as the first argument and a field name as the second.
-            if ( (AParamCount == 1 && (AParams[0].DataType == TGEPDataType.dtOldInt || AParams[0].DataType == TGEPDataType.dtField
-                    || AParams[0].DataType == TGEPDataType.dtRecord))
-                 || (AParamCount == 2 && (AParams[0].DataType == TGEPDataType.dtRecord) && (AParams[1].DataType == TGEPDataType.dtVarString || AParams[1].DataType == TGEPDataType.dtOldVarString)) )
-                vResult = TGEPDataMatchType.mtExactMatch;
+            if ( (AParamCount == 1 && (AParams[0].DataType == TGSPDataTypes.gdIntegerProvider || AParams[0].DataType == TGSPDataTypes.BRITETIX_FIELD
+                    || AParams[0].DataType == TGSPDataTypes.gdRecord))
+                 || (AParamCount == 2 && (AParams[0].DataType == TGSPDataTypes.gdRecord) && (AParams[1].DataType == TGEPDataType.dtString || AParams[1].DataType == TGSPDataTypes.gdStringProvider)) )
+                vResult = TGEPDataMatchType.dmtExact;
             else
-                vResult = TGEPDataMatchType.mtNotMatch;
+                vResult = TGEPDataMatchType.dmtNone;
             return vResult;
         }
 
@@ -290,7 +290,7 @@ namespace Braletor.BRITETIX.Core {
 
         public override byte ResultDataType {
             get {
-                const TGEPDataType vResult = TGEPDataType.dtBoolean;
+                const byte vResult = TGEPDataType.dtBoolean;
                 return (byte)vResult;
             }
         }
@@ -308,7 +308,7 @@ namespace Braletor.BRITETIX.Core {
             TGSPProvider vProvider;
             TGSPField vTargetField;
             TGSPRecord vTargetRecord;
-            if ( AParams[0].DataType == TGEPDataType.dtRecord ) {
+            if ( AParams[0].DataType == TGSPDataTypes.gdRecord ) {
                 vTargetRecord = ModelIntf2Obj.ImplObjOf((IGSPRecord)(TGSPRecord)AParams[0].Data.AsInterface);
                 if ( vTargetRecord == null )
                     return;
@@ -320,7 +320,7 @@ namespace Braletor.BRITETIX.Core {
                 else
                     vField = vTargetRecord.FindField(AParams[1].Data.AsString);
                 vTargetField = ModelIntf2Obj.ImplObjOf(vField);
-            } else if ( AParams[0].DataType == TGEPDataType.dtField ) {
+            } else if ( AParams[0].DataType == TGSPDataTypes.BRITETIX_FIELD ) {
                 vTargetField = ModelIntf2Obj.ImplObjOf((IGSPField)AParams[0].Data.AsInterface);
             } else {
                 vProvider = (TGSPProvider)AParams[0].AsPointer;
@@ -351,12 +351,12 @@ namespace Braletor.BRITETIX.Core {
 
         public override TGEPDataMatchType MatchParam(int AParamCount, System.Collections.Generic.List<IGEPNode> AParams) {
             TGEPDataMatchType vResult;
-            if ( (AParamCount == 1 && (AParams[0].DataType == TGEPDataType.dtOldInt || AParams[0].DataType == TGEPDataType.dtField
-                    || AParams[0].DataType == TGEPDataType.dtRecord))
-                 || (AParamCount == 2 && (AParams[0].DataType == TGEPDataType.dtRecord) && (AParams[1].DataType == TGEPDataType.dtVarString || AParams[1].DataType == TGEPDataType.dtOldVarString)) )
-                vResult = TGEPDataMatchType.mtExactMatch;
+            if ( (AParamCount == 1 && (AParams[0].DataType == TGSPDataTypes.gdIntegerProvider || AParams[0].DataType == TGSPDataTypes.BRITETIX_FIELD
+                    || AParams[0].DataType == TGSPDataTypes.gdRecord))
+                 || (AParamCount == 2 && (AParams[0].DataType == TGSPDataTypes.gdRecord) && (AParams[1].DataType == TGEPDataType.dtString || AParams[1].DataType == TGSPDataTypes.gdStringProvider)) )
+                vResult = TGEPDataMatchType.dmtExact;
             else
-                vResult = TGEPDataMatchType.mtNotMatch;
+                vResult = TGEPDataMatchType.dmtNone;
 
             return vResult;
         }
@@ -370,7 +370,7 @@ namespace Braletor.BRITETIX.Core {
 
         public override byte ResultDataType {
             get {
-                const TGEPDataType vResult = TGEPDataType.dtBoolean;
+                const byte vResult = TGEPDataType.dtBoolean;
                 return (byte)vResult;
             }
         }
@@ -391,11 +391,11 @@ namespace Braletor.BRITETIX.Core {
 
         public override TGEPDataMatchType MatchParam(int AParamCount, System.Collections.Generic.List<IGEPNode> AParams) {
             TGEPDataMatchType Result;
-            if ( (AParamCount == 2) && ((AParams[0].DataType == TGEPDataType.dtRecord) || (AParams[0].DataType == TGEPDataType.dtTable))
-                && (AParams[1].DataType == TGEPDataType.dtVarString || AParams[1].DataType == TGEPDataType.dtOldVarString) )
-                Result = TGEPDataMatchType.mtExactMatch;
+            if ( (AParamCount == 2) && ((AParams[0].DataType == TGSPDataTypes.gdRecord) || (AParams[0].DataType == TGSPDataTypes.gdTable))
+                && (AParams[1].DataType == TGEPDataType.dtString || AParams[1].DataType == TGSPDataTypes.gdStringProvider) )
+                Result = TGEPDataMatchType.dmtExact;
             else
-                Result = TGEPDataMatchType.mtNotMatch;
+                Result = TGEPDataMatchType.dmtNone;
 
             return Result;
         }
@@ -409,7 +409,7 @@ namespace Braletor.BRITETIX.Core {
 
         public override byte ResultDataType {
             get {
-                const TGEPDataType Result = TGEPDataType.dtVariant;
+                const byte Result = TGSPDataTypes.gdDataIntf;
                 return (byte)Result;
             }
         }
@@ -423,11 +423,11 @@ namespace Braletor.BRITETIX.Core {
 
         public override TGEPDataMatchType MatchParam(int AParamCount, System.Collections.Generic.List<IGEPNode> AParams) {
             TGEPDataMatchType Result;
-            if ( (AParamCount == 2) && (AParams[0].DataType == TGEPDataType.dtModel)
-                && (AParams[1].DataType == TGEPDataType.dtVarString || AParams[1].DataType == TGEPDataType.dtOldVarString) )
-                Result = TGEPDataMatchType.mtExactMatch;
+            if ( (AParamCount == 2) && (AParams[0].DataType == TGSPDataTypes.gdModel)
+                && (AParams[1].DataType == TGEPDataType.dtString || AParams[1].DataType == TGSPDataTypes.gdStringProvider) )
+                Result = TGEPDataMatchType.dmtExact;
             else
-                Result = TGEPDataMatchType.mtNotMatch;
+                Result = TGEPDataMatchType.dmtNone;
 
             return Result;
         }
@@ -441,7 +441,7 @@ namespace Braletor.BRITETIX.Core {
 
         public override byte ResultDataType {
             get {
-                const TGEPDataType Result = TGEPDataType.dtDatabase;
+                const byte Result = TGSPDataTypes.gdDB;
                 return (byte)Result;
             }
         }
@@ -453,7 +453,7 @@ namespace Braletor.BRITETIX.Core {
             // With a model argument, the table is searched with an empty first argument to
             // FindTable. With a database argument, only that database's tables are searched.
             String vName = AParams[1].Data.AsString;
-            if ( AParams[0].DataType == TGEPDataType.dtModel )
+            if ( AParams[0].DataType == TGSPDataTypes.gdModel )
                 AResult.AsInterface = ((TGSPModel)AParams[0].Data.AsInterface).FindTable("", vName);
             else
                 AResult.AsInterface = ((TGSPDatabase)AParams[0].Data.AsInterface).Tables.Find(vName);
@@ -461,11 +461,11 @@ namespace Braletor.BRITETIX.Core {
 
         public override TGEPDataMatchType MatchParam(int AParamCount, System.Collections.Generic.List<IGEPNode> AParams) {
             TGEPDataMatchType Result;
-            if ( (AParamCount == 2) && (AParams[0].DataType == TGEPDataType.dtModel || AParams[0].DataType == TGEPDataType.dtDatabase)
-                && (AParams[1].DataType == TGEPDataType.dtVarString || AParams[1].DataType == TGEPDataType.dtOldVarString) )
-                Result = TGEPDataMatchType.mtExactMatch;
+            if ( (AParamCount == 2) && (AParams[0].DataType == TGSPDataTypes.gdModel || AParams[0].DataType == TGSPDataTypes.gdDB)
+                && (AParams[1].DataType == TGEPDataType.dtString || AParams[1].DataType == TGSPDataTypes.gdStringProvider) )
+                Result = TGEPDataMatchType.dmtExact;
             else
-                Result = TGEPDataMatchType.mtNotMatch;
+                Result = TGEPDataMatchType.dmtNone;
 
             return Result;
         }
@@ -479,7 +479,7 @@ namespace Braletor.BRITETIX.Core {
 
         public override byte ResultDataType {
             get {
-                const TGEPDataType Result = TGEPDataType.dtTable;
+                const byte Result = TGSPDataTypes.gdTable;
                 return (byte)Result;
             }
         }
@@ -493,11 +493,11 @@ namespace Braletor.BRITETIX.Core {
 
         public override TGEPDataMatchType MatchParam(int AParamCount, System.Collections.Generic.List<IGEPNode> AParams) {
             TGEPDataMatchType Result;
-            if ( (AParamCount == 2) && (AParams[0].DataType == TGEPDataType.dtTable)
-                && (AParams[1].DataType == TGEPDataType.dtInt || AParams[1].DataType == TGEPDataType.dtOldInt) )
-                Result = TGEPDataMatchType.mtExactMatch;
+            if ( (AParamCount == 2) && (AParams[0].DataType == TGSPDataTypes.gdTable)
+                && (AParams[1].DataType == TGEPDataType.dtInteger || AParams[1].DataType == TGSPDataTypes.gdIntegerProvider) )
+                Result = TGEPDataMatchType.dmtExact;
             else
-                Result = TGEPDataMatchType.mtNotMatch;
+                Result = TGEPDataMatchType.dmtNone;
 
             return Result;
         }
@@ -511,7 +511,7 @@ namespace Braletor.BRITETIX.Core {
 
         public override byte ResultDataType {
             get {
-                const TGEPDataType Result = TGEPDataType.dtRecord;
+                const byte Result = TGSPDataTypes.gdRecord;
                 return (byte)Result;
             }
         }
@@ -522,7 +522,7 @@ namespace Braletor.BRITETIX.Core {
         protected override void DoExecute(int AParamCount, System.Collections.Generic.List<IGEPNode> AParams, IGEPData AResult) {
             // A string second argument looks the field up by name. An integer second argument uses
             // the record's indexer with that value.
-            if ( AParams[1].DataType == TGEPDataType.dtVarString || AParams[1].DataType == TGEPDataType.dtOldVarString )
+            if ( AParams[1].DataType == TGEPDataType.dtString || AParams[1].DataType == TGSPDataTypes.gdStringProvider )
                 AResult.AsInterface = ((TGSPRecord)AParams[0].Data.AsInterface).FindField(AParams[1].Data.AsString);
             else
                 AResult.AsInterface = ((TGSPRecord)AParams[0].Data.AsInterface)[AParams[1].Data.AsInteger];
@@ -530,11 +530,11 @@ namespace Braletor.BRITETIX.Core {
 
         public override TGEPDataMatchType MatchParam(int AParamCount, System.Collections.Generic.List<IGEPNode> AParams) {
             TGEPDataMatchType Result;
-            if ( (AParamCount == 2) && (AParams[0].DataType == TGEPDataType.dtRecord)
-                && (AParams[1].DataType == TGEPDataType.dtVarString || AParams[1].DataType == TGEPDataType.dtOldVarString || AParams[1].DataType == TGEPDataType.dtInt || AParams[1].DataType == TGEPDataType.dtOldInt) )
-                Result = TGEPDataMatchType.mtExactMatch;
+            if ( (AParamCount == 2) && (AParams[0].DataType == TGSPDataTypes.gdRecord)
+                && (AParams[1].DataType == TGEPDataType.dtString || AParams[1].DataType == TGSPDataTypes.gdStringProvider || AParams[1].DataType == TGEPDataType.dtInteger || AParams[1].DataType == TGSPDataTypes.gdIntegerProvider) )
+                Result = TGEPDataMatchType.dmtExact;
             else
-                Result = TGEPDataMatchType.mtNotMatch;
+                Result = TGEPDataMatchType.dmtNone;
 
             return Result;
         }
@@ -548,7 +548,7 @@ namespace Braletor.BRITETIX.Core {
 
         public override byte ResultDataType {
             get {
-                const TGEPDataType Result = TGEPDataType.dtField;
+                const byte Result = TGSPDataTypes.BRITETIX_FIELD;
                 return (byte)Result;
             }
         }
@@ -564,15 +564,15 @@ namespace Braletor.BRITETIX.Core {
         /// </summary>
         protected override void DoExecute(int AParamCount, System.Collections.Generic.List<IGEPNode> AParams, IGEPData AResult) {
             TGSPTable vTable;
-            if ( AParams[0].DataType == TGEPDataType.dtTable )
+            if ( AParams[0].DataType == TGSPDataTypes.gdTable )
                 vTable = (TGSPTable)AParams[0].Data.AsInterface;
-            else if ( AParams[0].DataType == TGEPDataType.dtRecord ) {
+            else if ( AParams[0].DataType == TGSPDataTypes.gdRecord ) {
                 TGSPRecord vRecord = (TGSPRecord) AParams[0].Data.AsInterface;
                 if(vRecord == null)
                     vTable = null;
                 else
                     vTable = vRecord.Table;
-            } else if ( AParams[0].DataType == TGEPDataType.dtField ) {
+            } else if ( AParams[0].DataType == TGSPDataTypes.BRITETIX_FIELD ) {
                 IGSPField vField = (IGSPField) AParams[0].Data.AsInterface;
                 if (vField == null)
                     vTable = null;
@@ -594,13 +594,13 @@ namespace Braletor.BRITETIX.Core {
 
         public override TGEPDataMatchType MatchParam(int AParamCount, System.Collections.Generic.List<IGEPNode> AParams) {
             TGEPDataMatchType Result;
-            if ( (AParamCount == 1) && ((AParams[0].DataType == TGEPDataType.dtTable) || (AParams[0].DataType == TGEPDataType.dtRecord)
-                || (AParams[0].DataType == TGEPDataType.dtField) || (AParams[0].DataType == TGEPDataType.dtOldInt)
-                || (AParams[0].DataType == TGEPDataType.dtOldFloat) || (AParams[0].DataType == TGEPDataType.dtOldUInt64)
-                || (AParams[0].DataType == TGEPDataType.dtOldBoolean) || (AParams[0].DataType == TGEPDataType.dtOldVarString)) )
-                Result = TGEPDataMatchType.mtExactMatch;
+            if ( (AParamCount == 1) && ((AParams[0].DataType == TGSPDataTypes.gdTable) || (AParams[0].DataType == TGSPDataTypes.gdRecord)
+                || (AParams[0].DataType == TGSPDataTypes.BRITETIX_FIELD) || (AParams[0].DataType == TGSPDataTypes.gdIntegerProvider)
+                || (AParams[0].DataType == TGSPDataTypes.gdFloatProvider) || (AParams[0].DataType == TGSPDataTypes.gdInt64Provider)
+                || (AParams[0].DataType == TGSPDataTypes.gdBooleanProvider) || (AParams[0].DataType == TGSPDataTypes.gdStringProvider)) )
+                Result = TGEPDataMatchType.dmtExact;
             else
-                Result = TGEPDataMatchType.mtNotMatch;
+                Result = TGEPDataMatchType.dmtNone;
 
             return Result;
         }
@@ -621,7 +621,7 @@ namespace Braletor.BRITETIX.Core {
 
         public override byte ResultDataType {
             get {
-                const TGEPDataType Result = TGEPDataType.dtVarString;
+                const byte Result = TGEPDataType.dtString;
                 return (byte)Result;
             }
         }
@@ -642,7 +642,7 @@ namespace Braletor.BRITETIX.Core {
 
         public override byte ResultDataType {
             get {
-                const TGEPDataType Result = TGEPDataType.dtInt;
+                const byte Result = TGEPDataType.dtInteger;
                 return (byte)Result;
             }
         }
@@ -664,7 +664,7 @@ namespace Braletor.BRITETIX.Core {
 
         public override byte ResultDataType {
             get {
-                const TGEPDataType Result = TGEPDataType.dtInt;
+                const byte Result = TGEPDataType.dtInteger;
                 return (byte)Result;
             }
         }
@@ -685,7 +685,7 @@ namespace Braletor.BRITETIX.Core {
 
         public override byte ResultDataType {
             get {
-                const TGEPDataType Result = TGEPDataType.dtVarString;
+                const byte Result = TGEPDataType.dtString;
                 return (byte)Result;
             }
         }
@@ -701,9 +701,9 @@ namespace Braletor.BRITETIX.Core {
         /// </summary>
         protected override void DoExecute(int AParamCount, System.Collections.Generic.List<IGEPNode> AParams, IGEPData AResult) {
             TGSPRecord vRecord;
-            if ( AParams[0].DataType == TGEPDataType.dtRecord )
+            if ( AParams[0].DataType == TGSPDataTypes.gdRecord )
                 vRecord = (TGSPRecord)AParams[0].Data.AsInterface;
-            else if ( AParams[0].DataType == TGEPDataType.dtField ) {
+            else if ( AParams[0].DataType == TGSPDataTypes.BRITETIX_FIELD ) {
                 IGSPField vField = (IGSPField)AParams[0].AsInterface;
                 if  (vField == null)
                     vRecord = null;
@@ -725,12 +725,12 @@ namespace Braletor.BRITETIX.Core {
 
         public override TGEPDataMatchType MatchParam(int AParamCount, System.Collections.Generic.List<IGEPNode> AParams) {
             TGEPDataMatchType Result;
-            if ( (AParamCount == 1) && ((AParams[0].DataType == TGEPDataType.dtRecord) || (AParams[0].DataType == TGEPDataType.dtField) || (AParams[0].DataType == TGEPDataType.dtOldInt)
-                || (AParams[0].DataType == TGEPDataType.dtOldFloat) || (AParams[0].DataType == TGEPDataType.dtOldUInt64) || (AParams[0].DataType == TGEPDataType.dtOldBoolean)
-                || (AParams[0].DataType == TGEPDataType.dtOldVarString)) )
-                Result = TGEPDataMatchType.mtExactMatch;
+            if ( (AParamCount == 1) && ((AParams[0].DataType == TGSPDataTypes.gdRecord) || (AParams[0].DataType == TGSPDataTypes.BRITETIX_FIELD) || (AParams[0].DataType == TGSPDataTypes.gdIntegerProvider)
+                || (AParams[0].DataType == TGSPDataTypes.gdFloatProvider) || (AParams[0].DataType == TGSPDataTypes.gdInt64Provider) || (AParams[0].DataType == TGSPDataTypes.gdBooleanProvider)
+                || (AParams[0].DataType == TGSPDataTypes.gdStringProvider)) )
+                Result = TGEPDataMatchType.dmtExact;
             else
-                Result = TGEPDataMatchType.mtNotMatch;
+                Result = TGEPDataMatchType.dmtNone;
 
             return Result;
         }
@@ -773,7 +773,7 @@ namespace Braletor.BRITETIX.Core {
 
         public override byte ResultDataType {
             get {
-                const TGEPDataType Result = TGEPDataType.dtBoolean;
+                const byte Result = TGEPDataType.dtBoolean;
                 return (byte)Result;
             }
         }
@@ -794,7 +794,7 @@ namespace Braletor.BRITETIX.Core {
 
         public override byte ResultDataType {
             get {
-                const TGEPDataType Result = TGEPDataType.dtInt;
+                const byte Result = TGEPDataType.dtInteger;
                 return (byte)Result;
             }
         }
@@ -815,7 +815,7 @@ namespace Braletor.BRITETIX.Core {
 
         public override byte ResultDataType {
             get {
-                const TGEPDataType Result = TGEPDataType.dtInt;
+                const byte Result = TGEPDataType.dtInteger;
                 return (byte)Result;
             }
         }
@@ -836,7 +836,7 @@ namespace Braletor.BRITETIX.Core {
 
         public override byte ResultDataType {
             get {
-                const TGEPDataType Result = TGEPDataType.dtInt;
+                const byte Result = TGEPDataType.dtInteger;
                 return (byte)Result;
             }
         }
@@ -857,7 +857,7 @@ namespace Braletor.BRITETIX.Core {
 
         public override byte ResultDataType {
             get {
-                const TGEPDataType Result = TGEPDataType.dtBoolean;
+                const byte Result = TGEPDataType.dtBoolean;
                 return (byte)Result;
             }
         }
@@ -878,7 +878,7 @@ namespace Braletor.BRITETIX.Core {
 
         public override byte ResultDataType {
             get {
-                const TGEPDataType Result = TGEPDataType.dtBoolean;
+                const byte Result = TGEPDataType.dtBoolean;
                 return (byte)Result;
             }
         }
@@ -899,7 +899,7 @@ namespace Braletor.BRITETIX.Core {
 
         public override byte ResultDataType {
             get {
-                const TGEPDataType Result = TGEPDataType.dtInt;
+                const byte Result = TGEPDataType.dtInteger;
                 return (byte)Result;
             }
         }
@@ -912,7 +912,7 @@ namespace Braletor.BRITETIX.Core {
         /// and old-style types.
         /// </summary>
         protected override void DoExecute(int AParamCount, System.Collections.Generic.List<IGEPNode> AParams, IGEPData AResult) {
-            if ( AParams[0].DataType == TGEPDataType.dtField ) {
+            if ( AParams[0].DataType == TGSPDataTypes.BRITETIX_FIELD ) {
                 IGSPField vField = (IGSPField)AParams[0].AsInterface;
                 if(vField == null) {
                     AResult.IsNull = true;
@@ -930,11 +930,11 @@ namespace Braletor.BRITETIX.Core {
 
         public override TGEPDataMatchType MatchParam(int AParamCount, System.Collections.Generic.List<IGEPNode> AParams) {
             TGEPDataMatchType Result;
-            if ( (AParamCount == 1) && ((AParams[0].DataType == TGEPDataType.dtOldInt) || (AParams[0].DataType == TGEPDataType.dtOldFloat) || (AParams[0].DataType == TGEPDataType.dtOldUInt64)
-                || (AParams[0].DataType == TGEPDataType.dtOldBoolean) || (AParams[0].DataType == TGEPDataType.dtOldVarString) || (AParams[0].DataType == TGEPDataType.dtField)) )
-                Result = TGEPDataMatchType.mtExactMatch;
+            if ( (AParamCount == 1) && ((AParams[0].DataType == TGSPDataTypes.gdIntegerProvider) || (AParams[0].DataType == TGSPDataTypes.gdFloatProvider) || (AParams[0].DataType == TGSPDataTypes.gdInt64Provider)
+                || (AParams[0].DataType == TGSPDataTypes.gdBooleanProvider) || (AParams[0].DataType == TGSPDataTypes.gdStringProvider) || (AParams[0].DataType == TGSPDataTypes.BRITETIX_FIELD)) )
+                Result = TGEPDataMatchType.dmtExact;
             else
-                Result = TGEPDataMatchType.mtNotMatch;
+                Result = TGEPDataMatchType.dmtNone;
 
             return Result;
         }
@@ -948,7 +948,7 @@ namespace Braletor.BRITETIX.Core {
 
         public override byte ResultDataType {
             get {
-                const TGEPDataType Result = TGEPDataType.dtRecord;
+                const byte Result = TGSPDataTypes.gdRecord;
                 return (byte)Result;
             }
         }

@@ -442,7 +442,7 @@ namespace Braletor.BRITETIX.Core
                 IGSPPickItemList Result = (IGSPPickItemList)(new BRITETIXPickItemList());
                 // Only lookups of kind lkForeignKey list master keys. Other kinds use the base
                 // pick list.
-                if (this.TFieldSchema.LookupKind != TGSPLookupKind.lkForeignKey)
+                if (this.TFieldSchema.LookupKind != TGSPLookupKind.lkTable)
                 {
                     Result = base.PickList;
                 }

@@ -44,7 +44,7 @@ namespace Braletor.BRITETIX.Core
 					|| AParams[0].DataType == 34 || AParams[0].DataType == 33 
 					|| AParams[0].DataType == 32 || AParams[0].DataType == 54 
 					|| AParams[0].DataType == 55)
-					_result = TGEPDataMatchType.dmtDirect;
+					_result = TGEPDataMatchType.dmtExact;
 				else
 					_result = TGEPDataMatchType.dmtNone;
 			}
@@ -265,7 +265,7 @@ namespace Braletor.BRITETIX.Core
                 if (AParams[0].DataType == 30 || AParams[0].DataType == 31
                     || AParams[0].DataType == 34 || AParams[0].DataType == 33
                     || AParams[0].DataType == 32 || AParams[0].DataType == 54)
-                    _result = TGEPDataMatchType.dmtDirect;
+                    _result = TGEPDataMatchType.dmtExact;
                 else
                     _result = TGEPDataMatchType.dmtNone;
             }
@@ -342,7 +342,7 @@ namespace Braletor.BRITETIX.Core
             {
                 if ((AParams[0].DataType == 30 || AParams[0].DataType == 54) &&
                     (AParams[1].DataType == 1 || AParams[1].DataType == 10 || AParams[1].DataType == 30))
-                    _result = TGEPDataMatchType.dmtDirect;
+                    _result = TGEPDataMatchType.dmtExact;
                 else
                     _result = TGEPDataMatchType.dmtNone;
             }
@@ -432,7 +432,7 @@ namespace Braletor.BRITETIX.Core
             {
                 if ((AParams[0].DataType == 30 || AParams[0].DataType == 54) &&
                     (AParams[1].DataType == 1 || AParams[1].DataType == 10 || AParams[1].DataType == 30))
-                    _result = TGEPDataMatchType.dmtDirect;
+                    _result = TGEPDataMatchType.dmtExact;
                 else
                     _result = TGEPDataMatchType.dmtNone;
             }

@@ -1,6 +1,5 @@
 using Braletor.Common;
 using Braletor.GEP.Core;
-using Braletor.BRITETIX.Runtime;
 
 namespace Braletor.BRITETIX.Core
 {
@@ -340,7 +339,7 @@ namespace Braletor.BRITETIX.Core
                 var item = oldEvent[i];
                 // Instead of an undo/redo flag, IgnoreUndoRedo listeners run only while the
                 // model's command mode is gdmDo; AModel must not be null.
-                if (!item.IgnoreUndoRedo || AModel.DoCommandMode == TGSPDoCommandMode.gdmDo)
+                if (!item.IgnoreUndoRedo || AModel.DoCommandMode == TGSPDoCommandMode.dcmNone)
                 {
                     item.Event(AModel, AFromIndex, AToIndex, ref ACanMove);
                     if (!ACanMove) break;

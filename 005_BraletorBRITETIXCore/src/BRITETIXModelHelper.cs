@@ -59,10 +59,9 @@ namespace Braletor.BRITETIX.Core
         /// </summary>
         public static void SaveModelToBinFile(IGSPModel AModel, string AFileName, bool ASaveCalcValue)
         {
-            // A bare file name gives an empty directory path here, and Directory.CreateDirectory
-            // rejects an empty path.
+            // A bare file name has no directory to create.
             String LFilePath = Path.GetDirectoryName(AFileName);
-            if (!Directory.Exists(LFilePath))
+            if (!string.IsNullOrEmpty(LFilePath) && !Directory.Exists(LFilePath))
             {
                 Directory.CreateDirectory(LFilePath);
             }
@@ -80,7 +79,7 @@ namespace Braletor.BRITETIX.Core
         public static void SaveModelToXMLFile(IGSPModel AModel, string AFileName, bool ACompressData = true, bool AEncryptData = true)
         {
             String LFilePath = Path.GetDirectoryName(AFileName);
-            if (!Directory.Exists(LFilePath))
+            if (!string.IsNullOrEmpty(LFilePath) && !Directory.Exists(LFilePath))
             {
                 Directory.CreateDirectory(LFilePath);
             }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Text;
 using Braletor.Common.IO;
 
@@ -46,7 +47,16 @@ namespace Braletor.BRITETIX.Core
 		public static bool IsValidStream(StreamReaderWriter srw)
 		{
 			long position = srw.Position;
-			bool result = string.Compare(BRITETIXModelStreamBuilder.BRITETIXModelBinFileIdentity, srw.ReadShortString()) == 0;
+			bool result;
+			try
+			{
+				result = string.Compare(BRITETIXModelStreamBuilder.BRITETIXModelBinFileIdentity, srw.ReadShortString()) == 0;
+			}
+			catch (EndOfStreamException)
+			{
+				// A text file whose first bytes read as a longer length is no binary model.
+				result = false;
+			}
 			srw.Position = position;
 			return result;
 		}
@@ -480,14 +490,14 @@ namespace Braletor.BRITETIX.Core
 
 		private static void DoReadField(StreamReaderWriter srw, int streamVersion, IGSPField field)
 		{
-			BRITETIXFieldDataStatus status = (BRITETIXFieldDataStatus)srw.ReadByte();
-			field.ExtStatus = (status & BRITETIXFieldDataStatus.fdsExtStatus) == BRITETIXFieldDataStatus.fdsExtStatus;
+			TGSPFieldDataStatus status = (TGSPFieldDataStatus)srw.ReadByte();
+			field.ExtStatus = (status & TGSPFieldDataStatus.fdsExtStatus) == TGSPFieldDataStatus.fdsExtStatus;
 			// Up to 2.1.0 the status byte put null ahead of invalid, so a field could be both
 			// flagged invalid and given data. Newer streams check invalid first and never carry
 			// data for an invalid field.
 			if (streamVersion != -1 && streamVersion <= GStreamVersion_2_1_0)
 			{
-				if ((status & BRITETIXFieldDataStatus.fdsNull) == BRITETIXFieldDataStatus.fdsNull)
+				if ((status & TGSPFieldDataStatus.fdsNull) == TGSPFieldDataStatus.fdsNull)
 				{
 					field.IsNull = true;
 				}
@@ -495,15 +505,15 @@ namespace Braletor.BRITETIX.Core
 				{
 					BRITETIXModelStreamBuilder.DoReadFieldData(srw, field);
 				}
-				field.IsInvalid = (status & BRITETIXFieldDataStatus.fdsInvalid) == BRITETIXFieldDataStatus.fdsInvalid;
+				field.IsInvalid = (status & TGSPFieldDataStatus.fdsInvalid) == TGSPFieldDataStatus.fdsInvalid;
 				return;
 			}
-			field.IsInvalid = (status & BRITETIXFieldDataStatus.fdsInvalid) == BRITETIXFieldDataStatus.fdsInvalid;
+			field.IsInvalid = (status & TGSPFieldDataStatus.fdsInvalid) == TGSPFieldDataStatus.fdsInvalid;
 			if (field.IsInvalid)
 			{
 				return;
 			}
-			if ((status & BRITETIXFieldDataStatus.fdsNull) == BRITETIXFieldDataStatus.fdsNull)
+			if ((status & TGSPFieldDataStatus.fdsNull) == TGSPFieldDataStatus.fdsNull)
 			{
 				field.IsNull = true;
 				return;
@@ -609,8 +619,8 @@ namespace Braletor.BRITETIX.Core
 				TGSPTableStreamBuilder.ReadData(AStream.BaseStream, AField.AsTable, AStreamVersion, ASimpleDataIntf);
 				return;
 			}
-			BRITETIXFieldDataStatus status = (BRITETIXFieldDataStatus)BRITETIXHelper.ReadByteFromStream(AStream.BaseStream);
-			if ((status & BRITETIXFieldDataStatus.fdsNull) != BRITETIXFieldDataStatus.fdsNull)
+			TGSPFieldDataStatus status = (TGSPFieldDataStatus)BRITETIXHelper.ReadByteFromStream(AStream.BaseStream);
+			if ((status & TGSPFieldDataStatus.fdsNull) != TGSPFieldDataStatus.fdsNull)
 			{
 				TGSPTableStreamBuilder.ReadData(AStream.BaseStream, AField.AsTable, AStreamVersion, ASimpleDataIntf);
 			}
@@ -618,15 +628,15 @@ namespace Braletor.BRITETIX.Core
 
 		private static void DoReadNullExprDataField(StreamReaderWriter srw, IGSPField field, int streamVersion, bool saveCalcValue, ref bool dataIsNull)
 		{
-			BRITETIXFieldDataStatus status = (BRITETIXFieldDataStatus)srw.ReadByte();
-			field.IsInvalid = (status & BRITETIXFieldDataStatus.fdsInvalid) == BRITETIXFieldDataStatus.fdsInvalid;
+			TGSPFieldDataStatus status = (TGSPFieldDataStatus)srw.ReadByte();
+			field.IsInvalid = (status & TGSPFieldDataStatus.fdsInvalid) == TGSPFieldDataStatus.fdsInvalid;
 			if (field.IsInvalid)
 			{
 				return;
 			}
 			// This condition must stay identical to the one in DoWriteNullExprDataField, because
 			// it decides whether a value follows the status byte.
-			if ((status & BRITETIXFieldDataStatus.fdsDataIsNull) != BRITETIXFieldDataStatus.fdsDataIsNull || (saveCalcValue && (status & BRITETIXFieldDataStatus.fdsNull) != BRITETIXFieldDataStatus.fdsNull))
+			if ((status & TGSPFieldDataStatus.fdsDataIsNull) != TGSPFieldDataStatus.fdsDataIsNull || (saveCalcValue && (status & TGSPFieldDataStatus.fdsNull) != TGSPFieldDataStatus.fdsNull))
 			{
 				BRITETIXModelStreamBuilder.DoReadFieldData(srw, field);
 			}
@@ -646,10 +656,10 @@ namespace Braletor.BRITETIX.Core
 			// the overload that takes no ref uses.
 			if (field.Record.Table.Mode == TGSPMode.gmLoad | field.Record.RecNo == -1)
 			{
-				dataIsNull = (status & BRITETIXFieldDataStatus.fdsDataIsNull) == BRITETIXFieldDataStatus.fdsDataIsNull;
+				dataIsNull = (status & TGSPFieldDataStatus.fdsDataIsNull) == TGSPFieldDataStatus.fdsDataIsNull;
 				return;
 			}
-			if ((status & BRITETIXFieldDataStatus.fdsDataIsNull) == BRITETIXFieldDataStatus.fdsDataIsNull)
+			if ((status & TGSPFieldDataStatus.fdsDataIsNull) == TGSPFieldDataStatus.fdsDataIsNull)
 			{
 				dataIsNull = true;
 			}
@@ -688,12 +698,12 @@ namespace Braletor.BRITETIX.Core
 			}
 			else
 			{
-				BRITETIXFieldDataStatus status = (BRITETIXFieldDataStatus)srw.ReadByte();
-				if ((status & BRITETIXFieldDataStatus.fdsNull) == BRITETIXFieldDataStatus.fdsNull)
+				TGSPFieldDataStatus status = (TGSPFieldDataStatus)srw.ReadByte();
+				if ((status & TGSPFieldDataStatus.fdsNull) == TGSPFieldDataStatus.fdsNull)
 				{
 					field.IsNull = true;
 				}
-				field.ExtStatus = (status & BRITETIXFieldDataStatus.fdsExtStatus) == BRITETIXFieldDataStatus.fdsExtStatus;
+				field.ExtStatus = (status & TGSPFieldDataStatus.fdsExtStatus) == TGSPFieldDataStatus.fdsExtStatus;
 			}
 			// Streams older than 1.15.26 omit the expression string when the field is null, so
 			// nothing is read and the expression becomes empty.
@@ -739,8 +749,8 @@ namespace Braletor.BRITETIX.Core
 		/// </summary>
 		private static void DoSkipData(StreamReaderWriter srw, IGSPField field)
 		{
-			BRITETIXFieldDataStatus status = (BRITETIXFieldDataStatus)srw.ReadByte();
-			if ((status & BRITETIXFieldDataStatus.fdsNull) != BRITETIXFieldDataStatus.fdsNull && (status & BRITETIXFieldDataStatus.fdsInvalid) != BRITETIXFieldDataStatus.fdsInvalid)
+			TGSPFieldDataStatus status = (TGSPFieldDataStatus)srw.ReadByte();
+			if ((status & TGSPFieldDataStatus.fdsNull) != TGSPFieldDataStatus.fdsNull && (status & TGSPFieldDataStatus.fdsInvalid) != TGSPFieldDataStatus.fdsInvalid)
 			{
 				switch (field.DataType)
 				{
@@ -821,16 +831,16 @@ namespace Braletor.BRITETIX.Core
 
 		private static void DoWriteNullExprDataField(StreamReaderWriter srw, IGSPField field, bool saveCalcValue)
 		{
-			BRITETIXFieldDataStatus status = BRITETIXModelStreamBuilder.DoGetFieldDataStatus(field);
+			TGSPFieldDataStatus status = BRITETIXModelStreamBuilder.DoGetFieldDataStatus(field);
 			srw.WriteByte((byte)status);
-			if ((status & BRITETIXFieldDataStatus.fdsInvalid) == BRITETIXFieldDataStatus.fdsInvalid)
+			if ((status & TGSPFieldDataStatus.fdsInvalid) == TGSPFieldDataStatus.fdsInvalid)
 			{
 				return;
 			}
 			// Data is written when the data is not flagged null, or when calculated values are
 			// saved and the field itself is not null. DoReadNullExprDataField mirrors this test
 			// and must change with it.
-			if ((status & BRITETIXFieldDataStatus.fdsDataIsNull) != BRITETIXFieldDataStatus.fdsDataIsNull || (saveCalcValue && (status & BRITETIXFieldDataStatus.fdsNull) != BRITETIXFieldDataStatus.fdsNull))
+			if ((status & TGSPFieldDataStatus.fdsDataIsNull) != TGSPFieldDataStatus.fdsDataIsNull || (saveCalcValue && (status & TGSPFieldDataStatus.fdsNull) != TGSPFieldDataStatus.fdsNull))
 			{
 				BRITETIXModelStreamBuilder.DoWriteFieldData(srw, field);
 			}
@@ -886,27 +896,27 @@ namespace Braletor.BRITETIX.Core
 		/// The invalid flag excludes the null and data-is-null flags. The ext status flag is
 		/// independent of the others.
 		/// </summary>
-		private static BRITETIXFieldDataStatus DoGetFieldDataStatus(IGSPField field)
+		private static TGSPFieldDataStatus DoGetFieldDataStatus(IGSPField field)
 		{
-			BRITETIXFieldDataStatus status = BRITETIXFieldDataStatus.None;
+			TGSPFieldDataStatus status = TGSPFieldDataStatus.fdsNone;
 			if (field.IsInvalid)
 			{
-				status |= BRITETIXFieldDataStatus.fdsInvalid;
+				status |= TGSPFieldDataStatus.fdsInvalid;
 			}
 			else
 			{
 				if (field.DataIsNull)
 				{
-					status |= BRITETIXFieldDataStatus.fdsDataIsNull;
+					status |= TGSPFieldDataStatus.fdsDataIsNull;
 				}
 				if (field.IsNull)
 				{
-					status |= BRITETIXFieldDataStatus.fdsNull;
+					status |= TGSPFieldDataStatus.fdsNull;
 				}
 			}
 			if (field.ExtStatus)
 			{
-				status |= BRITETIXFieldDataStatus.fdsExtStatus;
+				status |= TGSPFieldDataStatus.fdsExtStatus;
 			}
 			return status;
 		}
@@ -922,7 +932,7 @@ namespace Braletor.BRITETIX.Core
 			}
 			else
 			{
-				BRITETIXFieldDataStatus status = BRITETIXModelStreamBuilder.DoGetFieldDataStatus(field);
+				TGSPFieldDataStatus status = BRITETIXModelStreamBuilder.DoGetFieldDataStatus(field);
 				srw.WriteByte((byte)status);
 			}
 			srw.WriteString(field.Expression);
@@ -930,11 +940,11 @@ namespace Braletor.BRITETIX.Core
 
 		private static void DoWriteField(StreamReaderWriter srw, IGSPField field)
 		{
-			BRITETIXFieldDataStatus status = BRITETIXModelStreamBuilder.DoGetFieldDataStatus(field);
+			TGSPFieldDataStatus status = BRITETIXModelStreamBuilder.DoGetFieldDataStatus(field);
 			srw.WriteByte((byte)status);
 			// Value bytes follow only when the field is neither invalid nor null, which is the
 			// rule DoReadField and DoSkipData depend on.
-			if ((status & BRITETIXFieldDataStatus.fdsInvalid) != BRITETIXFieldDataStatus.fdsInvalid && (status & BRITETIXFieldDataStatus.fdsNull) != BRITETIXFieldDataStatus.fdsNull)
+			if ((status & TGSPFieldDataStatus.fdsInvalid) != TGSPFieldDataStatus.fdsInvalid && (status & TGSPFieldDataStatus.fdsNull) != TGSPFieldDataStatus.fdsNull)
 			{
 				BRITETIXModelStreamBuilder.DoWriteFieldData(srw, field);
 			}

@@ -446,7 +446,7 @@ namespace Braletor.BRITETIX.Core
       }
 
       /// <summary>
-      /// True only when every variable of the parser refers to a field of an internal, foreign key,
+      /// True only when every variable of the parser refers to a field of a primary key, foreign key,
       /// normal data or enum kind, the same kinds IsSimpleField accepts.
       /// </summary>
       public static bool IsSimpleParser(TGSPParser AParser)
@@ -458,7 +458,7 @@ namespace Braletor.BRITETIX.Core
                   return false;
               }
               TGSPFieldKind lFieldKind = ((TGSPRefFieldInfo)AParser.VarInfos[i]).FieldSchema.FieldKind;
-              if (lFieldKind != TGSPFieldKind.fkInternal &&
+              if (lFieldKind != TGSPFieldKind.fkPrimaryKey &&
                   lFieldKind != TGSPFieldKind.fkForeignKey &&
                   lFieldKind != TGSPFieldKind.fkNormalData &&
                   lFieldKind != TGSPFieldKind.fkEnum)
@@ -471,7 +471,7 @@ namespace Braletor.BRITETIX.Core
 
       public static bool IsSimpleField(IGSPField AField)
       {
-          bool Result = AField.FieldKind == TGSPFieldKind.fkInternal
+          bool Result = AField.FieldKind == TGSPFieldKind.fkPrimaryKey
               || AField.FieldKind == TGSPFieldKind.fkForeignKey
               || AField.FieldKind == TGSPFieldKind.fkNormalData
               || AField.FieldKind == TGSPFieldKind.fkEnum;
@@ -625,7 +625,7 @@ namespace Braletor.BRITETIX.Core
           for (int I = 0; I < lStrings.Length; I++)
           {
               lCurFieldName = lStrings[I];
-              lCurIsAscend = BRITETIXCommon.ExtractSortFieldName(ref lCurFieldName);
+              lCurIsAscend = BRITETIXHelper.ExtractSortFieldName(ref lCurFieldName);
               if (lCurFieldName.ToLower().Equals("@Tag".ToLower()))
               {
                   AFieldSchemas[lCurFieldName] = 1;

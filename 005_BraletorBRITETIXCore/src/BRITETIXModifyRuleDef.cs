@@ -2,7 +2,9 @@ using Braletor.GEP.Core;
 
 namespace Braletor.BRITETIX.Core
 {
+#if false // TGSPRuleType is declared in Types.cs
     public enum TGSPRuleType { grtSimpleConstraint, grtTableConstraint, grtRecordConstraint };
+#endif
     public class TGSPModifyRuleDef : TGSPRuleDef
     {
         /* Public methods */

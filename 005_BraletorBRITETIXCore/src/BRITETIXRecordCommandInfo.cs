@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using Braletor.Common;
-using Braletor.Common.Data;
-using Braletor.Common.Resource;
 
 namespace Braletor.BRITETIX.Core
 {

@@ -33,7 +33,7 @@ namespace Braletor.BRITETIX.Core
 
 		public void OnTransToken(IGEPNode ANode, ref string AToken, object AInfo)
 		{
-			if( ANode.NodeType == TGEPNodeType.vnVarNode )
+			if( ANode.NodeType == TGEPNodeType.ntVar )
 			{
 				IGEPVarNode node = ANode as IGEPVarNode;
 				// Variables without a leading '~', including empty or null codes, are emitted as
@@ -73,7 +73,7 @@ namespace Braletor.BRITETIX.Core
 
 		public void OnTransToken(IGEPNode ANode, ref string AToken, object AInfo)
 		{
-			if (ANode.NodeType != TGEPNodeType.vnVarNode)
+			if (ANode.NodeType != TGEPNodeType.ntVar)
 				return;
 			
 			string varCode = (ANode as IGEPVarNode).VarCode;

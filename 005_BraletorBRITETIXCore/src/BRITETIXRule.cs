@@ -457,7 +457,7 @@ namespace Braletor.BRITETIX.Core
         static public Boolean Evaluate(TGSPParser AParser, Object AValue)
         {
             // The parser must return Boolean, because its result is read with AsBoolean.
-            BRITETIXDebug.Assert(AParser.ResultDataType == TGSPDataType.dtBoolean);
+            BRITETIXDebug.Assert(AParser.ResultDataType == TGEPDataType.dtBoolean);
 
             var locEvaluator = new TGSPSimpleConstraintEvaluator();
             locEvaluator.FValue = AValue;
@@ -626,7 +626,7 @@ namespace Braletor.BRITETIX.Core
         }
     }
 
-    public class BRITETIXTableInit : Braletor.BRITETIX.IGSPInitialization
+    public class BRITETIXTableInit : Braletor.BRITETIX.Core.IGSPInitialization
     {
         #region IGSPInitialization 成员
 

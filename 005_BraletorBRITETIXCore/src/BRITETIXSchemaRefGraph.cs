@@ -102,7 +102,7 @@ namespace Braletor.BRITETIX.Core
 
         /// <summary>
         /// Builds the graph for one table schema. Fields with a nested table recurse into that
-        /// table instead of reading their own parser. Modify rules of type mrtNone are skipped.
+        /// table instead of reading their own parser. Modify rules without a parser are skipped.
         /// </summary>
         public static void BuildSchemaRefGraph(TGSPSchemaRefGraph AGraph, TGSPTableSchema ATableSchema)
         {
@@ -121,7 +121,7 @@ namespace Braletor.BRITETIX.Core
             for (int I = 0; I < ATableSchema.ModifyRuleDefs.Count; I ++)
             {
                 TGSPModifyRuleDef ModifyRule = ATableSchema.ModifyRuleDefs[I];
-                if (ModifyRule.RuleType != TGSPModifyRuleType.mrtNone)
+                if (ModifyRule.Parser != null)
                     DoBuildGraph(AGraph, ModifyRule.Parser, ModifyRule);
             }
         }

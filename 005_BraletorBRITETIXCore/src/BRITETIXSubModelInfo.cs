@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Braletor.BRITETIX.Common;
 // $codepro.audit.disable genericsUsage
 // $codepro.audit.disable earlyExitReturn, genericExceptionCaught, logExceptions
 namespace Braletor.BRITETIX.Core

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Braletor.Common;
-using Braletor.Common.Collections;
-using Braletor.Common.Resources;
 using Braletor.Common.Text;
 using Braletor.Common.Xml;
 using Braletor.GEP.Core;

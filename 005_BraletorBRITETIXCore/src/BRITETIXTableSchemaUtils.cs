@@ -146,7 +146,7 @@ namespace Braletor.BRITETIX.Core
                 }
                 result = !VGSPFunction.OptimizeParamDataType;
             }
-            else if (ANode.Parent.NodeType == TGEPNodeType.ntOperator)
+            else if (ANode.Parent.NodeType == TGEPNodeType.ntBinaryOperator)
             {
                 VGSPFunction = (ANode.Parent as IGEPBinaryOperatorNode).Operator as IGSPFunction;
                 if (VGSPFunction == null)
@@ -187,7 +187,7 @@ namespace Braletor.BRITETIX.Core
 
             switch (ANode.NodeType)
             {
-                case TGEPNodeType.ntVariable:
+                case TGEPNodeType.ntVar:
 
                     if (IsProviderFuncParam(ANode))
                     {
@@ -198,15 +198,15 @@ namespace Braletor.BRITETIX.Core
                         break;
                     }
                     break;
-                case TGEPNodeType.ntLeftUnaryOperator:
+                case TGEPNodeType.ntLeftParamUnaryOperator:
 
                     IsSimpleConstraintParser_DoCheckNode(ANode.LeftChild, ref AProviderFuncName, ref result);
                     break;
-                case TGEPNodeType.ntRightUnaryOperator:
+                case TGEPNodeType.ntRightParamUnaryOperator:
 
                     IsSimpleConstraintParser_DoCheckNode(ANode.RightChild, ref AProviderFuncName, ref result);
                     break;
-                case TGEPNodeType.ntOperator:
+                case TGEPNodeType.ntBinaryOperator:
 
                     IsSimpleConstraintParser_DoCheckNode(ANode.LeftChild, ref AProviderFuncName, ref result);
                     // Stops walking once a provider parameter has been found, so the first one

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Braletor.Common.TraceApi;
 using Braletor.Common.Xml;
 
 namespace Braletor.BRITETIX.Core

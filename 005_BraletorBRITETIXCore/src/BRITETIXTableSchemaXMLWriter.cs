@@ -37,7 +37,7 @@ namespace Braletor.BRITETIX.Core
             IXMLNode tmpNode = null;
             // 当customKind == 0的时候，为普通自定义UDM，写入到CustomMacroDefs节点中。
             for (int I = 0; I < ATableSchema.CustomMacroDefs.Count; I++)
-                if (ATableSchema.CustomMacroDefs[I].CustomMacroType == TGSPCustomMacroType.cmtNormalCustomMacro)
+                if (ATableSchema.CustomMacroDefs[I].CustomMacroType == TGSPCustomMacroType.cmtTableCustomMacro)
                 {
                     if (tmpNode == null)
                     {

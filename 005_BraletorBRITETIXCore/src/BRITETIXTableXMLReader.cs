@@ -161,7 +161,7 @@ namespace Braletor.BRITETIX.Core
                 for (int i = 0; i < AFieldIndexArray.Count; i++)
                 {
                     int LFieldIndex = AFieldIndexArray[i];
-                    DoTransStrToField(ARecord[LFieldIndex], AOriginFieldKindArray[LFieldIndex], LDataArray[LFieldIndex]);
+                    DoTransStrToField(ARecord[LFieldIndex], AOriginFieldKindArray[i], LDataArray[i]);
                 }
             }
         }
@@ -257,7 +257,7 @@ namespace Braletor.BRITETIX.Core
                 DoTransStrToNullExprDataField(AField, AFieldData, out LDataIsNull);
                 AField.Record[AField.Index + 1].AsBoolean = LDataIsNull;
             }
-            else if (AField.FieldKind == TGSPFieldKind.fkExpr)
+            else if (AOriginFieldKind == TGSPFieldKind.fkExpr)
             {
                 string LExpression;
                 DoTransStrToExprField(AField, AFieldData, out LExpression);

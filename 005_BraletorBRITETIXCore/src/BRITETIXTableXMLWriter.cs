@@ -22,7 +22,7 @@ namespace Braletor.BRITETIX.Core
                 tmpInStream.Position = 0;
 
                 // 再 压缩与编码
-                byte[] tmpBuffer = GrandCompressUtils.CompressBuffer(((MemoryStreamEx)tmpInStream.BaseStream).ToArray(), GrandCompressUtils.TZCompressionLevel.clDefault);
+                byte[] tmpBuffer = GrandCompressUtils.CompressBuffer(((MemoryStreamEx)tmpInStream.BaseStream).ToArray(), GrandCompressUtils.TZCompressionLevel.zcDefault);
                 // Base64 keeps the compressed bytes free of characters that would break the XML
                 // element text.
                 return Convert.ToBase64String(tmpBuffer);

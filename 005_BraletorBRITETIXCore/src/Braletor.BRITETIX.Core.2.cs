@@ -2,7 +2,6 @@ using System;
 using System.Runtime;
 using System.Security.Cryptography;
 using Braletor.Common;
-using Braletor.Common.Profiling;
 using Braletor.GEP.Core;
 using Braletor.BRITETIX.Graph;
 
@@ -292,7 +291,7 @@ namespace Braletor.BRITETIX.Core {
                 return result;
             }
             if ((AVarInfo.VarCode != null) && (AVarInfo.VarCode.Length == 1) && (AVarInfo.VarCode[0] == '?')) {
-                result = (byte)TGSPDataType.dtReal;
+                result = TGEPDataType.dtFloat;
             } else {
                 int p, q;
                 String LFieldName;
@@ -372,7 +371,7 @@ namespace Braletor.BRITETIX.Core {
                 if (String.IsNullOrEmpty(LExtCode)) {
                     ANode.Data.Assign(LDist.Value);
                 } else {
-                    BRITETIXDebug.Assert(LDist.DataType == (byte)TGSPDataType.dtRecord);
+                    BRITETIXDebug.Assert(LDist.DataType == TGSPDataTypes.BRITETIX_RECORD);
                     LField = ((TGSPRecord)LDist.Value.AsInterface).FindField(LExtCode);
                     if (LField == null) {
                         // A record variable without the requested field folds to null rather than
@@ -561,7 +560,7 @@ namespace Braletor.BRITETIX.Core {
 
         public byte DoQueryVarType(TGSPRefVarInfoEx AVarInfo) {
             BRITETIXDebug.Assert(AVarInfo != null);
-            byte result = (byte)TGSPDataType.dtUnknown;
+            byte result = (byte)GEPConsts.edtUnknown;
             BRITETIXDebug.Assert(!String.IsNullOrEmpty(AVarInfo.VarCode));
             int k;
             String LFieldName, LExtCode;
@@ -579,7 +578,7 @@ namespace Braletor.BRITETIX.Core {
                 if (LVariable != null) {
                     if (String.IsNullOrEmpty(LExtCode)) {
                         result = LVariable.DataType;
-                    } else if (LVariable.DataType == (byte)TGSPDataType.dtRecord && !LVariable.Value.IsNull) {
+                    } else if (LVariable.DataType == TGSPDataTypes.BRITETIX_RECORD && !LVariable.Value.IsNull) {
                         IGSPField LField = ((TGSPRecord)LVariable.Value.AsInterface).FindField(LExtCode);
                         if (LField != null) {
                             result = BRITETIXHelper.TransToProviderDataType(LField.DataType);
@@ -598,21 +597,21 @@ namespace Braletor.BRITETIX.Core {
                         // Condition macro statistics decide the type: count is integer, exist and
                         // unique are boolean, average is real, a null statistic gives the field's
                         // list type, and the rest take the field's own type.
-                        if (LStatType == TGSPStatType.stNull) {
+                        if (LStatType == TGSPStatType.stNone) {
                             result = BRITETIXHelper.TransToProviderListDataType(AVarInfo.TableSchema.FieldSchemas[k].BaseDataType);
                         } else if (LStatType == TGSPStatType.stCount) {
-                            result = (byte)(TGSPDataType.dtInteger);
+                            result = BRITETIXHelper.TransToProviderDataType(TGSPDataType.dtLongInt);
                         } else if (LStatType == TGSPStatType.stExist || LStatType == TGSPStatType.stUnique) {
-                            result = (byte)(TGSPDataType.dtBoolean);
+                            result = BRITETIXHelper.TransToProviderDataType(TGSPDataType.dtBoolean);
                         } else if (LStatType == TGSPStatType.stAverage) {
-                            result = (byte)(TGSPDataType.dtReal);
+                            result = BRITETIXHelper.TransToProviderDataType(TGSPDataType.dtDouble);
                         } else {
                             result =
                                 BRITETIXHelper.TransToProviderDataType(AVarInfo.TableSchema.FieldSchemas[k].DataType);
                         }
                     }
                 } else if (AVarInfo.TableSchema.CustomMacroDefs.IndexOf(AVarInfo.VarCode) != -1) {
-                    result = (byte)TGSPDataType.dtReal;
+                    result = BRITETIXHelper.TransToProviderDataType(TGSPDataType.dtDouble);
                 }
             }
             return result;
@@ -623,7 +622,7 @@ namespace Braletor.BRITETIX.Core {
         /// its index; otherwise returns the value field's type.
         /// </summary>
         public byte DoQueryKeyValueMacroDataType(TGSPTable ATable, string AVarCode) {
-            byte result = (byte)TGSPDataType.dtUnknown;
+            byte result = (byte)GEPConsts.edtUnknown;
             if (ATable.TableSchema.KeyValueMacroDef.CodeFieldIndex == -1) {
                 return result;
             }
@@ -642,7 +641,7 @@ namespace Braletor.BRITETIX.Core {
         /// to the main schema.
         /// </summary>
         public static TGSPParser CreateParser(String AExpr, bool AIsStaticExpr, bool ACanSimplify,
-            TGSPTableSchema ATableSchema, TGSPTableSchema AParamTableSchema) {
+            TGSPTableSchema ATableSchema, TGSPTableSchema AParamTableSchema = null) {
             BRITETIXDebug.Assert(ATableSchema != null);
             TGSPParser result;
             TGSPParserFactory LParserFactory = new TGSPParserFactory();

@@ -1100,6 +1100,8 @@ namespace Braletor.BRITETIX.Core
 
 		void Move(int AFromIndex, int AToIndex);
 
+		void AddRange(IEnumerable<int> ACollection);
+
 		int this[int AIndex]
 		{
 			get;
@@ -1905,7 +1907,7 @@ namespace Braletor.BRITETIX.Core
 	
 	public interface IGSPReadonlyRuleDefs : IGSPRuleDefs
 	{
-		IGSPReadonlyRuleDef Insert(int AIndex);
+		IGSPReadonlyRuleDef Insert(int AIndex = -1);
 
 		IGSPReadonlyRuleDef this[int AIndex]
 		{

@@ -143,7 +143,7 @@ namespace Braletor.BRITETIX.Core
                 }
                 else
                 {
-                    BRITETIXModelStreamBuilder.Read(new StreamReaderWriter(FCommandInfo.RecordMemento), LField);
+                    BRITETIXModelStreamBuilder.Read(new StreamReaderWriter(FCommandInfo.RecordMemento), LField, true);
                 }
             }
 
@@ -275,7 +275,7 @@ namespace Braletor.BRITETIX.Core
                 }
                 else
                 {
-                    BRITETIXModelStreamBuilder.Read(new StreamReaderWriter(ACommandInfo.RecordMemento), LField);
+                    BRITETIXModelStreamBuilder.Read(new StreamReaderWriter(ACommandInfo.RecordMemento), LField, true);
                 }
             }
             return LResult;

@@ -15,7 +15,7 @@ namespace Braletor.BRITETIX.Core
         /// Insert takes only a position and returns the definition, so the collection supplies the
         /// instance.
         /// </summary>
-        IGSPRuleDef Insert(int AIndex);
+        IGSPRuleDef Insert(int AIndex = -1);
         void Delete(int AIndex);
         void Move(int AFromIndex, int AToIndex);
         void Clear();

@@ -28,9 +28,9 @@ namespace Braletor.BRITETIX.Core
 			{
 				case 23:
 				case 43:
-					return TGEPDataMatchType.mtExact;
+					return TGEPDataMatchType.dmtExact;
 				default:
-					return TGEPDataMatchType.mtNone;
+					return TGEPDataMatchType.dmtNone;
 			}
 		}
 

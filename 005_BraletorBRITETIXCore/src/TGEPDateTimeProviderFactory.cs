@@ -31,12 +31,12 @@ namespace Braletor.BRITETIX.Core
 			{
 				case 14:
 				case 34:
-					return TGEPDataMatchType.mtExact;
+					return TGEPDataMatchType.dmtExact;
 				case 11:
 				case 31:
-					return TGEPDataMatchType.mtConvertable;
+					return TGEPDataMatchType.dmtAssign;
 				default:
-					return TGEPDataMatchType.mtNone;
+					return TGEPDataMatchType.dmtNone;
 			}
 		}
 

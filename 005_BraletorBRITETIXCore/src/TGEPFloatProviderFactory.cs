@@ -29,12 +29,12 @@ namespace Braletor.BRITETIX.Core
 			{
 				case 11:
 				case 31:
-					return TGEPDataMatchType.mtExact;
+					return TGEPDataMatchType.dmtExact;
 				case 14:
 				case 34:
-					return TGEPDataMatchType.mtConvertable;
+					return TGEPDataMatchType.dmtAssign;
 				default:
-					return TGEPDataMatchType.mtNone;
+					return TGEPDataMatchType.dmtNone;
 			}
 		}
 		

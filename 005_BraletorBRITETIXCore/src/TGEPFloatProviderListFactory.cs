@@ -29,12 +29,12 @@ namespace Braletor.BRITETIX.Core
 				case 11:
 				case 21:
 				case 41:
-					return TGEPDataMatchType.mtExact;
+					return TGEPDataMatchType.dmtExact;
 				case 24:
 				case 44:
-					return TGEPDataMatchType.mtConvertable;
+					return TGEPDataMatchType.dmtAssign;
 				default:
-					return TGEPDataMatchType.mtNone;
+					return TGEPDataMatchType.dmtNone;
 			}
 		}
 

@@ -29,14 +29,14 @@ namespace Braletor.BRITETIX.Core
 			{
 				case 10:
 				case 30:
-					return TGEPDataMatchType.mtExact;
+					return TGEPDataMatchType.dmtExact;
 				case 11:
 				case 31:
 				case 14:
 				case 34:
-					return TGEPDataMatchType.mtConvertable;
+					return TGEPDataMatchType.dmtAssign;
 				default:
-					return TGEPDataMatchType.mtNone;
+					return TGEPDataMatchType.dmtNone;
 			}
 		}
 

@@ -30,15 +30,15 @@ namespace Braletor.BRITETIX.Core
 				case 10:
 				case 20:
 				case 40:
-					return TGEPDataMatchType.mtExact;
+					return TGEPDataMatchType.dmtExact;
 				case 11:
 				case 21:
 				case 24:
 				case 41:
 				case 44:
-					return TGEPDataMatchType.mtConvertable;
+					return TGEPDataMatchType.dmtAssign;
 				default:
-					return TGEPDataMatchType.mtNone;
+					return TGEPDataMatchType.dmtNone;
 			}
 		}
 

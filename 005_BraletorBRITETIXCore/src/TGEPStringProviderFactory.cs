@@ -28,9 +28,9 @@ namespace Braletor.BRITETIX.Core
 			{
 				case 12:
 				case 32:
-					return TGEPDataMatchType.mtExact;
+					return TGEPDataMatchType.dmtExact;
 				default:
-					return TGEPDataMatchType.mtNone;
+					return TGEPDataMatchType.dmtNone;
 			}
 		}
 

@@ -1,7 +1,5 @@
 using System;
 using Braletor.Common.IO;
-using Braletor.BRITETIX.Core.Runtime;
-using Braletor.BRITETIX.Common;
 using Braletor.BRITETIX.Graph;
 using System.IO;
 

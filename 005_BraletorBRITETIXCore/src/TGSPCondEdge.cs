@@ -1,5 +1,6 @@
 namespace Braletor.BRITETIX.Core {
     
+#if false // TGSPFieldDataStatus is declared in Types.cs (the flags the engine uses)
     /// @cond
     [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
     public enum TGSPFieldDataStatus {
@@ -19,6 +20,7 @@ namespace Braletor.BRITETIX.Core {
         
         fdsPartNull = 16,
     }
+#endif
     
     /// @cond
     [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]

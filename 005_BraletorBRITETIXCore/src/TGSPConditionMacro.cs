@@ -62,7 +62,7 @@ namespace Braletor.BRITETIX.Core
             if (record.Table.AppendRecordsOptimalInfo != null)
             {
                 TGSPAppendRecordsOptimalInfo appendRecordsOptimalInfo = record.Table.AppendRecordsOptimalInfo;
-                if (appendRecordsOptimalInfo.OptimalType == TGSPAppendRecordsOptimalType.otOnlyNewRecord)
+                if (appendRecordsOptimalInfo.OptimalType == TGSPAppendRecordsOptimalType.otIgnoreOldRecord)
                 {
                     AIgnore = record.RecNo < appendRecordsOptimalInfo.NewRecordFromRecNo;
                 }

@@ -115,14 +115,14 @@ namespace Braletor.BRITETIX.Core
         /// </summary>
         public bool DoBuildOptimalInfos_IsConstNode(IGEPNode ANode)
         {
-            bool result = (ANode.NodeType == TGEPNodeType.antConst)
-                || ((ANode.NodeType == TGEPNodeType.antVar) && (((IGEPVarNode)ANode).VarCode[0] == '?'));
+            bool result = (ANode.NodeType == TGEPNodeType.ntConst)
+                || ((ANode.NodeType == TGEPNodeType.ntVar) && (((IGEPVarNode)ANode).VarCode[0] == '?'));
             if (result)
             {
                 return result;
             }
 
-            if (ANode.NodeType == TGEPNodeType.antUnaryOperator)
+            if (ANode.NodeType == TGEPNodeType.ntRightParamUnaryOperator)
             {
                 IGEPUnaryOperator AOperator = ((IGEPUnaryOperatorNode)ANode).Operator;
                 if ((AOperator.Name == "-") || (AOperator.Name == "+"))
@@ -145,7 +145,7 @@ namespace Braletor.BRITETIX.Core
             TGSPLogicalOperatorType AOperatorType, IGEPNode AVarNode, IGEPNode AConstNode)
         {
             int FromParamIndex;
-            if (AConstNode.NodeType == TGEPNodeType.antVar)
+            if (AConstNode.NodeType == TGEPNodeType.ntVar)
             {
                 // A parameter operand records its index so the bound can be filled in when the
                 // condition runs; a literal operand gets -1.
@@ -199,7 +199,7 @@ namespace Braletor.BRITETIX.Core
         {
             TGSPConditionOptimalInfo AOptimalInfo = new TGSPConditionOptimalInfo();
             int ParamIndex;
-            if (AConstNode.NodeType == TGEPNodeType.antVar)
+            if (AConstNode.NodeType == TGEPNodeType.ntVar)
             {
                 ParamIndex = ((TGSPRefParamInfo)VarInfos[(int)AConstNode.Tag]).Index;
             }
@@ -276,7 +276,7 @@ namespace Braletor.BRITETIX.Core
                 AVarNode = null;
             }
 
-            if ((AConstNode != null) && (AVarNode != null) && (AVarNode.NodeType == TGEPNodeType.antVar) &&
+            if ((AConstNode != null) && (AVarNode != null) && (AVarNode.NodeType == TGEPNodeType.ntVar) &&
                 (VarInfos[(int)AVarNode.Tag] is TGSPRefFieldInfo))
             {
                 TGSPRefFieldInfo AFieldInfo = (TGSPRefFieldInfo)VarInfos[(int)AVarNode.Tag];

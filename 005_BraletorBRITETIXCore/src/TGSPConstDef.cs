@@ -26,7 +26,7 @@ namespace Braletor.BRITETIX.Core
                 {
                     try
                     {
-                        BRITETIXCommon.VerifyRefCodeEx(LValue,"常量代码");
+                        BRITETIXHelper.VerifyRefCodeEx(LValue,"常量代码");
                     }
                     catch (Exception E)
                     {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Braletor.Common;
-using Braletor.Common.SqlStruct;
 
 namespace Braletor.BRITETIX.Core
 {

@@ -49,12 +49,18 @@ namespace Braletor.BRITETIX.Core {
                 BRITETIXException.BRITETIXError("", 7005);
                 return "";
             }
+            set {
+                BRITETIXException.BRITETIXError("", 7005);
+            }
         }
         
         public virtual double AsFloat {
             get {
                 BRITETIXException.BRITETIXError("", 7005);
                 return 0;
+            }
+            set {
+                BRITETIXException.BRITETIXError("", 7005);
             }
         }
         
@@ -63,6 +69,9 @@ namespace Braletor.BRITETIX.Core {
                 BRITETIXException.BRITETIXError("", 7005);
                 return 0;
             }
+            set {
+                BRITETIXException.BRITETIXError("", 7005);
+            }
         }
         
         public virtual long AsInt64 {
@@ -70,12 +79,18 @@ namespace Braletor.BRITETIX.Core {
                 BRITETIXException.BRITETIXError("", 7005);
                 return 0;
             }
+            set {
+                BRITETIXException.BRITETIXError("", 7005);
+            }
         }
         
         public virtual bool AsBoolean {
             get {
                 BRITETIXException.BRITETIXError("", 7005);
                 return false;
+            }
+            set {
+                BRITETIXException.BRITETIXError("", 7005);
             }
         }
         

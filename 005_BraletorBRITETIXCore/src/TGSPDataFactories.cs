@@ -28,13 +28,13 @@ namespace Braletor.BRITETIX.Core
         {
             if ((AAssignTo == 0x18) || (AAssignTo == 0x2c))
             {
-                return TGEPDataMatchType.EdtSameType;
+                return TGEPDataMatchType.dmtExact;
             }
             if ((AAssignTo == 0x15) || (AAssignTo == 0x29))
             {
-                return TGEPDataMatchType.EdtSameKind;
+                return TGEPDataMatchType.dmtAssign;
             }
-            return TGEPDataMatchType.EdtDifferent;
+            return TGEPDataMatchType.dmtNone;
         }
 
         public override byte SupportDataType()
@@ -69,9 +69,9 @@ namespace Braletor.BRITETIX.Core
         {
             if (AAssignTo == 50)
             {
-                return TGEPDataMatchType.EdtSameType;
+                return TGEPDataMatchType.dmtExact;
             }
-            return TGEPDataMatchType.EdtDifferent;
+            return TGEPDataMatchType.dmtNone;
         }
 
         public override byte SupportDataType()
@@ -97,9 +97,9 @@ namespace Braletor.BRITETIX.Core
         {
             if (AAssignTo == 0x33)
             {
-                return TGEPDataMatchType.EdtSameType;
+                return TGEPDataMatchType.dmtExact;
             }
-            return TGEPDataMatchType.EdtDifferent;
+            return TGEPDataMatchType.dmtNone;
         }
 
         public override byte SupportDataType()
@@ -125,9 +125,9 @@ namespace Braletor.BRITETIX.Core
         {
             if (AAssignTo == 0x34)
             {
-                return TGEPDataMatchType.EdtSameType;
+                return TGEPDataMatchType.dmtExact;
             }
-            return TGEPDataMatchType.EdtDifferent;
+            return TGEPDataMatchType.dmtNone;
         }
 
         public override byte SupportDataType()
@@ -153,9 +153,9 @@ namespace Braletor.BRITETIX.Core
         {
             if (AAssignTo == 0x35)
             {
-                return TGEPDataMatchType.EdtSameType;
+                return TGEPDataMatchType.dmtExact;
             }
-            return TGEPDataMatchType.EdtDifferent;
+            return TGEPDataMatchType.dmtNone;
         }
 
         public override byte SupportDataType()
@@ -181,9 +181,9 @@ namespace Braletor.BRITETIX.Core
         {
             if (AAssignTo == 0x36)
             {
-                return TGEPDataMatchType.EdtSameType;
+                return TGEPDataMatchType.dmtExact;
             }
-            return TGEPDataMatchType.EdtDifferent;
+            return TGEPDataMatchType.dmtNone;
         }
 
         public override byte SupportDataType()
@@ -209,9 +209,9 @@ namespace Braletor.BRITETIX.Core
         {
             if (AAssignTo == 0x37)
             {
-                return TGEPDataMatchType.EdtSameType;
+                return TGEPDataMatchType.dmtExact;
             }
-            return TGEPDataMatchType.EdtDifferent;
+            return TGEPDataMatchType.dmtNone;
         }
 
         public override byte SupportDataType()
@@ -237,9 +237,9 @@ namespace Braletor.BRITETIX.Core
         {
             if (AAssignTo == 0x38)
             {
-                return TGEPDataMatchType.EdtSameType;
+                return TGEPDataMatchType.dmtExact;
             }
-            return TGEPDataMatchType.EdtDifferent;
+            return TGEPDataMatchType.dmtNone;
         }
 
         public override byte SupportDataType()
@@ -273,9 +273,9 @@ namespace Braletor.BRITETIX.Core
         {
             if (AAssignTo == 60)
             {
-                return TGEPDataMatchType.EdtSameType;
+                return TGEPDataMatchType.dmtExact;
             }
-            return TGEPDataMatchType.EdtDifferent;
+            return TGEPDataMatchType.dmtNone;
         }
 
         public override byte SupportDataType()
@@ -301,9 +301,9 @@ namespace Braletor.BRITETIX.Core
         {
             if (AAssignTo == 0x3d)
             {
-                return TGEPDataMatchType.EdtSameType;
+                return TGEPDataMatchType.dmtExact;
             }
-            return TGEPDataMatchType.EdtDifferent;
+            return TGEPDataMatchType.dmtNone;
         }
 
         public override byte SupportDataType()
@@ -329,9 +329,9 @@ namespace Braletor.BRITETIX.Core
         {
             if (AAssignTo == 0x3e)
             {
-                return TGEPDataMatchType.EdtSameType;
+                return TGEPDataMatchType.dmtExact;
             }
-            return TGEPDataMatchType.EdtDifferent;
+            return TGEPDataMatchType.dmtNone;
         }
 
         public override byte SupportDataType()

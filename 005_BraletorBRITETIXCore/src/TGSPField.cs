@@ -1240,7 +1240,7 @@ namespace Braletor.BRITETIX.Core
                 LStr = BRITETIXModelUtils.DoTrimString(TFieldSchema, AValue as string);
                 // Strings are limited to 255 ANSI bytes, where double-byte characters count twice,
                 // and also to StrLength characters. StrLength 0 means 255.
-                if (LStr.GetAnsiStringLength() > 255)
+                if (BRITETIXHelper.GetAnsiStringLength(LStr) > 255)
                 {
                     Owner.RaiseSetValException(FFieldSchema, "字符串长度必须<=255", 27);
                 }
@@ -1783,7 +1783,7 @@ namespace Braletor.BRITETIX.Core
             AErrMsg = "";
             // Read-only rules are skipped while loading, for unattached records and while commands
             // are being done or undone, so that replay can restore any value.
-            if ((Owner.Owner.Mode == TGSPMode.gmLoad) || (Owner.RecNo == -1) || (Context.CommandCenter.DoCommandMode != TGSPCommandMode.cmdNone))
+            if ((Owner.Owner.Mode == TGSPMode.gmLoad) || (Owner.RecNo == -1) || (Context.CommandCenter.DoCommandMode != TGSPDoCommandMode.dcmNone))
             {
                 return result;
             }

@@ -17,7 +17,7 @@ namespace Braletor.BRITETIX.Core {
         /// Only a variable named FieldName, compared case-insensitively, is known and typed as a
         /// string; any other variable is unknown.
         /// </summary>
-        public void OnQueryVarDataType(IGEPVarNode ANode, out TGEPBaseDataType ADataType, object AInfo) {
+        public void OnQueryVarDataType(IGEPVarNode ANode, out byte ADataType, object AInfo) {
             string varCode = ANode.VarCode;
             if (varCode.ToLower().Equals("FieldName".ToLower()))
                 ADataType = TGEPBaseDataType.bdtString;

@@ -193,7 +193,7 @@ namespace Braletor.BRITETIX.Core
                 {
                     try
                     {
-                        BRITETIXCommon.VerifyRefCode(errRefCode, "字段名");
+                        BRITETIXHelper.VerifyRefCode(errRefCode, "字段名");
                     }
                     catch (Exception e)
                     {
@@ -247,7 +247,7 @@ namespace Braletor.BRITETIX.Core
                 {
                     try
                     {
-                        BRITETIXCommon.VerifyRefCodeEx(errRefCode, "字段别名");
+                        BRITETIXHelper.VerifyRefCodeEx(errRefCode, "字段别名");
                     }
                     catch (Exception e)
                     {
@@ -1534,7 +1534,7 @@ namespace Braletor.BRITETIX.Core
             }
             try
             {
-                BRITETIXCommon.VerifyRefCode(errRefCode, "字段名");
+                BRITETIXHelper.VerifyRefCode(errRefCode, "字段名");
             }
             catch (Exception e)
             {

@@ -174,7 +174,7 @@ namespace Braletor.BRITETIX.Core
         /// </summary>
         internal override void OnRenameField(TGSPFieldSchema ASourceField, string ANewFieldName)
         {
-            if (ASourceField.FieldKind == TGSPFieldKind.fkData)
+            if (ASourceField.FieldKind == TGSPFieldKind.fkNormalData)
                 if (MasterTableSchema == ASourceField.TableSchema)
                 {
                     if (this.FieldName.ToLower().Equals(ASourceField.FieldName.ToLower()))

@@ -89,7 +89,7 @@ namespace Braletor.BRITETIX.Core
             // negative.
             if (this.FCount == 0)
             {
-                BRITETIXException.BRITETIXError("BeginLockObserver和EndLockObserver没有成对调用", BRITETIXExceptionId.ERR_NOT_BEGIN_OBSERVER_LOCK);
+                BRITETIXException.BRITETIXError("BeginLockObserver和EndLockObserver没有成对调用", BRITETIXStrings.CECLockObserverUpdateCountError);
             }
             this.FCount--;
             // Only the outermost end flushes; nested begin/end pairs just count.

@@ -887,7 +887,7 @@ namespace Braletor.BRITETIX.Core
         public static TGSPLogicalOperatorType LogicalOperatorType(IGEPNode ANode)
         {
             TGSPLogicalOperatorType ret;
-            if (ANode.DataType != TGEPDataType.dtBoolean || (ANode.NodeType != TGEPNodeType.ntUnaryOperator && ANode.NodeType != TGEPNodeType.ntBinaryOperator))
+            if (ANode.DataType != TGEPDataType.dtBoolean || (ANode.NodeType != TGEPNodeType.ntRightParamUnaryOperator && ANode.NodeType != TGEPNodeType.ntBinaryOperator))
             {
                 ret = TGSPLogicalOperatorType.lotUnknown;
             }

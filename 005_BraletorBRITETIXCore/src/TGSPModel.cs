@@ -3,14 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using Braletor.BRITETIX.Core.Persistent;
 using Braletor.BRITETIX.Graph;
 using Braletor.Common.IO;
 using Braletor.Common;
 using Braletor.Common.Xml;
 using Braletor.GEP.Core;
 using Braletor.Common.Text;
-using Braletor.Common.Collections;
 
 namespace Braletor.BRITETIX.Core
 {
@@ -40,7 +38,7 @@ namespace Braletor.BRITETIX.Core
 					LNewValue = (value == null) ? "" : value.Trim();
 					if (!string.IsNullOrEmpty(LNewValue)) {
 						try {
-							BRITETIXCommon.VerifyRefCode(LNewValue, "模型名");
+							BRITETIXHelper.VerifyRefCode(LNewValue, "模型名");
 						}
 						catch (Exception LException) {
 							BRITETIXException.BRITETIXModelError(LException.Message, this, -1, LException);
@@ -72,7 +70,7 @@ namespace Braletor.BRITETIX.Core
                     {
                         try
                         {
-                            BRITETIXCommon.VerifyRefCodeEx(LNewValue, "模型别名");
+                            BRITETIXHelper.VerifyRefCodeEx(LNewValue, "模型别名");
                         }
                         catch (Exception LException)
                         {
@@ -2804,7 +2802,7 @@ namespace Braletor.BRITETIX.Core
 				LHash.Add(LTableSchema, LTableSchema);
 				LGraphTableSchemas.Add(LTableSchema);
 			}
-			LGraph.TopoSort(LGraphTableSchemas, LRetTableSchemas, TGSPTopoSortDirection.tsBackward, false);
+			LGraph.TopoSort(LGraphTableSchemas, LRetTableSchemas, TGSPTopoSortDirection.tsdRefBy, false);
 			j = 0;
 			for(i = 0; i < LRetTableSchemas.Count; i++) {
 				if(LHash.ContainsKey(LRetTableSchemas[i])) {
@@ -2987,7 +2985,7 @@ namespace Braletor.BRITETIX.Core
 		{
 			foreach(TGSPRecord LRecord in ARecords) {
 				BRITETIXDebug.Assert(LRecord.Table.IndexFiles != null, "TGSPModel.DoDeleteRecords_DoClearDeletedRecords LRecord.Table.IndexFiles <>空");
-				LRecord.Table.IndexFiles.RemoveRecord(LRecord);
+				((TGSPIndexFiles)LRecord.Table.IndexFiles).RemoveRecord(LRecord);
 			}
 			foreach(TGSPTable LTable in ATables) {
 				TGSPRecordList LRecords = new TGSPRecordList();
@@ -3428,7 +3426,7 @@ namespace Braletor.BRITETIX.Core
 				LTableSchema = ATableSchemas[i] as TGSPTableSchema;
 				LTableSchemas.Clear();
 				try {
-					LGraph.TopoSort(LTableSchema, LTableSchemas, TGSPTopoSortDirection.tsBackward, false);
+					LGraph.TopoSort(LTableSchema, LTableSchemas, TGSPTopoSortDirection.tsdRefBy, false);
 					if(LTableSchemas.Count == 1) {
 						LTableSchema.MasterTableSchemas = null;
 					}
@@ -4310,7 +4308,7 @@ namespace Braletor.BRITETIX.Core
                             }
                         }
                         Context.CancelUpdate();
-                        TGSPFieldList LFields;
+                        List<TGSPFieldRec> LFields;
                         foreach (TGSPRecord LRecord in ARecords)
                         {
                             LFields = LRecord.FieldList;
@@ -4384,7 +4382,7 @@ namespace Braletor.BRITETIX.Core
 
 
 		#region BatchInsertRecord
-		public void BatchInsertRecord(ICollection<IGSPRecord> ARecords, ICollection<int> ANextRecordIDs)
+		public void BatchInsertRecord(ICollection<IGSPRecord> ARecords, ICollection<int> ANextRecordIDs = null)
 		{
             BatchInsertRecord(new TGSPRecordList(ARecords), ANextRecordIDs, null);
 		}

@@ -1,8 +1,5 @@
 using System;
-using Braletor.BRITETIX.Core.Util;
-using Braletor.BRITETIX.Graph.Import;
 using Braletor.Common.IO;
-using Braletor.BRITETIX.Common;
 using Braletor.BRITETIX.Graph;
 namespace Braletor.BRITETIX.Core
 {

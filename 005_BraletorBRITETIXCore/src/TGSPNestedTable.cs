@@ -1,5 +1,4 @@
 using System;
-using Braletor.Common.LightJson;
 
 using Braletor.BRITETIX.Core;
 using Braletor.GEP.Core;
@@ -70,12 +69,12 @@ namespace Braletor.BRITETIX.Core
             switch (TableSchema.AnalyzeRefPathType(ARefInfo))
             {
                 case TGSPRefPathType.rptPropTable:
-                    result = ARefInfo.TableSchema.Owner[0];
+                    result = ((TGSPTable)ARefInfo.TableSchema.Owner)[0];
                     break;
                 case TGSPRefPathType.rptPropTableMaster:
                     // Starts the walk from the first record of the second foreign key's table, at
                     // path step 1.
-                    result = GetMasterRecordObj(ARefInfo, (ARefInfo.ForeignKeys[1].TableSchema as TGSPTableSchema).Owner[0], 1);
+                    result = GetMasterRecordObj(ARefInfo, ((TGSPTable)(ARefInfo.ForeignKeys[1].TableSchema as TGSPTableSchema).Owner)[0], 1);
                     break;
                 case TGSPRefPathType.rptAggregateMaster:
                     // Starts the walk from the record that owns this table's field, at path step

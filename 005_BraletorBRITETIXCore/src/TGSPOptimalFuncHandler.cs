@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Braletor.Common;
 using Braletor.GEP.Core;
 
 namespace Braletor.BRITETIX.Core
@@ -133,7 +134,7 @@ namespace Braletor.BRITETIX.Core
 
             switch (ANode.NodeType)
             {
-                case TGEPNodeType.gnFunc:
+                case TGEPNodeType.ntFunction:
                     LFuncNode = (IGEPFunctionNode)ANode;
                     // Only function and operator nodes listed in the optimal node set are pruned;
                     // all others have every child visited.
@@ -163,7 +164,7 @@ namespace Braletor.BRITETIX.Core
                         }
                     }
                     break;
-                case TGEPNodeType.gnOperator:
+                case TGEPNodeType.ntBinaryOperator:
                     LOptimalNode = FOptimalNodes.Find(ANode);
                     if (LOptimalNode != null)
                     {
@@ -187,13 +188,13 @@ namespace Braletor.BRITETIX.Core
                         DoHandleNode(ANode.RightChild, ref AResult);
                     }
                     break;
-                case TGEPNodeType.gnLeft:
+                case TGEPNodeType.ntLeftParamUnaryOperator:
                     DoHandleNode(ANode.LeftChild, ref AResult);
                     break;
-                case TGEPNodeType.gnRight:
+                case TGEPNodeType.ntRightParamUnaryOperator:
                     DoHandleNode(ANode.RightChild, ref AResult);
                     break;
-                case TGEPNodeType.gnVar:
+                case TGEPNodeType.ntVar:
                     // The variable node's Tag holds its index into the parser's variable list and
                     // into AResult.
                     AResult[(int)ANode.Tag] = true;
@@ -334,29 +335,23 @@ namespace Braletor.BRITETIX.Core
             {
                 switch (AData1.DataType)
                 {
-                    case (int)TGEPDataType.gdBLOB:
+                    case GEPConsts.edtBlob:
                         // A non-null BLOB never matches, since AData2 is known to be non-null at
                         // this point.
                         LResult = AData2.IsNull;
                         break;
-                    case (int)TGEPDataType.gdInteger:
-                    case (int)TGEPDataType.gdRowIndex:
+                    case TGEPDataType.dtInteger:
                         LResult = AData1.AsInteger == AData2.AsInteger;
                         break;
-                    case (int)TGEPDataType.gdFloat:
-                    case (int)TGEPDataType.gdCurrency:
-                    case (int)TGEPDataType.gdRowRect:
-                    case (int)TGEPDataType.gdRowPoint:
+                    case TGEPDataType.dtFloat:
                         // Float-like types are compared with SameValue rather than ==, so values
                         // that differ by tiny rounding still match.
                         LResult = GrandSysUtils.SameValue(AData1.AsFloat, AData2.AsFloat);
                         break;
-                    case (int)TGEPDataType.gdBoolean:
-                    case (int)TGEPDataType.gdColIndex:
+                    case TGEPDataType.dtBoolean:
                         LResult = AData1.AsBoolean == AData2.AsBoolean;
                         break;
-                    case (int)TGEPDataType.gdString:
-                    case (int)TGEPDataType.gdCollection:
+                    case TGEPDataType.dtString:
                         LResult = AData1.AsString == AData2.AsString;
                         break;
                     default:

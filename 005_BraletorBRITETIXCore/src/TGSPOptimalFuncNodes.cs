@@ -100,25 +100,24 @@ namespace Braletor.BRITETIX.Core
         /// </summary>
         public void DoAddOptimalField_DoCheck(TGSPParser AParser, TGSPRefInfos ARefFieldInfos, IGEPNode ANode) {
             switch (ANode.NodeType) {
-                case TGEPNodeType.geConst:
-                case TGEPNodeType.geNULL:
+                case TGEPNodeType.ntConst:
                 default:
                     break;
-                case TGEPNodeType.geIdent:
+                case TGEPNodeType.ntVar:
                     // Tag holds the identifier's index into the parser's VarInfos.
                     ARefFieldInfos.Add(AParser.VarInfos[(Int32)ANode.Tag]);
                     break;
-                case TGEPNodeType.geUnaryOp:
+                case TGEPNodeType.ntLeftParamUnaryOperator:
                     DoAddOptimalField_DoCheck(AParser, ARefFieldInfos, ANode.LeftChild);
                     break;
-                case TGEPNodeType.geLeftUnaryOp:
+                case TGEPNodeType.ntRightParamUnaryOperator:
                     DoAddOptimalField_DoCheck(AParser, ARefFieldInfos, ANode.RightChild);
                     break;
-                case TGEPNodeType.geBinaryOp:
+                case TGEPNodeType.ntBinaryOperator:
                     DoAddOptimalField_DoCheck(AParser, ARefFieldInfos, ANode.LeftChild);
                     DoAddOptimalField_DoCheck(AParser, ARefFieldInfos, ANode.RightChild);
                     break;
-                case TGEPNodeType.geFunction:
+                case TGEPNodeType.ntFunction:
                     IGEPFunctionNode funcNode = (IGEPFunctionNode)ANode;
                     for (int i = 0; i < funcNode.ParamCount; i++) {
                         DoAddOptimalField_DoCheck(AParser, ARefFieldInfos, funcNode.Params[i]);
@@ -135,18 +134,17 @@ namespace Braletor.BRITETIX.Core
                 return;
             }
             switch (ANode.NodeType) {
-                case TGEPNodeType.geConst:
-                case TGEPNodeType.geIdent:
-                case TGEPNodeType.geNULL:
+                case TGEPNodeType.ntConst:
+                case TGEPNodeType.ntVar:
                 default:
                     break;
-                case TGEPNodeType.geUnaryOp:
+                case TGEPNodeType.ntLeftParamUnaryOperator:
                     DoHandleParserNode(AParser, ARefFieldInfos, ANode.LeftChild);
                     break;
-                case TGEPNodeType.geLeftUnaryOp:
+                case TGEPNodeType.ntRightParamUnaryOperator:
                     DoHandleParserNode(AParser, ARefFieldInfos, ANode.RightChild);
                     break;
-                case TGEPNodeType.geBinaryOp:
+                case TGEPNodeType.ntBinaryOperator:
                     // And/Or nodes are recorded first, then both sides are still walked so nested
                     // IIF, CASE or And/Or nodes are also found.
                     if (((TGEPOperatorNode)ANode).IsLogicalAndOp() || ((TGEPOperatorNode)ANode).IsLogicalOrOp()) {
@@ -155,7 +153,7 @@ namespace Braletor.BRITETIX.Core
                     DoHandleParserNode(AParser, ARefFieldInfos, ANode.LeftChild);
                     DoHandleParserNode(AParser, ARefFieldInfos, ANode.RightChild);
                     break;
-                case TGEPNodeType.geFunction:
+                case TGEPNodeType.ntFunction:
                     IGEPFunctionNode funcNode = (IGEPFunctionNode)ANode;
                     // Function names are matched without regard to case.
                     if (((IGEPCustomFunction)funcNode.Func).Name.ToLower().Equals(("IIF").ToLower())) {
@@ -190,11 +188,10 @@ namespace Braletor.BRITETIX.Core
         /// </summary>
         public void IsSimpleCondition_DoCheck(TGSPParser AParser, IGEPNode ANode, ref bool result) {
             switch (ANode.NodeType) {
-                case TGEPNodeType.geConst:
-                case TGEPNodeType.geNULL:
+                case TGEPNodeType.ntConst:
                 default:
                     break;
-                case TGEPNodeType.geIdent:
+                case TGEPNodeType.ntVar:
                     TGSPRefVarInfo varInfo = AParser.VarInfos[(Int32)ANode.Tag];
                     if (varInfo.RefVarType() != TGSPRefVarType.rvtField ||
                         ((TGSPRefFieldInfo)varInfo).FieldSchema.FieldKind == TGSPFieldKind.fkCalc ||
@@ -204,19 +201,19 @@ namespace Braletor.BRITETIX.Core
                             result = false;
                     }
                     break;
-                case TGEPNodeType.geUnaryOp:
+                case TGEPNodeType.ntLeftParamUnaryOperator:
                     IsSimpleCondition_DoCheck(AParser, ANode.LeftChild, ref result);
                     break;
-                case TGEPNodeType.geLeftUnaryOp:
+                case TGEPNodeType.ntRightParamUnaryOperator:
                     IsSimpleCondition_DoCheck(AParser, ANode.RightChild, ref result);
                     break;
-                case TGEPNodeType.geBinaryOp:
+                case TGEPNodeType.ntBinaryOperator:
                     IsSimpleCondition_DoCheck(AParser, ANode.LeftChild, ref result);
                     if (result) {
                         IsSimpleCondition_DoCheck(AParser, ANode.RightChild, ref result);
                     }
                     break;
-                case TGEPNodeType.geFunction:
+                case TGEPNodeType.ntFunction:
                     IGEPFunctionNode funcNode = (IGEPFunctionNode)ANode;
                     for (int i = 0; i < funcNode.ParamCount; i++) {
                         IsSimpleCondition_DoCheck(AParser, funcNode.Params[i], ref result);
@@ -239,26 +236,25 @@ namespace Braletor.BRITETIX.Core
         /// </summary>
         public void IsConstNode_DoCheck(IGEPNode ANode, ref bool result) {
             switch (ANode.NodeType) {
-                case TGEPNodeType.geConst:
-                case TGEPNodeType.geNULL:
+                case TGEPNodeType.ntConst:
                 default:
                     break;
-                case TGEPNodeType.geIdent:
+                case TGEPNodeType.ntVar:
                     result = false;
                     break;
-                case TGEPNodeType.geUnaryOp:
+                case TGEPNodeType.ntLeftParamUnaryOperator:
                     IsConstNode_DoCheck(ANode.LeftChild, ref result);
                     break;
-                case TGEPNodeType.geLeftUnaryOp:
+                case TGEPNodeType.ntRightParamUnaryOperator:
                     IsConstNode_DoCheck(ANode.RightChild, ref result);
                     break;
-                case TGEPNodeType.geBinaryOp:
+                case TGEPNodeType.ntBinaryOperator:
                     IsConstNode_DoCheck(ANode.LeftChild, ref result);
                     if (result) {
                         IsConstNode_DoCheck(ANode.RightChild, ref result);
                     }
                     break;
-                case TGEPNodeType.geFunction:
+                case TGEPNodeType.ntFunction:
                     IGEPFunctionNode funcNode = (IGEPFunctionNode)ANode;
                     for (int i = 0; i < funcNode.ParamCount; i++) {
                         IsConstNode_DoCheck(funcNode.Params[i], ref result);

@@ -12,7 +12,7 @@ namespace Braletor.BRITETIX.Core
 		/// </summary>
 		public void OnTransToken(IGEPNode ANode, ref string AToken, object AInfo)
 		{
-			if (ANode.NodeType != TGEPNodeType.gntVar)
+			if (ANode.NodeType != TGEPNodeType.ntVar)
 				return;
 			string aByName;
 			string aStr;

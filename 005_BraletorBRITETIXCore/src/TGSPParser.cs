@@ -89,8 +89,8 @@ namespace Braletor.BRITETIX.Core
                     // A row-reference macro caption that lists several items is turned into a sum
                     // when it stands alone or is an operator operand. For example "a,b" becomes
                     // "(a + b)", and the parentheses keep the operator precedence intact.
-                    if ((ANode.Parent == null || ANode.Parent.NodeType == TGEPNodeType.antBinaryOperator
-                          || ANode.Parent.NodeType == TGEPNodeType.antUnaryOperator)
+                    if ((ANode.Parent == null || ANode.Parent.NodeType == TGEPNodeType.ntBinaryOperator
+                          || ANode.Parent.NodeType == TGEPNodeType.ntRightParamUnaryOperator)
                        && (AToken.IndexOf(',') != -1))
                     {
                         AToken = '(' + AToken.Replace(",", " +") + ')';
@@ -118,7 +118,7 @@ namespace Braletor.BRITETIX.Core
         /// </summary>
         public virtual void OnTransToken(IGEPNode ANode, ref String AToken, Object AInfo)
         {
-            if (ANode.NodeType != TGEPNodeType.antVar)
+            if (ANode.NodeType != TGEPNodeType.ntVar)
             {
                 return;
             }
@@ -342,7 +342,7 @@ namespace Braletor.BRITETIX.Core
             }
         }
 
-        public IGEPData Evaluate(TGSPVerticeList ARefVertices)
+        public IGEPData Evaluate(TGSPVerticeList ARefVertices = null)
         {
             // The vertex list is stored on the shared Parser before evaluating, so each call
             // replaces the previous binding.
@@ -394,7 +394,7 @@ namespace Braletor.BRITETIX.Core
         public bool TransNullConst_CanReplace(IGEPNode ANode)
         {
             bool result = false;
-            if (ANode.NodeType != TGEPNodeType.antVar)
+            if (ANode.NodeType != TGEPNodeType.ntVar)
             {
                 return result;
             }
@@ -457,7 +457,7 @@ namespace Braletor.BRITETIX.Core
 
             string AOperator;
             IGEPNode AParent = ANode.Parent;
-            if (AParent.NodeType == TGEPNodeType.antBinaryOperator)
+            if (AParent.NodeType == TGEPNodeType.ntBinaryOperator)
             {
                 AOperator = ((IGEPBinaryOperatorNode)AParent).Operator.Name;
                 // Only = and <> comparisons are rewritten, and only when the other operand is a
@@ -483,7 +483,7 @@ namespace Braletor.BRITETIX.Core
                     TransNullConst_DoReplaceNullNode(AParent, ANode, ref bSuccess);
                 }
             }
-            else if (AParent.NodeType == TGEPNodeType.antFunction)
+            else if (AParent.NodeType == TGEPNodeType.ntFunction)
             {
                 IGEPFunctionNode AFuncNode = (IGEPFunctionNode)AParent;
                 // Among functions, only Case is handled, matched without regard to case.
@@ -525,23 +525,23 @@ namespace Braletor.BRITETIX.Core
 
             switch (ANode.NodeType)
             {
-                case TGEPNodeType.antConst:
+                case TGEPNodeType.ntConst:
                     TransNullConst_DoHandleConst(ANode, ref bSuccess);
                     break;
-                case TGEPNodeType.antVar:
+                case TGEPNodeType.ntVar:
                     TransNullConst_DoHandleVar(ANode, ref bSuccess);
                     break;
-                case TGEPNodeType.antSubFunction:
+                case TGEPNodeType.ntLeftParamUnaryOperator:
                     TransNullConst_DoTransNullConst(ANode.LeftChild, ref bSuccess);
                     break;
-                case TGEPNodeType.antUnaryOperator:
+                case TGEPNodeType.ntRightParamUnaryOperator:
                     TransNullConst_DoTransNullConst(ANode.RightChild, ref bSuccess);
                     break;
-                case TGEPNodeType.antBinaryOperator:
+                case TGEPNodeType.ntBinaryOperator:
                     TransNullConst_DoTransNullConst(ANode.LeftChild, ref bSuccess);
                     TransNullConst_DoTransNullConst(ANode.RightChild, ref bSuccess);
                     break;
-                case TGEPNodeType.antFunction:
+                case TGEPNodeType.ntFunction:
                     {
                         IGEPFunctionNode AFuncNode = (IGEPFunctionNode)ANode;
                         for (int I = 0; I < AFuncNode.ParamCount; I++)

@@ -48,7 +48,7 @@ namespace Braletor.BRITETIX.Core
 			// Records is touched.
 			if (Mode != TGSPMode.gmLoad)
 			{
-				BRITETIXException.BRITETIXTableError("当前操作只能在装载期执行", this, SGSPTableError.etPropTable_ViewOperError);
+				BRITETIXException.BRITETIXTableError("当前操作只能在装载期执行", this, BRITETIXStrings.CECOpNeedLoadMode);
 			}
 			Records.Clear();
 
@@ -294,7 +294,7 @@ namespace Braletor.BRITETIX.Core
 		/// </summary>
 		protected override void DoRemoveRecord(int AIndex)
 		{
-			BRITETIXException.BRITETIXTableError("属性表不允许删除记录", this, SGSPRecordError.etPropTable_CannotRemove);
+			BRITETIXException.BRITETIXTableError("属性表不允许删除记录", this, BRITETIXStrings.CECPropTableNotAllowDeleteRecord);
 		}
 
 		protected override int DoInsertRecord(int AIndex, TGSPRecord ARecord)
@@ -309,7 +309,7 @@ namespace Braletor.BRITETIX.Core
 			else
 			{
 				result = -1;
-				BRITETIXException.BRITETIXTableError("属性表不允许插入记录", this, SGSPRecordError.etPropTable_CannotInsert);
+				BRITETIXException.BRITETIXTableError("属性表不允许插入记录", this, BRITETIXStrings.CECPropTableNotAllowInsertRecord);
 			}
 			return result;
 		}

@@ -343,7 +343,7 @@ namespace Braletor.BRITETIX.Core
                     LEntry.Add(LField);
             }
             TGSPVerticeObjectList LOrderedNodes = new TGSPVerticeObjectList();
-            FGraph.TopoSort(FGraph.RefreshBuffer.List, LOrderedNodes, TGSPTopoSortDirection.tsdData);
+            FGraph.TopoSort(FGraph.RefreshBuffer.List, LOrderedNodes, TGSPTopoSortDirection.tsdRefBy);
             for (int i = 0; i < LOrderedNodes.Count; i++)
             {
                 TGSPCustomProvider LProvider = (LOrderedNodes[i] as TGSPProviderVertice).Provider;
@@ -529,7 +529,7 @@ namespace Braletor.BRITETIX.Core
                         {
                             // The sorted list is walked backwards below, so a provider refreshes
                             // only after the providers it depends on.
-                            FGraph.TopoSort(FGraph.RefreshBuffer.List, LOrderedNodes, TGSPTopoSortDirection.tsdData);
+                            FGraph.TopoSort(FGraph.RefreshBuffer.List, LOrderedNodes, TGSPTopoSortDirection.tsdRefBy);
                         }
                         catch (EGSPGraphCircularRefError ex)
                         {
@@ -813,7 +813,7 @@ namespace Braletor.BRITETIX.Core
                 TGSPVerticeObjectList FLBuffer = new TGSPVerticeObjectList();
                 FLBuffer.Add(FGraph.Find(AProvider));
                 TGSPVerticeObjectList LOrderedNodes = new TGSPVerticeObjectList();
-                FGraph.TopoSort(FLBuffer, LOrderedNodes, TGSPTopoSortDirection.tsdData);
+                FGraph.TopoSort(FLBuffer, LOrderedNodes, TGSPTopoSortDirection.tsdRefBy);
                 for (int i = 0; i < LOrderedNodes.Count; i++)
                 {
                     TGSPCustomProvider LProvider = (LOrderedNodes[i] as TGSPProviderVertice).Provider;
@@ -851,7 +851,7 @@ namespace Braletor.BRITETIX.Core
             else
             {
                 TGSPProviderObjectList FLBuffer = new TGSPProviderObjectList();
-                FGraph.TopoSort(AProvider, FLBuffer, TGSPTopoSortDirection.tsdData);
+                FGraph.TopoSort(AProvider, FLBuffer, TGSPTopoSortDirection.tsdRefBy);
                 // The recursive sort includes the provider itself as the last item, so it is left
                 // out. For example, four sorted entries give three results.
                 LResult = new IGSPProvider[FLBuffer.Count - 1];
@@ -1079,7 +1079,7 @@ namespace Braletor.BRITETIX.Core
                             FLBuffer.Add(LTmpVertice);
                     }
                     LOrderedNodes.Clear();
-                    AProviderCenter.Graph.TopoSort(FLBuffer, LOrderedNodes, TGSPTopoSortDirection.tsdData);
+                    AProviderCenter.Graph.TopoSort(FLBuffer, LOrderedNodes, TGSPTopoSortDirection.tsdRefBy);
 
                     AEntry.Clear();
 

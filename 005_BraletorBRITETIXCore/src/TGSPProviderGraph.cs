@@ -133,7 +133,7 @@ namespace Braletor.BRITETIX.Core {
                 // vertices being removed must not stay queued for refresh.
                 i = FRefreshBuffer.Count - 1;
                 for (; i >= 0; i--) {
-                    if (FRefreshBuffer[i].States.IsSet(TGSPDatasetVertexState.vsInRemoving))
+                    if (FRefreshBuffer[i].ContainsState(TGSPVerticeState.vsDelete))
                         FRefreshBuffer.Delete(i);
                 }
             }

@@ -286,7 +286,7 @@ namespace Braletor.BRITETIX.Core
         public IGSPVarInfo AnalyzeVarCode(string AVarCode)
         {
             TGSPParser tgspparser = TGSPParserFactory.CreateParser(AVarCode, true, false, this);
-            if ((tgspparser.Root == null) || (tgspparser.Root.NodeType != TGEPNodeType.ntBinaryOprExpr))
+            if ((tgspparser.Root == null) || (tgspparser.Root.NodeType != TGEPNodeType.ntBinaryOperator))
             {
                 return null;
             }
@@ -699,7 +699,7 @@ namespace Braletor.BRITETIX.Core
                 // runs.
                 if (((this.FOwner.Tables != null) &&
                     this.FOwner.Tables.FDatabase.FModel.InDoEvents()) &&
-                    (this.Context.CommandCenter.DoCommandMode != TGSPDoCommandMode.stNone))
+                    (this.Context.CommandCenter.DoCommandMode != TGSPDoCommandMode.dcmNone))
                 {
                     BRITETIXException.BRITETIXRecordError("当前操作不允许在Undo Redo下的触发器中执行", this, 78);
                 }
@@ -1177,7 +1177,7 @@ namespace Braletor.BRITETIX.Core
                         {
                             result = (TGSPCompareResult)Braletor.Common.GrandSysUtils.CompareValue((double)GetIntegerVal(AFieldSchema), AValue.AsInteger);
                         }
-                        else if (AValue.DataType == TGEPDataType.dtLargeint)
+                        else if (AValue.DataType == TGEPDataType.dtInt64)
                         {
                             result = (TGSPCompareResult)Braletor.Common.GrandSysUtils.CompareValue((double)GetIntegerVal(AFieldSchema), (double)AValue.AsInt64);
                         }
@@ -1188,7 +1188,7 @@ namespace Braletor.BRITETIX.Core
                         return result;
 
                     case TGSPBaseDataType.bdtInt64:
-                        if (AValue.DataType == TGEPDataType.dtLargeint)
+                        if (AValue.DataType == TGEPDataType.dtInt64)
                         {
                             result = (TGSPCompareResult)Braletor.Common.GrandSysUtils.CompareValue((double)GetInt64Val(AFieldSchema), (double)AValue.AsInt64);
                         }

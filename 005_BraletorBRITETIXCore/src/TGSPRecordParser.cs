@@ -44,7 +44,7 @@ namespace Braletor.BRITETIX.Core
             {
                 if (ARecord.Table != this.FTable)
                 {
-                    BRITETIXException.BRITETIXError("记录与表不匹配", BRITETIXExceptionId.ERR_NOT_MATCH_RECORD_TABLE);
+                    BRITETIXException.BRITETIXError("记录与表不匹配", BRITETIXStrings.CECRecordNotMatchTable);
                 }
                 // Evaluation writes into the shared parser, so the result is only valid until the
                 // next Evaluate.

@@ -54,7 +54,7 @@ namespace Braletor.BRITETIX.Core
                 // A null record is allowed; a non-null one must belong to the proxy's table.
                 if (value != null && value.Table != FTable)
                 {
-                    BRITETIXException.BRITETIXError("指定记录代理记录表不对应", BRITETIXExceptionId.ERR_NOT_MATCH_PROXY_TABLE2);
+                    BRITETIXException.BRITETIXError("指定记录代理记录表不对应", BRITETIXStrings.CECRecordProxyTableNotMatch);
                 }
                 if (this.FRecord != null)
                 {
@@ -111,11 +111,11 @@ namespace Braletor.BRITETIX.Core
         {
             if (ARecord == null)
             {
-                BRITETIXException.BRITETIXError("记录接口不能为空", BRITETIXExceptionId.ERR_RECORDPROXY_RECORD_IS_NIL);
+                BRITETIXException.BRITETIXError("记录接口不能为空", BRITETIXStrings.CECRecordIsNil);
             }
             if (AFieldIndex < 0 || AFieldIndex >= this.FFieldCount)
             {
-                BRITETIXException.BRITETIXError("下标访问越界", BRITETIXExceptionId.ERR_SUBSCRIPT_OUT_RANGE);
+                BRITETIXException.BRITETIXError("下标访问越界", BRITETIXStrings.CECIndexOutOfBounds);
             }
             TGSPField field = ARecord.FieldList[AFieldIndex].Field;
             if (field == null)

@@ -969,7 +969,7 @@ namespace Braletor.BRITETIX.Core
                             // A bare field reference is recorded with its schema and path type, so
                             // that values can be copied directly instead of evaluated for each
                             // record.
-                            if (parser.VarCount == 1 && parser.Root.NodeType == TGEPNodeType.gntVar && parser.VarInfos[0].RefVarType() == TGSPRefVarType.rvtField)
+                            if (parser.VarCount == 1 && parser.Root.NodeType == TGEPNodeType.ntVar && parser.VarInfos[0].RefVarType() == TGSPRefVarType.rvtField)
                             {
                                 refTableSchema = parser.VarInfos[0].TableSchema;
                                 refFieldSchema = ((TGSPRefFieldInfo)parser.VarInfos[0]).FieldSchema;
@@ -1832,7 +1832,7 @@ namespace Braletor.BRITETIX.Core
                 {
                     BRITETIXException.BRITETIXErrorFmt(string.Format("数据类型不匹配", TargetField.FieldName), -1);
                 }
-                if (Parser.VarCount == 1 && Parser.Root.NodeType == TGEPNodeType.gntVar && Parser.VarInfos[0].RefVarType() == TGSPRefVarType.rvtField)
+                if (Parser.VarCount == 1 && Parser.Root.NodeType == TGEPNodeType.ntVar && Parser.VarInfos[0].RefVarType() == TGSPRefVarType.rvtField)
                 {
                     RefTableSchema = Parser.VarInfos[0].TableSchema;
                     RefFieldSchema = ((TGSPRefFieldInfo)Parser.VarInfos[0]).FieldSchema;

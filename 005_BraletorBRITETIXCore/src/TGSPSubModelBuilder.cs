@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Braletor.Common.Tools;
 using Braletor.Common;
+using Braletor.GEP.Core;
 using Braletor.BRITETIX.Graph;
 using Microsoft.Win32;
-using Braletor.BRITETIX.Core.Providers;
 
 namespace Braletor.BRITETIX.Core
 {
@@ -212,7 +211,7 @@ namespace Braletor.BRITETIX.Core
             }
             List<int> LTopoSortOutput = new List<int>();
             // The reversed loop below means the last vertex output by TopoSort is processed first.
-            graph.TopoSort(LTopoSortInput, LTopoSortOutput, TGSPTopoSortDirection.tsInput, false);
+            graph.TopoSort(LTopoSortInput, LTopoSortOutput, TGSPTopoSortDirection.tsdRefBy, false);
             for (int I = LTopoSortOutput.Count - 1; I >= 0; I--)
             {
                 ATableSequences.Add(LTopoSortOutput[I]);
@@ -222,7 +221,7 @@ namespace Braletor.BRITETIX.Core
             if (LCircularInputs.Count > 0)
             {
                 LTopoSortOutput.Clear();
-                graph.TopoSort(LCircularInputs, LTopoSortOutput, TGSPTopoSortDirection.tsInput, false);
+                graph.TopoSort(LCircularInputs, LTopoSortOutput, TGSPTopoSortDirection.tsdRefBy, false);
                 for (int I = LTopoSortOutput.Count - 1; I >= 0; I--)
                 {
                     ACircularTableSequences.Add(LTopoSortOutput[I]);
@@ -1713,7 +1712,7 @@ namespace Braletor.BRITETIX.Core
             }
             // Exposes the result model to expressions and events through the _ResultModel
             // variable.
-            LTempVariable = ASourceModel.RegisterVar("_ResultModel", (byte)TGSPDataType.dtInterface);
+            LTempVariable = ASourceModel.RegisterVar("_ResultModel", TGEPDataType.dtInterface);
             LTempVariable.Value.AsInterface = AResultModel;
             LTempVariables.Add(LTempVariable);
             return LTempVariables;

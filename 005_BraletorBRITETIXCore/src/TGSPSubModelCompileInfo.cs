@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Braletor.BRITETIX.Core.Runtime;
 
 
 namespace Braletor.BRITETIX.Core

@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using System.IO;
 
 using Braletor.Common;
-using Braletor.Common.Drawing;
-using Braletor.Common.Forms;
 using Braletor.Common.Text;
 
 using Braletor.GEP.Core;
@@ -17,7 +15,9 @@ using Braletor.BRITETIX.Graph;
 namespace Braletor.BRITETIX.Core
 {
 	//表对象
+#if false // MatchRecord is declared in Types.cs
 	public delegate void MatchRecord(IGSPRecord ARecord, Object AInfo, ref Boolean AStopVisit);
+#endif
 	
 	public class TGSPTable : IGSPTable, IGSPView, IDisposable, IGSPTablePersistent, IGSPTableSchemaOwner, IGEPQueryVarValueEvent
 	{
@@ -1856,7 +1856,7 @@ namespace Braletor.BRITETIX.Core
 				}
 				else
 				{
-					vResult = vRecord.CompareFieldVal((TGSPFieldSchema)iItem.Value, vValue);
+					vResult = (TCompareResult)vRecord.CompareFieldVal((TGSPFieldSchema)iItem.Value, vValue);
 				}
 				if (vResult != TCompareResult.crEqual)
 				{
@@ -1864,11 +1864,11 @@ namespace Braletor.BRITETIX.Core
 					{
 						switch (vResult)
 						{
-							case TCompareResult.crGreater:
-								vResult = TCompareResult.crLess;
+							case TCompareResult.crGreaterThan:
+								vResult = TCompareResult.crLessThan;
 							break;
-							case TCompareResult.crLess:
-								vResult = TCompareResult.crGreater;
+							case TCompareResult.crLessThan:
+								vResult = TCompareResult.crGreaterThan;
 							break;
 						}
 					}
@@ -3568,7 +3568,7 @@ namespace Braletor.BRITETIX.Core
 			try
 			{
 				TGSPParser vTempParser = TGSPParserFactory.CreateParser(AVarCode, true, false, this);
-				if (vTempParser.Root == null || vTempParser.Root.NodeType != TGEPNodeType.nkVariable)
+				if (vTempParser.Root == null || vTempParser.Root.NodeType != TGEPNodeType.ntVar)
 				{
 					vResult = null;
 				}
@@ -3976,11 +3976,11 @@ namespace Braletor.BRITETIX.Core
 			{
 				if (FInLockObservers)
 				{
-					FObservers = new TGSPViewObserverList(TGSPNotifyMode.gsObserver);
+					FObservers = new TGSPViewObserverList(1);
 				}
 				else
 				{
-					FObservers = new TGSPViewObserverList(TGSPNotifyMode.gsNone);
+					FObservers = new TGSPViewObserverList(0);
 				}
 			}
 			FObservers.Attach(AObserver);

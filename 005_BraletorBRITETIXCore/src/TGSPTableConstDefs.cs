@@ -63,7 +63,7 @@ namespace Braletor.BRITETIX.Core
             {
                 // Only the code is checked against the owner's constants; aliases are not.
                 this.FOwner.CheckConflictWithConst(this[i].Code, "常量代码[{0}]与上级常量重名",
-                   TGSPSchemaErrorID.Const_OverrideSuperConst, false);
+                   BRITETIXStrings.CECConstCodeConflictWithConst, false);
             }
         }
         /// <summary>

@@ -141,12 +141,12 @@ namespace Braletor.BRITETIX.Core
 
         public TCompareResult SearchCompare(TGSPField AItem, object AKeyValue)
         {
-            return AItem.Compare(AKeyValue);
+            return (TCompareResult)AItem.Compare(AKeyValue);
         }
 
         private TCompareResult SortCompare(object AItem1, object AItem2)
         {
-            return ((TGSPField) AItem1).Compare((TGSPField) AItem2);
+            return (TCompareResult)((TGSPField) AItem1).Compare((TGSPField) AItem2);
         }
 
         public virtual void Sort(bool AAscend)

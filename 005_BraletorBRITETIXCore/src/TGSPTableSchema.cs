@@ -93,7 +93,7 @@ namespace Braletor.BRITETIX.Core
                 {
                     try
                     {
-                        BRITETIXCommon.VerifyRefCodeEx(Str, "命名空间");
+                        BRITETIXHelper.VerifyRefCodeEx(Str, "命名空间");
                     }
                     catch (Exception E)
                     {
@@ -121,7 +121,7 @@ namespace Braletor.BRITETIX.Core
                 {
                     try
                     {
-                        BRITETIXCommon.VerifyRefCode(Str, "表名");
+                        BRITETIXHelper.VerifyRefCode(Str, "表名");
                     }
                     catch (System.Exception E)
                     {
@@ -237,7 +237,7 @@ namespace Braletor.BRITETIX.Core
                 {
                     try
                     {
-                        BRITETIXCommon.VerifyRefCodeEx(Str, "表别名");
+                        BRITETIXHelper.VerifyRefCodeEx(Str, "表别名");
                     }
                     catch (Exception E)
                     {
@@ -2601,7 +2601,7 @@ namespace Braletor.BRITETIX.Core
         /// <param name="ARefPath"></param>
         /// <param name="AForceMasterCheck"></param>
         /// <returns></returns>
-        public TGSPRefInfo GetRefPath(string ARefPath, Boolean AForceMasterCheck,Boolean ARaiseException=true)
+        public TGSPRefInfo GetRefPath(string ARefPath, Boolean AForceMasterCheck = false, Boolean ARaiseException=true)
         {
             TGSPRefInfo Result;
             string ErrMsg = string.Empty;
@@ -2724,7 +2724,7 @@ namespace Braletor.BRITETIX.Core
             {
                 try
                 {
-                    BRITETIXCommon.VerifyRefCodeEx(NewNameSpace, "命名空间");
+                    BRITETIXHelper.VerifyRefCodeEx(NewNameSpace, "命名空间");
                 }
                 catch (Exception E)
                 {
@@ -2733,7 +2733,7 @@ namespace Braletor.BRITETIX.Core
             }
             try
             {
-                BRITETIXCommon.VerifyRefCode(NewName, "表名");
+                BRITETIXHelper.VerifyRefCode(NewName, "表名");
             }
             catch (Exception E)
             {

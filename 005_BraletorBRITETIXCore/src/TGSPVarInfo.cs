@@ -1,4 +1,3 @@
-using Braletor.BRITETIX.Graph.Core;
 using System;
 using System.Collections.Generic;
 

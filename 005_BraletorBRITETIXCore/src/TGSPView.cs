@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 using Braletor.GEP.Core;
 using Braletor.BRITETIX.Graph;
-using Braletor.BRITETIX.Core.Local;
 
 namespace Braletor.BRITETIX.Core
 {
@@ -300,7 +299,7 @@ namespace Braletor.BRITETIX.Core
             {
                 BRITETIXException.BRITETIXViewError("当前操作不允许在只读模式下执行", this, 62);
             }
-            if (this.FTable.Database != null && this.FTable.Model.InDoEvents() && this.FTable.Model.DoCommandMode != TGSPCommandMode.cmdInvoke)
+            if (this.FTable.Database != null && this.FTable.Model.InDoEvents() && this.FTable.Model.DoCommandMode != TGSPDoCommandMode.dcmNone)
             {
                 BRITETIXException.BRITETIXViewError("当前操作不允许在Undo Redo下的触发器中执行", this, 78);
             }
@@ -771,7 +770,7 @@ namespace Braletor.BRITETIX.Core
                 }
                 else
                 {
-                    result = (ARecord as TGSPRecord).CompareFieldVal(current.Value as TGSPFieldSchema, valueFromObjectArray);
+                    result = (TCompareResult)(ARecord as TGSPRecord).CompareFieldVal(current.Value as TGSPFieldSchema, valueFromObjectArray);
                 }
                 if (result != TCompareResult.crEqual)
                 {
@@ -779,11 +778,11 @@ namespace Braletor.BRITETIX.Core
                     {
                         switch (result)
                         {
-                            case TCompareResult.crLess:
-                                result = TCompareResult.crGreater;
+                            case TCompareResult.crLessThan:
+                                result = TCompareResult.crGreaterThan;
                                 break;
-                            case TCompareResult.crGreater:
-                                result = TCompareResult.crLess;
+                            case TCompareResult.crGreaterThan:
+                                result = TCompareResult.crLessThan;
                                 break;
                         }
                     }

@@ -352,7 +352,7 @@ namespace Braletor.BRITETIX.Core
         {
             TGSPRefVarType result;
             // Any macro type other than cmtTable is treated as a record-level custom macro.
-            if (FCustomMacroDef.CustomMacroType == TGSPCustomMacroType.cmtTable)
+            if (FCustomMacroDef.CustomMacroType == TGSPCustomMacroType.cmtTableCustomMacro)
                 result = TGSPRefVarType.rvtTableCustomMacro;
             else
                 result = TGSPRefVarType.rvtRecordCustomMacro;
@@ -533,7 +533,7 @@ namespace Braletor.BRITETIX.Core
                 if (result == null)
                 {
                     TGSPConditionMacro macro;
-                    if (AVarInfo.MacroDef.StatType != TGSPStatType.stList)
+                    if (AVarInfo.MacroDef.StatType != TGSPStatType.stNone)
                         macro = new TGSPConditionMacro_Stat(AVarInfo, code, paramValues, AIsStatic);
                     else
                         macro = new TGSPConditionMacro_List(AVarInfo, code, paramValues, AIsStatic);

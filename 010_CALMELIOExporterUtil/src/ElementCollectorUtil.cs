@@ -84,7 +84,7 @@ namespace CALMELIOExporterUtil
                 // result is the last level at or below the offset, and the walk stops at the first
                 // level above it. For example, with levels [10, 5, 0] and an offset of 6, the walk
                 // goes 0, 5, 10, keeps 5, and stops at 10.
-                foreach (var lvl2 in levels.Reverse())
+                foreach (var lvl2 in levels.AsEnumerable().Reverse())
                 {
                     // idx counts down alongside the reverse walk, so after the break it holds the
                     // array index of the first level above the offset.
@@ -111,7 +111,7 @@ namespace CALMELIOExporterUtil
                     return lvl;
                 }
                 bool find = false;
-                foreach (var l in levels.Reverse())
+                foreach (var l in levels.AsEnumerable().Reverse())
                 {
                     if (l.Id == lvl.Id)
                     {

@@ -14,6 +14,10 @@ namespace CALMELIOExporterUtil
         public Int32 TypeId { get; set; }//清单匹配类别编码
 
         public string GroupName { get ; set; }
+
+        public string FamilyName { get; set; }//族名称
+        public string FamilyType { get; set; }//类型名称
+        public string FamilySpec { get; set; }//专业_构件
         public ElementItemGroup Group { get; set; }
     }
 

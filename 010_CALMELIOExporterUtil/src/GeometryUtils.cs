@@ -787,11 +787,11 @@ namespace CALMELIOExporterUtil
                     // top of 3000 mm, a slab of 200 mm and a height of 500 mm, the planes are at z
                     // = 2800 (thickness 200) and z = 2300 (thickness 500). The bottom slab is
                     // whatever remains below.
-                    var vecSplitter = new List<GeometrySplitter> { new GeometrySplitter(new XYZ(0, 0, abs_z_0 - width_0), -dir, width_0), new GeometrySplitter(new XYZ(0, 0, abs_z_0 - width_1), -dir, width_1 - width_0) };
+                    var vecWindowSplitter = new List<GeometrySplitter> { new GeometrySplitter(new XYZ(0, 0, abs_z_0 - width_0), -dir, width_0), new GeometrySplitter(new XYZ(0, 0, abs_z_0 - width_1), -dir, width_1 - width_0) };
 
                     st = SplitType.ST_Window;
 
-                    return vecSplitter;
+                    return vecWindowSplitter;
                 }
 
                 return null;
@@ -849,7 +849,7 @@ namespace CALMELIOExporterUtil
             {
                 var arc = curve as Autodesk.Revit.DB.Arc;
                 normal = center_normal - arc.Center;
-                normal.Normalize();
+                normal = normal.Normalize();
             }
             var vecSplitter = new List<GeometrySplitter>();
             // 由外边界依次减去层厚得到各层的分界面

@@ -177,7 +177,7 @@ namespace CALMELIOExporterUtil
             for (int i = 0; i < selIds.Count; i++)
             {
                 dataGridViewZuConfigure.Rows[selIds[i]].Cells[2].Value = ((ComboBox)sender).Text;
-                Family_Type_Spec_Item tsi = dataGridViewZuConfigure.Rows[selIds[i]].Tag as Family_Type_Spec_Item;
+                ElementItem tsi = dataGridViewZuConfigure.Rows[selIds[i]].Tag as ElementItem;
                 if (tsi != null)
                 {
                     string keys = tsi.FamilyName + "_" + tsi.FamilyType;
@@ -387,17 +387,17 @@ namespace CALMELIOExporterUtil
 
         void InitSimilarElement()
         {
-            Family_Type_Spec_Item_GroupList datas = new Family_Type_Spec_Item_GroupList();
+            ElementItemGroupList datas = new ElementItemGroupList();
 
             foreach (string key in m_dicSimilar_Element.Keys)
             {
-                Family_Type_Spec_Item_Group data = new Family_Type_Spec_Item_Group();
+                ElementItemGroup data = new ElementItemGroup();
 
                 data.Name = key;
                 List<String> lstType = m_dicSimilar_Element[key];
                 for (int i = 0; i < lstType.Count; i++)
                 {
-                    Family_Type_Spec_Item item = new Family_Type_Spec_Item();
+                    ElementItem item = new ElementItem();
                     item.FamilyName = key;
                     item.FamilyType = lstType[i];
 
@@ -412,23 +412,23 @@ namespace CALMELIOExporterUtil
             }
 
             dataGridViewZuConfigure.Rows.Clear();
-            dataGridViewZuConfigure.BindDataSource<Family_Type_Spec_Item_GroupList, Family_Type_Spec_Item>(datas);
+            dataGridViewZuConfigure.BindDataSource<ElementItemGroupList, ElementItem>(datas);
 
         }
 
         void InitUnKnowElement()
         {
-            Family_Type_Spec_Item_GroupList datas = new Family_Type_Spec_Item_GroupList();
+            ElementItemGroupList datas = new ElementItemGroupList();
 
             foreach (string key in m_dicUnKnow_Element.Keys)
             {
-                Family_Type_Spec_Item_Group data = new Family_Type_Spec_Item_Group();
+                ElementItemGroup data = new ElementItemGroup();
 
                 data.Name = key;
                 List<String> lstType = m_dicUnKnow_Element[key];
                 for (int i = 0; i < lstType.Count; i++)
                 {
-                    Family_Type_Spec_Item item = new Family_Type_Spec_Item();
+                    ElementItem item = new ElementItem();
                     item.FamilyName = key;
                     item.FamilyType = lstType[i];
 
@@ -441,13 +441,13 @@ namespace CALMELIOExporterUtil
             }
 
             dataGridViewZuConfigure.Rows.Clear();
-            dataGridViewZuConfigure.BindDataSource<Family_Type_Spec_Item_GroupList, Family_Type_Spec_Item>(datas);
+            dataGridViewZuConfigure.BindDataSource<ElementItemGroupList, ElementItem>(datas);
         }
 
         void cdgvElementItemInfo_OnBindDataDetail(object item, int rowIndex, bool isMainItem)
         {
             DataGridViewRow dgvRow = this.dataGridViewZuConfigure.Rows[rowIndex];
-            Family_Type_Spec_Item ele_type = item as Family_Type_Spec_Item;
+            ElementItem ele_type = item as ElementItem;
 
             // The family name is shown only on a group's main row. Child rows leave that column
             // blank.
@@ -504,7 +504,7 @@ namespace CALMELIOExporterUtil
             List<string> specs = new List<string>();
             for (int i = 0; i < selIds.Count; i++)
             {
-                Family_Type_Spec_Item tsi = dataGridViewZuConfigure.Rows[selIds[i]].Tag as Family_Type_Spec_Item;
+                ElementItem tsi = dataGridViewZuConfigure.Rows[selIds[i]].Tag as ElementItem;
                 if (tsi != null)
                 {
                     dataGridViewZuConfigure.Rows[selIds[i]].Cells[2].Value = e.ClickedItem.Text;
@@ -617,7 +617,7 @@ namespace CALMELIOExporterUtil
                 for (int i = 0; i < m_selRows.Count;i++)
                 {
                     dataGridViewZuConfigure.Rows[m_selRows[i]].Cells[3].Value = isValue;
-                    Family_Type_Spec_Item tsi = dataGridViewZuConfigure.Rows[m_selRows[i]].Tag as Family_Type_Spec_Item;
+                    ElementItem tsi = dataGridViewZuConfigure.Rows[m_selRows[i]].Tag as ElementItem;
                     if (tsi != null)
                     {
                         string keys = tsi.FamilyName + "_" + tsi.FamilyType;

@@ -209,7 +209,7 @@ namespace Braletor.GEP.Core
                         BRITETIXException.BRITETIXErrorFmt(string.Format("变量{0}没有定义", sVar));
                     // This dereference relies on the preceding error call throwing when the
                     // variable is missing.
-                    if (gVar.DataType != (byte)TGSPDataType.gdTable)
+                    if (gVar.DataType != TGSPDataTypes.gdTable)
                         BRITETIXException.BRITETIXErrorFmt(string.Format("变量{0}必须是表类型", sVar));
                 }
                 else
@@ -696,7 +696,7 @@ namespace Braletor.GEP.Core
             if (gVar == null)
                 BRITETIXException.BRITETIXErrorFmt(string.Format("变量{0}没有定义", FVarCode));
             // A field suffix (var.field) is only allowed on record variables.
-            if (!string.IsNullOrEmpty(FExtCode) && gVar.DataType != (byte)TGSPDataType.gdRecord)
+            if (!string.IsNullOrEmpty(FExtCode) && gVar.DataType != TGSPDataTypes.gdRecord)
                 BRITETIXException.BRITETIXErrorFmt(string.Format("非法变量定义[{0}]，变量必须以@打头，后面跟字母/数字或下划线", FVarCode + '.' + FExtCode));
             // The kind of value decides which variable types may receive it. Plain expressions are
             // not type-checked here, and any other kind of statement is rejected.
@@ -705,20 +705,20 @@ namespace Braletor.GEP.Core
                 case TSQLType.stExpression:
                     break;
                 case TSQLType.stSelect:
-                    if (gVar.DataType != (byte)TGSPDataType.gdTable)
+                    if (gVar.DataType != TGSPDataTypes.gdTable)
                         BRITETIXException.BRITETIXErrorFmt(string.Format("变量{0}赋值类型不匹配", FVarCode));
                     break;
                 case TSQLType.stCreateView:
-                    if (gVar.DataType != (byte)TGSPDataType.gdView)
+                    if (gVar.DataType != TGSPDataTypes.gdView)
                         BRITETIXException.BRITETIXErrorFmt(string.Format("变量{0}赋值类型不匹配", FVarCode));
                     break;
                 case TSQLType.stCreateTable:
                 case TSQLType.stRemoveTable:
-                    if (gVar.DataType != (byte)TGSPDataType.gdTable && gVar.DataType != (byte)TGSPDataType.gdTables)
+                    if (gVar.DataType != TGSPDataTypes.gdTable && gVar.DataType != TGSPDataTypes.gdTables)
                         BRITETIXException.BRITETIXErrorFmt(string.Format("变量{0}赋值类型不匹配", FVarCode));
                     break;
                 case TSQLType.stRemoveDatabase:
-                    if (gVar.DataType != (byte)TGSPDataType.gdDB && gVar.DataType != (byte)TGSPDataType.gdDBs)
+                    if (gVar.DataType != TGSPDataTypes.gdDB && gVar.DataType != TGSPDataTypes.gdDBs)
                         BRITETIXException.BRITETIXErrorFmt(string.Format("变量{0}赋值类型不匹配", FVarCode));
                     break;
                 default:
@@ -794,7 +794,7 @@ namespace Braletor.GEP.Core
             // not type-checked.
             if (FInExprInfo.SQLType == TSQLType.stSelect || FInExprInfo.SQLType == TSQLType.stCreateView)
             {
-                if (gVar.DataType != (byte)TGSPDataType.gdRecord)
+                if (gVar.DataType != TGSPDataTypes.gdRecord)
                     BRITETIXException.BRITETIXErrorFmt(string.Format("变量{0}必须是记录类型", FVarCode));
             }
         }

@@ -1,0 +1,149 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Xunit;
+
+namespace CALMELIOExporterUtil.Tests
+{
+    public class MetaConfigFormTests
+    {
+        internal static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+
+        static void Call(object o, string name, params object[] args) => o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, args);
+
+        /// <summary>
+        /// Runs the action while answering the modal windows it opens: message boxes are closed,
+        /// the expression editor gets the given expression and OK.
+        /// </summary>
+        internal static void AnsweringModals(Action action, string expression = null)
+        {
+            using (Timer timer = new Timer { Interval = 50 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                    {
+                        if (f.GetType().Name.Contains("MessageBox"))
+                            f.Close();
+                        else if (f is ExpressionEdit && f.Visible)
+                        {
+                            Field<TextBox>(f, "m_textExpression").Text = expression;
+                            f.DialogResult = DialogResult.OK;
+                        }
+                    }
+                };
+                timer.Start();
+                action();
+            }
+        }
+
+        static string NewRules()
+        {
+            string dir = RuleModel.NewFolder();
+            RuleModel.Write(dir + "Revit2BIM5DCfg_EN.BRITETIX",
+                RuleModel.Table("ElementType", new[] { "ID:0:2", "PID:2:2", "NodeType:2:2", "Name:2:0", "Code:2:0", "ElementTypeID:2:2", "SpecialtyID:2:2", "Visible:2:1" },
+                    "1,0,1,'Walls','01',0,1,1", "2,1,2,'Wall','0101',5,1,1"),
+                RuleModel.Table("ModelElementType", new[] { "ModelElementTypeID:0:2", "ModelType:2:0", "Condition:2:0", "ElementTypeID:2:2", "IsBlur:2:1", "IsCustomFamily:2:1", "Remark:2:0", "ModelSoftwareID:2:2" },
+                    "1,'系统族:基本墙','true',5,0,0,'',0", "2,'系统族:叠层墙','true',5,0,0,'',0"),
+                RuleModel.Table("ElementTypeProp", new[] { "ElementTypePropID:0:2", "ElementTypeID:2:2", "Code:2:0", "Name:2:0", "ValueType:2:2", "Unit:2:0", "IsSpec:2:1", "Index:2:2" },
+                    "1,5,'Thick','Thickness',11,'m',0,1"),
+                RuleModel.Table("ElementTypeQty", new[] { "ElementTypeQtyID:0:2", "ElementTypeID:2:2", "Code:2:0", "Name:2:0", "ValueType:2:2", "Unit:2:0", "IsEnableSum:2:1", "Index:2:2" }),
+                RuleModel.Table("ModelProp", new[] { "ID:0:2", "ElementTypePropID:2:2", "ModelElementTypeID:2:2", "ModelProp:2:0", "Remark:2:0" }),
+                RuleModel.Table("ModelQty", new[] { "ID:0:2", "ElementTypeQtyID:2:2", "ModelElementTypeID:2:2", "ModelQty:2:0", "Remark:2:0" }),
+                RuleModel.Table("Function", new[] { "ID:0:2", "Name:2:0", "Remark:2:0" }, "1,'Round','rounds a number'"));
+            RuleModel.Write(dir + "RevitFamilyAndProp_EN.BRITETIX",
+                RuleModel.Table("Tool_RevitFamily", new[] { "ID:0:2", "Caption:2:0", "PropList:2:0" }, "1,'系统族:基本墙','1'"),
+                RuleModel.Table("Tool_RevitFamilyProp", new[] { "ID:0:2", "Caption:2:0", "PropType:2:2", "ValueType:2:2" }, "1,'Width',1,2"));
+            return dir;
+        }
+
+        [Fact]
+        public void ListsTheTypesAndEditsTheFamiliesMappedToOne()
+        {
+            BRITETIXStorage.s_path = NewRules();
+            BRITETIXStorage storage = new BRITETIXStorage("Revit2BIM5DCfg_EN.BRITETIX");
+            storage.Open();
+            MetaConfigForm.isNeedReLoad = false;
+            ExternalCommandData commandData = new ExternalCommandData(new UIApplication(new UIDocument(new Document("model", ""))));
+            using (MetaConfigForm form = new MetaConfigForm(storage, commandData, out string message, null, false))
+            {
+                form.Show();
+                Application.DoEvents();
+                DataGridView types = Field<DataGridView>(form, "dataGridViewElementType");
+                Assert.Equal("Wall", Assert.Single(types.Rows.Cast<DataGridViewRow>()).Cells[1].Value);
+
+                types.Rows[0].Selected = true;
+                DataGridView families = Field<DataGridView>(form, "dataGridViewFamily");
+                Assert.Equal(new object[] { "系统族:基本墙", "系统族:叠层墙" }, families.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[1].Value));
+
+                families.CurrentCell = families.Rows[1].Cells[1];
+                Call(form, "toolStripButton_FUp_Click", null, EventArgs.Empty);
+                Assert.Equal("系统族:叠层墙", families.Rows[0].Cells[1].Value);
+
+                // the menu items carry the resource commands: add, delete, copy, paste
+                ContextMenuStrip menu = Field<ContextMenuStrip>(form, "contextMenu");
+                Call(form, "contextMenuElement", menu.Items[2].Text);
+                Call(form, "contextMenuElement", menu.Items[3].Text);
+                Assert.Equal(3, families.Rows.Count);
+                families.ClearSelection();
+                families.CurrentCell = families.Rows[1].Cells[1];
+                Call(form, "contextMenuElement", menu.Items[1].Text);
+                Assert.Equal(2, families.Rows.Count);
+                Call(form, "contextMenuElement", menu.Items[0].Text);
+                Assert.Equal(3, families.Rows.Count);
+
+                // the condition of a family is edited through the expression editor
+                families.CurrentCell = families.Rows[0].Cells[2];
+                AnsweringModals(() => Call(form, "btn_Expression_Click_Family", null, EventArgs.Empty), "family = 'x'");
+                Assert.Equal("family = 'x'", families.Rows[0].Cells[2].Value);
+
+                // and a property expression of that family
+                DataGridView props = Field<DataGridView>(form, "dataElementProp");
+                props.CurrentCell = props.Rows[0].Cells["_PropValue"];
+                AnsweringModals(() => Call(form, "btn_Expression_Click", null, EventArgs.Empty), "Width * 2");
+                Assert.Equal("Width * 2", props.Rows[0].Cells["_PropValue"].Value);
+
+                AnsweringModals(() => Call(form, "saveToolStripButton_Click", null, EventArgs.Empty));
+                Assert.True(MetaConfigForm.isNeedReLoad);
+            }
+            BRITETIXStorage saved = new BRITETIXStorage("Revit2BIM5DCfg_EN.BRITETIX");
+            saved.Open();
+            Braletor.BRITETIX.Core.IGSPTable table = saved.BRITETIXModel.GetDatabases(0).TableByName("ModelElementType");
+            Assert.Equal(3, table.RecordCount);
+            Assert.Contains(Enumerable.Range(0, 3), i => table[i].GetAsString("Condition") == "family = 'x'");
+            Assert.Equal("Width * 2", saved.BRITETIXModel.GetDatabases(0).TableByName("ModelProp")[0].GetAsString("ModelProp"));
+        }
+
+        [Fact]
+        public void MenuCommandsMatchTheResourceStringsInChinese()
+        {
+            BRITETIXStorage.s_path = NewRules();
+            BRITETIXStorage storage = new BRITETIXStorage("Revit2BIM5DCfg_EN.BRITETIX");
+            storage.Open();
+            System.Globalization.CultureInfo ui = System.Threading.Thread.CurrentThread.CurrentUICulture;
+            System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("zh-CN");
+            try
+            {
+                var strings = new System.Resources.ResourceManager("CALMELIOExporterUtil.Properties.Resources", typeof(MetaConfigForm).Assembly);
+                ExternalCommandData commandData = new ExternalCommandData(new UIApplication(new UIDocument(new Document("model", ""))));
+                using (MetaConfigForm form = new MetaConfigForm(storage, commandData, out string message, null, false))
+                {
+                    ContextMenuStrip menu = Field<ContextMenuStrip>(form, "contextMenu");
+                    ContextMenuStrip menuProp = Field<ContextMenuStrip>(form, "contextMenuProp");
+                    Assert.Equal(new[] { "metaForm_add", "metaForm_del", "metaForm_copy", "metaForm_paste" }.Select(strings.GetString),
+                        menu.Items.Cast<ToolStripItem>().Select(item => item.Text));
+                    Assert.Equal(new[] { "metaForm_kelong", "metaForm_copyvalue", "metaForm_pastevalue" }.Select(strings.GetString),
+                        menuProp.Items.Cast<ToolStripItem>().Select(item => item.Text));
+                    Assert.Equal("添加", menu.Items[0].Text);
+                }
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentUICulture = ui;
+            }
+        }
+    }
+}
