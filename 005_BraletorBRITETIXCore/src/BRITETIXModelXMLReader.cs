@@ -337,6 +337,7 @@ namespace Braletor.BRITETIX.Core
                         AModel[i].Tables[j].Tag = null;
                     }
                 }
+                throw;
             }
             #endregion
         }

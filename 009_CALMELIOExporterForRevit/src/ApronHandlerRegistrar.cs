@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 /// Unregisters the handler for _argType from the shared HandlerRegistry when disposed; the
 /// _registry field is never read here.
 /// </summary>
-public class ApronHandlerRegistrar : global::System.IDisposable
+public partial class ApronHandlerRegistrar : global::System.IDisposable
 {
 	protected global::GeoPool.ElementTypeEnum _argType;
 	protected global::CALMELIOExporterForRevit.散水ElementTypeHandler _registry;

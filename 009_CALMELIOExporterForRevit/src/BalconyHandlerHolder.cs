@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 /// Unregisters the handler for _argType from the shared HandlerRegistry on Dispose; _registry is
 /// never read here.
 /// </summary>
-public class BalconyHandlerHolder : global::System.IDisposable
+public partial class BalconyHandlerHolder : global::System.IDisposable
 {
 	protected global::GeoPool.ElementTypeEnum _argType;
 	protected global::CALMELIOExporterForRevit.阳台ElementTypeHandler _registry;

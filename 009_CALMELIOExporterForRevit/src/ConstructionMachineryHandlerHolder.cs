@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 /// Unregisters the handler for _argType from the shared HandlerRegistry on Dispose; the _registry
 /// field is never read here.
 /// </summary>
-public class ConstructionMachineryHandlerHolder : global::System.IDisposable
+public partial class ConstructionMachineryHandlerHolder : global::System.IDisposable
 {
 	protected global::GeoPool.ElementTypeEnum _argType;
 	protected global::CALMELIOExporterForRevit.施工机械ElementTypeHandler _registry;

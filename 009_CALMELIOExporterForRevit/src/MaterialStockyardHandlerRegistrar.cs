@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 /// Unregisters the handler for _argType from the shared HandlerRegistry on Dispose; the _registry
 /// field is never read here.
 /// </summary>
-public class MaterialStockyardHandlerRegistrar : global::System.IDisposable
+public partial class MaterialStockyardHandlerRegistrar : global::System.IDisposable
 {
 	protected global::GeoPool.ElementTypeEnum _argType;
 	protected global::CALMELIOExporterForRevit.材料和构件堆场ElementTypeHandler _registry;

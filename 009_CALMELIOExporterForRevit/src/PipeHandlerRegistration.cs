@@ -8,7 +8,7 @@ using CALMELIOExporterForRevit;
 /// <summary>
 /// Unregisters the handler for _argType from the shared registry when disposed.
 /// </summary>
-public class PipeHandlerRegistration : IDisposable
+public partial class PipeHandlerRegistration : IDisposable
 {
     private void ReleaseHandler()
     {

@@ -10,7 +10,7 @@ using Autodesk.Revit.UI;
     /// Disposing removes the handler for _argType from the shared HandlerRegistry, so the
     /// registration's lifetime bounds the handler's.
     /// </summary>
-    public class WallHandlerRegistration : IDisposable
+    public partial class WallHandlerRegistration : IDisposable
     {
 		/// <summary>
 		/// Key passed to UnregisterHandler; dispose uses whatever value it holds, so it must be set
@@ -51,7 +51,7 @@ using Autodesk.Revit.UI;
     /// <summary>
     /// Same lifetime rule as the wall registration, keyed by _argType.
     /// </summary>
-    public class CastInPlaceSlabHandlerRegistration : IDisposable
+    public partial class CastInPlaceSlabHandlerRegistration : IDisposable
     {
 		protected ElementTypeEnum _argType;
 		protected CALMELIOExporterForRevit.现浇板ElementHandler _registry;
@@ -77,7 +77,7 @@ using Autodesk.Revit.UI;
     /// <summary>
     /// Same pattern; disposing removes the handler registered under _argType.
     /// </summary>
-    public class PrecastSlabHandlerRegistration : IDisposable
+    public partial class PrecastSlabHandlerRegistration : IDisposable
     {
 		protected ElementTypeEnum _argType;
 		protected CALMELIOExporterForRevit.预制板ElementHandler _registry;
@@ -103,7 +103,7 @@ using Autodesk.Revit.UI;
     /// <summary>
     /// Same pattern; disposing removes the handler registered under _argType.
     /// </summary>
-    public class SpiralPlateHandlerRegistration : IDisposable
+    public partial class SpiralSlabHandlerRegistration : IDisposable
     {
 		protected ElementTypeEnum _argType;
 		protected CALMELIOExporterForRevit.螺旋板ElementHandler _registry;
@@ -129,7 +129,7 @@ using Autodesk.Revit.UI;
     /// <summary>
     /// Same pattern; disposing removes the handler registered under _argType.
     /// </summary>
-    public class SlabOpeningHandlerRegistration : IDisposable
+    public partial class SlabOpeningHandlerRegistration : IDisposable
     {
 		protected ElementTypeEnum _argType;
 		protected CALMELIOExporterForRevit.板洞ElementHandler _registry;
@@ -155,7 +155,7 @@ using Autodesk.Revit.UI;
     /// <summary>
     /// Same pattern; disposing removes the handler registered under _argType.
     /// </summary>
-    public class ColumnCapHandlerRegistration : IDisposable
+    public partial class ColumnCapHandlerRegistration : IDisposable
     {
 		protected ElementTypeEnum _argType;
 		protected CALMELIOExporterForRevit.柱帽ElementHandler _registry;
@@ -181,7 +181,7 @@ using Autodesk.Revit.UI;
     /// <summary>
     /// Same pattern; disposing removes the handler registered under _argType.
     /// </summary>
-    public class SlabStripHandlerRegistration : IDisposable
+    public partial class SlabStripHandlerRegistration : IDisposable
     {
 		protected ElementTypeEnum _argType;
 		protected CALMELIOExporterForRevit.板带ElementHandler _registry;
@@ -207,7 +207,7 @@ using Autodesk.Revit.UI;
     /// <summary>
     /// Same pattern; disposing removes the handler registered under _argType.
     /// </summary>
-    public class HollowCoreMouldHandlerRegistration : IDisposable
+    public partial class CastHoleCoreFormHandlerRegistration : IDisposable
     {
 		protected ElementTypeEnum _argType;
 		protected CALMELIOExporterForRevit.成孔芯模ElementHandler _registry;
@@ -233,7 +233,7 @@ using Autodesk.Revit.UI;
     /// <summary>
     /// Same pattern; disposing removes the handler registered under _argType.
     /// </summary>
-    public class WallOpeningHandlerRegistration : IDisposable
+    public partial class WallOpeningHandlerRegistration : IDisposable
     {
 		protected ElementTypeEnum _argType;
 		protected CALMELIOExporterForRevit.墙洞ElementHandler _registry;

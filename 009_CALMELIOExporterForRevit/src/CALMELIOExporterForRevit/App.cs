@@ -8,14 +8,9 @@ using CALMELIOExporterUtil.Properties;
 using System.IO;
 using System.Windows.Media.Imaging;
 using System.Drawing;
-using System.Windows.Interop;
 using System.Threading;
 using System.Windows;
 using Autodesk.Revit.UI.Selection;
-using Braletor.BRITETIX.Graph.Dom;
-using GeoPool_2015.Geometry;
-using Braletor.DB4O.Linq;
-using Braletor.DB4O;
 using Autodesk.Revit.DB.Structure;
 
 namespace CALMELIOExporterForRevit

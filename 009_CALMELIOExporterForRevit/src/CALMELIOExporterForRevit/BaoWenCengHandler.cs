@@ -50,7 +50,7 @@ namespace CALMELIOExporterForRevit
 /// <summary>
 /// Disposing removes the registry entry for _argType; _registry is never read here.
 /// </summary>
-public class InsulationLayerHandlerRelease : System.IDisposable
+public partial class InsulationLayerHandlerRelease : System.IDisposable
 {
     protected GeoPool.ElementTypeEnum _argType;
     protected CALMELIOExporterForRevit.保温层ElementTypeHandler _registry;

@@ -14,7 +14,7 @@ namespace CALMELIOExporterForRevit
 /// <summary>
 /// Disposing removes the registry entry for _argType; _registry is never read here.
 /// </summary>
-public class InsulatedWallHandlerRelease : System.IDisposable
+public partial class InsulatedWallHandlerRelease : System.IDisposable
 {
     protected GeoPool.ElementTypeEnum _argType;
     protected CALMELIOExporterForRevit.保温墙lElementTypeHandler _registry;

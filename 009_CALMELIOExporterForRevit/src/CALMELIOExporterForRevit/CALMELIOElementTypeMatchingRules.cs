@@ -12,6 +12,31 @@ namespace CALMELIOExporterForRevit
     {
         #region 构造
 
+        public CALMELIOElementTypeMatchingRules()
+        {
+            m_CurrentMatchingResults = new MatchingResults();
+            m_rules = new StringRuleMap();
+            // 幕墙与其嵌板、竖挺合并为父子构件
+            m_listParentElementName = new List<string> { "幕墙" };
+            m_listChildElementName = new List<string> { "嵌板", "竖挺" };
+            m_specName_ElementName = new Dictionary<string, List<string>>();
+            m_specName_ElementNameMep = new Dictionary<string, List<string>>();
+            m_element_Name_ID = new Dictionary<string, int>();
+            m_elementTypeGroupToRule = new Dictionary<string, string>();
+            m_revitKeyToElementID = new Dictionary<string, ElementTypeEnum>();
+            m_specToSystem = new Dictionary<string, string>();
+
+            // 图元模型表名
+            ptnCategory = "ElementTypeProp";
+            ptnCategoryGCL = "ElementTypeQty";
+            ptnFamily = "ModelElementType";
+            ptnProperty = "ModelProp";
+            ptnPropertyGCL = "ModelQty";
+            ptnElementType = "ElementType";
+            ptnSpecialty = "Specialty";
+            ptnSpecToSystem = "SpecToSystem";
+        }
+
         public void Init(IGSPModel model)
         {
             // 打开GSP

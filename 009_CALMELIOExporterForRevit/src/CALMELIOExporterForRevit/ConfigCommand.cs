@@ -1,4 +1,4 @@
-using CALMELIOExporterForRevit.CALMELIOExporterUtil;
+using CALMELIOExporterUtil;
 
 namespace CALMELIOExporterForRevit
 {
@@ -32,7 +32,7 @@ namespace CALMELIOExporterForRevit
                 App.Manager.ClearExpand();
                 
             }
-            MetaConfigForm form = new MetaConfigForm(App.Storage, commandData, ref message, data, App.s_bIsChinese);
+            MetaConfigForm form = new MetaConfigForm(App.Storage, commandData, out message, data, App.s_bIsChinese);
             form.ShowDialog();
 
             return Result.Succeeded;

@@ -183,6 +183,17 @@ namespace CALMELIOExporterForRevit
             }
         }
 
+        // 取得元素本身的参数和元素类型中的参数
+        private void getElementParamters()
+        {
+            m_parameters = m_element.Parameters;
+            m_elementType = m_element.Document.GetElement(m_element.GetTypeId());
+            if (m_elementType != null)
+            {
+                m_parametersFamily = m_elementType.Parameters;
+            }
+        }
+
         #region 查询 设置 匹配的规则
         public bool IsValid()
         {

@@ -14,7 +14,7 @@ namespace CALMELIOExporterForRevit
 /// <summary>
 /// Disposing removes the registry entry for _argType; _registry is never read here.
 /// </summary>
-public class StairWellHandlerRelease : System.IDisposable
+public partial class StairWellHandlerRelease : System.IDisposable
 {
     protected GeoPool.ElementTypeEnum _argType;
     protected CALMELIOExporterForRevit.楼梯井ElementTypeHandler _registry;

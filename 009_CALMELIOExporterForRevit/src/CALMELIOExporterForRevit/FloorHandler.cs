@@ -23,7 +23,7 @@ namespace CALMELIOExporterForRevit
 /// Disposing removes the registry entry for _argType; it has no counterpart for the 天棚 handler, and
 /// _registry is never read here.
 /// </summary>
-public class FloorHandlerRelease : System.IDisposable
+public partial class FloorHandlerRelease : System.IDisposable
 {
     protected GeoPool.ElementTypeEnum _argType;
     protected CALMELIOExporterForRevit.楼地面ElementTypeHandler _registry;

@@ -14,7 +14,7 @@ namespace CALMELIOExporterForRevit
 /// <summary>
 /// Disposing removes the registry entry for _argType; _registry is never read here.
 /// </summary>
-public class FoundationBeamHandlerRelease : System.IDisposable
+public partial class FoundationBeamTypeHandlerRegistration : System.IDisposable
 {
     protected GeoPool.ElementTypeEnum _argType;
     protected CALMELIOExporterForRevit.基础梁ElementTypeHandler _registry;

@@ -14,7 +14,7 @@ namespace CALMELIOExporterForRevit
 /// <summary>
 /// Disposing removes the registry entry for _argType; _registry is never read here.
 /// </summary>
-public class StructuralColumnHandlerRelease : System.IDisposable
+public partial class StructuralColumnHandlerRelease : System.IDisposable
 {
     protected GeoPool.ElementTypeEnum _argType;
     protected CALMELIOExporterForRevit.构造柱ElementTypeHandler _registry;

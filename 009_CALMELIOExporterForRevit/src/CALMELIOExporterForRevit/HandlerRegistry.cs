@@ -38,7 +38,13 @@ namespace CALMELIOExporterForRevit
         {
             s_pThis = new HandlerRegistry();
             defaultElementHandler = new UnKnowElementTypeHandler();
+            s_registrars = HandlerRegistrars.Create();
         }
+
+        /// <summary>
+        /// The registrars of all handler kinds, created once before any handler is looked up.
+        /// </summary>
+        private static IDisposable[] s_registrars;
 
 
         private static HandlerRegistry s_pThis;

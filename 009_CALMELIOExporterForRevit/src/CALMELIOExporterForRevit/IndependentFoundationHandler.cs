@@ -46,7 +46,7 @@ namespace CALMELIOExporterForRevit
 /// <summary>
 /// Disposing removes the registry entry for _argType; _registry is never read here.
 /// </summary>
-public class IsolatedFootingHandlerRelease : System.IDisposable
+public partial class IsolatedFootingHandlerRelease : System.IDisposable
 {
     protected GeoPool.ElementTypeEnum _argType;
     protected CALMELIOExporterForRevit.独立基础ElementTypeHandler _registry;

@@ -47,7 +47,7 @@ namespace CALMELIOExporterForRevit
 /// <summary>
 /// Disposing removes the registry entry for _argType; _registry is never read here.
 /// </summary>
-public class RailingHandlerRelease : System.IDisposable
+public partial class RailingHandlerRelease : System.IDisposable
 {
     protected GeoPool.ElementTypeEnum _argType;
     protected CALMELIOExporterForRevit.栏杆扶手ElementTypeHandler _registry;

@@ -17,7 +17,7 @@ namespace CALMELIOExporterForRevit
 /// Releasing this object removes whatever handler is registered under _argType from the shared
 /// registry.
 /// </summary>
-public class BeamHandlerRelease : System.IDisposable
+public partial class BeamHandlerRegistration : System.IDisposable
 {
     protected GeoPool.ElementTypeEnum _argType;
     protected CALMELIOExporterForRevit.梁ElementHandler _registry;
@@ -46,7 +46,7 @@ public class BeamHandlerRelease : System.IDisposable
 /// Same release pattern as BeamHandlerRelease, keyed only by _argType; _registry plays no part in
 /// unregistering.
 /// </summary>
-public class CouplingBeamHandlerRelease : System.IDisposable
+public partial class CoupledBeamHandlerRegistration : System.IDisposable
 {
     protected GeoPool.ElementTypeEnum _argType;
     protected CALMELIOExporterForRevit.连梁ElementHandler _registry;

@@ -9,8 +9,37 @@ namespace CALMELIOExporterForRevit
     /// <summary>
     /// 公共方法类
     /// </summary>
-    internal static class Module
+    internal static class Module1
     {
+        /// <summary>
+        /// True until the command has hooked the document-closing and idling events once.
+        /// </summary>
+        internal static bool cqs = true;
+
+        /// <summary>
+        /// Elapsed milliseconds, as clock() gives them; the callers only take differences.
+        /// </summary>
+        internal static double clock()
+        {
+            return Environment.TickCount;
+        }
+
+        // less<> of the STL/CLR containers
+        internal static bool dko(GeoPool.ElementTypeEnum a, GeoPool.ElementTypeEnum b)
+        {
+            return a < b;
+        }
+
+        internal static bool dkp(string a, string b)
+        {
+            return string.CompareOrdinal(a, b) < 0;
+        }
+
+        internal static bool less(string a, string b)
+        {
+            return string.CompareOrdinal(a, b) < 0;
+        }
+
         /// <summary>
         /// 显示错误信息
         /// </summary>

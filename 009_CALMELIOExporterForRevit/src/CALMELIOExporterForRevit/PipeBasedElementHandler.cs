@@ -1,12 +1,8 @@
 using GeoPool;
-using Braletor.GEP.Core.Data;
-using Braletor.BRITETIX.Core.Geometry;
 using Braletor.BRITETIX.Graph;
-using Braletor.BRITETIX.Core.MIL.Handler;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 
-using DataType = Braletor.GEP.Core.Data.DataType;
 
 namespace CALMELIOExporterForRevit
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Braletor.BRITETIX.Base;
 using GeoPool;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -18,6 +17,7 @@ namespace CALMELIOExporterForRevit {
 		private System.Threading.Thread tP;
 		private ExportProgressBar progressUi;
 		private Control parent;
+		private readonly System.Threading.ManualResetEvent m_uiReady = new System.Threading.ManualResetEvent(false);
 
 		public ProgressWorker(Control p) {
 			this.parent = p;
@@ -25,9 +25,9 @@ namespace CALMELIOExporterForRevit {
 			this.tP.Name = "progress worker";
 
 			this.tP.Start();
-			// progressUi is assigned only on the new thread, and SetCount uses it; this pause is
-			// the only wait before that.
-			System.Threading.Thread.Sleep(300);
+			// progressUi is assigned only on the new thread, and SetCount uses it: wait until the
+			// dialog is loaded there.
+			m_uiReady.WaitOne();
 		}
 
 		private void foz() {
@@ -41,6 +41,7 @@ namespace CALMELIOExporterForRevit {
 
 		public void TMain() {
 			this.progressUi = new ExportProgressBar(this.parent); 
+			progressUi.Load += delegate { m_uiReady.Set(); };
 			progressUi.ShowDialog();
 		}
 

@@ -16,7 +16,7 @@ namespace CALMELIOExporterForRevit
 /// <summary>
 /// Disposing removes the registry entry for _argType; _registry is never read here.
 /// </summary>
-public class RingBeamHandlerRelease : System.IDisposable
+public partial class RingBeamTypeHandlerRegistration : System.IDisposable
 {
     protected GeoPool.ElementTypeEnum _argType;
     protected CALMELIOExporterForRevit.圈梁ElementTypeHandler _registry;

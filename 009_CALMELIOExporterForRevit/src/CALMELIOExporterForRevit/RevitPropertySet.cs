@@ -27,6 +27,11 @@ namespace CALMELIOExporterForRevit
 
     private TreeIterator2 iter_mapProp;
 
+    private RevitPropertySet()
+    {
+        m_mapProp = new PropertyMap();
+    }
+
         /// <summary>
         /// 公开一个全局静态访问方法，通过这个全局方法可以来访问类的实例
         /// </summary>
@@ -60,6 +65,26 @@ namespace CALMELIOExporterForRevit
                 iter_mapProp._Mynode._Value.second.data = vaule;
                 iter_mapProp._Mynode._Value.second.dataType = dataType;
                 iter_mapProp._Mynode._Value.second.sUnit = sUnit;
+            }
+        }
+        // 新增或替换一个Revit参数：长度由英尺换成毫米，元素Id（如标高）取其显示文字
+        public void AddParameter(Autodesk.Revit.DB.Parameter parameter)
+        {
+            string name = parameter.Definition.Name;
+            switch (parameter.StorageType)
+            {
+                case Autodesk.Revit.DB.StorageType.Integer:
+                    ReplaceParameter(name, parameter.AsInteger(), 10, "");
+                    break;
+                case Autodesk.Revit.DB.StorageType.Double:
+                    ReplaceParameter(name, parameter.AsDouble() * 304.8, 11, "mm");
+                    break;
+                case Autodesk.Revit.DB.StorageType.String:
+                    ReplaceParameter(name, parameter.AsString(), 12, "");
+                    break;
+                default:
+                    ReplaceParameter(name, parameter.AsValueString(), 12, "");
+                    break;
             }
         }
         public void ReplaceParameter_Elev(string name)

@@ -34,7 +34,7 @@ namespace CALMELIOExporterForRevit
 /// <summary>
 /// Disposing removes the registry entry for _argType; _registry is never read here.
 /// </summary>
-public class StripFootingUnitRegistrar : System.IDisposable
+public partial class StripFootingUnitRegistrar : System.IDisposable
 {
     protected GeoPool.ElementTypeEnum _argType;
     protected CALMELIOExporterForRevit.条基单元ElementTypeHandler _registry;

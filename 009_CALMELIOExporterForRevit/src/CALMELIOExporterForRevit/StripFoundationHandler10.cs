@@ -32,7 +32,7 @@ namespace CALMELIOExporterForRevit
 /// <summary>
 /// Disposing removes the registry entry for _argType; _registry is never read here.
 /// </summary>
-public class StripFootingHandlerRelease : System.IDisposable
+public partial class StripFootingHandlerRelease : System.IDisposable
 {
     protected GeoPool.ElementTypeEnum _argType;
     protected CALMELIOExporterForRevit.条形基础lElementTypeHandler _registry;

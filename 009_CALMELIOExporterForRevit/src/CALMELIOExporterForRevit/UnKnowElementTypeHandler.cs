@@ -31,8 +31,8 @@ namespace CALMELIOExporterForRevit
 
             // An element missing from the element-to-floor map is not exported, and false is
             // returned before any attribute is collected.
-            MapIterator map = App.Rules.ElementsMatching.ElementToFloorMap.find(eData.Element_D);
-            MapIterator mapEnd = new MapIterator();
+            ElementMapIterator map = App.Rules.ElementsMatching.ElementToFloorMap.find(eData.Element_D);
+            ElementMapIterator mapEnd = new ElementMapIterator();
             // The tree's head node serves as the end sentinel, so a find that lands on it means no
             // match.
             mapEnd._Mynode = App.Rules.ElementsMatching.ElementToFloorMap._Myhead;
@@ -44,7 +44,7 @@ namespace CALMELIOExporterForRevit
             this.m_hFloor = map._Mynode._Value.second;
             CollectionEdoMetadata(eData);
 
-            using (PropertyMap attrMap = new PropertyMap(RevitPropertySet.Instance.parameterMap))
+            using (cliext.PropertyMap attrMap = new cliext.PropertyMap(RevitPropertySet.Instance.parameterMap))
             {
                 string strSystemType = null;
                 string strClassification = null;

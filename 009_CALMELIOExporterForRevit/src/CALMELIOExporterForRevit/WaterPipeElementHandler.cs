@@ -2,12 +2,8 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 
 using GeoPool;
-using Braletor.GEP.Core.Data;
-using Braletor.BRITETIX.Core.Geometry;
 using Braletor.BRITETIX.Graph;
-using Braletor.BRITETIX.Core.MIL.Handler;
 using System.Windows.Forms;
-using DataType = Braletor.GEP.Core.Data.DataType;
 
 namespace CALMELIOExporterForRevit
 {

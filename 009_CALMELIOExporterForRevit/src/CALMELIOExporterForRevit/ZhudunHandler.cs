@@ -14,7 +14,7 @@ namespace CALMELIOExporterForRevit
 /// <summary>
 /// Disposing removes the registry entry for _argType; _registry is never read here.
 /// </summary>
-public class ColumnPedestalRegistrar : System.IDisposable
+public partial class ColumnPedestalRegistrar : System.IDisposable
 {
     protected GeoPool.ElementTypeEnum _argType;
     protected CALMELIOExporterForRevit.柱墩ElementTypeHandler _registry;

@@ -16,7 +16,7 @@ namespace CALMELIOExporterForRevit
 /// <summary>
 /// Disposing this unregisters the handler for _argType. Each extra Dispose call unregisters again.
 /// </summary>
-public class DoorHandlerLease : IDisposable
+public partial class DoorHandlerLease : IDisposable
 {
     protected GeoPool.ElementTypeEnum _argType;
     protected CALMELIOExporterForRevit.门ElementTypeHandler _registry;

@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using RevitAPI = Autodesk.Revit;
 using GeoPool;
-using CALMELIOExporterUtil.ExporterUtilities;
 
 namespace CALMELIOExporterForRevit
 {

@@ -3,7 +3,6 @@ using System;
 using Autodesk.Revit.DB;
 using RevitAPI = Autodesk.Revit;
 using GeoPool;
-using CALMELIOExporterUtil.ExporterUtilities;
 
 namespace CALMELIOExporterForRevit
 {
@@ -37,7 +36,7 @@ namespace CALMELIOExporterForRevit
 /// <summary>
 /// Disposing this unregisters the handler for _argType from the registry.
 /// </summary>
-public class WallFinishHandlerHolder : IDisposable
+public partial class WallFinishHandlerHolder : IDisposable
 {
     protected GeoPool.ElementTypeEnum _argType;
     protected CALMELIOExporterForRevit.墙面ElementTypeHandler _registry;

@@ -3,7 +3,6 @@ using System;
 using Autodesk.Revit.DB;
 using RevitAPI = Autodesk.Revit;
 using GeoPool;
-using CALMELIOExporterUtil.ExporterUtilities;
 
 namespace CALMELIOExporterForRevit
 {
@@ -19,7 +18,7 @@ namespace CALMELIOExporterForRevit
 /// <summary>
 /// Disposing this unregisters the handler for _argType from the registry.
 /// </summary>
-public class SuspendedCeilingHandlerHolder : IDisposable
+public partial class SuspendedCeilingHandlerHolder : IDisposable
 {
     protected GeoPool.ElementTypeEnum _argType;
     protected CALMELIOExporterForRevit.吊顶ElementTypeHandler _registry;

@@ -2,7 +2,6 @@ using System;
 using Autodesk.Revit.DB;
 using RevitAPI = Autodesk.Revit;
 using GeoPool;
-using CALMELIOExporterUtil.ExporterUtilities;
 
 namespace CALMELIOExporterForRevit
 {
@@ -54,7 +53,7 @@ namespace CALMELIOExporterForRevit
 /// <summary>
 /// Disposing this holder unregisters the handler for _argType from the shared registry.
 /// </summary>
-public class DoorHandlerHolder : IDisposable
+public partial class DoorHandlerHolder : IDisposable
 {
     protected GeoPool.ElementTypeEnum _argType;
     protected CALMELIOExporterForRevit.天棚ElementTypeHandler _registry;

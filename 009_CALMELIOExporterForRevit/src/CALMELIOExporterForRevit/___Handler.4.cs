@@ -3,7 +3,6 @@ using System;
 using Autodesk.Revit.DB;
 using RevitAPI = Autodesk.Revit;
 using GeoPool;
-using CALMELIOExporterUtil.ExporterUtilities;
 
 namespace CALMELIOExporterForRevit
 {
@@ -18,7 +17,7 @@ namespace CALMELIOExporterForRevit
 /// <summary>
 /// Disposing this unregisters the handler for _argType from the registry.
 /// </summary>
-public class EmbeddedPartHandlerHolder : IDisposable
+public partial class EmbeddedPartHandlerHolder : IDisposable
 {
     protected GeoPool.ElementTypeEnum _argType;
     protected CALMELIOExporterForRevit.预埋件ElementTypeHandler _registry;

@@ -3,7 +3,6 @@ using System;
 using Autodesk.Revit.DB;
 using RevitAPI = Autodesk.Revit;
 using GeoPool;
-using CALMELIOExporterUtil.ExporterUtilities;
 
 namespace CALMELIOExporterForRevit
 {
@@ -18,7 +17,7 @@ namespace CALMELIOExporterForRevit
 /// <summary>
 /// Disposing this unregisters the handler for _argType from the registry.
 /// </summary>
-public class InsulatedWallHandlerHolder : IDisposable
+public partial class InsulatedWallHandlerHolder : IDisposable
 {
     protected GeoPool.ElementTypeEnum _argType;
     protected CALMELIOExporterForRevit.保温墙单元ElementTypeHandler _registry;

@@ -3,7 +3,6 @@ using System;
 using Autodesk.Revit.DB;
 using RevitAPI = Autodesk.Revit;
 using GeoPool;
-using CALMELIOExporterUtil.ExporterUtilities;
 namespace CALMELIOExporterForRevit
 {
     /// <summary>
@@ -17,7 +16,7 @@ namespace CALMELIOExporterForRevit
 /// <summary>
 /// Disposing this unregisters the handler for _argType from the registry.
 /// </summary>
-public class FoundationTrenchLimeBackfillUnitHandlerHolder : IDisposable
+public partial class FoundationTrenchLimeBackfillUnitHandlerHolder : IDisposable
 {
     protected GeoPool.ElementTypeEnum _argType;
     protected CALMELIOExporterForRevit.基槽灰土回填单元ElementTypeHandler _registry;

@@ -9,6 +9,10 @@ namespace cliext
 		{
 		}
 
+		public ClonableElementMultiset() : base(new BinaryDelegate<Autodesk.Revit.DB.Element, Autodesk.Revit.DB.Element, bool>(CALMELIOExporterForRevit.Module1.ccp_Element_WithID))
+		{
+		}
+
 		/// <summary>
 		/// Returns a new set built by the copy constructor, so the clone shares this set's contents
 		/// at the time of the call.

@@ -1,6 +1,7 @@
 using System.Runtime.InteropServices;
 using Microsoft.VisualC.StlClr;
 using Microsoft.VisualC.StlClr.Generic;
+using CALMELIOExporterForRevit;
 
 namespace cliext
 {

@@ -52,7 +52,8 @@ namespace cliext.impl
 		IEnumerator<Element> IEnumerable<Element>.GetEnumerator()
 		{
 			// Enumeration starts at the head's left link, the smallest element in predicate order.
-			return new TreeEnumerator<Autodesk.Revit.DB.Element, Autodesk.Revit.DB.Element>(base._Myhead._Left);
+			for (ElementNode node = base._Myhead._Left; node != base._Myhead; node = node.next_node())
+				yield return node._Value;
 		}
 
 		IEnumerator IEnumerable.GetEnumerator()

@@ -43,7 +43,13 @@ namespace cliext.impl
 
 		IEnumerator<Level> IEnumerable<Level>.GetEnumerator()
 		{	// return an enumerator
-			return new ListEnumerator<Level>(_Myhead._Next);
+			for (ListNode _Pnode = _Myhead._Next; _Pnode != _Myhead; _Pnode = _Pnode.next_node())
+				yield return _Pnode._Myval;
+		}
+
+		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+		{
+			return ((IEnumerable<Level>)this).GetEnumerator();
 		}
 
 		/// <summary>

@@ -4,7 +4,7 @@ using CALMELIOExporterForRevit;
 
 namespace cliext.impl
 {
-	internal class RuleMapComparer
+	internal class StringRuleMapTraits
 	{
 		internal BinaryDelegate<string, string, bool> comp = new BinaryDelegate<string, string, bool>(Module1.dkp);
 
@@ -14,13 +14,13 @@ namespace cliext.impl
 		/// </summary>
 		internal bool _Multi = true;
 
-		public RuleMapComparer(BinaryDelegate<string, string, bool> _Pred)
+		public StringRuleMapTraits(BinaryDelegate<string, string, bool> _Pred)
 		{
 			this.comp = _Pred;
 			this._Multi = true;
 		}
 
-		public RuleMapComparer()
+		public StringRuleMapTraits()
 		{
 		}
 
@@ -32,6 +32,11 @@ namespace cliext.impl
 		public BinaryDelegate<GenericPair<string, CALMELIOElementTypeMatchingRule>, GenericPair<string, CALMELIOElementTypeMatchingRule>, bool> value_comp()
 		{
 			return new BinaryDelegate<GenericPair<string, CALMELIOElementTypeMatchingRule>, GenericPair<string, CALMELIOElementTypeMatchingRule>, bool>(this._Value_compare);
+		}
+
+		public static GenericPair<string, CALMELIOElementTypeMatchingRule> make_value(string _Key, CALMELIOElementTypeMatchingRule _Mapped)
+		{
+			return new GenericPair<string, CALMELIOElementTypeMatchingRule>(_Key, _Mapped);
 		}
 
 		public static string get_key(ref GenericPair<string, CALMELIOElementTypeMatchingRule> _Val)

@@ -1,0 +1,273 @@
+using System.Collections.Generic;
+using Braletor.BRITETIX.Core;
+using Xunit;
+
+// Structure, mode switching, undo/redo and events of the model engine, through
+// BRITETIXEngine.Instance() as the add-in gets it.
+public class EngineCommandTests
+{
+    static TGSPTable NewTable(TGSPDatabase db, string name, params string[] calc)
+    {
+        TGSPTable t = db.Tables.New(TGSPTableKind.tkNormalTable);
+        t.TableSchema.Name = name;
+        IGSPFieldSchema id = t.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkPrimaryKey);
+        id.FieldName = "ID";
+        IGSPFieldSchema qty = t.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkNormalData);
+        qty.FieldName = "Qty";
+        qty.DataType = TGSPDataType.dtLongInt;
+        IGSPFieldSchema text = t.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkNormalData);
+        text.FieldName = "Name";
+        for (int i = 0; i + 1 < calc.Length; i += 2)
+        {
+            IGSPCalcFieldSchema c = (IGSPCalcFieldSchema)t.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkCalc);
+            c.FieldName = calc[i];
+            c.CalcExpr = calc[i + 1];
+        }
+        return t;
+    }
+
+    // A runtime model with database DB and table T (ID, Qty, Name, Total = Qty * 2).
+    static TGSPModel NewModel(out TGSPDatabase db, out TGSPTable t, bool runtime = true)
+    {
+        TGSPModel m = (TGSPModel)BRITETIXEngine.Instance().CreateModel(true, null);
+        m.Mode = TGSPMode.gmDesign;
+        db = m.New("DB");
+        m.Add(db);
+        t = NewTable(db, "T", "Total", "Qty * 2");
+        db.Tables.Add(t);
+        if (runtime)
+            m.Mode = TGSPMode.gmRuntime;
+        m.FetchCommand();
+        return m;
+    }
+
+    static TGSPRecord AddRecord(TGSPTable t, int qty, string name)
+    {
+        TGSPRecord r = t.NewRecord();
+        t.Append(r);
+        r.SetAsInteger("Qty", qty);
+        r.SetAsString("Name", name);
+        return r;
+    }
+
+    [Fact]
+    public void ModeSwitchCompilesAndCalcFieldsFollowTheirSources()
+    {
+        TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t);
+        Assert.Equal(TGSPMode.gmRuntime, t.Mode);
+        TGSPRecord r = AddRecord(t, 3, "a");
+        Assert.Equal(6, r.GetAsFloat("Total"));
+        r.SetAsInteger("Qty", 5);
+        Assert.Equal(10, r.GetAsFloat("Total"));
+
+        // Back to design and to runtime again: the records survive and the graph is rebuilt.
+        m.Mode = TGSPMode.gmDesign;
+        m.Mode = TGSPMode.gmRuntime;
+        TGSPRecord again = db.TableByName("T")[0];
+        again.SetAsInteger("Qty", 7);
+        Assert.Equal(14, again.GetAsFloat("Total"));
+    }
+
+    [Fact]
+    public void RuntimeTablesAreAddedMovedAndRemovedWithEventsAndAVeto()
+    {
+        TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t);
+        List<string> log = new List<string>();
+        db.TableEventContainer.AfterInsertEventList.Attach(tb => log.Add("+" + tb.Name));
+        db.TableEventContainer.AfterDeleteEventList.Attach(tb => log.Add("-" + tb.Name));
+
+        TGSPTable u = NewTable(db, "U");
+        db.Tables.Add(u);
+        Assert.Equal(TGSPMode.gmRuntime, u.Mode);
+        Assert.Same(u, db.TableByName("u"));
+        db.Tables.Move(1, 0);
+        Assert.Equal(0, db.Tables.IndexOf("U"));
+        db.Tables.Remove("U");
+        Assert.Null(db.FindTable("U"));
+        Assert.Equal(new[] { "+U", "-U" }, log);
+        BRITETIXException e = Assert.ThrowsAny<BRITETIXException>(() => db.TableByName("U"));
+        Assert.Equal(4016, e.ErrorCode);
+
+        // A before-insert handler that refuses keeps the table out.
+        db.TableEventContainer.BeforeInsertEventList.Attach((int i, IGSPTable tb, ref bool ok) => ok = false);
+        db.Tables.Add(NewTable(db, "V"));
+        Assert.Null(db.FindTable("V"));
+    }
+
+    [Fact]
+    public void DuplicateTableNamesAreRefusedWhenTheModelCompiles()
+    {
+        TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t, false);
+        db.Tables.Add(NewTable(db, "T"));
+        Assert.ThrowsAny<BRITETIXException>(() => m.Mode = TGSPMode.gmRuntime);
+    }
+
+    [Fact]
+    public void FetchedCommandsUndoAndRedoTheEdits()
+    {
+        TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t);
+        TGSPRecord r = AddRecord(t, 1, "a");
+        m.FetchCommand();
+        Assert.False(m.HasCommand());
+
+        r.SetAsString("Name", "b");
+        Assert.True(m.HasCommand());
+        IGSPCommand cmd = m.FetchCommand();
+        Assert.Equal(BRITETIXCommandType.cmdUpdateField, cmd.CommandKind);
+        cmd.Undo();
+        Assert.Equal("a", r.GetAsString("Name"));
+        cmd.Redo();
+        Assert.Equal("b", r.GetAsString("Name"));
+
+        // Several edits come out as one group, undone newest first.
+        TGSPRecord r2 = AddRecord(t, 2, "c");
+        IGSPCommand group = m.FetchCommand();
+        Assert.Equal(BRITETIXCommandType.cmdCommandGroup, group.CommandKind);
+        group.Undo();
+        Assert.Equal(1, t.RecordCount);
+        group.Redo();
+        Assert.Equal(2, t.RecordCount);
+        Assert.Equal("c", t[1].GetAsString("Name"));
+    }
+
+    [Fact]
+    public void RollbackUndoesTheTransactionAndPausedCommandsAreNotHandedOn()
+    {
+        TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t);
+        TGSPRecord r = AddRecord(t, 1, "a");
+        m.FetchCommand();
+
+        m.BeginTransaction();
+        r.SetAsString("Name", "b");
+        AddRecord(t, 2, "c");
+        m.Rollback();
+        Assert.Equal(1, t.RecordCount);
+        Assert.Equal("a", r.GetAsString("Name"));
+        Assert.False(m.HasCommand());
+
+        m.BeginPauseCommand();
+        r.SetAsString("Name", "d");
+        m.EndPauseCommand();
+        Assert.Null(m.FetchCommand());
+    }
+
+    [Fact]
+    public void AMemoryCommandLogStoresAndReplaysAGroup()
+    {
+        TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t);
+        TGSPRecord r = AddRecord(t, 1, "a");
+        m.FetchCommand();
+        using (BRITETIXMemoryCommandLog log = new BRITETIXMemoryCommandLog(m))
+        {
+            r.SetAsString("Name", "b");
+            r.SetAsInteger("Qty", 4);
+            log.LogCommand(m.FetchCommand());
+            Assert.Equal(BRITETIXCommandType.cmdCommandGroup, log.Undo());
+            Assert.Equal("a", r.GetAsString("Name"));
+            Assert.Equal(1, r.GetAsInteger("Qty"));
+            log.Redo();
+            Assert.Equal(8, r.GetAsFloat("Total"));
+        }
+    }
+
+    [Fact]
+    public void CustomMacrosCompileInDependencyOrderAndACycleIsReported()
+    {
+        TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t, false);
+        TGSPCustomMacroDef a = t.TableSchema.CustomMacroDefs.Insert();
+        a.Code = "MA";
+        a.ValueExpr = "MB * 2";
+        TGSPCustomMacroDef b = t.TableSchema.CustomMacroDefs.Insert();
+        b.Code = "MB";
+        b.ValueExpr = "3";
+        m.Mode = TGSPMode.gmRuntime;
+        Assert.Equal(6, t.EvalExpr("MA").AsFloat);
+        AddRecord(t, 1, "o");
+        AddRecord(t, 3, "o");
+        Assert.Equal(4, t.EvalExpr("Qty[name = 'o'].Sum + Qty[NAME = 'x'].Count").AsFloat);
+
+        m.Mode = TGSPMode.gmDesign;
+        b.ValueExpr = "MA + 1";
+        BRITETIXException e = Assert.ThrowsAny<BRITETIXException>(() => m.Mode = TGSPMode.gmRuntime);
+        Assert.Equal(5025, e.ErrorCode);
+    }
+
+    [Fact]
+    public void RecordAndFieldEventsFireAndAVetoStopsTheChange()
+    {
+        TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t);
+        TGSPRecord r = AddRecord(t, 1, "a");
+        List<string> log = new List<string>();
+        IGSPRecordEventContainer records = db.RecordEventContainer;
+        IGSPFieldEventContainer fields = db.FieldEventContainer;
+        fields.AfterUpdateEventList.Attach((f, isExpr) => log.Add(f.FieldName));
+        fields.BeforeUpdateEventList.Attach((IGSPField f, ref object v, bool isExpr, ref bool ok) => ok = !"x".Equals(v));
+        records.BeforeInsertEventList.Attach((int i, IGSPRecord rec, ref bool ok) => ok = t.RecordCount < 2);
+
+        r.SetAsString("Name", "b");
+        r.SetAsString("Name", "x");
+        Assert.Equal("b", r.GetAsString("Name"));
+        Assert.Contains("Name", log);
+        AddRecord(t, 2, "c");
+        t.Append(t.NewRecord());
+        Assert.Equal(2, t.RecordCount);
+    }
+
+    [Fact]
+    public void ExpressionAndCalcFieldsFollowTheirForeignKey()
+    {
+        TGSPModel m = (TGSPModel)BRITETIXEngine.Instance().CreateModel(true, null);
+        m.Mode = TGSPMode.gmDesign;
+        TGSPDatabase db = m.New("DB");
+        m.Add(db);
+        TGSPTable master = NewTable(db, "M");
+        TGSPTable detail = NewTable(db, "D", "C", "~MID.Name");
+        ((IGSPFieldSchema)detail.TableSchema.FieldSchemas[3]).DataType = TGSPDataType.dtString;
+        IGSPForeignKeyFieldSchema fk = (IGSPForeignKeyFieldSchema)detail.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkForeignKey);
+        fk.FieldName = "MID";
+        fk.MasterTableName = "M";
+        IGSPFieldSchema e = detail.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkExpr);
+        e.FieldName = "E";
+        e.DataType = TGSPDataType.dtString;
+        db.Tables.Add(new IGSPTable[] { master, detail });
+        m.Mode = TGSPMode.gmRuntime;
+        TGSPRecord a = AddRecord(master, 1, "A");
+        TGSPRecord b = AddRecord(master, 2, "B");
+        TGSPRecord d = AddRecord(detail, 0, "d");
+        d.SetAsInteger("MID", a.ID);
+        d.SetExpression("E", "~MID.Name + '!'");
+        Assert.Equal("A!", d.GetAsString("E"));
+
+        d.SetAsInteger("MID", b.ID);
+        b.SetAsString("Name", "BB");
+        Assert.Equal("BB!", d.GetAsString("E"));
+        Assert.Equal("BB", d.GetAsString("C"));
+    }
+
+    [Fact]
+    public void ApplyUpdateReplaysTheLoggedCommandsOnAnotherModel()
+    {
+        TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t, false);
+        t.TableSchema.ApplyUpdateEnabled = true;
+        for (int i = 0; i < t.TableSchema.FieldSchemas.Count; i++)
+            t.TableSchema.FieldSchemas[i].ApplyUpdateEnabled = true;
+        m.Mode = TGSPMode.gmRuntime;
+        TGSPRecord r = AddRecord(t, 1, "a");
+        m.FetchCommand();
+        TGSPModel copy = m.Clone(true, false);
+        using (BRITETIXMemoryCommandLog log = new BRITETIXMemoryCommandLog(m))
+        {
+            r.SetAsString("Name", "b");
+            log.LogCommand(m.FetchCommand());
+            AddRecord(t, 2, "c");
+            log.LogCommand(m.FetchCommand());
+            IGSPApplyUpdateCommands commands = BRITETIXEngine.Instance().CreateApplyUpdateCommands();
+            commands.LoadFromCommandLog(log);
+            copy.ApplyUpdate(commands);
+        }
+        TGSPTable ct = copy[0].TableByName("T");
+        Assert.Equal(2, ct.RecordCount);
+        Assert.Equal("b", ct[0].GetAsString("Name"));
+        Assert.Equal(4, ct[1].GetAsFloat("Total"));
+    }
+}

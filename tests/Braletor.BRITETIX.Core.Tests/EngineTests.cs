@@ -1,0 +1,244 @@
+using System;
+using System.IO;
+using System.Text;
+using Braletor.BRITETIX.Core;
+using Braletor.GEP.Core;
+using Xunit;
+
+// Issue 4: create, load, query, edit and save a model through BRITETIXEngine.Instance() and
+// BRITETIXModelHelper, the way the add-in uses the engine.
+public class EngineTests
+{
+    static IGSPFieldSchema AddField(IGSPTable table, TGSPFieldKind kind, string name, TGSPDataType type)
+    {
+        IGSPFieldSchema f = table.TableSchema.FieldSchemas.Add(kind);
+        f.FieldName = name;
+        f.DataType = type;
+        return f;
+    }
+
+    // Database "Cfg" with ElementType (ID, Name, Kind, IsBlur, Label = Name + '!'), in runtime.
+    static IGSPModel CreateCfgModel()
+    {
+        IGSPModel model = BRITETIXEngine.Instance().CreateModel(true, (IGEPEngine)null);
+        model.Mode = TGSPMode.gmDesign;
+        IGSPDatabase db = model.New("Cfg");
+        model.Add(db);
+        IGSPTable table = db.Tables.New(TGSPTableKind.tkNormalTable);
+        table.TableSchema.Name = "ElementType";
+        AddField(table, TGSPFieldKind.fkPrimaryKey, "ID", TGSPDataType.dtLongInt);
+        AddField(table, TGSPFieldKind.fkNormalData, "Name", TGSPDataType.dtString);
+        AddField(table, TGSPFieldKind.fkNormalData, "Kind", TGSPDataType.dtLongInt);
+        AddField(table, TGSPFieldKind.fkNormalData, "IsBlur", TGSPDataType.dtBoolean);
+        ((IGSPCalcFieldSchema)AddField(table, TGSPFieldKind.fkCalc, "Label", TGSPDataType.dtString)).CalcExpr = "Name + '!'";
+        db.Tables.Add(table);
+        model.Mode = TGSPMode.gmRuntime;
+        return model;
+    }
+
+    static IGSPRecord AddRow(IGSPTable table, string name, int kind, bool blur)
+    {
+        IGSPRecord r = table.NewRecord();
+        r.SetAsString("Name", name);
+        r.SetAsInteger("Kind", kind);
+        r.SetAsBoolean("IsBlur", blur);
+        table.Append(r);
+        return r;
+    }
+
+    static IGSPTable Filled()
+    {
+        IGSPTable t = CreateCfgModel().GetDatabases(0).TableByName("ElementType");
+        AddRow(t, "Wall", 1, false);
+        AddRow(t, "Door", 2, true);
+        AddRow(t, "Window", 2, false);
+        return t;
+    }
+
+    [Fact]
+    public void CreateModel_TablesWithKeyNormalAndCalcFields()
+    {
+        IGSPTable t = Filled();
+        Assert.Equal(3, t.RecordCount);
+        IGSPRecord door = t[1];
+        Assert.Equal("Door!", door.GetAsString("Label"));
+        Assert.Same(door, t.FindByID(door.ID));
+        Assert.True(t[0].ID != t[2].ID);
+    }
+
+    [Fact]
+    public void Query_FiltersLocateAndViews()
+    {
+        IGSPTable t = Filled();
+        IGSPRecordList list = t.CreateRecordList("(Kind = 2) and (Name = 'Door')");
+        Assert.Equal(1, list.Count);
+        Assert.Equal("Door", list[0].GetAsString("Name"));
+        Assert.Equal(2, t.CreateRecordList("IsBlur = False").Count);
+        Assert.Equal("Window", t.Locate("Name", "Window").GetAsString("Name"));
+        Assert.Null(t.Locate("Name", "Roof"));
+        IGSPView view = t.CreateView("Kind = 2");
+        Assert.Equal(2, view.RecordCount);
+        view.Sort("Name");
+        Assert.Equal("Door", view[0].GetAsString("Name"));
+        view.Move(0, 1);
+        Assert.Equal("Window", view[0].GetAsString("Name"));
+    }
+
+    [Fact]
+    public void Edit_InsertRemoveAndBatchRemove()
+    {
+        IGSPTable t = Filled();
+        IGSPRecord roof = t.NewRecord();
+        roof.SetAsString("Name", "Roof");
+        t.Insert(0, roof);
+        Assert.Equal("Roof", t[0].GetAsString("Name"));
+        roof.SetAsString("Name", "Slab");
+        Assert.Equal("Slab!", t[0].GetAsString("Label"));
+        t.Remove(roof);
+        Assert.Equal(3, t.RecordCount);
+        t.Database.Model.BatchRemoveRecord(t.CreateRecordList("Kind = 2"));
+        Assert.Equal(1, t.RecordCount);
+        Assert.Equal("Wall", t[0].GetAsString("Name"));
+    }
+
+    [Theory]
+    [InlineData(false, false)]
+    [InlineData(true, true)]
+    public void SaveToXml_AndReload(bool compress, bool encrypt)
+    {
+        IGSPTable t = Filled();
+        string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".BRITETIX");
+        try
+        {
+            BRITETIXModelHelper.SaveModelToXMLFile(t.Database.Model, file, compress, encrypt);
+            Assert.Equal(!encrypt, File.ReadAllText(file).StartsWith("<?xml "));
+            IGSPModel model = BRITETIXEngine.Instance().CreateModel(true, (IGEPEngine)null);
+            BRITETIXModelHelper.LoadModelFromFile(model, file, true, false);
+            IGSPTable t2 = model.GetDatabases(0).TableByName("ElementType");
+            Assert.Equal(3, t2.RecordCount);
+            Assert.Equal("Door", t2.FindByID(t[1].ID).GetAsString("Name"));
+            Assert.True(t2.FindByID(t[1].ID).GetAsBoolean("IsBlur"));
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
+
+    // The add-in may save to a bare file name, which lands in the current directory.
+    [Fact]
+    public void SaveToBareFileName()
+    {
+        IGSPTable t = Filled();
+        string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+        Directory.CreateDirectory(dir);
+        string cwd = Environment.CurrentDirectory;
+        try
+        {
+            Environment.CurrentDirectory = dir;
+            BRITETIXModelHelper.SaveModelToXMLFile(t.Database.Model, "Cfg.BRITETIX", false, false);
+            BRITETIXModelHelper.SaveModelToBinFile(t.Database.Model, "Cfg.bin", false);
+            Assert.True(File.Exists(Path.Combine(dir, "Cfg.BRITETIX")) && File.Exists(Path.Combine(dir, "Cfg.bin")));
+        }
+        finally
+        {
+            Environment.CurrentDirectory = cwd;
+            Directory.Delete(dir, true);
+        }
+    }
+
+    [Fact]
+    public void SaveToBinaryStream_AndReload()
+    {
+        IGSPTable t = Filled();
+        MemoryStream ms = new MemoryStream();
+        BRITETIXModelHelper.SaveModelToBinStream(t.Database.Model, ms, true);
+        ms.Position = 0;
+        IGSPModel model = BRITETIXEngine.Instance().CreateModel(true, (IGEPEngine)null);
+        BRITETIXModelHelper.LoadModelFromStream(model, ms, false, false);
+        IGSPTable t2 = model.GetDatabases(0).TableByName("ElementType");
+        Assert.Equal(new[] { "Wall", "Door", "Window" }, new[] { t2[0].GetAsString("Name"), t2[1].GetAsString("Name"), t2[2].GetAsString("Name") });
+        Assert.Equal("Door!", t2[1].GetAsString("Label"));
+    }
+
+    // A file written by hand in the reader's format, as the add-in's configuration files are.
+    static IGSPTable LoadXml(string fields, string records, bool simple)
+    {
+        string xml = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n"
+            + "<BRITETIXModel xmlns:a=\"attribute\" xmlns:c=\"collection\" xmlns:o=\"object\" DataFormatVersion=\"2.3.11\">"
+            + "<a:Name>Revit2BIM5DCfg</a:Name><a:Mode>2</a:Mode>"
+            + "<c:Databases><o:Database><a:Name>Cfg</a:Name><c:Tables>"
+            + "<o:Table TableKind=\"0\"><o:TableSchema><a:Name>ElementType</a:Name><c:FieldSchemas>"
+            + "<o:FieldSchema FieldKind=\"0\"><a:FieldName>ID</a:FieldName><a:DataType>2</a:DataType></o:FieldSchema>"
+            + fields + "</c:FieldSchemas></o:TableSchema>"
+            + "<o:TableData><c:Records Format=\"1\">" + records + "</c:Records></o:TableData></o:Table>"
+            + "</c:Tables></o:Database></c:Databases></BRITETIXModel>";
+        string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".BRITETIX");
+        File.WriteAllBytes(file, new UTF8Encoding(false).GetBytes(xml));
+        try
+        {
+            IGSPModel model = BRITETIXEngine.Instance().CreateModel(true, (IGEPEngine)null);
+            BRITETIXModelHelper.LoadModelFromFile(model, file, simple, false);
+            return model.GetDatabases(0).TableByName("elementtype");
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
+
+    [Fact]
+    public void LoadHandWrittenXml()
+    {
+        IGSPTable t = LoadXml("<o:FieldSchema FieldKind=\"2\"><a:FieldName>Name</a:FieldName><a:StrLength>255</a:StrLength></o:FieldSchema>"
+            + "<o:FieldSchema FieldKind=\"2\"><a:FieldName>IsBlur</a:FieldName><a:DataType>1</a:DataType></o:FieldSchema>",
+            "<o:Record>1,'Wall',0</o:Record><o:Record>7,'Door, single',1</o:Record>", true);
+        Assert.Equal(2, t.RecordCount);
+        Assert.Equal("Door, single", t.FindByID(7).GetAsString("Name"));
+        Assert.True(t.FindByID(7).GetAsBoolean("IsBlur"));
+        Assert.Equal(1, t.CreateRecordList("(ID = 1) and (IsBlur = False)").Count);
+    }
+
+    // In simple mode an expression field is read as "_Qty_Value" plus a text field "Qty" with the
+    // expression, so the fields after it move one place on.
+    [Fact]
+    public void LoadHandWrittenXml_SimpleModeExpressionField()
+    {
+        IGSPTable t = LoadXml("<o:FieldSchema FieldKind=\"4\"><a:FieldName>Qty</a:FieldName><a:DataType>2</a:DataType></o:FieldSchema>"
+            + "<o:FieldSchema FieldKind=\"2\"><a:FieldName>Name</a:FieldName></o:FieldSchema>",
+            "<o:Record>1,5:'2+3','Wall'</o:Record>", true);
+        IGSPRecord r = t.FindByID(1);
+        Assert.Equal(5, r.GetAsInteger("_Qty_Value"));
+        Assert.Equal("2+3", r.GetAsString("Qty"));
+        Assert.Equal("Wall", r.GetAsString("Name"));
+    }
+
+    [Fact]
+    public void WrongFilterOrMissingTable_RaiseTheEnginesError()
+    {
+        IGSPTable t = Filled();
+        Assert.ThrowsAny<BRITETIXException>(() => t.Database.TableByName("Roof"));
+        Assert.ThrowsAny<EGEPError>(() => t.CreateRecordList("(Kind = "));
+        Assert.ThrowsAny<BRITETIXException>(() => t.CreateRecordList("Height = 1"));
+    }
+
+    // Reading the data of a file into a model whose table the file does not hold.
+    [Fact]
+    public void ReadDataOfAMissingTable_RaisesTheEnginesError()
+    {
+        IGSPTable t = Filled();
+        string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".BRITETIX");
+        try
+        {
+            BRITETIXModelHelper.SaveModelToXMLFile(t.Database.Model, file, false, false);
+            t.Database.Model.Mode = TGSPMode.gmDesign;
+            t.TableSchema.Name = "Roof";
+            var ex = Assert.ThrowsAny<BRITETIXException>(() => BRITETIXEngine.Instance().CreateModelXMLReader().ReadData(file, t.Database.Model));
+            Assert.Contains("Roof", ex.Message);
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
+}
