@@ -69,11 +69,20 @@ namespace Braletor.BRITETIX.Core
             using (StreamReaderWriter srw = new StreamReaderWriter(AStream, false)) srw.WriteString(AValue);
         }
 
-        public static string ReadShortString(Stream AStream, string ADefault)
+        /// <summary>
+        /// A short string in AEncoding; null means the stream format's own (UTF-8).
+        /// </summary>
+        public static string ReadShortString(Stream AStream, Encoding AEncoding)
         {
-            if (AStream.Position >= AStream.Length)
-                return ADefault;
-            using (StreamReaderWriter srw = new StreamReaderWriter(AStream, false)) return srw.ReadShortString();
+            using (StreamReaderWriter srw = new StreamReaderWriter(AStream, false))
+            {
+                if (AEncoding == null)
+                    return srw.ReadShortString();
+                byte[] bytes = new byte[srw.ReadUInt16()];
+                if (srw.Read(bytes, 0, bytes.Length) != bytes.Length)
+                    throw new EndOfStreamException();
+                return AEncoding.GetString(bytes);
+            }
         }
 
         public static void WriteShortStringToStream(Stream AStream, string AValue)
