@@ -1,7 +1,8 @@
 // Stand-in for the Revit host API (Autodesk.Revit.DB geometry): points, vectors and transforms;
 // lines and arcs; solids bounded by planar faces, with their edges, volume and surface area computed
 // from the faces; face triangulation into meshes; geometry elements and instances. There is no
-// geometry kernel: a boolean union is computed only for solids that do not overlap.
+// geometry kernel: a boolean union is computed only for solids that do not overlap, and a solid is cut
+// by a plane face by face.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -584,6 +585,70 @@ namespace Autodesk.Revit.DB
             return new Solid(Solid.FaceLoops(solid0.Faces).Concat(Solid.FaceLoops(solid1.Faces)));
         }
 
+        /// <summary>
+        /// The part of the solid on the side of the plane that its normal points to: every face
+        /// loop clipped by the plane, and the cut closed by a face through the segments the plane
+        /// leaves on the faces. Null when nothing of the solid lies on that side. The plane should
+        /// not pass through a vertex of the solid.
+        /// </summary>
+        public static Solid CutWithHalfSpace(Solid solid, Plane plane)
+        {
+            Func<XYZ, double> dist = p => (p - plane.Origin).DotProduct(plane.Normal);
+            List<IList<IList<XYZ>>> faces = new List<IList<IList<XYZ>>>();
+            // the segments on the plane, each running as the closing face runs (against its face)
+            List<XYZ[]> cuts = new List<XYZ[]>();
+            foreach (PlanarFace face in solid.Faces)
+            {
+                List<IList<XYZ>> loops = new List<IList<XYZ>>();
+                foreach (List<XYZ> loop in face.m_loops)
+                {
+                    List<XYZ> kept = new List<XYZ>();
+                    List<KeyValuePair<XYZ, bool>> crossings = new List<KeyValuePair<XYZ, bool>>();
+                    for (int i = 0; i < loop.Count; i++)
+                    {
+                        XYZ a = loop[i], b = loop[(i + 1) % loop.Count];
+                        double da = dist(a), db = dist(b);
+                        if (da >= 0)
+                            kept.Add(a);
+                        if ((da >= 0) != (db >= 0))
+                        {
+                            XYZ p = a + (b - a) * (da / (da - db));
+                            kept.Add(p);
+                            crossings.Add(new KeyValuePair<XYZ, bool>(p, da >= 0));
+                        }
+                    }
+                    // the face runs from each exit along the plane to the next entry
+                    for (int k = 0; k < crossings.Count; k++)
+                    {
+                        if (crossings[k].Value)
+                            cuts.Add(new[] { crossings[(k + 1) % crossings.Count].Key, crossings[k].Key });
+                    }
+                    if (kept.Count >= 3)
+                        loops.Add(kept);
+                    else if (loops.Count == 0)
+                        break;
+                }
+                if (loops.Count > 0)
+                    faces.Add(loops);
+            }
+            while (cuts.Count > 0)
+            {
+                List<XYZ> loop = new List<XYZ> { cuts[0][0] };
+                XYZ end = cuts[0][1];
+                cuts.RemoveAt(0);
+                int next;
+                while (!end.IsAlmostEqualTo(loop[0]) && (next = cuts.FindIndex(c => c[0].IsAlmostEqualTo(end))) >= 0)
+                {
+                    loop.Add(end);
+                    end = cuts[next][1];
+                    cuts.RemoveAt(next);
+                }
+                if (loop.Count >= 3)
+                    faces.Add(new IList<XYZ>[] { loop });
+            }
+            return faces.Count == 0 ? null : new Solid(faces);
+        }
+
         internal static BoundingBoxXYZ BoundingBox(IEnumerable<XYZ> points)
         {
             List<XYZ> list = points.ToList();
@@ -595,6 +660,21 @@ namespace Autodesk.Revit.DB
                 Max = new XYZ(list.Max(p => p.X), list.Max(p => p.Y), list.Max(p => p.Z)),
             };
         }
+    }
+
+    public class Plane
+    {
+        private Plane(XYZ normal, XYZ origin)
+        {
+            Normal = normal.Normalize();
+            Origin = origin;
+        }
+
+        public static Plane CreateByNormalAndOrigin(XYZ normal, XYZ origin) => new Plane(normal, origin);
+
+        public XYZ Normal { get; }
+
+        public XYZ Origin { get; }
     }
 
     public class GeometryElement : GeometryObject, IEnumerable<GeometryObject>

@@ -5,6 +5,7 @@ using CALMELIOExporterForRevit;
 using GeoPool;
 using Xunit;
 
+[Collection("App")]
 public class AddInTests
 {
     [Fact]

@@ -36,7 +36,7 @@ namespace CALMELIOExporterForRevit
                 var node = i._Mynode;
                 int layerId = node._Value;
                 // Layers with no cached geometry write nothing.
-                foreach (var geo in bodies.GetLayeredGeometries((ulong)layerId))
+                foreach (var geo in bodies.GetLayeredGeometries((ulong)layerId) ?? new System.Collections.Generic.List<Geo>())
                 {
                     WriteBody(geo);
                 }

@@ -6,6 +6,7 @@ using CALMELIOExporterUtil.Properties;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Windows.Forms;
 using cliext;
 using MessageBox = System.Windows.Forms.MessageBox;
@@ -213,10 +214,11 @@ namespace CALMELIOExporterForRevit
                     ((Control)m_dlgFloor).Show();
                     ((Control)m_dlgFloor).BringToFront();
                     // The main form is shown only once, owned by the Revit main window, so later
-                    // steps reuse the same window.
+                    // steps reuse the same window. A host process without a main window (no
+                    // handle, which Mono cannot take as owner) shows it unowned.
                     if (!((Control)m_dlgMainForm).Visible) {
                         CALMELIOExporterUtil.WindowWrapper owner = new CALMELIOExporterUtil.WindowWrapper(Process.GetCurrentProcess().MainWindowHandle);
-                        ((Form)m_dlgMainForm).Show(owner);
+                        ((Form)m_dlgMainForm).Show(owner.Handle != IntPtr.Zero ? owner : null);
                     }
                     return;
                 }
@@ -259,7 +261,12 @@ namespace CALMELIOExporterForRevit
                         m_strFilePath=saveFileDialog.FileName;
                     }
                     // If the user cancels the save dialog, the path given to Handle is reused; the
-                    // extension is forced to .E5D either way.
+                    // extension is forced to .E5D either way. Without any path the wizard goes back
+                    // to the first step.
+                    if (m_strFilePath == null) {
+                        m_dlgMainForm.ClearStep();
+                        break;
+                    }
                     if (!m_strFilePath.EndsWith(".E5D")) {
                         m_strFilePath=m_strFilePath+".E5D";
                     }
@@ -487,18 +494,17 @@ namespace CALMELIOExporterForRevit
                         if (dlgEleType_Spe2!=null) {
                             text2=dlgEleType_Spe2.GetEleType(elementData5.SystemType);
                         }
-                        // With one candidate rule, its spec name is overwritten by the user's
-                        // system-type choice; an empty choice leaves the element out of the
-                        // dialog.
+                        // With one candidate rule, the user's system-type choice stands for its
+                        // spec name (the rule itself, shared by all elements, keeps its own); an
+                        // empty choice leaves the element out of the dialog.
                         if (vecRule2.size()==1) {
-                            vecRule2[0].m_specName=text2;
                             if (text2==null || text2=="") {
                                 continue;
                             }
                             num4=element_D3.Id.IntegerValue;
                             string text3=elementData5.FamilyName+"_"+$"{num4}";
                             m_dlgConfigMep.AddFamilyTypeAndSpec(element_D3, text3, elementData5.FamilyName, elementData5.SystemType, text2);
-                            m_dlgConfigMep.AddFamilyTypeAndSpec(element_D3, text3, elementData5.FamilyName, elementData5.SystemType, vecRule2[0].m_specName, vecRule2[0].m_ElementName);
+                            m_dlgConfigMep.AddFamilyTypeAndSpec(element_D3, text3, elementData5.FamilyName, elementData5.SystemType, text2, vecRule2[0].m_ElementName);
                         }
                         string text4=null;
                         string text5=null;
@@ -512,7 +518,7 @@ namespace CALMELIOExporterForRevit
                             // name; a second, different element name raises it to 2 and later
                             // matches are skipped.
                             for (int num6 = 0; num6 < (int)vecRule2.size(); num6++) {
-                                if (text2 != null && text2 != "" && vecRule2[num6].m_specName==text2) {
+                                if (text2 != null && text2 != "" && (vecRule2.size()==1 || vecRule2[num6].m_specName==text2)) {
                                     flag=true;
                                     if (num5>=1 && vecRule2[num6].m_ElementName!=text4) {
                                         num5++;
@@ -629,6 +635,88 @@ namespace CALMELIOExporterForRevit
             // Forces a full collection after the session ends to release the large element data at
             // once.
             GC.Collect(2);
+        }
+
+        /// <summary>
+        /// Writes the building (named after the document unless a name is given) and one floor per
+        /// selected level: elevation in m, height up to the next level of the document (0 for the
+        /// top one); the first floor is the level nearest to ±0. Fills LevelToFloorMap.
+        /// </summary>
+        protected void MakeCALMELIOMetaData(string buildingName)
+        {
+            Document document = m_commandData.Application.ActiveUIDocument.Document;
+            ulong building = CALMELIOWriter.Instance.AddBuilding(buildingName ?? document.Title);
+            List<Level> levels = new FilteredElementCollector(document).OfClass(typeof(Level)).ToElements().OfType<Level>().OrderBy(Module1.GetElevationMeter).ToList();
+            Level[] selected = m_levels.to_array();
+            Level first = selected.OrderBy(l => Math.Abs(Module1.GetElevationMeter(l))).FirstOrDefault();
+            foreach (Level level in selected) {
+                double elevation = Module1.GetElevationMeter(level);
+                int next = levels.FindIndex(l => l.Id == level.Id) + 1;
+                double height = next > 0 && next < levels.Count ? Module1.GetElevationMeter(levels[next]) - elevation : 0.0;
+                App.Rules.ElementsMatching.LevelToFloorMap[level] = CALMELIOWriter.Instance.AddFloor(level.Name, elevation, elevation, height, level == first, building);
+            }
+        }
+
+        /// <summary>
+        /// The export step: each element takes the rule chosen for it in the dialog (unchecked ones
+        /// are not exported, those left unknown stay unknown), then the known and the unknown
+        /// elements are written, the file is saved, the counts are reported, and the wizard starts
+        /// over.
+        /// </summary>
+        protected void button_Exprot_Click(object sender, EventArgs e)
+        {
+            if (m_isMep) {
+                m_dlgConfigMep.OkSet();
+                if (m_dlgConfigMep.IsPause()) {
+                    return;
+                }
+            } else {
+                m_dlgConfig.OkSet();
+            }
+            for (int i = 0; i < m_vecElementData._Mysize; i++) {
+                ElementData elementData = m_vecElementData[i];
+                if (elementData.IsGrid()) {
+                    continue;
+                }
+                int id = m_isMep ? m_dlgConfigMep.GetElementIDFromFamily(elementData.FamilyName + "_" + $"{elementData.Element_D.Id.IntegerValue}", elementData.SystemType)
+                                 : m_dlgConfig.GetElementIDFromFamily(elementData.FamilyName, elementData.TypeName);
+                elementData.IsExport = id != -1;
+                if (id > 0) {
+                    // A rule of the family for the chosen type, else the type's first rule.
+                    CALMELIOElementTypeMatchingRule rule = null;
+                    for (int j = 0; j < elementData.VecRule.size() && rule == null; j++) {
+                        if ((int)elementData.VecRule[j].ElementType == id) {
+                            rule = elementData.VecRule[j];
+                        }
+                    }
+                    elementData.ResRule = rule ?? App.Rules.GetElementRule((ElementTypeEnum)id) ?? elementData.ResRule;
+                }
+            }
+
+            m_progress = new ProgressWorker(m_dlgMainForm);
+            double start = Module1.clock();
+            HandlKnownElements();
+            double known = Module1.clock() - start;
+            HandleUnknownElements();
+            double unknown = Module1.clock() - start - known;
+            m_progress.Dispose();
+            m_progress = null;
+            bool saved = CALMELIOWriter.Instance.SaveCALMELIOFile();
+
+            string report = (saved ? Resources.export_save : Resources.export_savefailed) + ": " + m_strFilePath + "\n"
+                + string.Format(Resources.export_elementcount, m_vecElementData._Mysize) + "\n"
+                + string.Format(Resources.export_knowelement, ElementData.s_nKnowElementCount) + "\n"
+                + string.Format(Resources.export_unknowelement, ElementData.s_nUnknowElementCount) + "\n"
+                + string.Format(Resources.export_knowelementmill, known / 1000.0) + "\n"
+                + string.Format(Resources.export_unknowelementmill, unknown / 1000.0);
+            FileLog.Instance.WriteLine(report);
+            TaskDialog taskDialog = new TaskDialog(Resources.export_export5d);
+            taskDialog.MainContent = report;
+            taskDialog.Show();
+
+            End();
+            m_dlgMainForm.ClearStep();
+            execCurStep();
         }
 
         /// <summary>

@@ -332,6 +332,84 @@ namespace CALMELIOExporterForRevit
             return null;
         }
 
+        /// <summary>
+        /// Matches one collected element against the rules kept under its family key, the key
+        /// MetaConfigForm writes: the type's family name, with the system-family prefix for the
+        /// system classes. Flag 0: one rule by its name condition; 1: one rule by a layer
+        /// condition; 2: several rules, for the user to choose; 3: one fuzzy rule, tried only when
+        /// no other rule matches; -1 (no rule): the element is unknown and still returned. Pipe
+        /// insulation is matched and exported as its host pipe, which carries it.
+        /// </summary>
+        public ElementData HandleRule(Autodesk.Revit.DB.Element element)
+        {
+            if (element == null || !element.IsValidObject)
+                return null;
+            ElementData eData = new ElementData();
+            Autodesk.Revit.DB.Plumbing.PipeInsulation insulation = element as Autodesk.Revit.DB.Plumbing.PipeInsulation;
+            Autodesk.Revit.DB.Element host = insulation == null ? null : element.Document.GetElement(insulation.HostElementId);
+            if (host != null)
+            {
+                eData.PipeInsulation_D = insulation;
+                m_CurrentMatchingResults.ElmentPipeInsulation[host] = (ulong)insulation.Id.IntegerValue;
+                m_CurrentMatchingResults.ElementToFloorMap[host] = m_CurrentMatchingResults.ElementToFloorMap[element];
+                element = host;
+            }
+            eData.Element_D = element;
+            // 每次导出重新生成构件的形体
+            GeoBuilder.SetElementGeometryCache(element, null);
+
+            string revitKey = "";
+            Autodesk.Revit.DB.Element elementType = element.Document.GetElement(element.GetTypeId());
+            if (elementType != null)
+            {
+                eData.TypeName = elementType.Name;
+                Autodesk.Revit.DB.Parameter param = elementType.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.ALL_MODEL_FAMILY_NAME);
+                eData.FamilyName = param != null && param.AsString() != null ? param.AsString() : "";
+                revitKey = (Array.IndexOf(s_systemFamilyClasses, element.GetType()) >= 0 ? CALMELIOExporterUtil.Properties.Resources.metaForm_systemfamily : "") + eData.FamilyName;
+            }
+
+            List<CALMELIOElementTypeMatchingRule> blurRules = new List<CALMELIOElementTypeMatchingRule>();
+            bool isEqual = false;
+            for (StringRuleNode node = m_rules.find_node(revitKey); node != m_rules._Myhead && node._Value.first == revitKey; node = node.next_node())
+            {
+                CALMELIOElementTypeMatchingRule rule = node._Value.second;
+                if (!rule.IsMatch(element, eData.FamilyName, eData.TypeName, ref isEqual))
+                    continue;
+                if (rule.m_isBlur)
+                    blurRules.Add(rule);
+                else
+                    eData.AddRule(rule);
+            }
+            if (eData.VecRule.size() == 0)
+            {
+                foreach (CALMELIOElementTypeMatchingRule rule in blurRules)
+                    eData.AddRule(rule);
+            }
+
+            if (eData.VecRule.size() == 1)
+            {
+                eData.ResRule = eData.VecRule[0];
+                eData.SetFlagRule(eData.ResRule.m_isBlur ? 3 : (eData.ResRule.Condition.StartsWith("layer") ? 1 : 0));
+            }
+            else if (eData.VecRule.size() > 1)
+            {
+                eData.SetFlagRule(2);
+            }
+            return eData;
+        }
+
+        // 族名称带"系统族:"前缀的系统族类别 (同 MetaConfigForm)
+        private static readonly Type[] s_systemFamilyClasses =
+        {
+            typeof(Autodesk.Revit.DB.Plumbing.Pipe), typeof(Autodesk.Revit.DB.Plumbing.FlexPipe), typeof(Autodesk.Revit.DB.Floor),
+            typeof(Autodesk.Revit.DB.FootPrintRoof), typeof(Autodesk.Revit.DB.SlabEdge), typeof(Autodesk.Revit.DB.Wall),
+            typeof(Autodesk.Revit.DB.Architecture.BuildingPad), typeof(Autodesk.Revit.DB.AssemblyInstance), typeof(Autodesk.Revit.DB.Mechanical.Duct),
+            typeof(Autodesk.Revit.DB.RoofBase), typeof(Autodesk.Revit.DB.ContFooting), typeof(Autodesk.Revit.DB.Mechanical.FlexDuct),
+            typeof(Autodesk.Revit.DB.Electrical.CableTray), typeof(Autodesk.Revit.DB.Electrical.Wire), typeof(Autodesk.Revit.DB.Electrical.Conduit),
+            typeof(Autodesk.Revit.DB.Architecture.Railing), typeof(Autodesk.Revit.DB.Architecture.Stairs), typeof(Autodesk.Revit.DB.WallSweep),
+            typeof(Autodesk.Revit.DB.Group),
+        };
+
         //专业构件字典
         public Dictionary<string, List<string>> GetSpecName_ElementName()
         {

@@ -288,6 +288,31 @@ namespace CALMELIOExporterForRevit
             return null;
         }
 
+        /// <summary>
+        /// Writes the element through the handler of its rule: the resolved one, else the first
+        /// matched one. An element without a rule, or whose rule has no handler, goes to the
+        /// registry's default handler, which writes it as unknown. The layered bodies are kept in
+        /// GeoBuilder's cache of the element.
+        /// </summary>
+        public bool Handle(bool isSite, bool isMep)
+        {
+            if (!IsValid())
+                return false;
+            if (m_resRule == null && ((cliext.impl.RuleStorage)m_vecRule)._Mysize > 0)
+            {
+                m_resRule = ((cliext.impl.RuleStorage)m_vecRule)[0];
+            }
+            ElementHandler handler = m_resRule != null ? m_resRule.Element_Handler : null;
+            if (handler == null)
+            {
+                handler = HandlerRegistry.DefaultCALMELIOHandler;
+            }
+            GeoPool.ElementGeometryCache bodies = GeoPool.GeoBuilder.GetElementGeometryCache(m_element);
+            bool handled = handler.Handle(this, ref bodies);
+            GeoPool.GeoBuilder.SetElementGeometryCache(m_element, bodies);
+            return handled;
+        }
+
         #region access control member variables
         public Element Element_D
         {

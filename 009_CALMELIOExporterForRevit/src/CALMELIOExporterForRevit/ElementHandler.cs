@@ -34,6 +34,10 @@ namespace CALMELIOExporterForRevit
             double tickCount = Module1.clock();
 
             this.m_listTypeProp = eData.ResRule.ElementTypeProps;
+            // The list is the rule's own, shared by its elements: what an earlier element hid is
+            // shown again.
+            foreach (stElementTypeProp prop in this.m_listTypeProp)
+                prop.isExport = true;
 
             UInt64 hFloor = eData.OwnerFloor;
             this.m_hFloor = hFloor;
@@ -540,6 +544,62 @@ namespace CALMELIOExporterForRevit
                 GeometryUtils.CollectGeometry(element, geos);
             }
             return geos;
+        }
+
+        /// <summary>
+        /// Fills the cache with the element's bodies, all in layer 0. When the rule picks layers of
+        /// a wall, floor or roof, each solid is cut at the compound structure's layer bounds
+        /// instead, and layer i holds the part of layer i of the structure (0 is the outer one).
+        /// </summary>
+        protected void MakeBodiesOfLayers(ElementData eData, GeoPool.ElementGeometryCache bodies)
+        {
+            Element element = eData.Element_D;
+            List<GeometryUtils.GeometrySplitter> splitters = null;
+            if (eData.LayersToSplit() != null)
+            {
+                GeometryUtils.SplitType st;
+                Curve curve;
+                double thickness, height;
+                splitters = GeometryUtils.TrySplitCompondStucture(element, out st, out curve, out thickness, out height);
+            }
+            foreach (GeometryObject obj in GetRevitGeometry(element))
+            {
+                List<GeometryObject> pieces = new List<GeometryObject> { obj };
+                Solid rest = obj as Solid;
+                if (rest != null && splitters != null && splitters.Count > 0)
+                {
+                    try
+                    {
+                        // the splitters lie in mm, facing inwards from the outer face of their layer
+                        pieces.Clear();
+                        foreach (GeometryUtils.GeometrySplitter splitter in splitters)
+                        {
+                            XYZ origin = splitter.Pnt / 304.8;
+                            pieces.Add(BooleanOperationsUtils.CutWithHalfSpace(rest, Plane.CreateByNormalAndOrigin(-splitter.Normal, origin)));
+                            rest = BooleanOperationsUtils.CutWithHalfSpace(rest, Plane.CreateByNormalAndOrigin(splitter.Normal, origin));
+                        }
+                        pieces.Add(rest);
+                    }
+                    catch (Exception)
+                    {
+                        FileLog.Instance.WriteLine(CALMELIOExporterUtil.Properties.Resources.export_cutloss);
+                        pieces = new List<GeometryObject> { obj };
+                    }
+                }
+                for (int i = 0; i < pieces.Count; i++)
+                {
+                    // every layer gets its list, so that LayerCount bounds the layer ids
+                    List<GeoPool.Geo> layer = bodies.GetLayeredGeometries((UInt64)i);
+                    if (layer == null)
+                    {
+                        layer = new List<GeoPool.Geo>();
+                        bodies.SetLayeredGeometries((UInt64)i, layer);
+                    }
+                    GeoPool.Geo geo = pieces[i] == null ? null : GeoPool.GeoBuilder.CreateGeometry(pieces[i], element, GetGeoMask());
+                    if (geo != null)
+                        layer.Add(geo);
+                }
+            }
         }
 
         protected GeoPool.ElementGeometryCache m_bodies;

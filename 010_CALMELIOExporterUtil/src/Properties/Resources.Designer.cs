@@ -388,7 +388,7 @@ namespace CALMELIOExporterUtil.Properties {
                 return ResourceManager.GetString("metaForm_selectfamilyfile", resourceCulture);
             }
         }
-        internal static string metaForm_systemfamily {
+        public static string metaForm_systemfamily {
             get {
                 return ResourceManager.GetString("metaForm_systemfamily", resourceCulture);
             }
