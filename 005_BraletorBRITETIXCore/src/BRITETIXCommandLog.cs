@@ -241,6 +241,7 @@ namespace Braletor.BRITETIX.Core
                 // saved state still depends on them; only bytes past the save point are cut and
                 // the new command goes at SavePoint.
                 _invalidLength = SavePoint - Position;
+                _position = SavePoint;
                 logInvalidLengthChanged = true;
                 BaseStream.Seek(SavePoint, SeekOrigin.Begin);
                 if (BaseStream.Length > SavePoint)

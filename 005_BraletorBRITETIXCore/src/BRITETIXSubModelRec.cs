@@ -1015,10 +1015,11 @@ namespace Braletor.BRITETIX.Core
     /// <returns></returns>
     public TGSPSubModelTableInfo Insert(int index, string sourceDatabaseName, string sourceTableName)
     {
-      // The database and table name arguments are not applied to the new table, so it starts with
-      // empty names. An index of -1 appends the table. Any other index goes to List.Insert, which
-      // throws if the index is out of range.
+      // An index of -1 appends the table. Any other index goes to List.Insert, which throws if the
+      // index is out of range.
       TGSPSubModelTableInfo result = new TGSPSubModelTableInfo(this);
+      result.SourceDatabaseName = sourceDatabaseName;
+      result.SourceTableName = sourceTableName;
       if (index != -1)
       {
         Insert(index, result);

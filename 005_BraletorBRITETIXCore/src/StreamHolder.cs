@@ -74,9 +74,10 @@ namespace Braletor.BRITETIX.Core
                 else
                 {
                     streamWeakRef = _streams[key];
-                    // A dead reference is refilled in place, so the dictionary entry for the key
-                    // is kept and only its target is replaced.
-                    if(!streamWeakRef.IsAlive)
+                    // A dead reference, or a stream already closed by its last user, is refilled
+                    // in place, so the dictionary entry for the key is kept and only its target is
+                    // replaced.
+                    if(!(streamWeakRef.Target is Stream alive && alive.CanSeek))
                     {
                         result = (T)initDelegate(key);
                         using (_lockHelper.CreateUpgradeToWriterLocker())

@@ -29,5 +29,15 @@ namespace Braletor.BRITETIX.Core
 		/// 解析引用列表
 		/// </summary>
 		public TGSPRefProviders RefProviders { get; set; }
+
+		/// <summary>
+		/// Caches the resolved node at its variable index; variables may resolve in any order.
+		/// </summary>
+		public void SetNode(int AVarIndex, IGEPVarNode ANode)
+		{
+			while (FNodeArray.Count <= AVarIndex)
+				FNodeArray.Add(null);
+			FNodeArray[AVarIndex] = ANode;
+		}
     }
 }

@@ -1998,7 +1998,7 @@ namespace Braletor.BRITETIX.Core
                 }
                 // Added after resolution, so the next node with the same tag takes the cached
                 // branch above.
-                info.NodeArray.Add(ANode);
+                info.SetNode(index, ANode);
             }
         }
 
@@ -4374,7 +4374,7 @@ namespace Braletor.BRITETIX.Core
             get { return this.FFieldsData; }
         }
 
-        public object Tag { get; set; }
+        public object Tag { get; set; } = 0;
 
         public TGSPTable Table
         {

@@ -484,9 +484,7 @@ namespace Braletor.BRITETIX.Core
 
         private void DoExecuteBreakSQL(TSQLBreakInfo ASQLInfo)
         {
-            // Break and continue are signalled with exceptions, which the record loops catch. The
-            // list loop does not catch them, so they escape into an enclosing loop or out of the
-            // script.
+            // Break and continue are signalled with exceptions, which the innermost loop catches.
             throw new EGSPSQLBreakException(string.Empty, -1);
         }
 
@@ -538,7 +536,17 @@ namespace Braletor.BRITETIX.Core
             for (int i = 0; i < AList.Count; i++)
             {
                 AVariable.Value.AsString = AList.GetStringValues(i);
-                DoExecuteSQLInfos(ASQLInfo.ExecuteInfos);
+                try
+                {
+                    DoExecuteSQLInfos(ASQLInfo.ExecuteInfos);
+                }
+                catch (EGSPSQLBreakException)
+                {
+                    break;
+                }
+                catch (EGSPSQLContinueException)
+                {
+                }
             }
         }
 

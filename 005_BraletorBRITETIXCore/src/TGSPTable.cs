@@ -476,7 +476,7 @@ namespace Braletor.BRITETIX.Core
 			}
 			// The node is cached by variable index so repeated references in one evaluation reuse
 			// the value already resolved.
-			vNodeArray.NodeArray.Insert(vVarIndex, ANode);
+			vNodeArray.SetNode(vVarIndex, ANode);
 		}
 		
 		public virtual void Evaluate(TGSPParser AParser, TGSPRefProviders ARefProviders)

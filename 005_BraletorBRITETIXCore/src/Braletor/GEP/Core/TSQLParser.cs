@@ -639,7 +639,7 @@ namespace Braletor.GEP.Core
                         BRITETIXException.BRITETIXError("缺Then子句");
                     }
                     // if子句
-                    string ExprList = ASQLText.Substring(StartPos - 1, w0 - StartPos)
+                    string ExprList = ASQLText.Substring(StartPos, w0 - StartPos)
                                               .Trim();
                     // The body starts after Then and runs up to the next Else or to the end.
                     StartPos2 = w1;
@@ -653,12 +653,12 @@ namespace Braletor.GEP.Core
                     }
                     if (string.IsNullOrEmpty(s))
                     {
-                        ItemSQL = ASQLText.Substring(StartPos2 - 1);
+                        ItemSQL = ASQLText.Substring(StartPos2);
                     }
                     else
                     {
                         // The body stops just before the Else keyword; Trim removes the gap.
-                        ItemSQL = ASQLText.Substring(StartPos2 - 1, w0 - StartPos2 - 1);
+                        ItemSQL = ASQLText.Substring(StartPos2, w0 - StartPos2);
                     }
                     ItemSQL = ItemSQL.Trim();
                     // An outer pair of brackets around the body is removed and the inside is
@@ -679,7 +679,7 @@ namespace Braletor.GEP.Core
                         {
                             // A final Else takes all the remaining text, and its first word is
                             // part of the body.
-                            ItemSQL = ASQLText.Substring(StartPos2 - 1);
+                            ItemSQL = ASQLText.Substring(StartPos2);
                             ItemSQL = ItemSQL.Trim();
                             SQLInfos = ParseSQL(BRITETIXHelper.ExcludeBracketPair(ItemSQL));
                             Result.Add(new TSQLIfThenInfo("", SQLInfos));
@@ -1766,8 +1766,8 @@ namespace Braletor.GEP.Core
         {
             bool Result;
             int w0, w1;
-            BRITETIXHelper.ReadWord(AExpr, 1, out w0, out w1);
-            Result = w1 == AExpr.Length + 1;
+            BRITETIXHelper.ReadWord(AExpr, 0, out w0, out w1);
+            Result = w1 == AExpr.Length;
             return Result;
         }
 
