@@ -225,5 +225,81 @@ namespace Braletor.GEP.Core
                 return (TCompareResult)Math.Sign(((IComparable)A).CompareTo(B));
             return (TCompareResult)Math.Sign(RuntimeHelpers.GetHashCode(A).CompareTo(RuntimeHelpers.GetHashCode(B)));
         }
+
+        public static string Indent(int AIndent)
+        {
+            return GrandStrUtils.Indent(AIndent);
+        }
+
+        /// <summary>
+        /// True when the text from AStartPos up to AEndPos is a whole name (letters, digits and
+        /// underscore, Chinese characters too, not starting with a digit), not part of a quoted text.
+        /// </summary>
+        public static bool IsValidToken(string AText, int AStartPos, int AEndPos)
+        {
+            if (AStartPos < 0 || AEndPos > AText.Length || AEndPos <= AStartPos || char.IsDigit(AText[AStartPos]))
+                return false;
+            for (int i = AStartPos; i < AEndPos; i++)
+                if (AText[i] != '_' && !char.IsLetterOrDigit(AText[i]))
+                    return false;
+            return true;
+        }
+
+        /// <summary>
+        /// True when the text is one bracket pair "( ... )" whose opening bracket closes at the end.
+        /// </summary>
+        public static bool IsBracketPair(this string AText)
+        {
+            return IsPair(AText, '(', ')');
+        }
+
+        public static bool IsSquareBracketPair(this string AText)
+        {
+            return IsPair(AText, '[', ']');
+        }
+
+        private static bool IsPair(string AText, char AOpen, char AClose)
+        {
+            string s = (AText ?? "").Trim();
+            if (s.Length < 2 || s[0] != AOpen || s[s.Length - 1] != AClose)
+                return false;
+            int depth = 0;
+            char quote = '\0';
+            for (int i = 0; i < s.Length; i++)
+            {
+                char c = s[i];
+                if (quote != '\0') { if (c == quote) quote = '\0'; }
+                else if (c == '\'' || c == '"') quote = c;
+                else if (c == AOpen) depth++;
+                else if (c == AClose && --depth == 0 && i < s.Length - 1) return false;
+            }
+            return depth == 0;
+        }
+
+        public static string ExcludeBracketPair(this string AText)
+        {
+            string s = (AText ?? "").Trim();
+            return IsBracketPair(s) ? s.Substring(1, s.Length - 2).Trim() : s;
+        }
+
+        public static string IncludeBracketPair(this string AText)
+        {
+            string s = (AText ?? "").Trim();
+            return IsBracketPair(s) ? s : "(" + s + ")";
+        }
+
+        public static string ExcludeSquareBracketPair(this string AText)
+        {
+            string s = (AText ?? "").Trim();
+            return s.Length >= 2 && s[0] == '[' && s[s.Length - 1] == ']' ? s.Substring(1, s.Length - 2) : s;
+        }
+
+        /// <summary>
+        /// The text without the semicolons (and blanks) that end it.
+        /// </summary>
+        public static string TrimRightSemicolon(this string AText)
+        {
+            return (AText ?? "").TrimEnd(' ', '\t', '\r', '\n', ';');
+        }
     }
 }

@@ -682,11 +682,7 @@ namespace Braletor.BRITETIX.Core
 
         public static bool IsValidToken(string AText, int AStartPos, int AEndPos)
         {
-            if (AStartPos < 0 || AEndPos > AText.Length || AEndPos <= AStartPos)
-                return false;
-            string msg;
-            int code;
-            return CheckRefCode(AText.Substring(AStartPos, AEndPos - AStartPos), true, out msg, out code);
+            return GEPUtils.IsValidToken(AText, AStartPos, AEndPos);
         }
 
         /// <summary>
@@ -819,43 +815,24 @@ namespace Braletor.BRITETIX.Core
             return string.Join(ADelimiter.ToString(), AItems);
         }
 
-        /// <summary>
-        /// True when the text is one bracket pair "( ... )" whose opening bracket closes at the end.
-        /// </summary>
         public static bool IsBracketPair(string AText)
         {
-            string s = (AText ?? "").Trim();
-            if (s.Length < 2 || s[0] != '(' || s[s.Length - 1] != ')')
-                return false;
-            int depth = 0;
-            char quote = '\0';
-            for (int i = 0; i < s.Length; i++)
-            {
-                char c = s[i];
-                if (quote != '\0') { if (c == quote) quote = '\0'; }
-                else if (c == '\'' || c == '"') quote = c;
-                else if (c == '(') depth++;
-                else if (c == ')' && --depth == 0 && i < s.Length - 1) return false;
-            }
-            return depth == 0;
+            return GEPUtils.IsBracketPair(AText);
         }
 
         public static string ExcludeBracketPair(string AText)
         {
-            string s = (AText ?? "").Trim();
-            return IsBracketPair(s) ? s.Substring(1, s.Length - 2).Trim() : s;
+            return GEPUtils.ExcludeBracketPair(AText);
         }
 
         public static string IncludeBracketPair(string AText)
         {
-            string s = (AText ?? "").Trim();
-            return IsBracketPair(s) ? s : "(" + s + ")";
+            return GEPUtils.IncludeBracketPair(AText);
         }
 
         public static string ExcludeSquareBracketPair(string AText)
         {
-            string s = (AText ?? "").Trim();
-            return s.Length >= 2 && s[0] == '[' && s[s.Length - 1] == ']' ? s.Substring(1, s.Length - 2) : s;
+            return GEPUtils.ExcludeSquareBracketPair(AText);
         }
 
         /// <summary>
