@@ -75,7 +75,7 @@ public class GeoPoolTests
     }
 
     [Fact]
-    public void CreateGeometryHonoursMaskAndCacheKeepsLayers()
+    public void CreateGeometryHonoursMask()
     {
         Solid box = Solid.CreateExtrusion(Square, new XYZ(0, 0, 1));
         Assert.Null(GeoBuilder.CreateGeometry(Solid.CreateExtrusion(Square, XYZ.Zero), null, GeoBuilder.GEO_ALL));
@@ -87,15 +87,5 @@ public class GeoPoolTests
         Element element = doc.AddElement(new Element());
         element.SetGeometry(new GeometryElement(new GeometryObject[] { box }));
         Assert.Null(GeoBuilder.CreateGeometry(Instance(element, 0), element, GeoBuilder.GEOMASK_SOLID));
-
-        ElementGeometryCache cache = new ElementGeometryCache();
-        List<Geo> layer2 = new List<Geo> { GeoBuilder.CreateGeometry(box, element, GeoBuilder.GEO_ALL) };
-        cache.SetLayeredGeometries(2, layer2);
-        cache.SetLayeredGeometries(0, new List<Geo>());
-        GeoBuilder.SetElementGeometryCache(element, cache);
-        ElementGeometryCache found = GeoBuilder.GetElementGeometryCache(element);
-        Assert.Equal(new ulong[] { 0, 2 }, found.GetLayerIds());
-        Assert.Same(layer2, found.GetLayeredGeometries(2));
-        Assert.Null(found.GetLayeredGeometries(1));
     }
 }

@@ -43,7 +43,7 @@ public partial class BeamHandlerRegistration : System.IDisposable
 }
 
 /// <summary>
-/// Same release pattern as BeamHandlerRelease, keyed only by _argType; _registry plays no part in
+/// Same release pattern as BeamHandlerRegistration, keyed only by _argType; _registry plays no part in
 /// unregistering.
 /// </summary>
 public partial class CoupledBeamHandlerRegistration : System.IDisposable
