@@ -34,22 +34,22 @@ namespace Braletor.BRITETIX.GQL
             _unLimitedParamCount = unLimitedParamCount;
         }
 
-        public override bool IsAbstract()
+        public override bool IsAbstract
         {
-            return true;//如果是抽象函数，则不能在具体项目运行
+            get { return true; }//如果是抽象函数，则不能在具体项目运行
         }
 
         private string _catalog = String.Empty;
-        public override string Catalog()
+        public override string Catalog
         {
-            return _catalog;
+            get { return _catalog; }
         }
 
         public override TGEPDataMatchType MatchParam(int paramCount, List<IGEPNode> paramList)
         {
 
 
-            TGEPDataMatchType result = TGEPDataMatchType.tcrNone;
+            TGEPDataMatchType result = TGEPDataMatchType.dmtNone;
             bool bNeedConvert = false;
             if (_unLimitedParamCount == false)
             {
@@ -68,9 +68,9 @@ namespace Braletor.BRITETIX.GQL
 
                     switch (result)
                     {
-                        case TGEPDataMatchType.tcrNone:
+                        case TGEPDataMatchType.dmtNone:
                             return result;
-                        case TGEPDataMatchType.tcrCanConvert:
+                        case TGEPDataMatchType.dmtAssign:
                             bNeedConvert = true;
                             break;
                         default:
@@ -96,9 +96,9 @@ namespace Braletor.BRITETIX.GQL
 
                         switch (result)
                         {
-                            case TGEPDataMatchType.tcrNone:
+                            case TGEPDataMatchType.dmtNone:
                                 return result;
-                            case TGEPDataMatchType.tcrCanConvert:
+                            case TGEPDataMatchType.dmtAssign:
                                 bNeedConvert = true;
                                 break;
                             default:
@@ -114,16 +114,16 @@ namespace Braletor.BRITETIX.GQL
 
             }
             if (bNeedConvert)
-                result = TGEPDataMatchType.tcrCanConvert;
+                result = TGEPDataMatchType.dmtAssign;
             else
-                result = TGEPDataMatchType.tcrSameDataType;
+                result = TGEPDataMatchType.dmtExact;
 
             return result;
         }
 
-        public override string Name()
+        public override string Name
         {
-            return _funcName;
+            get { return _funcName; }
         }
 
         private byte[] _paramDataTypes;
@@ -140,9 +140,9 @@ namespace Braletor.BRITETIX.GQL
 
         private bool _unLimitedParamCount = false;
         byte _resultDataType;
-        public override byte ResultDataType()
+        public override byte ResultDataType
         {
-            return _resultDataType;
+            get { return _resultDataType; }
         }
     }
 }

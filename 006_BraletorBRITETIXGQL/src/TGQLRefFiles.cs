@@ -9,9 +9,6 @@ using Braletor.BRITETIX.GQL.GQLObject;
 using Braletor.BRITETIX.GQL.GQLObject.Collections;
 using Braletor.BRITETIX.GQL.GQLObject.Statements;
 using Braletor.BRITETIX.GQL.GQLObject.Statements.Var;
-using Braletor.BRITETIX.GQL.GQLObject.Statements.Operate;
-using Braletor.BRITETIX.GQL.GQLObject.Vars.Excepts;
-using Braletor.BRITETIX.GQL.Consts;
 using Braletor.GEP.Core;
 using Braletor.BRITETIX.Graph;
 using Braletor.BRITETIX.Core;
@@ -224,7 +221,7 @@ namespace Braletor.BRITETIX.GQL
 			}
 			else
 			{
-				iTextParser = TGrandTextParser.CreateTextParser(statements[index].AsString, TGTPOption.gtoIgnoreComment);
+				iTextParser = TGrandTextParser.CreateTextParser(statements[index].AsString, TGTPOption.tpoSkipComment);
 					//问题的原因：如果sql中存在数组定义的话，会把？当成宏变量占位符过滤掉。
 				iTextParser.SymbolPrefix = '$';
 			}
@@ -236,7 +233,7 @@ namespace Braletor.BRITETIX.GQL
 			string str5;
 			string str6;
 			TGQLStatements otherStatements;
-			while (iTextParser.TokenKind != TGTPTokenKind.gtEOF)
+			while (iTextParser.TokenKind != TGTPTokenKind.tkEof)
 			{
                 // Integer tokens are never macro references; any other token has its leading
                 // prefix character dropped and the rest is looked up as a macro code.
@@ -263,12 +260,12 @@ namespace Braletor.BRITETIX.GQL
 						}
 						else
 						{
-							iTextParser.Options |= TGTPOption.gtoBracketPair;
+							iTextParser.Options |= TGTPOption.tpoBracketBlock;
 							iTextParser.SymbolPrefix = '\0';
 							str5 = GEPUtils.ExcludeSquareBracketPair(iTextParser.ReadNext());
 							// Clear only the bracket-pair option: OR-ing it in and then XOR-ing it
 							// out leaves every other option bit as it was.
-							iTextParser.Options = (iTextParser.Options | TGTPOption.gtoBracketPair) ^ TGTPOption.gtoBracketPair;
+							iTextParser.Options = (iTextParser.Options | TGTPOption.tpoBracketBlock) ^ TGTPOption.tpoBracketBlock;
 							iTextParser.SymbolPrefix = '$';
 						}
 						num = iTextParser.Position;
@@ -630,7 +627,7 @@ namespace Braletor.BRITETIX.GQL
 			List<int> sortIds = new List<int>();
 			try
 			{
-				this._refGraph.TopoSort(sortIds, TGSPTopoSortDirection.gsoTopoSortToRight, false);
+				this._refGraph.TopoSort(sortIds, TGSPTopoSortDirection.tsdRef, false);
 				for (int i = 0; i < sortIds.Count; i++)
 				{
 					result.Add(this._dictVertice[sortIds[i]].Key.Trim());
@@ -655,7 +652,7 @@ namespace Braletor.BRITETIX.GQL
 			}
 			else
 			{
-				throw new GQLException.EGQLException(string.Format("文件[{0}]不存在", fileName), SEGQLException.FileNotExists); 
+				throw new GQLException.EGQLException(string.Format("文件[{0}]不存在", fileName)); 
 			}
 		}
 

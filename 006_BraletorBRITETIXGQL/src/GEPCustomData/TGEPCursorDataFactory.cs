@@ -2,25 +2,6 @@ using Braletor.GEP.Core;
 
 namespace Braletor.BRITETIX.GQL.GEPCustomData
 {
-    /// <summary>
-    /// Base for data factories; SupportDataType simply reports DataType().
-    /// </summary>
-    public abstract class TGEPCustomDataFactory : IGEPDataFactory
-    {
-        #region IGEPDataFactory 成员
-
-        public abstract byte DataType();
-        public abstract IGEPData CreateData();
-        public abstract TGEPDataMatchType MatchDataType(byte AAssignTo);
-
-        #endregion
-
-        public byte SupportDataType()
-        {
-            return DataType();
-        }
-    }
-
     public class TGEPCursorDataFactory : TGEPCustomDataFactory
     {
         public override IGEPData CreateData()
@@ -28,7 +9,7 @@ namespace Braletor.BRITETIX.GQL.GEPCustomData
             return new TGEPCursorData();
         }
 
-        public override byte DataType()
+        public override byte SupportDataType()
         {
             return (byte)TGEPGQLDataType.dtCursor;
         }
@@ -39,9 +20,22 @@ namespace Braletor.BRITETIX.GQL.GEPCustomData
         public override TGEPDataMatchType MatchDataType(byte assignTo)
         {
             if (assignTo == (byte)TGEPGQLDataType.dtCursor)
-                return TGEPDataMatchType.tcrSameDataType;
+                return TGEPDataMatchType.dmtExact;
             else
-                return TGEPDataMatchType.tcrNone;
+                return TGEPDataMatchType.dmtNone;
+        }
+    }
+
+    /// <summary>
+    /// Cursor value type; it only reports its type code, so its value accessors fall back to the
+    /// base errors. (Its first copy in TGEPCursorData.cs derives from a repeat of 004's
+    /// TGEPCustomData and is left out of the build.)
+    /// </summary>
+    public class TGEPCursorData : TGEPCustomData
+    {
+        public override byte DataType
+        {
+            get { return (byte)TGEPGQLDataType.dtCursor; }
         }
     }
 }

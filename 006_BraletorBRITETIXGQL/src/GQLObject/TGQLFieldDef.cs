@@ -606,7 +606,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject
                 GQLParserUtils.GQLError("字段定义内容不能为空", offset);
             }
             
-            IGrandTextParser iTextParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.toScanBracketAsString | TGTPOption.toScanCanHaveEmptyString);
+            IGrandTextParser iTextParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoBracketBlock);
             
             FieldName = iTextParser.ReadNext();
             GQLParserUtils.CheckFieldName(this, FieldName, offset - 1 + iTextParser.TokenStartPos);
@@ -625,7 +625,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject
             // An optional bracket after the type holds an integer extension. For example
             // "Varchar(50)" stores 50 after the per-type range check.
             str = iTextParser.ReadNext();
-            if (iTextParser.TokenKind == TGTPTokenKind.tkBracketString)
+            if (iTextParser.TokenKind == TGTPTokenKind.tkBracketBlock)
             {
                 str = str.Substring(1, str.Length - 2);
                 if (!this.IsInteger(str))

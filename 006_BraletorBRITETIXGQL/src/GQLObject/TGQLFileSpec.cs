@@ -61,7 +61,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject
 			// Parsing starts just past the opening bracket, so the first item begins right after
 			// "(".
 			int txtPos = gqlText.IndexOf('(') + 1;
-			IGrandTextParser Parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.WithBracketAsToken | TGTPOption.AutoAddEndDelimiter);
+			IGrandTextParser Parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoBracketBlock);
 			Parser.Position = txtPos;
 			string FToken = Parser.ReadNext();
 			while (!string.IsNullOrEmpty(FToken)) {

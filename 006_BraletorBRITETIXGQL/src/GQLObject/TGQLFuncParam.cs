@@ -183,8 +183,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject
 			if (gqlText.Trim() == "") {
 				GQLParserUtils.GQLError("参数定义项不能为空", offset);
 			}
-			IGrandTextParser Parser = TGrandTextParser.CreateTextParser(gqlText,
-				TGTPOption.WithBracketAsToken | TGTPOption.AutoAddEndDelimiter);
+			IGrandTextParser Parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoBracketBlock);
 			//VarCode
 			FVarCode = Parser.ReadNext();
 			//Output
@@ -209,7 +208,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject
 			FToken = Parser.ReadNext();
 			//DataTypeExtInfo
 			if (FToken != "") {
-				if (Parser.TokenKind == TGTPTokenKind.Bracket) {
+				if (Parser.TokenKind == TGTPTokenKind.tkBracketBlock) {
 					// Strips the surrounding brackets, so "(20)" becomes "20".
 					FToken = FToken.Substring(1, FToken.Length - 2);
 					if (!TGrandTextParser.IsInteger(FToken)) {

@@ -53,7 +53,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject
 		public override void ParseText(string gqlText, TGQLMapInfos mapInfos, int offset)
 		{
 			base.ParseText(gqlText, mapInfos, offset);
-			IGrandTextParser Parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.AutoAddEndDelimiter);
+			IGrandTextParser Parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.None);
 			// The dot is added as a delimiter so that "T.I" is read as three tokens and the first
 			// dot splits the two names.
 			Parser.Delimiters.Add('.');

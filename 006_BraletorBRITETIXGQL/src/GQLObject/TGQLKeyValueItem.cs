@@ -153,8 +153,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject
 		public override void ParseText(string gqlText, TGQLMapInfos mapInfos, int offset)
 		{
 			base.ParseText(gqlText, mapInfos, offset);
-			IGrandTextParser Parser = TGrandTextParser.CreateTextParser(gqlText,
-				TGTPOption.WithBracketAsToken | TGTPOption.AutoAddEndDelimiter);
+			IGrandTextParser Parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoBracketBlock);
 			string FToken = Parser.ReadNext();
 			// Brackets are read as whole tokens, so an "=" inside brackets does not split the key
 			// from the value.

@@ -121,7 +121,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject
         /// </summary>
         public virtual void Clear() { }
 
-        public int GetOffset(TGQLMapInfos mapInfos, string propName)
+        public int GetOffset(TGQLMapInfos mapInfos, string propName = "")
         {
             // Returns 0 both for a real offset of 0 and when no position is known.
             if (mapInfos == null) return 0;

@@ -188,15 +188,12 @@ namespace Braletor.BRITETIX.GQL.GQLObject
             string vTokenStr;
             string vSubStr;
             IGrandTextParser vParser;
-            vParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.ctoIgnoreBlank |
-                TGTPOption.ctoIgnoreComment | TGTPOption.ctoReserveQuot |
-                TGTPOption.ctoTraversalBracket);
+            vParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoBracketBlock | TGTPOption.tpoSkipComment);
             // Walks every top-level token; with bracket traversal, an ASC or DESC inside
             // parentheses is not seen as the final token.
             vTokenStr = vParser.ReadNext();
             while (!string.IsNullOrEmpty(vTokenStr))
             {
-                new TypeHelper(false);
                 // A sort keyword counts only as the very last token, so a column named Desc
                 // earlier in the expression stays part of it. Example: "Desc DESC" sorts by the
                 // column Desc in reverse.

@@ -86,7 +86,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject
 		/// <param name="mapInfos">映射信息</param>
 		/// <param name="offset">在映射中的偏移位置</param>
 		/// <param name="gqlText">节点对应的GQL文本</param>
-        public TGQLSelectJoin(TGQLObject owner, TGQLMapInfos mapInfos, int offset, string gqlText) :
+        public TGQLSelectJoin(TGQLObject owner, TGQLMapInfos mapInfos, int offset = 0, string gqlText = "") :
             base(owner, mapInfos, offset, gqlText)
         {
         }

@@ -28,7 +28,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject
             sExpr = expression;
             // Parsing skips comments and blanks, so the text returned is the re-emitted token
             // stream, not the input with only constants swapped in.
-            textParser = GGC.TGrandTextParser.CreateTextParser(sExpr, GGC.TGTPOption.SkipAllCommentsAndBlanks);
+            textParser = GGC.TGrandTextParser.CreateTextParser(sExpr, GGC.TGTPOption.tpoSkipComment);
             GGC.TGTPTransTokenEventHandler transTokenHandler = new GGC.TGTPTransTokenEventHandler(varCodeAnalyzer._DoTransConsts);
             // The handler reads _data, so the hash must be stored before TransTokens runs. Each
             // call builds its own analyzer, so concurrent calls do not share this state.
@@ -70,7 +70,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject
 
             varCodeAnalyzer = new TGQLVarCodeAnalyzer();
             sExpr = expression;
-            textParser = GGC.TGrandTextParser.CreateTextParser(sExpr, GGC.TGTPOption.SkipAllCommentsAndBlanks);
+            textParser = GGC.TGrandTextParser.CreateTextParser(sExpr, GGC.TGTPOption.tpoSkipComment);
             // With '@' as the symbol prefix, the '@' stays part of the identifier token. Parameter
             // hash keys must therefore include it, for example "@Year".
             textParser.SymbolPrefix = '@';
@@ -91,7 +91,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject
         {
             // Every occurrence is added, so a name used twice appears twice in the list. Index 0
             // assumes the parser never yields an empty identifier.
-            if (kind == GGC.TGTPTokenKind.Identifier && token[0] == '#')
+            if (kind == GGC.TGTPTokenKind.tkSymbol && token[0] == '#')
             {
                 (info as IList).Add(token);
             }
@@ -101,7 +101,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject
         {
             // Same collection rule as for temp tables: every '@' identifier is added, duplicates
             // included.
-            if (kind == GGC.TGTPTokenKind.Identifier && token[0] == '@')
+            if (kind == GGC.TGTPTokenKind.tkSymbol && token[0] == '@')
             {
                 (info as IList).Add(token);
             }
@@ -129,7 +129,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject
                 funcNames.Add(funcName, null);
             // A placeholder function with return type Any lets parsing go on without a real
             // definition. Its only purpose here is to record which names are referenced.
-            func = TGQLParser.GEPEngine().CreateCustomFunction(funcName, "", null, Core.GEPDataType.Any, false, "");
+            func = TGQLParser.GEPEngine().CreateCustomFunction(funcName, "", null, (int)Core.GEPDataType.Any, false, "");
             func.DataTypeCenter = TGQLParser.GEPEngine().DataTypeCenter;
             funcNames[funcName] = func;
         }
@@ -139,7 +139,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject
             // Only identifier tokens that match a key exactly are replaced. Each value must be a
             // TGQLDefineConstStatement, because any other type gives null under "as" and the
             // ConstValue read throws.
-            if (kind == GGC.TGTPTokenKind.Identifier && (info as Hashtable).ContainsKey(token))
+            if (kind == GGC.TGTPTokenKind.tkSymbol && (info as Hashtable).ContainsKey(token))
             {
                 token = ((info as Hashtable)[token] as GQLObject.Statements.TGQLDefineConstStatement).ConstValue;
             }
@@ -147,7 +147,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject
 
         private void DoTransParams(ref string token, GGC.TGTPTokenKind kind, object info)
         {
-            if (kind == GGC.TGTPTokenKind.Identifier && token[0] == '@' && (info as Hashtable).ContainsKey(token))
+            if (kind == GGC.TGTPTokenKind.tkSymbol && token[0] == '@' && (info as Hashtable).ContainsKey(token))
             {
                 // A value that is not a string becomes null under "as", so the token is replaced
                 // with null.
@@ -182,7 +182,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject
             TGQLVarCodeAnalyzer varCodeAnalyzer;
 
             varCodeAnalyzer = new TGQLVarCodeAnalyzer();
-            textParser = GGC.TGrandTextParser.CreateTextParser(expression, GGC.TGTPOption.SkipAllCommentsAndBlanks);
+            textParser = GGC.TGrandTextParser.CreateTextParser(expression, GGC.TGTPOption.tpoSkipComment);
             // '#' is kept inside the identifier token, so the names collected include the '#'.
             textParser.SymbolPrefix = '#';
             varCodeAnalyzer.SetupHandlerArgs(expression, varCodes);
@@ -206,7 +206,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject
             TGQLVarCodeAnalyzer varCodeAnalyzer;
 
             varCodeAnalyzer = new TGQLVarCodeAnalyzer();
-            textParser = GGC.TGrandTextParser.CreateTextParser(expression, GGC.TGTPOption.SkipAllCommentsAndBlanks);
+            textParser = GGC.TGrandTextParser.CreateTextParser(expression, GGC.TGTPOption.tpoSkipComment);
             textParser.SymbolPrefix = '@';
             varCodeAnalyzer.SetupHandlerArgs(expression, varCodes);
             GGC.TGTPTransTokenEventHandler transTokenHandler = new GGC.TGTPTransTokenEventHandler(varCodeAnalyzer._DoFindVarCode);

@@ -84,7 +84,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer
             ParamRefFieldInfos = new List<GQLRefParserInfo>();
             ParamRefMasterFieldInfos = new List<GQLMasterRefParserInfo>();
             FBizModel = ABizModel;
-            FBizModel.Mode = TGSPMode.mdComponent;
+            FBizModel.Mode = TGSPMode.gmRuntime;
             FModelScriptsCenter = AModelScriptsCenter;
             FParams = AParams;
             FTempTables = ATempTables;
@@ -292,7 +292,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer
             if (AVarInfo.RefPaths.Count == 1 && AVarInfo.RefPaths[0].FieldSchema == null)
             {
                 if (AVarInfo.TableSchema == null
-                    || AVarInfo.TableSchema.TableKind != TGSPTableKind.tbLocal
+                    || AVarInfo.TableSchema.TableKind != TGSPTableKind.tkNormalTable
                     || AVarInfo.FieldIndex == -1)
                 {
                     throw new GQLTransferException();
@@ -623,7 +623,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer
             AIsMasterRef = false;
             AIsPropRef = false;
             if ((AVarInfo.RefPaths == null || AVarInfo.RefPaths.Count == 0)
-                && (AVarInfo.TableSchema != null) && (AVarInfo.TableSchema.TableKind == TGSPTableKind.tbLocal)
+                && (AVarInfo.TableSchema != null) && (AVarInfo.TableSchema.TableKind == TGSPTableKind.tkNormalTable)
                 && (AVarInfo.FieldIndex != -1))
             {
                 if (AVarCode[0] == '?' && AVarInfo.TableSchema.Table == FParamTable)
@@ -848,7 +848,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer
             //如果为会话表
             else
             {
-                if (ATable.TableKind == TGSPTableKind.tbVirtual)
+                if (ATable.TableKind == TGSPTableKind.tkTempTable)
                 {
                     expropDef = ATable.TableSchema.ExtPropDefs.Find("_OriginTableName");
                     if (expropDef != null)
@@ -1262,7 +1262,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer
         private bool TransFuncNode(IGEPNode ANode, out string AResult)
         {
             bool Result;
-            GQLFunctionTransfer transfer = GQLFunctionTransferFactory.GetTransfer(ANode.Token);
+            GQLFunctionTransfer transfer = GQLFuncionClassCenter.Instance.Find(ANode.Token);
             Result = (transfer != null);
             if (Result)
             {
@@ -1282,7 +1282,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer
         private void BracketChildNodeExpr(byte AParentPriority, IGEPNode AChildNode, bool AIsRightChild, ref string ANodeExpr)
         {
             IGEPCustomFunction childNodeOperator;
-            if (AChildNode.NodeType == TGEPNodeType.ntUnaryOperator || AChildNode.NodeType == TGEPNodeType.ntUnaryFirstOperator)
+            if (AChildNode.NodeType == TGEPNodeType.ntLeftParamUnaryOperator || AChildNode.NodeType == TGEPNodeType.ntRightParamUnaryOperator)
             {
                 childNodeOperator = ((IGEPUnaryOperatorNode)AChildNode).Operator;
             }
@@ -1405,7 +1405,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer
         {
             if (TransferUtils.IsBooleanDataType(ANode.DataType))
             {
-                if (!(ANode.Parent != null && ANode.Parent.NodeType == TGEPNodeType.ntUnaryFirstOperator && string.Equals(ANode.Parent.Token, "Not", StringComparison.OrdinalIgnoreCase))
+                if (!(ANode.Parent != null && ANode.Parent.NodeType == TGEPNodeType.ntRightParamUnaryOperator && string.Equals(ANode.Parent.Token, "Not", StringComparison.OrdinalIgnoreCase))
                     && !(ANode.Parent != null && ANode.Parent.NodeType == TGEPNodeType.ntBinaryOperator && (string.Equals(ANode.Parent.Token, "And", StringComparison.OrdinalIgnoreCase) || string.Equals(ANode.Parent.Token, "Or", StringComparison.OrdinalIgnoreCase)))
                     && !(ANode.Parent != null && ANode.Parent.NodeType == TGEPNodeType.ntFunction && string.Equals(ANode.Parent.Token, "IIF", StringComparison.OrdinalIgnoreCase) && IsIIFCondition(ANode, (IGEPFunctionNode)ANode.Parent)))
                 {
@@ -1436,16 +1436,15 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer
         }
 
         /// <summary>
-        /// The second Int64 and String checks repeat the left operand, so in practice a left Int64
-        /// or right Int64 enables rounding unless the left is a string or the right is a String
-        /// type.
+        /// An Int64 operand on either side (plain or cached) enables rounding unless either
+        /// operand is a string (plain or cached).
         /// </summary>
         private bool CanRound(IGEPNode ALeftParam, IGEPNode ARightParam)
         {
             return ((ALeftParam.DataType == (byte)GEPDataType.gdInt64 || ALeftParam.DataType == (byte)GEPDataType.gdInt64Cached
-                || ARightParam.DataType == (byte)GEPDataType.gdInt64 || ALeftParam.DataType == (byte)GEPDataType.gdInt64Cached)
+                || ARightParam.DataType == (byte)GEPDataType.gdInt64 || ARightParam.DataType == (byte)GEPDataType.gdInt64Cached)
                     && ALeftParam.DataType != (byte)GEPDataType.gdString && ALeftParam.DataType != (byte)GEPDataType.gdStringCached
-                    && ARightParam.DataType != (byte)GEPDataType.gdString && ALeftParam.DataType != (byte)GEPDataType.gdStringCached);
+                    && ARightParam.DataType != (byte)GEPDataType.gdString && ARightParam.DataType != (byte)GEPDataType.gdStringCached);
         }
 
         // 当AIsExternalReturnTableFuncParam为True时，下层不能再处理函数的嵌套，此处BUG修改为如下类型:
@@ -1514,7 +1513,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer
                     }
                 }
             }
-            else if (ANode.NodeType == TGEPNodeType.ntUnaryOperator)
+            else if (ANode.NodeType == TGEPNodeType.ntLeftParamUnaryOperator)
             {
                 IGEPUnaryOperatorNode theNode = (IGEPUnaryOperatorNode)ANode;
                 if (AIsExternalReturnTableFuncParam)
@@ -1525,7 +1524,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer
                 leftExpr = GetParamTransExpr(theNode.Param, theNode.Operator);
                 Result = string.Format("{0} {1}", leftExpr, theNode.Token.ToUpper());
             }
-            else if (ANode.NodeType == TGEPNodeType.ntUnaryFirstOperator)
+            else if (ANode.NodeType == TGEPNodeType.ntRightParamUnaryOperator)
             {
                 IGEPUnaryOperatorNode theNode = (IGEPUnaryOperatorNode)ANode;
                 if (AIsExternalReturnTableFuncParam)
@@ -1566,15 +1565,15 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer
                     // that table has no rows.
                     Result = string.Format("((SELECT COUNT(DATA) FROM {0}) = 0)", theNode.LeftParam.Token);
                 }
-                else if (string.Equals(theNode.Token, "Is", StringComparison.OrdinalIgnoreCase) && theNode.RightParam.NodeType == TGEPNodeType.ntUnaryFirstOperator && string.Equals(theNode.RightParam.Token, "Not", StringComparison.OrdinalIgnoreCase) && theNode.RightParam.RightChild.DataType == (byte)GEPDataType.gdNull && theNode.LeftParam.DataType == (byte)GEPDataType.gdEmptyList)
+                else if (string.Equals(theNode.Token, "Is", StringComparison.OrdinalIgnoreCase) && theNode.RightParam.NodeType == TGEPNodeType.ntRightParamUnaryOperator && string.Equals(theNode.RightParam.Token, "Not", StringComparison.OrdinalIgnoreCase) && theNode.RightParam.RightChild.DataType == (byte)GEPDataType.gdNull && theNode.LeftParam.DataType == (byte)GEPDataType.gdEmptyList)
                 {
                     Result = "(1=2)";
                 }
-                else if (string.Equals(theNode.Token, "Is", StringComparison.OrdinalIgnoreCase) && theNode.RightParam.NodeType == TGEPNodeType.ntUnaryFirstOperator && string.Equals(theNode.RightParam.Token, "Not", StringComparison.OrdinalIgnoreCase) && theNode.RightParam.RightChild.DataType == (byte)GEPDataType.gdNull && IsListConst(theNode.LeftParam))
+                else if (string.Equals(theNode.Token, "Is", StringComparison.OrdinalIgnoreCase) && theNode.RightParam.NodeType == TGEPNodeType.ntRightParamUnaryOperator && string.Equals(theNode.RightParam.Token, "Not", StringComparison.OrdinalIgnoreCase) && theNode.RightParam.RightChild.DataType == (byte)GEPDataType.gdNull && IsListConst(theNode.LeftParam))
                 {
                     Result = "(1=1)";
                 }
-                else if (string.Equals(theNode.Token, "Is", StringComparison.OrdinalIgnoreCase) && theNode.RightParam.NodeType == TGEPNodeType.ntUnaryFirstOperator && string.Equals(theNode.RightParam.Token, "Not", StringComparison.OrdinalIgnoreCase) && theNode.RightParam.RightChild.DataType == (byte)GEPDataType.gdNull && IsListParam(theNode.LeftParam.Token))
+                else if (string.Equals(theNode.Token, "Is", StringComparison.OrdinalIgnoreCase) && theNode.RightParam.NodeType == TGEPNodeType.ntRightParamUnaryOperator && string.Equals(theNode.RightParam.Token, "Not", StringComparison.OrdinalIgnoreCase) && theNode.RightParam.RightChild.DataType == (byte)GEPDataType.gdNull && IsListParam(theNode.LeftParam.Token))
                 {
                     Result = string.Format("((SELECT COUNT(DATA) FROM {0}) > 0)", theNode.LeftParam.Token);
                 }

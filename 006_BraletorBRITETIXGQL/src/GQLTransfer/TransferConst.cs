@@ -317,7 +317,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer {
         // 通过FieldName得到带[]字符的字段名，如'ProdCode'->'[Prodcode]'。
         public static string CreateBracketedFieldNames(string ATableName, string AFieldnames)
         {
-            List<string> LFieldNames = Braletor.BRITETIX.Core.BRITETIXHelper.CreateDelimitedStringList(AFieldnames, ',');
+            List<string> LFieldNames = Braletor.BRITETIX.Core.BRITETIXHelper.ExtractDelimitedStrings(AFieldnames, ',');
             for (int i = 0; i <= LFieldNames.Count - 1; i++)
             {
                 if (LFieldNames[i].IndexOf('.') == 0)

@@ -1,7 +1,6 @@
 using System;
 using Braletor.BRITETIX.GQL.Utils;
 using Braletor.BRITETIX.GQL.GQLObject;
-using Braletor.BRITETIX.GQL.GQLObject.Decls;
 
 namespace Braletor.BRITETIX.GQL.GQLObject.Collections
 {

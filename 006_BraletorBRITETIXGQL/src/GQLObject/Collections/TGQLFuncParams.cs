@@ -127,12 +127,10 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Collections
             //OUT?:  变量类型
             //?:  变量类型:默认值
             //	  变量类型
-            IGrandTextParser TextParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.ToSkipComment
-                | TGTPOption.ToSkipWhiteSpace | TGTPOption.PrefixMarks);
+            IGrandTextParser TextParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoSkipComment);
             
             // Reused for each name list by resetting Text, so one parser serves every declaration.
-            IGrandTextParser NameParser = TGrandTextParser.CreateTextParser("", TGTPOption.ToSkipComment
-                | TGTPOption.ToSkipWhiteSpace);
+            IGrandTextParser NameParser = TGrandTextParser.CreateTextParser("", TGTPOption.tpoSkipComment);
             
             string VarName, VarType;
 

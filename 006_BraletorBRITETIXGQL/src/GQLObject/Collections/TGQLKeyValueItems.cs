@@ -60,7 +60,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Collections
             return this[keyName] as TGQLKeyValueItem;
         }
 
-        public TGQLKeyValueItems(TGQLObject owner, TGQLMapInfos mapInfos, int offset, string gqlText)
+        public TGQLKeyValueItems(TGQLObject owner, TGQLMapInfos mapInfos, int offset = 0, string gqlText = "")
             : base(owner, mapInfos, offset, gqlText)
         {
             // These are kept so that items created later by Add(key, value) share this

@@ -117,7 +117,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Collections
             if (!typeTGQLObject.IsSubclassOf(typeof(TGQLObject)))
                 System.Diagnostics.Debug.Fail("Assert error");
 
-            IGrandTextParser parser = GrandTextParserFactory.CreateTextParser(gqlText, TGTPOption.DoubleQuotedStrings);
+            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoBracketBlock);
 
             string token = parser.ReadNext();
             string gqlSubText;
@@ -125,7 +125,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Collections
             int beginPos = 0;
             // The first token is read before the loop, so text made of a single token still
             // reaches the tail handling below.
-            while (parser.TokenKind != TGTPTokenKind.EOF)
+            while (parser.TokenKind != TGTPTokenKind.tkEof)
             {
                 if (token != null)
                 {

@@ -21,7 +21,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Collections
     // </summary>
     public class TGQLStatements : TGQLObjectList
     {
-        public TGQLStatements(TGQLObject owner,TGQLMapInfos mapInfos, int offset = 0, string gqlText = "")
+        public TGQLStatements(TGQLObject owner,TGQLMapInfos mapInfos = null, int offset = 0, string gqlText = "")
             :base(owner, mapInfos, offset, gqlText)
         {
         }
@@ -66,7 +66,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Collections
                         {
                             // Parameter types are joined as a comma-separated list of numeric data
                             // type codes, for example "3,5".
-                            paramTypes = paramTypes + "," + ((byte)(item.Params[j]).DataType).ToString();
+                            paramTypes = paramTypes + "," + GQLParserUtils.GQLDataTypeToGEPDataType(item.Params[j].DataType);
                         }
                         if (!string.IsNullOrEmpty(paramTypes))
                         {
@@ -104,7 +104,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Collections
                     string file_name = GQLParserUtils.GetFullPathFile(baseDir, (item as TGQLIncludeStatement).FileName, refFiles.SearchPaths);
                     TGQLStatements info = refFiles.StatementsOf(file_name);
                     for (int j = info.Count - 1; j >= 0; j--)
-                        Insert(IndexOf(item), info[j].Clone() as TGQLStatement);
+                        Insert(i, info[j].Clone() as TGQLStatement);
                     // Because the inserted statements take the include's place, i now points at
                     // the first of them, so nested includes are expanded on later passes.
                     Remove(item);
@@ -176,8 +176,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Collections
         /// <param name="fileName">文本文件的名称</param>
         public void LoadFromFile(string fileName)
         {
-            // GQL files are read as GB2312 text, while SaveToFile writes with the StreamWriter
-            // default encoding.
+            // GQL files are GB2312 text, read here and written by SaveToFile.
             TGQLParser.ParseGQL(File.ReadAllText(fileName, System.Text.Encoding.GetEncoding("GB2312")), this);
         }
 
@@ -187,7 +186,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Collections
         /// <param name="fileName">文本文件的名称</param>
         public void SaveToFile(string fileName)
         {
-            StreamWriter s = new StreamWriter(fileName);
+            StreamWriter s = new StreamWriter(fileName, false, System.Text.Encoding.GetEncoding("GB2312"));
             s.Write(AsString);
             s.Flush();
             s.Close();

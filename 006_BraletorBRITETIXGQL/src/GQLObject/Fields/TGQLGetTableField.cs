@@ -318,7 +318,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Fields
                 if (item == null)
                 {
                     // A field with no FieldKind property is treated as a data field.
-                    return TGSPFieldKind.Data;
+                    return TGSPFieldKind.fkNormalData;
                 }
                 return BRITETIXHelper.StrToFieldKind(item.Value);
             }
@@ -369,7 +369,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Fields
                 TGQLKeyValueItem item = this._fieldPropDefs.Find("DataType");
                 if (item == null)
                 {
-                    return TGSPDataType.dtInvalid;
+                    return (TGSPDataType)(-1);
                 }
                 return BRITETIXHelper.StrToBRITETIXDataType(item.Value);
             }
@@ -729,7 +729,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Fields
                 TGQLKeyValueItem item = this._fieldPropDefs.Find("Relationship");
                 if (item == null)
                 {
-                    return TGSPMasterDetailRelationship.None;
+                    return (TGSPMasterDetailRelationship)(-1);
                 }
                 return BRITETIXHelper.StrToMasterDetailRelationship(item.Value);
             }

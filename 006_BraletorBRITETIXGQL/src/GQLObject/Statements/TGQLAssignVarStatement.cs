@@ -1,5 +1,4 @@
 using Braletor.GEP.Core;
-using Braletor.BRITETIX.GQL.GQLObject.Statements.Expressions;
 using Braletor.BRITETIX.GQL.GQLType;
 using Braletor.BRITETIX.GQL.Utils;
 using System.Collections;
@@ -102,7 +101,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
             base.ParseText(gqlText, mapInfos, offset);
 
             string token;
-            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.CharGroupHashComment | TGTPOption.CaseInsensitive);
+            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoSkipComment);
             token = textParser.ReadNext();
             VarCode = token;
             // The empty key maps the statement's error offset to where the variable name starts.

@@ -1,7 +1,6 @@
 using Braletor.GEP.Core;
 using Braletor.BRITETIX.GQL.GQLException;
 using Braletor.BRITETIX.GQL.GQLObject.Collections;
-using Braletor.BRITETIX.GQL.GQLObject.Common;
 using Braletor.BRITETIX.GQL.GQLType;
 using Braletor.BRITETIX.GQL.Utils;
 using Braletor.Common.Text;
@@ -57,7 +56,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
             base.ParseText(gqlText, mapInfos, offset);
 
             // Unlike the other statements, this parser leaves out CharGroupHashComment.
-            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.CaseInsensitive);
+            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.None);
 
             if (!string.Equals(textParser.ReadNext(), "Create", StringComparison.OrdinalIgnoreCase))
             {

@@ -261,7 +261,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
 			int beginOffset, endOffset;
 			string text;
 
-			IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.gtpDefault & ~TGTPOption.gtpAllowExps);
+			IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoBracketBlock | TGTPOption.tpoBeginEndBlock | TGTPOption.tpoSkipComment);
 
 			text = parser.ReadNext();
 			// Keywords are compared case-insensitively by lowering both sides, so "declare" and
@@ -288,15 +288,15 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
 			GQLParserUtils.CheckSimpleName(this.MacroCode, "宏代码", pos);
 			this.SetOffset(mapInfos, "MacroCode", pos);
 			text = parser.ReadNext();
-			if (parser.TokenKind == TGTPTokenKind.gtkSymbol) //如果有参数
+			if (parser.TokenKind == TGTPTokenKind.tkBracketBlock) //如果有参数
 			{
-				// The symbol token includes its parentheses, so they are stripped and the offset
+				// The bracket token includes its parentheses, so they are stripped and the offset
 				// is moved one past the opening one, keeping error positions in the parameter list
 				// correct.
 				this._params.ParseText(text.Substring(1, text.Length - 2), mapInfos, offset-1+ parser.TokenStartPos + 1);
 				text = parser.ReadNext();
 			}
-			if (parser.TokenKind != TGTPTokenKind.gtkBlockBegin)
+			if (parser.TokenKind != TGTPTokenKind.tkBeginEndBlock)
 			{
 				GQLParserUtils.GQLError("宏值必须用Begin/End括起来", offset-1+ parser.TokenStartPos);
 				return;
@@ -402,7 +402,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
 			}
 			else
 			{
-				parser = TGrandTextParser.CreateTextParser(this.MacroValue, TGTPOption.gtpDefault);
+				parser = TGrandTextParser.CreateTextParser(this.MacroValue, TGTPOption.tpoBracketBlock | TGTPOption.tpoBeginEndBlock | TGTPOption.tpoSkipComment);
 				// Adding '.' as a delimiter lets a parameter name be replaced even when a member
 				// access follows it, and '@' marks symbol tokens.
 				parser.Delimiters.Add('.');

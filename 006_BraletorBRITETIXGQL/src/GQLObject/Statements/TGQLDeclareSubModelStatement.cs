@@ -173,7 +173,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
 			int subModelBodyBeginOffset, subModelBodyEndOffset;
 			string subModelExecuteBody;
 
-			IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.gtpDefault & ~TGTPOption.gtpAllowExps);
+			IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoBracketBlock | TGTPOption.tpoBeginEndBlock | TGTPOption.tpoSkipComment);
 			
 			if (!parser.ReadNext().ToLower().Equals("DECLARE".ToLower()))
 			{
@@ -188,15 +188,15 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
 			this._subModelName = parser.ReadNext();
 			SetOffset(mapInfos, "SubModelName", offset - 1 + parser.TokenStartPos);
 			subModelExecuteBody = parser.ReadNext();
-			// A symbol token at this point is the parenthesised parent list. Its outer parentheses
+			// A bracket token at this point is the parenthesised parent list. Its outer parentheses
 			// are removed and the offset moves past the opening one.
-			if(parser.TokenKind == TGTPTokenKind.gtkSymbol)
+			if(parser.TokenKind == TGTPTokenKind.tkBracketBlock)
 			{
 				this._parentSubModelNames.ParseText(subModelExecuteBody.Substring(1, subModelExecuteBody.Length - 2), mapInfos, offset - 1 + parser.TokenStartPos + 1);
 				subModelExecuteBody = parser.ReadNext();
 			}
 			// The body is required, so without BEGIN parsing stops after the error is reported.
-			if (parser.TokenKind != TGTPTokenKind.gtkBlockBegin)
+			if (parser.TokenKind != TGTPTokenKind.tkBeginEndBlock)
 			{
 				GQLParserUtils.GQLError("SubModel语句体必须用Begin/End括起来", offset - 1 + parser.TokenStartPos);
 				return;

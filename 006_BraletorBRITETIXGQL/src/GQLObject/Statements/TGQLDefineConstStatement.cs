@@ -194,7 +194,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
 		{
 			base.ParseText(gqlText, mapInfos, offset);
 			
-			IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.gtpDefault);
+			IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoBracketBlock | TGTPOption.tpoBeginEndBlock | TGTPOption.tpoSkipComment);
 			
 			if (!parser.ReadNext().ToLower().Equals("DEFINE".ToLower()))
 			{

@@ -53,7 +53,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
         public override void ParseText(string gqlText, TGQLMapInfos mapInfos, int offset)
         {
             base.ParseText(gqlText, mapInfos, offset);
-            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.gtpDefault);
+            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoBracketBlock | TGTPOption.tpoBeginEndBlock | TGTPOption.tpoSkipComment);
             // Keywords are matched case-insensitively, and a wrong keyword throws straight away
             // with the token's position.
             if (!string.Equals(parser.ReadNext(), "Drop", StringComparison.OrdinalIgnoreCase))

@@ -61,7 +61,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
         {
             base.ParseText(gqlText, mapInfos, offset);
 
-            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.gtpDefault);
+            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoBracketBlock | TGTPOption.tpoBeginEndBlock | TGTPOption.tpoSkipComment);
             // Keywords are matched case-insensitively, and a mismatch throws with the position of
             // the token.
             if (!string.Equals(parser.ReadNext(), "Drop", System.StringComparison.OrdinalIgnoreCase))

@@ -2,8 +2,6 @@ using System;
 
 using Braletor.Common;
 using Braletor.GEP.Core;
-using Braletor.GEP.Core.Interface;
-using Braletor.GEP.Types;
 using Braletor.Common.Text;
 using Braletor.BRITETIX.Core;
 using Braletor.BRITETIX.GQL.GQLType;
@@ -72,7 +70,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
             // Offsets passed on are offset - 1 + a parser position, so the parser's positions are
             // taken as one-based relative to this text.
             base.ParseText(gqlText, mapInfos, offset);
-            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.IncludeBlankSpace);
+            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.None);
             if (!string.Equals(parser.ReadNext(), "Drop", StringComparison.OrdinalIgnoreCase))
             {
                 throw new EGQLException(string.Format("非法GQL语句[{0}]", gqlText),

@@ -3,8 +3,6 @@ using System;
 using Braletor.Common;
 using Braletor.Common.Text;
 using Braletor.GEP.Core;
-using Braletor.GEP.Core.Interface;
-using Braletor.GEP.Types;
 using Braletor.BRITETIX.Core;
 using Braletor.BRITETIX.GQL.GQLType;
 using Braletor.BRITETIX.GQL.GQLObject.Collections.Strings;
@@ -104,7 +102,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
             base.ParseText(gqlText, mapInfos, offset);
             // Offsets below use offset - 1 + a parser position, treating parser positions as
             // one-based within this text.
-            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.IncludeBlankSpace);
+            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.None);
             if (!string.Equals(parser.ReadNext(), "Drop", StringComparison.OrdinalIgnoreCase))
             {
                 GEPUtils.GEPErrorFmt("非法GQL语句[{0}]", new string[]{gqlText}, 

@@ -2,8 +2,6 @@ using System;
 
 using Braletor.Common;
 using Braletor.GEP.Core;
-using Braletor.GEP.Core.Interface;
-using Braletor.GEP.Types;
 using Braletor.Common.Text;
 using Braletor.BRITETIX.Core;
 using Braletor.BRITETIX.GQL.GQLType;
@@ -68,7 +66,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
             base.ParseText(gqlText, mapInfos, offset);
             // Parser positions here are combined as offset - 1 + position to map back into the
             // whole script.
-            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.IncludeBlankSpace);
+            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.None);
             if (!string.Equals(parser.ReadNext(), "Drop", StringComparison.OrdinalIgnoreCase))
             {
                 throw new EGQLException(string.Format("非法GQL语句[{0}]", gqlText),

@@ -4,8 +4,6 @@ using System.Collections;
 
 using Braletor.Common;
 using Braletor.GEP.Core;
-using Braletor.GEP.Core.Interface;
-using Braletor.GEP.Types;
 using Braletor.Common.Text;
 using Braletor.BRITETIX.Core;
 using Braletor.BRITETIX.GQL.GQLType;
@@ -110,8 +108,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
             base.ParseText(gqlText, mapInfos, offset);
             // String constants and braces are read as single tokens, so a parenthesized argument
             // list arrives as one token.
-            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.IncludeBlankSpace
-                | TGTPOption.ParseStringConst | TGTPOption.IncludeBrace);
+            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoBracketBlock);
             if (!string.Equals(parser.ReadNext(), "EXECUTE", StringComparison.OrdinalIgnoreCase))
             {
                 throw new EGQLException(string.Format("非法GQL语句[{0}]", gqlText),
@@ -130,11 +127,11 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
             string s = parser.ReadNext();
             // A bare EXECUTE PROCEDURE name with nothing after it is valid and leaves the
             // parameter list empty.
-            if (parser.TokenKind == TGTPTokenKind.End)//没有参数，语句结束了
+            if (parser.TokenKind == TGTPTokenKind.tkEof)//没有参数，语句结束了
             {
                 return;
             }
-            else if (parser.TokenKind != TGTPTokenKind.Braces)
+            else if (parser.TokenKind != TGTPTokenKind.tkBracketBlock)
             {
                 throw new EGQLException("存储过程调用的参数值必须用括号括起来",
                     offset - 1 + parser.TokenStartPos);

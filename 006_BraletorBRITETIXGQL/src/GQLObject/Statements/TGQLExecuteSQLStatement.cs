@@ -3,8 +3,6 @@ using System.Collections;
 
 using Braletor.Common;
 using Braletor.GEP.Core;
-using Braletor.GEP.Core.Interface;
-using Braletor.GEP.Types;
 using Braletor.Common.Text;
 using Braletor.BRITETIX.Core;
 using Braletor.BRITETIX.GQL.GQLType;
@@ -91,7 +89,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
             base.ParseText(gqlText, mapInfos, offset);
             // Only blank space is kept as an option, so the expression after the keywords is taken
             // as raw text.
-            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.IncludeBlankSpace);
+            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.None);
             if (!string.Equals(parser.ReadNext(), "EXECUTE", StringComparison.OrdinalIgnoreCase))
             {
                 throw new EGQLException(string.Format("非法GQL语句[{0}]", gqlText),

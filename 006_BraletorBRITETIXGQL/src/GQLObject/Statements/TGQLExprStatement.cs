@@ -3,12 +3,9 @@ using System.Collections;
 
 using Braletor.Common;
 using Braletor.GEP.Core;
-using Braletor.GEP.Types;
 using Braletor.BRITETIX.Core;
 using Braletor.Common.Text;
 using Braletor.BRITETIX.GQL.GQLType;
-using Braletor.BRITETIX.GQL.GQLObject.Collections.Exprs;
-using Braletor.GEP.Core.Interface;
 using Braletor.BRITETIX.GQL.Utils;
 using Braletor.BRITETIX.GQL.GQLException;
 
@@ -138,8 +135,8 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
                     // The error offset is the statement offset - 1 plus the engine position; with
                     // offset 10 and position 3 that is 12.
                     GQLParserUtils.GQLErrorFmt("表达式[{0}]错误\r\n\r\n详细信息：{1}",
-                        new object[]{this._expression, e.Message, this.GetOffset(mapInfos, "") 
-                        -1 + errPos});
+                        new object[]{this._expression, e.Message}, this.GetOffset(mapInfos, "") 
+                        -1 + errPos);
                 }
             }
         }

@@ -4,8 +4,6 @@ using System.Collections;
 
 using Braletor.Common;
 using Braletor.GEP.Core;
-using Braletor.GEP.Core.Interface;
-using Braletor.GEP.Types;
 using Braletor.Common.Text;
 using Braletor.BRITETIX.Core;
 using Braletor.BRITETIX.GQL.GQLType;
@@ -140,8 +138,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
         {
             base.ParseText(gqlText, mapInfos, offset);
             // BEGIN and END are tokenized so a block body can be cut out as one unit.
-            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.IncludeBlankSpace
-                | TGTPOption.IncludeBeginEnd | TGTPOption.ParseStringConst | TGTPOption.IncludeBrace);
+            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoBracketBlock | TGTPOption.tpoBeginEndBlock);
             string s = parser.ReadNext();
             if (!string.Equals(s, "For", StringComparison.OrdinalIgnoreCase))
             {
@@ -215,7 +212,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
             int realPos, realEnd;
             string execGQL;
             // Without BEGIN the rest of the text, from the first body token, is the body.
-            if (parser.TokenKind != TGTPTokenKind.Begin)
+            if (parser.TokenKind != TGTPTokenKind.tkBeginEndBlock)
             {
                 realPos = parser.TokenStartPos;
                 execGQL = gqlText.Substring(realPos);

@@ -583,7 +583,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
                 // valuePos is an absolute position in the whole script: offset is 1-based, hence
                 // the "- 1", and leading spaces are skipped so errors point at the first real
                 // character.
-                valuePos = offset - 1 + startPos + result.LeftSpace();
+                valuePos = offset - 1 + startPos + GEPUtils.LeftSpace(result);
                 result = result.Trim();
                 if (result == "")
                 {
@@ -607,7 +607,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
             string result;
             // A new parser is created for every call, so the only state carried over is the
             // position passed in and returned.
-            IGrandTextParser parser = TGrandTextParser.CreateTextParser(text, TGTPOption.tpDefaultWithEmpty);
+            IGrandTextParser parser = TGrandTextParser.CreateTextParser(text, TGTPOption.tpoBracketBlock | TGTPOption.tpoBeginEndBlock | TGTPOption.tpoSkipComment);
             parser.Position = position;
             result = parser.ReadNext();
             position = parser.Position;
@@ -871,7 +871,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
             // Tokens are recorded only where a clause keyword is accepted; any other word is read
             // past and ignored, so its text becomes part of the preceding clause's value.
             string nextToken;
-            IGrandTextParser parser = TGrandTextParser.CreateTextParser(sql, TGTPOption.tpDefaultWithEmpty);
+            IGrandTextParser parser = TGrandTextParser.CreateTextParser(sql, TGTPOption.tpoBracketBlock | TGTPOption.tpoBeginEndBlock | TGTPOption.tpoSkipComment);
             nextToken = parser.ReadNext().ToUpper();
 
             // The statement must begin with GET; otherwise an error is raised at the position of

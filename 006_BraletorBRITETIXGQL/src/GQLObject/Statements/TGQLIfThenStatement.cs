@@ -104,7 +104,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
         private TGQLTokens BuildTokenList(string gqlText, int offset = 0)
         {
             gqlText = GEPUtils.TrimRightSemicolon(gqlText);
-            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.Default | TGTPOption.IgnoreCase | TGTPOption.ReadCStyleString);
+            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoBracketBlock | TGTPOption.tpoBeginEndBlock | TGTPOption.tpoSkipComment);
             TGQLTokens gqlTokens = new TGQLTokens();
             string t = parser.ReadNext();
             if (!"If".ToLower().Equals(t.ToLower()))
@@ -219,7 +219,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
         public override void ParseText(string gqlText, TGQLMapInfos mapInfos, int offset)
         {
             base.ParseText(gqlText, mapInfos, offset);
-            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.Default | TGTPOption.IgnoreCase | TGTPOption.ReadCStyleString);
+            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoBracketBlock | TGTPOption.tpoBeginEndBlock | TGTPOption.tpoSkipComment);
             string str = parser.ReadNext();
             if (!"If".ToLower().Equals(str.ToLower()))
             {

@@ -3,6 +3,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
     using Braletor.BRITETIX.GQL.GQLException;
     using Braletor.BRITETIX.GQL.GQLType;
     using Braletor.BRITETIX.GQL.Utils;
+    using Braletor.GEP.Core;
     using Braletor.Common.Text;
     using System;
     using System.Collections;
@@ -52,7 +53,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
         public override void ParseText(string gqlText, TGQLMapInfos mapInfos, int offset)
         {
             base.ParseText(gqlText, mapInfos, offset);
-            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.IgnoreCase);
+            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.None);
             // Exactly two tokens are allowed: RAISE and the variable code; any further token is
             // reported as a missing semicolon.
             if (!string.Equals(parser.ReadNext(), "Raise", StringComparison.OrdinalIgnoreCase))

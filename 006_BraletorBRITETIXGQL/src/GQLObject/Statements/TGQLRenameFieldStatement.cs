@@ -3,6 +3,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
     using Braletor.BRITETIX.GQL.GQLException;
     using Braletor.BRITETIX.GQL.GQLType;
     using Braletor.BRITETIX.GQL.Utils;
+    using Braletor.GEP.Core;
     using Braletor.Common.Text;
     using System;
 
@@ -58,7 +59,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
         public override void ParseText(string gqlText, TGQLMapInfos mapInfos, int offset)
         {
             base.ParseText(gqlText, mapInfos, offset);
-            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.IgnoreCase);
+            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.None);
             if (!string.Equals(parser.ReadNext(), "RENAME", StringComparison.OrdinalIgnoreCase))
             {
                 throw new EGQLException(string.Format("非法GQL语句[{0}]", gqlText), (offset - 1) + parser.TokenStartPos);

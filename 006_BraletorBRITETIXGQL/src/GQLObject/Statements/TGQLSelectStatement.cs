@@ -168,9 +168,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
             String statement = GEPUtils.TrimRightSemicolon(gqlText);
 
             string token, nextToken;
-            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(statement,
-                TGTPOption.tpIgnoreBlank | TGTPOption.tpIgnoreStringDelimiter |
-                TGTPOption.tpIgnoreCommentAndDefineVar);
+            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(statement, TGTPOption.tpoBracketBlock | TGTPOption.tpoSkipComment);
 
             // 头一个单词只能为Select
             token = textParser.ReadNext().ToUpper();
@@ -440,9 +438,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
         private string ParseText_ReadToken(string text, ref int position)
         {
             string token;
-            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(text,
-                TGTPOption.tpIgnoreBlank | TGTPOption.tpIgnoreStringDelimiter |
-                TGTPOption.tpIgnoreCommentAndDefineVar);
+            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(text, TGTPOption.tpoSkipComment);
 
             // A new parser is made for each call and started at the given position. On return the
             // position is just past the one word read.
@@ -604,9 +600,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
         private bool ParseText_IsAssignVar(String gqlText)
         {
             string token;
-            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(gqlText,
-                TGTPOption.tpIgnoreBlank | TGTPOption.tpIgnoreStringDelimiter |
-                TGTPOption.tpIgnoreCommentAndDefineVar);
+            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoSkipComment);
 
             // Matches an expression that starts with an @ variable followed by ":" and "=", in the
             // form @v := expr. Only the first three words are checked.

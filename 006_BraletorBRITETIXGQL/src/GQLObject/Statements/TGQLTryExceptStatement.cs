@@ -9,12 +9,8 @@ using Braletor.BRITETIX.GQL.GQLObject.Collections;
 using Braletor.BRITETIX.GQL.GQLObject.Statements;
 
 using Braletor.GEP.Core;
-using Braletor.GEP.Intf;
 
 using Braletor.Common;
-using Braletor.Common.Data;
-using Braletor.Common.Properties;
-using Braletor.Common.Debug;
 using Braletor.Common.Text;
 
 namespace Braletor.BRITETIX.GQL.GQLObject.Statements{
@@ -121,12 +117,12 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements{
             int begin;
             // The Try keyword is read without lowercase so the case-insensitive compare sees the
             // token as written; lowercase is switched on only after it.
-            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpTokenString | TGTPOption.tpRaiseError | TGTPOption.tpIgnoreComment);
+            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoSkipComment);
             if (!string.Equals(textParser.ReadNext(), "Try", StringComparison.OrdinalIgnoreCase)) {
                 throw new EGQLException(string.Format("非法GQL语句[{0}]", gqlText), offset - 1 + textParser.TokenStartPos);
             }
             begin = textParser.Position;
-            textParser.Options = textParser.Options | TGTPOption.tpLowerCase;
+            textParser.Options = textParser.Options | TGTPOption.None;
             string token = textParser.ReadNext();
             // The first token equal to Except ends the Try part, so a nested Try block inside the
             // Try part would end it at its own Except.

@@ -4,12 +4,8 @@ using Braletor.BRITETIX.GQL.GQLException;
 using Braletor.BRITETIX.GQL.GQLType;
 using Braletor.BRITETIX.GQL.GQLObject.Statements;
 using Braletor.GEP.Core;
-using Braletor.GEP.Intf;
 
 using Braletor.Common;
-using Braletor.Common.Data;
-using Braletor.Common.Properties;
-using Braletor.Common.Debug;
 using Braletor.Common.Text;
 using Braletor.BRITETIX.GQL.Utils;
 
@@ -69,7 +65,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements{
         ///<param name="offset">源文本相对整个数据段的偏移位置，即 gqlText在整个数据段的起始位置</param>
         public override void ParseText(string gqlText, TGQLMapInfos mapInfos, int offset) {
             base.ParseText(gqlText, mapInfos, offset);
-            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpIgnoreComment);
+            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoSkipComment);
             if (!string.Equals(textParser.ReadNext(), "Use", StringComparison.OrdinalIgnoreCase)) {
                 throw new EGQLException(String.Format("非法GQL语句[{0}]", gqlText), 1);
             }

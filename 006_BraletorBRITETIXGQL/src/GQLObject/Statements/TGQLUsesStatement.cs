@@ -9,12 +9,8 @@ using Braletor.BRITETIX.GQL.GQLObject.Statements;
 using Braletor.BRITETIX.GQL.Utils;
 
 using Braletor.GEP.Core;
-using Braletor.GEP.Intf;
 
 using Braletor.Common;
-using Braletor.Common.Data;
-using Braletor.Common.Properties;
-using Braletor.Common.Debug;
 using Braletor.Common.Text;
 
 namespace Braletor.BRITETIX.GQL.GQLObject.Statements{
@@ -128,7 +124,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements{
         ///<param name="offset">源文本相对整个数据段的偏移位置，即 gqlText在整个数据段的起始位置</param>
         public override void ParseText(string gqlText, TGQLMapInfos mapInfos, int offset){
             base.ParseText(gqlText, mapInfos, offset);
-            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpIgnoreComment);
+            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoSkipComment);
             if (!string.Equals(textParser.ReadNext(), "USES", StringComparison.OrdinalIgnoreCase)) {
                 GQLParserUtils.GQLErrorFmt("非法GQL语句[{0}]", new string[] { gqlText }, offset - 1 + textParser.TokenStartPos);
             }

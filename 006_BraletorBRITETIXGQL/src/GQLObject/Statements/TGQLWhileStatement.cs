@@ -9,12 +9,8 @@ using Braletor.BRITETIX.GQL.GQLObject.Collections;
 using Braletor.BRITETIX.GQL.GQLObject.Statements;
 
 using Braletor.GEP.Core;
-using Braletor.GEP.Intf;
 
 using Braletor.Common;
-using Braletor.Common.Data;
-using Braletor.Common.Properties;
-using Braletor.Common.Debug;
 using Braletor.Common.Text;
 
 namespace Braletor.BRITETIX.GQL.GQLObject.Statements{
@@ -150,7 +146,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements{
         ///<param name="offset">源文本相对整个数据段的偏移位置，即 gqlText在整个数据段的起始位置</param>
         public override void ParseText(string gqlText, TGQLMapInfos mapInfos, int offset) {
             base.ParseText(gqlText, mapInfos, offset);
-            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpTokenString | TGTPOption.tpRaiseError | TGTPOption.tpLowerCase | TGTPOption.tpIgnoreComment);
+            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoBeginEndBlock | TGTPOption.tpoSkipComment);
             //Do处理
             string token = textParser.ReadNext();
             if (!string.Equals(token, "While", StringComparison.OrdinalIgnoreCase)) {
@@ -187,7 +183,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements{
             string tempText;
             // A body that is not a plain token is taken as all remaining text from that point;
             // otherwise a Begin...End block is extracted, and nothing may follow it.
-            if (textParser.TokenKind != TGTPTokenKind.tkToken) {
+            if (textParser.TokenKind != TGTPTokenKind.tkBeginEndBlock) {
                 beginPos = textParser.TokenStartPos;
                 tempText = gqlText.Substring(textParser.TokenStartPos);
             } else {
@@ -214,7 +210,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements{
         /// </summary>
         private TGQLTokens BuildTokenList(string gqlText, int offset = 0) {
             string tempText = GEPUtils.TrimRightSemicolon(gqlText);
-            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(tempText, TGTPOption.tpTokenString | TGTPOption.tpRaiseError | TGTPOption.tpLowerCase | TGTPOption.tpIgnoreComment);
+            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(tempText, TGTPOption.tpoSkipComment);
             TGQLTokens tokenList = new TGQLTokens();
             //While
             string token;

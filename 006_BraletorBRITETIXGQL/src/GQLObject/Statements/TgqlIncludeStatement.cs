@@ -105,14 +105,14 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
         public override void ParseText(string gqlText, TGQLMapInfos mapInfos, int offset)
         {
             base.ParseText(gqlText, mapInfos, offset);
-            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.IgnoreCase);
+            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.None);
             if (!parser.ReadNext().ToLower().Equals("INCLUDE".ToLower()))
             {
                 GQLParserUtils.GQLErrorFmt("非法GQL语句[{0}]", new string[] { gqlText }, (offset - 1) + parser.TokenStartPos);
             }
             // Everything after the INCLUDE keyword, trimmed, becomes the file name, so names
             // containing spaces are kept whole.
-            this.FileName = gqlText.Substring(parser.Position - 1).Trim();
+            this.FileName = gqlText.Substring(parser.Position).Trim();
         }
 
         public override string GetGQLText(int indentSpace)

@@ -17,14 +17,13 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.FunctionTransfer
             // exception.
             switch (ANode.NodeType)
             {
-                case TGEPNodeType.gepntPlusOperator:
-                case TGEPNodeType.gepntMinusOperator:
+                case TGEPNodeType.ntRightParamUnaryOperator:
                     result = DoExecute(ANode as IGEPUnaryOperatorNode, AParser);
                     break;
-                case TGEPNodeType.gepntBinaryOperator:
+                case TGEPNodeType.ntBinaryOperator:
                     result = DoExecute(ANode as IGEPBinaryOperatorNode, AParser);
                     break;
-                case TGEPNodeType.gepntFunctionNode:
+                case TGEPNodeType.ntFunction:
                     result = DoExecute(ANode as IGEPFunctionNode, AParser);
                     break;
             }

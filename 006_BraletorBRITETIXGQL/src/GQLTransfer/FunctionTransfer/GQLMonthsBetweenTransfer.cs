@@ -1,6 +1,5 @@
 using System;
 using Braletor.BRITETIX.Core;
-using Braletor.BRITETIX.Core.Expression;
 using Braletor.GEP.Core;
 using Braletor.BRITETIX.GQL.GQLObject;
 using Braletor.BRITETIX.GQL.GQLException;
@@ -123,9 +122,9 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.FunctionTransfer //Braletor.BRITETIX
     {
         override public String DoExecute(IGEPFunctionNode ANode, GQLExprParser AParser)
         {
-            // An ID-typed first argument yields an always-true predicate, so the membership test
-            // is dropped.
-            if( (ANode.Params[0].DataType==TGEPDataType.dtIntID) || (ANode.Params[0].DataType==TGEPDataType.dtBigIntID) )
+            // A Null or empty-list first argument yields an always-true predicate, so the
+            // membership test is dropped.
+            if( (ANode.Params[0].DataType==TGEPDataType.dtNone) || (ANode.Params[0].DataType==GEPConsts.edtNullList) )
             {
                 return "(1=1)";
             }
@@ -224,7 +223,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.FunctionTransfer //Braletor.BRITETIX
         {
             // Same branching as GQLNullOrIncludeTransfer, with the membership test negated. An
             // empty parameter table or empty subquery still lets every row through.
-            if( (ANode.Params[0].DataType==TGEPDataType.dtIntID) || (ANode.Params[0].DataType==TGEPDataType.dtBigIntID) )
+            if( (ANode.Params[0].DataType==TGEPDataType.dtNone) || (ANode.Params[0].DataType==GEPConsts.edtNullList) )
             {
                 return "(1=1)";
             }

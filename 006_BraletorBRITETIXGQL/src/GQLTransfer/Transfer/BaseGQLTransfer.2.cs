@@ -2,12 +2,10 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 using Braletor.GEP.Core;
-using Braletor.GEP.Core.Collections;
 using Braletor.BRITETIX.Core;
 using Braletor.BRITETIX.GQL.GQLException;
 using Braletor.BRITETIX.GQL.GQLObject;
 using Braletor.BRITETIX.GQL.GQLTransfer.CompileInfo;
-using Braletor.BRITETIX.GQL.GQLTransfer.ProcItem;
 
 
 namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer {

@@ -272,7 +272,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
             }
             catch (GQLTransferException E)
             {
-                throw new EGQLException(E.Message, E, GQLEngineErrorCode.Generate);
+                throw new EGQLException(E.Message, E);
             }
             catch (EGQLException E)
             {

@@ -436,7 +436,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
             IGSPTable lTable = FBizModel.FindTable("", AStatement.TableName);
             if (lTable == null)
             {
-                throw new GQLTransferException(string.Format("表名{0}非法", AStatement.TableName), TGQLTransferException.TGQLTransferExceptionType.gttInvalidName);
+                throw new GQLTransferException(string.Format("表名{0}非法", AStatement.TableName), 1);
             }
             for (int i = 0; i <= AStatement.FieldNames.Count - 1; i++)
             {
@@ -444,7 +444,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
                 IGSPFieldSchema lFieldSchema = lTable.TableSchema.FindFieldSchema(lFieldName);
                 if (lFieldSchema == null)
                 {
-                    throw new GQLTransferException(string.Format("字段名{0}非法", lFieldName), TGQLTransferException.TGQLTransferExceptionType.gttInvalidName);
+                    throw new GQLTransferException(string.Format("字段名{0}非法", lFieldName), 1);
                 }
                 // Constraints on each field are dropped before the column, because SQL Server
                 // refuses to drop a column that a constraint still references. Every name is
@@ -480,7 +480,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
                     IGEPFunction lFunctionIndex = FFuncs[AStatement.FunctionNames[i]] as IGEPFunction;
                     if (lFunctionIndex == null)
                     {
-                        throw new GQLTransferException(string.Format("函数{0}未注册", AStatement.FunctionNames[i]), TGQLTransferException.TGQLTransferExceptionType.gttInvalidName);
+                        throw new GQLTransferException(string.Format("函数{0}未注册", AStatement.FunctionNames[i]), 1);
                     }
                     TGQLParser.GEPEngine().FunctionCenter.UnRegister((IGEPCustomFunction)lFunctionIndex);
                 }
@@ -716,7 +716,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
         ///<param name="AMapInfos">映射信息集合</param>
         ///<param name="AIndentCount">填充数量</param>
         ///<returns>表达式语句的T-Sql</returns>
-        protected string DoHandleExprStatement(TGQLExprStatement AStatement, GQLReturnType ANeedReturnType, string ACurTableName, IGSPTable ACurTable, GQLTableRelationMap ATableRelationMap, TGQLMapInfos AMapInfos = null, int AIndentCount = 0)
+        protected string DoHandleExprStatement(TGQLExprStatement AStatement, GQLReturnType ANeedReturnType, string ACurTableName, IGSPTable ACurTable = null, GQLTableRelationMap ATableRelationMap = null, TGQLMapInfos AMapInfos = null, int AIndentCount = 0)
         {
             string result;
             // An empty expression yields an empty string without calling the parser, so callers
@@ -747,7 +747,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
         ///<param name="AMapInfos">映射信息集合</param>
         ///<param name="AIndentCount">填充数量</param>
         ///<returns>表达式语句到位的T-Sql</returns>
-        protected string DoHandleExprStatement_ToBit(TGQLExprStatement AStatement, string ACurTableName, IGSPTable ACurTable, GQLTableRelationMap ATableRelationMap, TGQLMapInfos AMapInfos = null, int AIndentCount = 0)
+        protected string DoHandleExprStatement_ToBit(TGQLExprStatement AStatement, string ACurTableName, IGSPTable ACurTable = null, GQLTableRelationMap ATableRelationMap = null, TGQLMapInfos AMapInfos = null, int AIndentCount = 0)
         {
             return DoHandleExprStatement(AStatement, GQLReturnType.rtBit, ACurTableName, ACurTable, ATableRelationMap, AMapInfos, AIndentCount);
         }
@@ -760,7 +760,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
         ///<param name="AMapInfos">映射信息集合</param>
         ///<param name="AIndentCount">填充数量</param>
         ///<returns>表达式语句到布尔类型的T-Sql</returns>
-        protected string DoHandleExprStatement_ToBool(TGQLExprStatement AStatement, string ACurTableName, IGSPTable ACurTable, GQLTableRelationMap ATableRelationMap, TGQLMapInfos AMapInfos = null, int AIndentCount = 0)
+        protected string DoHandleExprStatement_ToBool(TGQLExprStatement AStatement, string ACurTableName, IGSPTable ACurTable = null, GQLTableRelationMap ATableRelationMap = null, TGQLMapInfos AMapInfos = null, int AIndentCount = 0)
         {
             return DoHandleExprStatement(AStatement, GQLReturnType.rtBoolean, ACurTableName, ACurTable, ATableRelationMap, AMapInfos, AIndentCount);
         }

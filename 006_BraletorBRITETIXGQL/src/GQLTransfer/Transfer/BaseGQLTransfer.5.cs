@@ -5,10 +5,7 @@ using Braletor.BRITETIX.Core;
 using Braletor.BRITETIX.GQL.GQLObject;
 using Braletor.BRITETIX.GQL.GQLType;
 using Braletor.BRITETIX.GQL.GQLException;
-using Braletor.BRITETIX.GQL.GQLParser;
 using Braletor.BRITETIX.GQL.Utils;
-using Braletor.BRITETIX.Graph.Loader;
-using Braletor.BRITETIX.GQL.SQLHelper;
 using Braletor.GEP.Core;
 using Braletor.BRITETIX.GQL.GQLObject.Collections.FieldDefs;
 using Braletor.BRITETIX.GQL.GQLObject.Statements;
@@ -18,7 +15,6 @@ using Braletor.BRITETIX.GQL.GQLObject.Collections.Strings;
 using Braletor.BRITETIX.GQL.GQLObject.Statements.Table;
 using Braletor.BRITETIX.GQL.GQLObject.Statements.Comments;
 using Braletor.BRITETIX.GQL.GQLObject.Fields;
-using Braletor.BRITETIX.Graph.EntityInfo;
 using Braletor.BRITETIX.GQL.GQLObject.Collections;
 using Braletor.BRITETIX.GQL.GQLTransfer.CompileInfo;
 
@@ -385,7 +381,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
                 {
                     leGetTableField = AStatement.Fields[liIndex];
                     // New fields of kind dfkDbSaved are left out of the select list altogether.
-                    if (leGetTableField.IsNewField && leGetTableField.FieldKind == TGSPFieldKind.dfkDbSaved)
+                    if (leGetTableField.IsNewField && leGetTableField.FieldKind == TGSPFieldKind.fkNormalData)
                     {
                         continue;
                     }
@@ -884,7 +880,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
                     {
                         leResult += ',';
                     }
-                    GEPDataType dataType = GQLParserUtils.GQLDataTypeToGEPDataType(AParams[i].DataType);
+                    GEPDataType dataType = (GEPDataType)GQLParserUtils.GQLDataTypeToGEPDataType(AParams[i].DataType);
                     Params.Add(AParams[i].VarCode, dataType);
                 }
                 return leResult;

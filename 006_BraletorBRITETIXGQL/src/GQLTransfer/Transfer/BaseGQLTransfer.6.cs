@@ -5,15 +5,11 @@ using Braletor.BRITETIX.Core;
 using Braletor.BRITETIX.GQL.GQLObject;
 using Braletor.BRITETIX.GQL.GQLObject.Statements;
 using Braletor.BRITETIX.GQL.GQLObject.Statements.Table;
-using Braletor.BRITETIX.GQL.GQLObject.Collections.Joins;
-using Braletor.BRITETIX.GQL.GQLObject.Collections.Exprs;
 using Braletor.BRITETIX.GQL.GQLTransfer.CompileInfo;
 using Braletor.BRITETIX.GQL.GQLObject.Statements.Fixed;
-using Braletor.BRITETIX.GQL.GQLToken;
 using Braletor.BRITETIX.GQL.GQLObject.Collections.Fields;
 using Braletor.BRITETIX.GQL.GQLException;
 using Braletor.BRITETIX.GQL.GQLObject.Collections;
-using Braletor.BRITETIX.GQL.GQLTransfer.SQLBuilder;
 using Braletor.GEP.Core;
 
 
@@ -347,7 +343,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
 
 			// Each constraint is renamed by naming convention, for example PK_T_F to PK_T2_F. The
 			// OBJECT_ID guard skips the rename when the constraint does not exist.
-			if (LOrgFieldSchema.FieldKind == TGSPFieldKind.fkData)
+			if (LOrgFieldSchema.FieldKind == TGSPFieldKind.fkNormalData)
 				Result = Result + Environment.NewLine + GEPUtils.Indent(AIndentCount) +
 					String.Format("IF OBJECT_ID({0}) IS NOT NULL SP_RENAME {0}, {1}",
 					TransferUtils.QuotedStr(String.Format("PK_{0}_{1}", AOrgTableName, AOrgFieldName), '\''),

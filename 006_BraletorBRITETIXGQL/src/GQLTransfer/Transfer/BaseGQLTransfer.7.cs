@@ -1,35 +1,18 @@
 using Braletor.GEP.Core;
 using Braletor.Common;
 using Braletor.BRITETIX.Core;
-using Braletor.BRITETIX.GQL.GQLFuncScripts;
 using Braletor.BRITETIX.GQL.GQLObject;
 using Braletor.BRITETIX.GQL.GQLObject.Collections;
 using Braletor.BRITETIX.GQL.GQLObject.Collections.FieldDefs;
 using Braletor.BRITETIX.GQL.GQLObject.Collections.Fields;
-using Braletor.BRITETIX.GQL.GQLObject.Collections.Var;
 using Braletor.BRITETIX.GQL.GQLObject.Fields;
 using Braletor.BRITETIX.GQL.GQLObject.Statements;
-using Braletor.BRITETIX.GQL.GQLObject.Statements.Clause;
-using Braletor.BRITETIX.GQL.GQLObject.Statements.DDL;
-using Braletor.BRITETIX.GQL.GQLObject.Statements.DML;
-using Braletor.BRITETIX.GQL.GQLObject.Statements.DropStatements;
 using Braletor.BRITETIX.GQL.GQLObject.Statements.Var;
-using Braletor.BRITETIX.GQL.GQLParser;
 using Braletor.BRITETIX.GQL.GQLTransfer.CompileInfo;
-using Braletor.BRITETIX.GQL.GQLTransfer.Public;
-using Braletor.BRITETIX.GQL.GQLTransfer.Utils;
 using Braletor.BRITETIX.GQL.GQLType;
-using Braletor.BRITETIX.GQL.GQLType.Clause;
-using Braletor.BRITETIX.GQL.GQLType.Drop;
-using Braletor.BRITETIX.GQL.GQLType.Fields;
-using Braletor.BRITETIX.GQL.GQLType.Var;
-using Braletor.BRITETIX.GQL.GQLUtils;
-using Braletor.BRITETIX.GQL.GQLExprAnalyzer;
 using Braletor.BRITETIX.GQL.GQLException;
 using Braletor.BRITETIX.GQL.Utils;
-using Braletor.BRITETIX.GQL.GQLScriptModel;
 using Braletor.BRITETIX.Graph;
-using ScriptsCenterMoudle;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -118,12 +101,12 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
             }
             // The schema is edited only between DesignTime and the RunTime switch at the end of
             // this method, so the extended property and every field add fall inside that window.
-            AResultTable.Mode = TGSPMode.DesignTime;
+            AResultTable.Mode = TGSPMode.gmDesign;
 
             // _OriginTableName is recorded only when the origin is a data table, the same test
             // that adds _OriginFieldExpr to each field below, so both markers appear together or
             // not at all.
-            if (oOriginTable != null && oOriginTable.TableKind == TGSPTableKind.tkDataTable)
+            if (oOriginTable != null && oOriginTable.TableKind == TGSPTableKind.tkNormalTable)
             {
                 IGSPExtPropDef oOriginTableNameExtProp = AResultTable.TableSchema.ExtPropDefs.Add();
                 oOriginTableNameExtProp.Code = "_OriginTableName";
@@ -150,7 +133,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
                 if (!sCreatedFieldNames.Contains(sFieldName))
                 {
                     sCreatedFieldNames.Add(sFieldName);
-                    IGSPFieldSchema oNewFieldSchema = AResultTable.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkData);
+                    IGSPFieldSchema oNewFieldSchema = AResultTable.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkNormalData);
                     if (oSubSelectField.FieldSchema != null)
                     {
                         // A wrapper is unwrapped so Assign copies the inner schema object, not the
@@ -167,7 +150,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
                         // any other lookup kind is reset to lkNone with every lookup text cleared,
                         // so the result table carries no lookup definition of that kind from its
                         // source field.
-                        if (oNewFieldSchema.LookupKind != TGSPLookupKind.lkNone && oNewFieldSchema.LookupKind != TGSPLookupKind.lkRepository)
+                        if (oNewFieldSchema.LookupKind != TGSPLookupKind.lkNone && oNewFieldSchema.LookupKind != TGSPLookupKind.lkTable)
                         {
                             oNewFieldSchema.LookupKind = TGSPLookupKind.lkNone;
                             oNewFieldSchema.LookupSQL = "";
@@ -183,13 +166,13 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
                         oNewFieldSchema.FieldName = oSubSelectField.FieldName;
                         oNewFieldSchema.DataType = oSubSelectField.DataType;
                     }
-                    if (oOriginTable != null && oOriginTable.TableKind == TGSPTableKind.tkDataTable)
+                    if (oOriginTable != null && oOriginTable.TableKind == TGSPTableKind.tkNormalTable)
                     {
                         TransferUtils.AddExtPropDef(oNewFieldSchema.ExtPropDefs, "_OriginFieldExpr", oSubSelectField.Expr);
                     }
                 }
             }
-            AResultTable.Mode = TGSPMode.RunTime;
+            AResultTable.Mode = TGSPMode.gmRuntime;
 
             // The result table is registered as a temp table only when a temp name was given;
             // sub-selects and plain selects without one are not tracked.
@@ -419,7 +402,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
         protected static void UpdateTable(IGSPTable ATable, TGQLFieldDefs AFieldDefs)
         {
             //添加字段信息
-            ATable.Mode = TGSPMode.DesignTime;
+            ATable.Mode = TGSPMode.gmDesign;
             IGSPFieldSchema oFieldSchema;
             for (int i = 0; i < AFieldDefs.Count; i++)
             {
@@ -427,23 +410,23 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
                 // table is this same table (compared ignoring case) becomes fkRefPK, else fkData.
                 if (AFieldDefs[i].PrimaryKey)
                 {
-                    oFieldSchema = ATable.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkPK);
+                    oFieldSchema = ATable.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkPrimaryKey);
                 }
                 else if (!string.IsNullOrEmpty(AFieldDefs[i].MasterTableName) && string.Equals(AFieldDefs[i].MasterTableName, ATable.Name, StringComparison.OrdinalIgnoreCase))
                 {
-                    oFieldSchema = ATable.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkRefPK);
+                    oFieldSchema = ATable.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkForeignKey);
                 }
                 else
                 {
-                    oFieldSchema = ATable.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkData);
+                    oFieldSchema = ATable.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkNormalData);
                 }
                 oFieldSchema.FieldName = AFieldDefs[i].FieldName;
                 // Key fields get only their master table name; data type and length are set only
                 // for data fields.
                 switch (oFieldSchema.FieldKind)
                 {
-                    case TGSPFieldKind.fkPK:
-                    case TGSPFieldKind.fkRefPK:
+                    case TGSPFieldKind.fkPrimaryKey:
+                    case TGSPFieldKind.fkForeignKey:
                         (oFieldSchema as IGSPForeignKeyFieldSchema).MasterTableName = AFieldDefs[i].MasterTableName;
                         break;
 
@@ -455,14 +438,14 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
                             // stored in StrLength. For example, string(300) yields dtMemo with
                             // StrLength 300, string(50) stays dtString with 50.
                             if (AFieldDefs[i].DataTypeExtInfo > 255)
-                                oFieldSchema.DataType = TGSPDataType.dtMemo;
+                                oFieldSchema.DataType = TGSPDataType.dtText;
                             oFieldSchema.StrLength = AFieldDefs[i].DataTypeExtInfo;
                         }
-                        else if (oFieldSchema.DataType == TGSPDataType.dtMemo)
+                        else if (oFieldSchema.DataType == TGSPDataType.dtText)
                         {
                             oFieldSchema.StrLength = AFieldDefs[i].DataTypeExtInfo;
                         }
-                        else if (oFieldSchema.DataType == TGSPDataType.dtCurrency)
+                        else if (oFieldSchema.DataType == TGSPDataType.dtDecimal)
                         {
                             // A currency precision of 0 means unspecified and becomes 2; other
                             // values are cast to byte, so values above 255 wrap.
@@ -471,7 +454,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
                         break;
                 }
             }
-            ATable.Mode = TGSPMode.RunTime;
+            ATable.Mode = TGSPMode.gmRuntime;
         }
 
         /// <summary>

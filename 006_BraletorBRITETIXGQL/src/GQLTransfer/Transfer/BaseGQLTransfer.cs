@@ -12,34 +12,8 @@ using Braletor.BRITETIX.GQL.GQLException;
 using Braletor.BRITETIX.GQL.GQLObject;
 using Braletor.BRITETIX.GQL.GQLObject.Collections;
 using Braletor.BRITETIX.GQL.GQLObject.Collections.FieldDefs;
-using Braletor.BRITETIX.GQL.GQLObject.Exprs;
-using Braletor.BRITETIX.GQL.GQLObject.Exprs.Operands;
-using Braletor.BRITETIX.GQL.GQLObject.Exprs.Operands.Literals;
-using Braletor.BRITETIX.GQL.GQLObject.Exprs.Operands.Idents;
-using Braletor.BRITETIX.GQL.GQLObject.Exprs.Operands.KeyWords;
-using Braletor.BRITETIX.GQL.GQLObject.Exprs.Operands.MetaFunctions.UserFuncs;
-using Braletor.BRITETIX.GQL.GQLObject.Exprs.Operations;
 using Braletor.BRITETIX.GQL.GQLObject.Statements;
-using Braletor.BRITETIX.GQL.GQLObject.Statements.Alters;
-using Braletor.BRITETIX.GQL.GQLObject.Statements.Blocks;
-using Braletor.BRITETIX.GQL.GQLObject.Statements.Creates;
-using Braletor.BRITETIX.GQL.GQLObject.Statements.Creates.Procedures;
-using Braletor.BRITETIX.GQL.GQLObject.Statements.Declares;
-using Braletor.BRITETIX.GQL.GQLObject.Statements.Drops;
-using Braletor.BRITETIX.GQL.GQLObject.Statements.Flows;
-using Braletor.BRITETIX.GQL.GQLObject.Statements.Flows.Conditions;
-using Braletor.BRITETIX.GQL.GQLObject.Statements.Flows.Loops;
-using Braletor.BRITETIX.GQL.GQLObject.Statements.Inserts;
-using Braletor.BRITETIX.GQL.GQLObject.Statements.Selects;
-using Braletor.BRITETIX.GQL.GQLObject.Statements.Selects.Clauses;
-using Braletor.BRITETIX.GQL.GQLObject.Statements.Selects.Clauses.FromTables;
-using Braletor.BRITETIX.GQL.GQLObject.Statements.Selects.Fields;
-using Braletor.BRITETIX.GQL.GQLObject.Statements.Sets;
-using Braletor.BRITETIX.GQL.GQLObject.Statements.Transactions;
-using Braletor.BRITETIX.GQL.GQLObject.Statements.Updates;
 using Braletor.BRITETIX.GQL.GQLTransfer.CompileInfo;
-using Braletor.BRITETIX.GQL.GQLTransfer.Transfer.Pager;
-using Braletor.BRITETIX.GQL.GQLTransfer.CompileInfo.Exprs;
 
 
  
@@ -157,7 +131,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
             }
 
             FBizModel = bizModel;
-            FBizModel.Mode = TGSPMode.GSM_TempTable;
+            FBizModel.Mode = TGSPMode.gmRuntime;
             Params = new GQLParamStackHash(false);
             TempTables = new BraletorHashtable();
             FuncTables = new BraletorHashtable();
@@ -299,14 +273,14 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
                 // Fields are added while the table is in native mode, then it is switched back to
                 // temp-table mode before registration; the same pattern is used in CreateTable and
                 // the list overload.
-                tempTable.Mode = TGSPMode.GSM_Native;
+                tempTable.Mode = TGSPMode.gmDesign;
                 for (i = 0; i <= distinctSelectFieldInfos.Count - 1; i++)
                 {
-                    var tempFieldSchema = tempTable.TableSchema.FieldSchemas.Add(TGSPFieldKind.gfkData);
+                    var tempFieldSchema = tempTable.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkNormalData);
                     tempFieldSchema.FieldName = distinctSelectFieldInfos[i].FieldName;
                     tempFieldSchema.DataType = Core.BRITETIXHelper.TransDataType((byte)distinctSelectFieldInfos[i].DataType);
                 }
-                tempTable.Mode = TGSPMode.GSM_TempTable;
+                tempTable.Mode = TGSPMode.gmRuntime;
                 DoAddTempTable(ATempTableName, tempTable);
             }
 
@@ -495,7 +469,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
             IGSPTable result;
 
             result = BRITETIXEngine.Instance().CreateTempTable("", null, null);
-            result.Mode = TGSPMode.GSM_Native;
+            result.Mode = TGSPMode.gmDesign;
 
             if (!string.IsNullOrEmpty(tableName) && tableName[0] != '#' && tableName[0] != '@')
             {
@@ -507,45 +481,45 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
             {
                 if (fieldDefs[i].PrimaryKey)
                 {
-                    item = result.TableSchema.FieldSchemas.Add(TGSPFieldKind.gfkPK);
+                    item = result.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkPrimaryKey);
                 }
                 else if (!string.IsNullOrEmpty(fieldDefs[i].MasterTableName)
                     && string.Equals(fieldDefs[i].MasterTableName, result.Name, StringComparison.OrdinalIgnoreCase))
                 {
-                    item = result.TableSchema.FieldSchemas.Add(TGSPFieldKind.gfkFK);
+                    item = result.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkForeignKey);
                 }
                 else
                 {
-                    item = result.TableSchema.FieldSchemas.Add(TGSPFieldKind.gfkData);
+                    item = result.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkNormalData);
                 }
                 item.FieldName = fieldDefs[i].FieldName;
 
                 // Primary key fields get no data type or length from the definition.
-                if (item.FieldKind != TGSPFieldKind.gfkPK)
+                if (item.FieldKind != TGSPFieldKind.fkPrimaryKey)
                 {
-                    if (item.FieldKind == TGSPFieldKind.gfkFK)
+                    if (item.FieldKind == TGSPFieldKind.fkForeignKey)
                     {
                         ((IGSPForeignKeyFieldSchema)item).MasterTableName = fieldDefs[i].MasterTableName;
                     }
                     else
                     {
                         item.DataType = GQLDataTypeToBRITETIXDataType(fieldDefs[i].DataType);
-                        if (item.DataType == TGSPDataType.gfdFixedString)
+                        if (item.DataType == TGSPDataType.dtString)
                         {
                             // Fixed strings longer than 255 become text, but the declared length
                             // is still stored, e.g. 300 gives a text field with StrLength 300. The
                             // cast to short wraps above 32767.
                             if (fieldDefs[i].DataTypeExtInfo > 255)
                             {
-                                item.DataType = TGSPDataType.gfdText;
+                                item.DataType = TGSPDataType.dtText;
                             }
                             item.StrLength = (short)(fieldDefs[i].DataTypeExtInfo);
                         }
-                        else if (item.DataType == TGSPDataType.gfdText)
+                        else if (item.DataType == TGSPDataType.dtText)
                         {
                             item.StrLength = (short)(fieldDefs[i].DataTypeExtInfo);
                         }
-                        else if (item.DataType == TGSPDataType.gfdDecimal)
+                        else if (item.DataType == TGSPDataType.dtDecimal)
                         {
                             // Decimal precision defaults to 2 when no extra info is given; values
                             // above 255 wrap in the byte cast.
@@ -554,7 +528,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
                     }
                 }
             }
-            result.Mode = TGSPMode.GSM_TempTable;
+            result.Mode = TGSPMode.gmRuntime;
             return result;
         }
 
@@ -567,31 +541,31 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
             switch (dataType)
             {
                 case TGQLDataType.gdtInteger:
-                    return TGSPDataType.gfdInteger;
+                    return TGSPDataType.dtLongInt;
                 case TGQLDataType.gdtInt64:
-                    return TGSPDataType.gfdInt64;
+                    return TGSPDataType.dtInt64;
                 case TGQLDataType.gdtString:
-                    return TGSPDataType.gfdFixedString;
+                    return TGSPDataType.dtString;
                 case TGQLDataType.gdtChar:
-                    return TGSPDataType.gfdFixedString;
+                    return TGSPDataType.dtString;
                 case TGQLDataType.gdtFloat:
-                    return TGSPDataType.gfdFloat;
+                    return TGSPDataType.dtDouble;
                 case TGQLDataType.gdtDecimal:
-                    return TGSPDataType.gfdDecimal;
+                    return TGSPDataType.dtDecimal;
                 case TGQLDataType.gdtBoolean:
-                    return TGSPDataType.gfdBoolean;
+                    return TGSPDataType.dtBoolean;
                 case TGQLDataType.gdtDatetime:
-                    return TGSPDataType.gfdDateTime;
+                    return TGSPDataType.dtDateTime;
                 case TGQLDataType.gdtCurrency:
-                    return TGSPDataType.gfdFloat;
+                    return TGSPDataType.dtDouble;
                 case TGQLDataType.gdtText:
-                    return TGSPDataType.gfdText;
+                    return TGSPDataType.dtText;
                 case TGQLDataType.gdtBlob:
-                    return TGSPDataType.gfdBlob;
+                    return TGSPDataType.dtBlob;
                 case TGQLDataType.gdtTimeStamp:
-                    return TGSPDataType.gfdFloat;
+                    return TGSPDataType.dtDouble;
                 case TGQLDataType.gdtTable:
-                    return TGSPDataType.gfdTempTable;
+                    return TGSPDataType.dtTable;
                 default:
                     throw new GQLTransferException();
             }
@@ -643,39 +617,39 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
             switch (listDataType)
             {
                 case TGQLDataType.gdtIntegerList:
-                    dataType = TGSPDataType.gfdInteger;
+                    dataType = TGSPDataType.dtLongInt;
                     break;
                 case TGQLDataType.gdtInt64List:
-                    dataType = TGSPDataType.gfdInt64;
+                    dataType = TGSPDataType.dtInt64;
                     break;
                 case TGQLDataType.gdtStringList:
-                    dataType = TGSPDataType.gfdFixedString;
+                    dataType = TGSPDataType.dtString;
                     break;
                 case TGQLDataType.gdtCharList:
-                    dataType = TGSPDataType.gfdFixedString;
+                    dataType = TGSPDataType.dtString;
                     break;
                 case TGQLDataType.gdtFloatList:
-                    dataType = TGSPDataType.gfdFloat;
+                    dataType = TGSPDataType.dtDouble;
                     break;
                 case TGQLDataType.gdtDecimalList:
-                    dataType = TGSPDataType.gfdDecimal;
+                    dataType = TGSPDataType.dtDecimal;
                     break;
                 case TGQLDataType.gdtBooleanList:
-                    dataType = TGSPDataType.gfdBoolean;
+                    dataType = TGSPDataType.dtBoolean;
                     break;
                 case TGQLDataType.gdtDatetimeList:
-                    dataType = TGSPDataType.gfdDateTime;
+                    dataType = TGSPDataType.dtDateTime;
                     break;
                 case TGQLDataType.gdtCurrencyList:
-                    dataType = TGSPDataType.gfdDecimal;
+                    dataType = TGSPDataType.dtDecimal;
                     break;
                 default:
                     throw new GQLTransferException();
             }
 
             IGSPTable table = BRITETIXEngine.Instance().CreateTempTable("", null, null);
-            table.Mode = TGSPMode.GSM_Native;
-            IGSPFieldSchema fieldSchema = table.TableSchema.FieldSchemas.Add(TGSPFieldKind.gfkData);
+            table.Mode = TGSPMode.gmDesign;
+            IGSPFieldSchema fieldSchema = table.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkNormalData);
             fieldSchema.FieldName = "DATA";
             fieldSchema.DataType = dataType;
 
@@ -747,12 +721,12 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
                 throw new GQLTransferException(string.Format("字段名{0}非法", fieldName));
             }
 
-            if (field.FieldKind == TGSPFieldKind.gfkPK)
+            if (field.FieldKind == TGSPFieldKind.fkPrimaryKey)
             {
                 result.AppendLine(GEPUtils.Indent(indentCount)).Append(string.Format("IF OBJECT_ID('{0}') IS NOT NULL ALTER TABLE [{1}] " +
                     "DROP CONSTRAINT {0}", "PK_" + tableName + "_" + fieldName, tableName));
             }
-            if (field.FieldKind == TGSPFieldKind.gfkFK)
+            if (field.FieldKind == TGSPFieldKind.fkForeignKey)
             {
                 result.AppendLine(GEPUtils.Indent(indentCount)).Append(string.Format("IF OBJECT_ID('{0}') IS NOT NULL ALTER TABLE [{1}] DROP CONSTRAINT {0}",
                     "FK_" + fieldName + "_" + tableName + "_" + ((IGSPForeignKeyFieldSchema)field).MasterTableName, tableName));

@@ -88,7 +88,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Collections.Fields
             }
         }
 
-        public TGQLGetTableFields(TGQLObject owner, TGQLMapInfos mapInfos, int offset, string gqlText)
+        public TGQLGetTableFields(TGQLObject owner, TGQLMapInfos mapInfos, int offset = 0, string gqlText = "")
             : base(owner, mapInfos, offset, gqlText)
         {
         }

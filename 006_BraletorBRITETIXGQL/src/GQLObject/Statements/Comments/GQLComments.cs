@@ -5,13 +5,7 @@ using System.Text;
 using Braletor.GEP.Core;
 using Braletor.Common.Text;
 
-using Braletor.BRITETIX.GQL.GQLObject.Collections.Chars;
-using Braletor.BRITETIX.GQL.GQLObject.Collections.Expressions;
-using Braletor.BRITETIX.GQL.GQLObject.Collections.Identifiers;
-using Braletor.BRITETIX.GQL.GQLObject.Collections.Statements;
 using Braletor.BRITETIX.GQL.GQLObject.Collections.Strings;
-using Braletor.BRITETIX.GQL.GQLObject.Graph;
-using Braletor.BRITETIX.GQL.GQLObject.TableEntities;
 
 using Braletor.BRITETIX.GQL.GQLType;
 using Braletor.BRITETIX.GQL.GQLException;
@@ -103,9 +97,9 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Comments
                 _comment = value;
             }
         }
-        public override TGQLType.TGQLType GQLType
+        public override TGQLType GQLType
         {
-            get { return TGQLType.TGQLType.gtLineComment; }
+            get { return TGQLType.gtLineComment; }
         }
 
         /// <summary>
@@ -171,9 +165,9 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Comments
             base.Initialize(mapInfos);
             _comments = new TGQLStrings(this, mapInfos, 0, "");
         }
-        public override TGQLType.TGQLType GQLType
+        public override TGQLType GQLType
         {
-            get { return TGQLType.TGQLType.gtRangeComment; }
+            get { return TGQLType.gtRangeComment; }
         }
 
         public override string CommentText

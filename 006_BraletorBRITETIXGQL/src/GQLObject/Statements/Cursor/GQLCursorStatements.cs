@@ -4,15 +4,9 @@ using System.Linq;
 using Braletor.Common.Text;
 
 using Braletor.GEP.Core;
-using Braletor.BRITETIX.GQL.GQLObject.Collections.Chars;
-using Braletor.BRITETIX.GQL.GQLObject.Collections.Expressions;
-using Braletor.BRITETIX.GQL.GQLObject.Collections.Identifiers;
-using Braletor.BRITETIX.GQL.GQLObject.Graph;
-using Braletor.BRITETIX.GQL.GQLObject.TableEntities;
 
 using Braletor.BRITETIX.GQL.GQLType;
 using Braletor.BRITETIX.GQL.GQLException;
-using Braletor.BRITETIX.GQL.GQLObject.Collections.ObjectNames;
 using Braletor.BRITETIX.GQL.GQLObject.Collections.Strings;
 using Braletor.BRITETIX.GQL.Utils;
 
@@ -80,9 +74,9 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Cursor
     /// </summary>
     public class TGQLCloseCursorStatement : TGQLCursorStatement
     {
-        public override TGQLType.TGQLType GQLType
+        public override TGQLType GQLType
         {
-            get { return TGQLType.TGQLType.gtCloseCursor; }
+            get { return TGQLType.gtCloseCursor; }
         }
 
         public TGQLCloseCursorStatement(TGQLObject owner, TGQLMapInfos mapInfos, int offset, string gqlText)
@@ -94,7 +88,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Cursor
             base.ParseText(gqlText, mapInfos, offset);
 
             // The delimiter option is used so that tokens after the name are seen by PeekNext.
-            IGrandTextParser Parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.KeepDelimiter);
+            IGrandTextParser Parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.None);
 
             if (!string.Equals(Parser.ReadNext(), "Close", StringComparison.OrdinalIgnoreCase))
             {
@@ -108,7 +102,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Cursor
                 CursorName = Parser.ReadNext();
 
                 GQLParserUtils.CheckSimpleName(CursorName, "游标名", offset + Parser.TokenStartPos - 1);
-                SetOffset(mapInfos, "CusorName", offset + Parser.TokenStartPos - 1);
+                SetOffset(mapInfos, "CursorName", offset + Parser.TokenStartPos - 1);
 
                 // The text handed in is expected to stop before the semicolon. Any token after the
                 // name is treated as a missing semicolon.
@@ -130,9 +124,9 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Cursor
     /// </summary>
     public class TGQLDeallocateCursorStatement : TGQLCursorStatement
     {
-        public override TGQLType.TGQLType GQLType
+        public override TGQLType GQLType
         {
-            get { return TGQLType.TGQLType.gtDeallocateCursor; }
+            get { return TGQLType.gtDeallocateCursor; }
         }
 
         public TGQLDeallocateCursorStatement(TGQLObject owner, TGQLMapInfos mapInfos, int offset, string gqlText)
@@ -144,7 +138,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Cursor
             base.ParseText(gqlText, mapInfos, offset);
 
             // This follows the same shape as Close: keyword, name, then nothing else.
-            IGrandTextParser Parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.KeepDelimiter);
+            IGrandTextParser Parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.None);
 
             if (!string.Equals(Parser.ReadNext(), "DEALLOCATE", StringComparison.OrdinalIgnoreCase))
             {
@@ -155,7 +149,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Cursor
                 CursorName = Parser.ReadNext();
 
                 GQLParserUtils.CheckSimpleName(CursorName, "游标名", offset + Parser.TokenStartPos - 1);
-                SetOffset(mapInfos, "CusorName", offset + Parser.TokenStartPos - 1);
+                SetOffset(mapInfos, "CursorName", offset + Parser.TokenStartPos - 1);
 
                 if (!string.IsNullOrEmpty(Parser.PeekNext()))
                 {
@@ -176,9 +170,9 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Cursor
     /// </summary>
     public class TGQLDeclareCursorStatement : TGQLCursorStatement
     {
-        public override TGQLType.TGQLType GQLType
+        public override TGQLType GQLType
         {
-            get { return TGQLType.TGQLType.gtDeclareCursor; }
+            get { return TGQLType.gtDeclareCursor; }
         }
 
         public TGQLSelectStatement Select { get; private set; }
@@ -232,7 +226,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Cursor
         {
             base.ParseText(gqlText, mapInfos, offset);
 
-            IGrandTextParser Parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.KeepDelimiter);
+            IGrandTextParser Parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.None);
 
             // The expected order is DECLARE, CURSOR, the name, FOR, and then the select text.
             if (!string.Equals(Parser.ReadNext(), "DECLARE", StringComparison.OrdinalIgnoreCase))
@@ -248,7 +242,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Cursor
             CursorName = Parser.ReadNext();
 
             GQLParserUtils.CheckSimpleName(CursorName, "游标名", offset + Parser.TokenStartPos - 1);
-            SetOffset(mapInfos, "CusorName", offset + Parser.TokenStartPos - 1);
+            SetOffset(mapInfos, "CursorName", offset + Parser.TokenStartPos - 1);
 
             string tmp = Parser.ReadNext();
             if (!string.Equals(tmp, "FOR", StringComparison.OrdinalIgnoreCase))
@@ -289,9 +283,9 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Cursor
 
     public class TGQLFetchCursorStatement : TGQLCursorStatement
     {
-        public override TGQLType.TGQLType GQLType
+        public override TGQLType GQLType
         {
-            get { return TGQLType.TGQLType.gtFetchCursor; }
+            get { return TGQLType.gtFetchCursor; }
         }
 
         public TGQLFetchCursorStatement(TGQLObject owner, TGQLMapInfos mapInfos, int offset, string gqlText)
@@ -320,7 +314,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Cursor
         {
             base.ParseText(gqlText, mapInfos, offset);
 
-            IGrandTextParser Parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.KeepDelimiter);
+            IGrandTextParser Parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.None);
 
             if (!string.Equals(Parser.ReadNext(), "FETCH", StringComparison.OrdinalIgnoreCase))
             {
@@ -336,7 +330,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Cursor
                 CursorName = Parser.ReadNext();
 
                 GQLParserUtils.CheckSimpleName(CursorName, "游标名", offset + Parser.TokenStartPos - 1);
-                SetOffset(mapInfos, "CusorName", offset + Parser.TokenStartPos - 1);
+                SetOffset(mapInfos, "CursorName", offset + Parser.TokenStartPos - 1);
 
                 string tmp = Parser.ReadNext();
                 if (!string.Equals(tmp, "INTO", StringComparison.OrdinalIgnoreCase))
@@ -386,9 +380,9 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Cursor
     /// </summary>
     public class TGQLOpenCursorStatement : TGQLCursorStatement
     {
-        public override TGQLType.TGQLType GQLType
+        public override TGQLType GQLType
         {
-            get { return TGQLType.TGQLType.gtOpenCursor; }
+            get { return TGQLType.gtOpenCursor; }
         }
 
         public TGQLOpenCursorStatement(TGQLObject owner, TGQLMapInfos mapInfos, int offset, string gqlText)
@@ -402,7 +396,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Cursor
         {
             base.ParseText(gqlText,mapInfos,offset);
             
-            IGrandTextParser Parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.KeepDelimiter);
+            IGrandTextParser Parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.None);
 
             if (!string.Equals(Parser.ReadNext(), "OPEN", StringComparison.OrdinalIgnoreCase))
             {
@@ -413,7 +407,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Cursor
                 CursorName = Parser.ReadNext();
 
                 GQLParserUtils.CheckSimpleName(CursorName, "游标名", offset + Parser.TokenStartPos - 1);
-                SetOffset(mapInfos, "CusorName", offset + Parser.TokenStartPos - 1);
+                SetOffset(mapInfos, "CursorName", offset + Parser.TokenStartPos - 1);
 
                 if (!string.IsNullOrEmpty(Parser.PeekNext()))
                 {

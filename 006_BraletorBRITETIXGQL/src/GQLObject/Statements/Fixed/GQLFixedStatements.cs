@@ -2,18 +2,12 @@ using System;
 using Braletor.Common.Text;
 
 using Braletor.GEP.Core;
-using Braletor.BRITETIX.GQL.GQLObject.Collections.Chars;
-using Braletor.BRITETIX.GQL.GQLObject.Collections.Expressions;
-using Braletor.BRITETIX.GQL.GQLObject.Collections.Identifiers;
-using Braletor.BRITETIX.GQL.GQLObject.Graph;
-using Braletor.BRITETIX.GQL.GQLObject.TableEntities;
 
 using Braletor.BRITETIX.GQL.GQLType;
 using Braletor.BRITETIX.GQL.GQLException;
 using Braletor.BRITETIX.GQL.GQLObject.Statements.Comments;
 using Braletor.BRITETIX.GQL.GQLObject.Statements.Functions;
 using Braletor.BRITETIX.GQL.GQLObject.Statements.Procedure;
-using Braletor.BRITETIX.GQL.GQLObject.Statements.Blocks;
 
 namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Fixed
 {
@@ -40,7 +34,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Fixed
         {
             base.ParseText(gqlText, mapInfos, offset);
 
-            IGrandTextParser Parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.KeepDelimiter);
+            IGrandTextParser Parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.None);
 
             if (!string.Equals(Parser.ReadNext(), StatementToken(), StringComparison.OrdinalIgnoreCase))
             {
@@ -59,9 +53,9 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Fixed
 
     public class TGQLBeginTransStatement : TGQLFixedStatement
     {
-        public override TGQLType.TGQLType GQLType
+        public override TGQLType GQLType
         {
-            get { return TGQLType.TGQLType.gtBeginTrans; }
+            get { return TGQLType.gtBeginTrans; }
         }
         public TGQLBeginTransStatement(TGQLObject owner, TGQLMapInfos mapInfos, int offset, string gqlText)
             : base(owner, mapInfos, offset, gqlText)
@@ -76,9 +70,9 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Fixed
 
     public class TGQLBreakStatement : TGQLFixedStatement
     {
-        public override TGQLType.TGQLType GQLType
+        public override TGQLType GQLType
         {
-            get { return TGQLType.TGQLType.gtBreak; }
+            get { return TGQLType.gtBreak; }
         }
 
         public TGQLBreakStatement(TGQLObject owner, TGQLMapInfos mapInfos, int offset, string gqlText)
@@ -93,9 +87,9 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Fixed
 
     public class TGQLCommitStatement : TGQLFixedStatement
     {
-        public override TGQLType.TGQLType GQLType
+        public override TGQLType GQLType
         {
-            get { return TGQLType.TGQLType.gtCommit; }
+            get { return TGQLType.gtCommit; }
         }
 
         public TGQLCommitStatement(TGQLObject owner, TGQLMapInfos mapInfos, int offset, string gqlText)
@@ -110,9 +104,9 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Fixed
 
     public class TGQLContinueStatement : TGQLFixedStatement
     {
-        public override TGQLType.TGQLType GQLType
+        public override TGQLType GQLType
         {
-            get { return TGQLType.TGQLType.gtContinue; }
+            get { return TGQLType.gtContinue; }
         }
 
         public TGQLContinueStatement(TGQLObject owner, TGQLMapInfos mapInfos, int offset, string gqlText)
@@ -127,9 +121,9 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Fixed
 
     public class TGQLExitStatement : TGQLFixedStatement
     {
-        public override TGQLType.TGQLType GQLType
+        public override TGQLType GQLType
         {
-            get { return TGQLType.TGQLType.gtExit; }
+            get { return TGQLType.gtExit; }
         }
 
         public TGQLExitStatement(TGQLObject owner, TGQLMapInfos mapInfos, int offset, string gqlText)
@@ -171,9 +165,9 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Fixed
 
     public class TGQLRollbackStatement : TGQLFixedStatement
     {
-        public override TGQLType.TGQLType GQLType
+        public override TGQLType GQLType
         {
-            get { return TGQLType.TGQLType.gtRollback; }
+            get { return TGQLType.gtRollback; }
         }
 
         public TGQLRollbackStatement(TGQLObject owner, TGQLMapInfos mapInfos, int offset, string gqlText)

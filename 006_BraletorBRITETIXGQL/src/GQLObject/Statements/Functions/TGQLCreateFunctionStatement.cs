@@ -89,7 +89,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Functions
 		/// </summary>
 		protected override void DoParseFunctionBody(IGrandTextParser iTextParser, TGQLMapInfos mapInfos, int offset)
 		{
-			if (iTextParser.TokenKind != TGTPTokenKind.tkBeginEnd)
+			if (iTextParser.TokenKind != TGTPTokenKind.tkBeginEndBlock)
 			{
                 GEPUtils.GEPError("缺函数执行体", offset - 1 + iTextParser.TokenStartPos);
 			}

@@ -181,12 +181,12 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Functions
 			return gepFunction;
 		}
 		/// <summary>
-		/// Declare form has no body: the statement must end right after the signature with a
-		/// semicolon. Subclasses override this to read a BEGIN..END block.
+		/// Declare form has no body: the statement (its semicolon already split off) must end
+		/// right after the signature. Subclasses override this to read a BEGIN..END block.
 		/// </summary>
 		protected virtual void DoParseFunctionBody(IGrandTextParser iTextParser, TGQLMapInfos mapInfos, int offset)
 		{
-			if (iTextParser.TokenKind != TGTPTokenKind.tkSemi)
+			if (iTextParser.TokenKind != TGTPTokenKind.tkEof)
 			{
                 GQLParserUtils.GQLErrorFmt("非法语句[{0}]，参数后面不能有其它内容", new string[]
 				{
@@ -202,7 +202,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Functions
 		public override void ParseText(string gqlText, TGQLMapInfos mapInfos, int offset)
 		{
 			base.ParseText(gqlText, mapInfos, offset);
-			var textParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.useFixDQuote | TGTPOption.useFixSQuote | TGTPOption.useFixBracket | TGTPOption.returnComment | TGTPOption.skipWhiteSpace);
+			var textParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoBracketBlock | TGTPOption.tpoBeginEndBlock);
 			string text = textParser.ReadNext();
 			// Keywords are compared case-insensitively; the leading token differs between DECLARE
 			// and Create subclasses.
@@ -228,7 +228,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Functions
 			text = textParser.ReadNext();
 			// The parser returns a whole bracketed group as one token; Substring strips the outer
 			// brackets and the position is moved one past the opening bracket.
-			if (textParser.TokenKind == TGTPTokenKind.tkBracketClose)
+			if (textParser.TokenKind == TGTPTokenKind.tkBracketBlock)
 			{
 				this._params.ParseText(text.Substring(1, text.Length - 2), mapInfos, offset - 1 + textParser.TokenStartPos + 1);
 				text = textParser.ReadNext();
@@ -253,7 +253,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Functions
 			text = textParser.ReadNext();
 			// After the return type, a bracketed group is a field list for a table result and
 			// otherwise a single integer, e.g. a type followed by "(20)" stores 20 as extra info.
-			if (textParser.TokenKind == TGTPTokenKind.tkBracketClose)
+			if (textParser.TokenKind == TGTPTokenKind.tkBracketBlock)
 			{
 				text = text.Substring(1, text.Length - 2);
 				if (this._resultDataType == TGQLDataType.gdtTable)

@@ -97,7 +97,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Procedure
 		/// <param name="iTextParser">文本解析器</param>
 		protected override void DoParseProcedureBody(IGrandTextParser iTextParser, TGQLMapInfos mapInfos, int offset)
 		{
-			if (iTextParser.TokenKind != TGTPTokenKind.tkBeginEnd)
+			if (iTextParser.TokenKind != TGTPTokenKind.tkBeginEndBlock)
 			{
                 GEPUtils.GEPError("缺存储过程执行体", offset - 1 + iTextParser.TokenStartPos);
 			}

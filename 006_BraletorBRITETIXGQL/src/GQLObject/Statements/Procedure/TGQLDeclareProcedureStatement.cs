@@ -113,7 +113,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Procedure
 		/// <param name="iTextParser">文本解析器</param>
 		protected virtual void DoParseProcedureBody(IGrandTextParser iTextParser, TGQLMapInfos mapInfos, int offset)
 		{
-			if (iTextParser.TokenKind != TGTPTokenKind.tkSemi)
+			if (iTextParser.TokenKind != TGTPTokenKind.tkEof)
 			{
                 GQLParserUtils.GQLErrorFmt("非法语句[{0}]，参数后面不能有其它内容", new string[]
 				{
@@ -128,7 +128,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Procedure
 		public override void ParseText(string gqlText, TGQLMapInfos mapInfos, int offset)
 		{
 			base.ParseText(gqlText, mapInfos, offset);
-			var textParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.useFixDQuote | TGTPOption.useFixSQuote | TGTPOption.useFixBracket | TGTPOption.returnComment | TGTPOption.skipWhiteSpace);
+			var textParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoBracketBlock | TGTPOption.tpoBeginEndBlock);
 			string text = textParser.ReadNext();
 			if (!text.ToLower().Equals(this.LeadingToken().ToLower()))
 			{
@@ -152,7 +152,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Procedure
 			text = textParser.ReadNext();
 			// A bracket group is one token; its outer brackets are stripped and the child offset
 			// is moved past the opening bracket.
-			if (textParser.TokenKind == TGTPTokenKind.tkBracketClose)
+			if (textParser.TokenKind == TGTPTokenKind.tkBracketBlock)
 			{
 				this._params.ParseText(text.Substring(1, text.Length - 2), mapInfos, offset - 1 + textParser.TokenStartPos + 1);
 				text = textParser.ReadNext();

@@ -1,7 +1,6 @@
 using Braletor.BRITETIX.GQL.GQLException;
 using Braletor.GEP.Core;
 using Braletor.Common.Text;
-using Braletor.BRITETIX.GQL.GQLObject.Common.Errors;
 using Braletor.BRITETIX.GQL.GQLObject.Collections.Strings;
 using Braletor.BRITETIX.GQL.GQLType;
 using Braletor.BRITETIX.GQL.Utils;

@@ -6,7 +6,6 @@ using System.Collections;
 using Braletor.BRITETIX.GQL.GQLException;
 using Braletor.GEP.Core;
 using Braletor.Common.Text;
-using Braletor.BRITETIX.GQL.GQLObject.Common.Errors;
 using Braletor.BRITETIX.GQL.GQLObject.Collections.Strings;
 using Braletor.BRITETIX.GQL.GQLType;
 using Braletor.BRITETIX.GQL.Utils;
@@ -179,7 +178,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Rules
             //CreateInsertRuleStatement
 
             string newgqlText = GEPUtils.TrimRightSemicolon(gqlText);
-            IGrandTextParser parser = TGrandTextParser.CreateTextParser(newgqlText, TGTPOption.SQLParser);
+            IGrandTextParser parser = TGrandTextParser.CreateTextParser(newgqlText, TGTPOption.tpoBracketBlock);
 
             TGQLTokens tokenList = new TGQLTokens();
 
@@ -345,7 +344,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Rules
             //字符相对值
             int step = 0;
 
-            IGrandTextParser parser = TGrandTextParser.CreateTextParser(tokenText, TGTPOption.SQLParser);
+            IGrandTextParser parser = TGrandTextParser.CreateTextParser(tokenText, TGTPOption.tpoBracketBlock);
             string word = parser.ReadNext();
 
             // An optional NOT is consumed first, so "NOT EXISTS(...)" and "EXISTS(...)" follow the
@@ -360,7 +359,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Rules
 
                 // EXISTS is unwrapped only when a single bracketed group follows and nothing comes
                 // after it. Otherwise the whole AS text is kept as the condition.
-                if ((parser.TokenKind == TGTPTokenKind.tkBrace) &&
+                if ((parser.TokenKind == TGTPTokenKind.tkBracketBlock) &&
                     string.IsNullOrEmpty(parser.PeekNext()))
                 {
                     // The outer brackets are stripped. For "EXISTS(Select ...)" the condition

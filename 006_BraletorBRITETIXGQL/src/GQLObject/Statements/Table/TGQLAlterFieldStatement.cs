@@ -81,7 +81,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Table
             base.ParseText(gqlText, mapInfos, offset);
             // Statement form is "ALTER FIELD [origin AS] fielddef ON table"; nothing may follow
             // the table name.
-            IGrandTextParser tempParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.DBMacro | TGTPOption.Default);
+            IGrandTextParser tempParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoBracketBlock | TGTPOption.tpoBeginEndBlock | TGTPOption.tpoSkipComment);
             if(!String.Equals(tempParser.ReadNext(), "ALTER", StringComparison.OrdinalIgnoreCase))
             {
                 throw new EGQLException(String.Format("非法GQL语句[{0}]", gqlText), offset - 1 + tempParser.TokenStartPos);

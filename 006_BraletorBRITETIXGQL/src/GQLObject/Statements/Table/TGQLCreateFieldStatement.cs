@@ -69,7 +69,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Table
         {
             base.ParseText(gqlText, mapInfos, offset);
             // Form is "CREATE FIELD fielddefs ON table", split the same way as ALTER FIELD.
-            IGrandTextParser tempParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.DBMacro);
+            IGrandTextParser tempParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.None);
             if (!String.Equals(tempParser.ReadNext(), "Create", StringComparison.OrdinalIgnoreCase))
             {
                 throw new EGQLException(String.Format("非法GQL语句[{0}]", gqlText), offset - 1 + tempParser.TokenStartPos);

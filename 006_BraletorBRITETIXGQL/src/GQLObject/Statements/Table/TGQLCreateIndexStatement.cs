@@ -103,7 +103,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Table
             base.ParseText(gqlText, mapInfos, offset);
             // Form is "CREATE INDEX name {UNIQUE | CLUSTERED | ON table (fields) | INCLUDE
             // (fields)}", with the clauses in any order after the name.
-            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.DBMacro | TGTPOption.Default);
+            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoBracketBlock | TGTPOption.tpoBeginEndBlock | TGTPOption.tpoSkipComment);
             String currentWord = parser.ReadNext();
             if (!currentWord.ToLower().Equals("CREATE".ToLower()))
             {
@@ -155,7 +155,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Table
                     SetOffset(mapInfos, "TableName", tempOffset);
                     currentWord = parser.ReadNext();
                     // ON must be followed directly by a parenthesised column list.
-                    if (parser.TokenKind != TGTPTokenKind.EncloseParentheses)
+                    if (parser.TokenKind != TGTPTokenKind.tkBracketBlock)
                     {
                         GQLParserUtils.GQLError("索引列定义必须用()扩起来", offset - 1 + parser.TokenStartPos);
                     }
@@ -166,7 +166,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Table
                 else if (currentWord.ToLower().Equals("Include".ToLower()))
                 {
                     currentWord = parser.ReadNext();
-                    if (parser.TokenKind != TGTPTokenKind.EncloseParentheses)
+                    if (parser.TokenKind != TGTPTokenKind.tkBracketBlock)
                     {
                         GQLParserUtils.GQLError("Include列定义必须用()扩起来", offset - 1 + parser.TokenStartPos);
                     }

@@ -6,7 +6,6 @@ using Braletor.BRITETIX.GQL.GQLObject.Collections.FieldDefs;
 using Braletor.BRITETIX.GQL.GQLType;
 using Braletor.BRITETIX.GQL.GQLException;
 using Braletor.BRITETIX.GQL.Utils;
-using Braletor.GQL.Utils;
 using Braletor.GEP.Core;
 
 namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Table
@@ -50,7 +49,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Table
         {
             base.ParseText(gqlText, mapInfos, offset);
             // Quoted identifiers are allowed here, so table and field names may be quoted.
-            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.DBMacro | TGTPOption.QuotedIdentifier);
+            IGrandTextParser parser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoBracketBlock);
             String currentWord = parser.ReadNext();
             if (!currentWord.ToLower().Equals("CREATE".ToLower()))
             {
@@ -69,7 +68,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Table
             SetOffset(mapInfos, "TableName", tempOffset);
             currentWord = parser.ReadNext();
             // The table name must be followed by the parenthesised field list.
-            if (parser.TokenKind != TGTPTokenKind.EncloseParentheses)
+            if (parser.TokenKind != TGTPTokenKind.tkBracketBlock)
             {
                 GQLParserUtils.GQLError("Table后面必须是括号", offset - 1 + parser.TokenStartPos);
             }

@@ -4,12 +4,9 @@ using System.Collections;
 
 using Braletor.BRITETIX.GQL.GQLType;
 using Braletor.BRITETIX.GQL.GQLException;
-using Braletor.BRITETIX.GQL.Syntax;
 using Braletor.Common.Text;
 using Braletor.BRITETIX.GQL.Utils;
-using Braletor.GQL.Utils;
 using Braletor.GEP.Core;
-using Braletor.GEP.Core.Arithmetic;
 
 namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Table
 {
@@ -112,7 +109,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Table
         {
             base.ParseText(gqlText, mapInfos, offset);
 
-            IGrandTextParser tempParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.DBMacro | TGTPOption.Default);
+            IGrandTextParser tempParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoBracketBlock | TGTPOption.tpoBeginEndBlock | TGTPOption.tpoSkipComment);
 
             String firstWords = tempParser.ReadNext();
             if (!String.Equals("Delete", firstWords, StringComparison.OrdinalIgnoreCase))

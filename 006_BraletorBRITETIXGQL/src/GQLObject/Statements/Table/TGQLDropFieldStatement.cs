@@ -60,7 +60,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Table
             base.ParseText(gqlText, mapInfos, offset);
             // Form is "DROP FIELD name[, name...] ON table"; the name list is everything between
             // FIELD and ON.
-            IGrandTextParser tempParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.DBMacro);
+            IGrandTextParser tempParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.None);
             if (!String.Equals(tempParser.ReadNext(), "Drop", StringComparison.OrdinalIgnoreCase))
             {
                 throw new EGQLException(String.Format("非法GQL语句[{0}]", gqlText), offset - 1 + tempParser.TokenStartPos);

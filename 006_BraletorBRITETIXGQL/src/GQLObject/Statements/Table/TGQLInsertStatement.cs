@@ -1,10 +1,7 @@
 using Braletor.GEP.Core;
 using Braletor.BRITETIX.GQL.GQLObject.Collections;
 using Braletor.BRITETIX.GQL.GQLObject.Collections.Strings;
-using Braletor.BRITETIX.GQL.GQLObject.Common;
-using Braletor.BRITETIX.GQL.GQLObject.Statements.Expressions;
 using Braletor.BRITETIX.GQL.GQLType;
-using Braletor.BRITETIX.GQL.QueryData;
 using Braletor.BRITETIX.GQL.Utils;
 using Braletor.Common;
 using Braletor.Common.Text;
@@ -73,7 +70,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Table
 
             // Every error offset below is offset - 1 + TokenStartPos, so the parser's positions
             // are one-based and offset is where this statement starts in the whole script.
-            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.CharGroupHashComment | TGTPOption.CaseInsensitive);
+            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoBracketBlock | TGTPOption.tpoSkipComment);
 
             // 必须以Insert Into开头
             if (!textParser.ReadNext().ToLower().Equals("Insert".ToLower()))
@@ -95,7 +92,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Table
             string token = textParser.ReadNext();
 
             // 读取字段名列表
-            if (textParser.TokenKind == TGTPTokenKind.PairBracesToken)
+            if (textParser.TokenKind == TGTPTokenKind.tkBracketBlock)
             {
                 // The token still has its parentheses; Substring(1, Length - 2) strips them and
                 // the offset gets + 1 so each field's position is past the opening parenthesis.
@@ -122,7 +119,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Table
                 // 读取字段值列表
                 token = textParser.ReadNext(); // LeftParen
 
-                if (textParser.TokenKind != TGTPTokenKind.PairBracesToken)
+                if (textParser.TokenKind != TGTPTokenKind.tkBracketBlock)
                 {
                     GQLParserUtils.GQLError("Values语句后必须是左右括号", offset - 1 + textParser.TokenStartPos);
                 }
@@ -183,7 +180,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Table
             string workText = GEPUtils.TrimRightSemicolon(gqlText);
             TGQLTokens localTokenItems = new TGQLTokens();
 
-            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(workText, TGTPOption.CharGroupHashComment | TGTPOption.CaseInsensitive);
+            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(workText, TGTPOption.tpoBracketBlock | TGTPOption.tpoSkipComment);
             try
             {
                 string token = textParser.ReadNext();
@@ -205,7 +202,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Table
 
                 // (Field1, Field2...)
                 token = textParser.ReadNext();
-                if (textParser.TokenKind == TGTPTokenKind.PairBracesToken)
+                if (textParser.TokenKind == TGTPTokenKind.tkBracketBlock)
                 {
                     // A field list is kept as a zero-length "_FIELDS" marker at its start position
                     // rather than as its text.

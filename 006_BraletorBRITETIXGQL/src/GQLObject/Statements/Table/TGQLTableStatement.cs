@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections;
-using Braletor.BRITETIX.GQL.GQLObject.Common;
-using Braletor.BRITETIX.GQL.GQLObject.Common.Errors;
 using Braletor.BRITETIX.GQL.GQLException;
 using Braletor.GEP.Core;
 using Braletor.BRITETIX.GQL.Utils;

@@ -1,8 +1,6 @@
 using Braletor.GEP.Core;
 using Braletor.BRITETIX.GQL.GQLObject.Collections.Fields;
-using Braletor.BRITETIX.GQL.GQLObject.Common;
 using Braletor.BRITETIX.GQL.GQLObject.Statements;
-using Braletor.BRITETIX.GQL.GQLObject.Statements.Expressions;
 using Braletor.BRITETIX.GQL.GQLType;
 using Braletor.BRITETIX.GQL.Utils;
 using System;
@@ -79,7 +77,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Table
         {
             TGQLTokens localTokenItems;
             string workText = GEPUtils.TrimRightSemicolon(gqlText);
-            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(workText, TGTPOption.CharGroupHashComment | TGTPOption.CaseInsensitive);
+            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(workText, TGTPOption.tpoBracketBlock | TGTPOption.tpoSkipComment);
             string token = textParser.ReadNext();
             if (!token.ToLower().Equals("Update".ToLower()))
             {
@@ -137,7 +135,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Table
         {
             base.ParseText(gqlText, mapInfos, offset);
 
-            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.CharGroupHashComment | TGTPOption.CaseInsensitive);
+            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoBracketBlock | TGTPOption.tpoSkipComment);
             
             string token = textParser.ReadNext();
             

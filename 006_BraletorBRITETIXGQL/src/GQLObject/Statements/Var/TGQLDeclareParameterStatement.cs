@@ -1,5 +1,4 @@
 using System;
-using Braletor.Common.Base;
 using Braletor.Common.Text;
 using Braletor.BRITETIX.GQL.GQLType;
 using Braletor.BRITETIX.GQL;

@@ -11,7 +11,6 @@ using Braletor.BRITETIX.GQL.GQLObject.Statements;
 using Braletor.BRITETIX.GQL.GQLObject.Collections.FieldDefs;
 
 using Braletor.GEP.Core;
-using Braletor.GEP.Intf;
 
 using Braletor.Common;
 using Braletor.Common.Text;
@@ -215,7 +214,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Var{
             base.ParseText(gqlText, mapInfos, offset);
             int begin;
             string token, tempText;
-            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpTokenString | TGTPOption.tpIgnoreComment);
+            IGrandTextParser textParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoBracketBlock | TGTPOption.tpoSkipComment);
             
             DoHandleDeclareToken(textParser);
             begin = textParser.Position;
@@ -234,10 +233,10 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Var{
             this.DataType = GQLParserUtils.DoStrToGQLDataType(token, offset - 1 + textParser.TokenStartPos);
             token = textParser.ReadNext();
             if (token != "") {
-                // A special token here is the bracketed part after the type, with its outer
+                // A bracket token here is the bracketed part after the type, with its outer
                 // characters removed: field definitions for a table, otherwise an integer such as
                 // 20 in "(20)".
-                if (textParser.TokenKind == TGTPTokenKind.tkSpecialToken) {
+                if (textParser.TokenKind == TGTPTokenKind.tkBracketBlock) {
                     begin = textParser.TokenStartPos + 1;
                     token = token.Substring(1, token.Length - 2);
                     if (FDataType == TGQLDataType.gdtTable) {

@@ -95,7 +95,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.View
         public override void ParseText(string gqlText, TGQLMapInfos mapInfos, int offset)
         {
             base.ParseText(gqlText, mapInfos, offset);
-            IGrandTextParser iTextParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.toScanBracketAsString | TGTPOption.toScanCanHaveEmptyString);
+            IGrandTextParser iTextParser = TGrandTextParser.CreateTextParser(gqlText, TGTPOption.tpoBracketBlock);
             // Derived classes change only LeadingToken, so the same parser serves DECLARE VIEW and
             // CREATE VIEW.
             if (!iTextParser.ReadNext().ToLower().Equals(LeadingToken().ToLower()))
@@ -118,7 +118,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.View
             // be pushed back for DoParseViewBody.
             int tmpPos = iTextParser.Position;
             string str = iTextParser.ReadNext();
-            if (iTextParser.TokenKind == TGTPTokenKind.tkBracketString)
+            if (iTextParser.TokenKind == TGTPTokenKind.tkBracketBlock)
             {
                 // The outer brackets are stripped, and the offset is moved one past the opening
                 // bracket so that column offsets point into the original text.
