@@ -963,6 +963,30 @@ namespace Braletor.BRITETIX.Core
             if (!AUnique || !AList.Contains(AItem))
                 AList.Add(AItem);
         }
+
+        /// <summary>
+        /// Numbers a record just inserted into AView at AIndex (-1 appends) in the order field
+        /// (empty name: "_SeqNo"): it takes the number after the record before it (or that of the
+        /// record after it), and every other record from that number on moves up by one.
+        /// Records without the field are left alone.
+        /// </summary>
+        public static void SetInsertRecordOrderNo(IGSPView AView, IGSPRecord ARecord, int AIndex, string AOrderFieldName)
+        {
+            if (string.IsNullOrEmpty(AOrderFieldName))
+                AOrderFieldName = "_SeqNo";
+            if (ARecord.FindField(AOrderFieldName) == null)
+                return;
+            // A view inside an update shows the record only after it: then it is due at AIndex.
+            int pos = AView.IndexOf(ARecord), next = pos + 1;
+            if (pos == -1)
+                next = pos = AIndex == -1 ? AView.RecordCount : AIndex;
+            int orderNo = pos > 0 ? AView[pos - 1].GetAsInteger(AOrderFieldName) + 1
+                : next < AView.RecordCount ? AView[next].GetAsInteger(AOrderFieldName) : 1;
+            for (int i = 0; i < AView.RecordCount; i++)
+                if (AView[i] != ARecord && AView[i].GetAsInteger(AOrderFieldName) >= orderNo)
+                    AView[i].SetAsInteger(AOrderFieldName, AView[i].GetAsInteger(AOrderFieldName) + 1);
+            ARecord.SetAsInteger(AOrderFieldName, orderNo);
+        }
         #endregion
     }
 }

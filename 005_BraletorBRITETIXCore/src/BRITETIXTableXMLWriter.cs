@@ -130,8 +130,8 @@ namespace Braletor.BRITETIX.Core
         }
 
         /// <summary>
-        /// Temp tables get the data version and namespace prefixes on the given node. The table
-        /// itself is always added as a child o:Table.
+        /// A temp table is written into the given node, with the data version and namespace
+        /// prefixes; any other table is added as a child o:Table.
         /// </summary>
         internal void DoWrite(IXMLNode AXMLNode, IGSPTable ATable, bool ACompressData, bool AWriteSchema, bool AWriteData)
         {
@@ -145,8 +145,8 @@ namespace Braletor.BRITETIX.Core
                 tmpTableNode.AddAttribute("xmlns:c").AsString = "collection";
                 tmpTableNode.AddAttribute("xmlns:o").AsString = "object";
             }
-
-            tmpTableNode = AXMLNode.AddChild("o:Table");
+            else
+                tmpTableNode = AXMLNode.AddChild("o:Table");
             tmpTableNode.Attributes["TableKind"].AsInteger = (int)ATable.TableKind;
 
             if (AWriteSchema)

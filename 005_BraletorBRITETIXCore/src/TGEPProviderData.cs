@@ -44,6 +44,13 @@ namespace Braletor.BRITETIX.Core
 			set { AsPointer = value; }
 		}
 
+		// The value of the provider, by its base type.
+		public override object AsVariant
+		{
+			get { return IsNull ? null : FValue.AsVariant; }
+			set { base.AsVariant = value; }
+		}
+
 		public override bool IsNull
 		{
 			get { return FValue == null || FValue.IsNull; }

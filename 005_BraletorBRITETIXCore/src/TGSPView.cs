@@ -752,7 +752,7 @@ namespace Braletor.BRITETIX.Core
                 }
                 else
                 {
-                    valueFromObjectArray = (int)AKeyValues;
+                    valueFromObjectArray = AKeyValues;
                 }
                 if (current.Value is int)
                 {

@@ -218,7 +218,8 @@ public class EngineIssue5Tests
         TGSPRecord r = Add(t, 1, "a");
         m.FetchCommand();
         TGSPModel saved;
-        string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Guid.NewGuid() + ".log");
+        // A relative name: the log deletes files under the temp folder when it is disposed.
+        string file = Guid.NewGuid() + ".log";
         try
         {
             using (BRITETIXFileCommandLog log = new BRITETIXFileCommandLog(m, file))

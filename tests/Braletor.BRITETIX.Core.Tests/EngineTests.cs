@@ -84,6 +84,44 @@ public class EngineTests
         Assert.Equal("Window", view[0].GetAsString("Name"));
     }
 
+    // What the WinForm data source and evaluator rest on: a view sorted by a text field is sought
+    // by a bare key, and a field read through an expression gives its value.
+    [Fact]
+    public void SeekByTextKeyAndValueOfAFieldExpression()
+    {
+        IGSPTable t = Filled();
+        IGSPView view = t.CreateStaticView();
+        view.Sort("Name");
+        Assert.Equal(1, view.Seek("Wall", TGSPSeekOption.gsoFirst));
+        Assert.Equal("Door", t[1].EvalExpr("Name").AsVariant);
+        Assert.Equal(2, t[1].EvalExpr("Kind").AsVariant);
+    }
+
+    // A temp table written by the table XML writer reads back through the reader.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void TempTableXml_WrittenAndReadBack(bool compress)
+    {
+        IGSPTable t = BRITETIXEngine.Instance().CreateTempTable("Temp");
+        t.Mode = TGSPMode.gmDesign;
+        AddField(t, TGSPFieldKind.fkPrimaryKey, "ID", TGSPDataType.dtLongInt);
+        AddField(t, TGSPFieldKind.fkNormalData, "Name", TGSPDataType.dtString);
+        t.Mode = TGSPMode.gmRuntime;
+        foreach (string name in new[] { "Wall", "Door, single" })
+        {
+            IGSPRecord r = t.NewRecord();
+            r.SetAsString("Name", name);
+            t.Append(r);
+        }
+        Braletor.Common.Xml.IXMLDocument doc = Braletor.Common.Xml.XMLUtils.Create();
+        BRITETIXEngine.Instance().CreateTableXMLWriter().Write(doc, t, compress);
+        IGSPTable t2 = BRITETIXEngine.Instance().CreateTempTable();
+        BRITETIXEngine.Instance().CreateTableXMLReader().Read(doc, t2);
+        Assert.Equal(2, t2.RecordCount);
+        Assert.Equal("Door, single", t2[1].GetAsString("Name"));
+    }
+
     [Fact]
     public void Edit_InsertRemoveAndBatchRemove()
     {
