@@ -8,7 +8,7 @@ using Autodesk.Revit.DB;
 namespace CALMELIOExporterUtil
 {
     /// <summary>
-    /// 向导第一步：勾选要导出的楼层（按标高排序），选择导出类型（土建/机电/场地）及是否导出轴网。
+    /// 向导第一步：勾选要导出的楼层（按标高从高到低排序，即 ElementCollectorUtil.GetLevel 所需的顺序），选择导出类型（土建/机电/场地）及是否导出轴网。
     /// 计时器每秒检查文档的楼层数，楼层增删后重建列表。
     /// </summary>
     public class SelectFloorForm : System.Windows.Forms.Form
@@ -51,7 +51,7 @@ namespace CALMELIOExporterUtil
         private List<Level> CollectLevels()
         {
             return new FilteredElementCollector(m_doc).OfClass(typeof(Level)).ToElements()
-                .OfType<Level>().OrderBy(level => level.Elevation).ToList();
+                .OfType<Level>().OrderByDescending(level => level.Elevation).ToList();
         }
 
         public void Init(Document doc)

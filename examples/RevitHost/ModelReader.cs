@@ -125,7 +125,7 @@ namespace RevitHost
                 Solid solid = Solid.CreateExtrusion(profile, new XYZ(0, 0, box[1].Z - box[0].Z));
                 geometry.Add(solid);
                 if (element is Wall || element is Floor)
-                    element.AddParameter(new Parameter(new InternalDefinition("体积", BuiltInParameterGroup.INVALID, BuiltInParameter.HOST_VOLUME_COMPUTED), solid.Volume, (solid.Volume * MM * MM * MM / 1e9).ToString("0.000", CultureInfo.InvariantCulture) + " m³"));
+                    element.AddParameter(new Parameter(new InternalDefinition("体积", BuiltInParameterGroup.INVALID, BuiltInParameter.HOST_VOLUME_COMPUTED) { ParameterType = ParameterType.Volume }, solid.Volume, (solid.Volume * MM * MM * MM / 1e9).ToString("0.000", CultureInfo.InvariantCulture) + " m³"));
             }
             if (get("line") != null)
             {
@@ -149,8 +149,8 @@ namespace RevitHost
             if (get("diameter") != null)
             {
                 string[] diameters = get("diameter").Split(' ');
-                element.AddParameter(new Parameter(new InternalDefinition("内径", BuiltInParameterGroup.PG_GEOMETRY, BuiltInParameter.RBS_PIPE_INNER_DIAM_PARAM), Length(diameters[0]), diameters[0]));
-                element.AddParameter(new Parameter(new InternalDefinition("外径", BuiltInParameterGroup.PG_GEOMETRY, BuiltInParameter.RBS_PIPE_OUTER_DIAMETER), Length(diameters[1]), diameters[1]));
+                element.AddParameter(new Parameter(new InternalDefinition("内径", BuiltInParameterGroup.PG_GEOMETRY, BuiltInParameter.RBS_PIPE_INNER_DIAM_PARAM) { ParameterType = ParameterType.Length }, Length(diameters[0]), diameters[0]));
+                element.AddParameter(new Parameter(new InternalDefinition("外径", BuiltInParameterGroup.PG_GEOMETRY, BuiltInParameter.RBS_PIPE_OUTER_DIAMETER) { ParameterType = ParameterType.Length }, Length(diameters[1]), diameters[1]));
             }
 
             // "param[.geometry|.materials|.construction] <name> = <value>": a value "@id" is the id of
@@ -176,7 +176,7 @@ namespace RevitHost
                     value = integer;
                 else if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
                     value = number;
-                element.AddParameter(new Parameter(new InternalDefinition(names[1], group), value, shown, document));
+                element.AddParameter(new Parameter(new InternalDefinition(names[1], group) { ParameterType = shown != null ? ParameterType.Length : ParameterType.Invalid }, value, shown, document));
             }
             return element;
         }

@@ -207,6 +207,8 @@ namespace Autodesk.Revit.DB
 
     public enum StorageType { None, Integer, Double, String, ElementId }
 
+    public enum ParameterType { Invalid, Length, Area, Volume }
+
     public abstract class Definition
     {
         protected Definition(string name, BuiltInParameterGroup parameterGroup)
@@ -218,6 +220,12 @@ namespace Autodesk.Revit.DB
         public string Name { get; }
 
         public BuiltInParameterGroup ParameterGroup { get; }
+
+        /// <summary>
+        /// Stand-in's own setter: the kind of a double value (Length in ft, Area in ft², Volume in
+        /// ft³); Invalid when not given.
+        /// </summary>
+        public ParameterType ParameterType { get; set; }
     }
 
     public class InternalDefinition : Definition

@@ -117,6 +117,9 @@ public class ExportTests
         Level l2 = Add(doc, new Level { Name = "L2", ProjectElevation = 10 });
         Wall wall = Add(doc, new Wall { Orientation = new XYZ(0, 1, 0), Location = new LocationCurve(Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0))) }, NewWallType(doc, MaterialFunctionAssignment.Finish1), null, l1);
         wall.SetGeometry(Box(0, -150 / FT2MM, 10, 150 / FT2MM, 10));
+        // Revit's computed volume (ft³) and a material of the wall's type
+        wall.AddParameter(new Parameter(new InternalDefinition("体积", BuiltInParameterGroup.INVALID, BuiltInParameter.HOST_VOLUME_COMPUTED) { ParameterType = ParameterType.Volume }, 10 * 300 / FT2MM * 10));
+        doc.GetElement(wall.GetTypeId()).AddParameter(new Parameter(new InternalDefinition("Structural Material", BuiltInParameterGroup.PG_MATERIALS), "Brick", "Brick"));
         Instance(doc, "Concrete-Rectangular-Column", l1, 0);
         Instance(doc, "Box", l1, 5);
         GridType gridType = Add(doc, new GridType { Name = "Bubble" }, null, "Grid");
@@ -143,8 +146,9 @@ public class ExportTests
 
         XElement root = XDocument.Load(file).Root;
         XElement building = Assert.Single(root.Elements("building"));
-        Assert.Equal(new[] { "L1", "L2" }, building.Elements("floor").Select(f => (string)f.Attribute("name")));
-        XElement floor1 = building.Elements("floor").First();
+        // the levels highest first, as the collector walks them
+        Assert.Equal(new[] { "L2", "L1" }, building.Elements("floor").Select(f => (string)f.Attribute("name")));
+        XElement floor1 = building.Elements("floor").Last();
         Assert.True((bool)floor1.Attribute("isFirst"));
         Assert.Equal(3.048, (double)floor1.Attribute("height"), 6);
 
@@ -152,6 +156,8 @@ public class ExportTests
         XElement wallEdo = edos.Single(e => (string)e.Attribute("name") == "Basic Wall");
         Assert.Equal((string)floor1.Attribute("id"), (string)wallEdo.Attribute("floor"));
         Assert.Contains(wallEdo.Elements("attr"), a => (string)a.Attribute("displayName") == "Type Name" && (string)a.Attribute("value") == "Exterior");
+        Assert.Contains(wallEdo.Elements("attr"), a => (string)a.Attribute("displayName") == "Material" && (string)a.Attribute("value") == "Brick");
+        Assert.Equal(3.048 * 0.3 * 3.048, (double)wallEdo.Elements("attr").Single(a => (string)a.Attribute("displayName") == "Volume").Attribute("value"), 6);
         // one mesh a layer: the 100 mm finish outside (y > 50 mm), the structure inside
         XElement[] meshes = wallEdo.Elements("mesh").ToArray();
         Assert.Equal(2, meshes.Length);
@@ -166,6 +172,33 @@ public class ExportTests
         Assert.Contains(unknown.Elements("attr"), a => (string)a.Attribute("name") == "Type" && (string)a.Attribute("value") == CALMELIOExporterUtil.Properties.Resources.mainForm_unknow);
         Assert.Single(unknown.Elements("mesh"));
         Assert.Equal("A", (string)Assert.Single(root.Descendants("axis")).Attribute("name"));
+    }
+
+    [Fact]
+    public void AConditionSavedInTheConfigDialogIsReloadedByTheNextCommand()
+    {
+        LoadRules("'true'", "'true'"); // the shipped rules, in a folder of their own
+        ExternalCommandData commandData = new ExternalCommandData(new UIApplication(new UIDocument(new Document("model", ""))));
+        string message;
+        // the dialog ConfigCommand opens: the wall family's condition edited and saved
+        using (MetaConfigForm form = new MetaConfigForm(App.Storage, commandData, out message, null, false))
+        using (Timer timer = new Timer { Interval = 50 })
+        {
+            form.Show();
+            Application.DoEvents();
+            Field<DataGridView>(form, "dataGridViewElementType").Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[1].Value == "Wall").Selected = true;
+            DataGridView families = Field<DataGridView>(form, "dataGridViewFamily");
+            families.Rows[0].Cells[2].Value = "type = 'x'";
+            form.GetType().GetMethod("dataElement_CellEndEdit_1", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { families, new DataGridViewCellEventArgs(2, 0) });
+            timer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox")).ToList().ForEach(f => f.Close());
+            timer.Start();
+            Call(form, "saveToolStripButton_Click");
+        }
+        Assert.Equal("true", App.Rules.GetElementRule(GeoPool.ElementTypeEnum.墙).Condition);
+
+        new Command().Execute(commandData, ref message, null);
+        Assert.Equal("type = 'x'", App.Rules.GetElementRule(GeoPool.ElementTypeEnum.墙).Condition);
+        Call(App.Manager, "button_Close_Click");
     }
 
     static double[] Ys(XElement mesh)

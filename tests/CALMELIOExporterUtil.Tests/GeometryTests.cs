@@ -39,6 +39,24 @@ namespace CALMELIOExporterUtil.Tests
         }
 
         [Fact]
+        public void TheLevelsChosenInTheWizardPutAGridOnTheLevelBelowIt()
+        {
+            Document doc = new Document("model", "");
+            Level l1 = doc.AddElement(new Level { Name = "L1", ProjectElevation = 0 });
+            doc.AddElement(new Level { Name = "L2", ProjectElevation = 10 });
+            Grid grid = doc.AddElement(new Grid { Name = "A", Curve = Line.CreateBound(new XYZ(0, 0, 1), new XYZ(5, 0, 1)) });
+            grid.AddParameter(new Parameter(new InternalDefinition("Workset", BuiltInParameterGroup.INVALID, BuiltInParameter.ELEM_PARTITION_PARAM), 0));
+            using (SelectFloorForm form = new SelectFloorForm())
+            {
+                form.Init(doc);
+                foreach (System.Windows.Forms.TreeNode node in form.Controls.OfType<System.Windows.Forms.TreeView>().Single().Nodes[0].Nodes)
+                    node.Checked = true;
+                var items = ElementCollectorUtil.Collect(doc, form.GetSelectedLevels().ToArray(), true);
+                Assert.Same(l1, items.Single(item => item.Element == grid).Level);
+            }
+        }
+
+        [Fact]
         public void TwoLayerWallGivesOneSplitterBetweenTheLayers()
         {
             Document doc = new Document("model", "");

@@ -355,6 +355,7 @@ namespace CALMELIOExporterForRevit
                 element = host;
             }
             eData.Element_D = element;
+            eData.InitParmeter();
             // 每次导出重新生成构件的形体
             GeoBuilder.SetElementGeometryCache(element, null);
 

@@ -67,7 +67,7 @@ namespace CALMELIOExporterForRevit
                 iter_mapProp._Mynode._Value.second.sUnit = sUnit;
             }
         }
-        // 新增或替换一个Revit参数：长度由英尺换成毫米，元素Id（如标高）取其显示文字
+        // 新增或替换一个Revit参数：长度、面积、体积由英尺换成毫米（mm、mm2、mm3），其他数值不变，元素Id（如标高）取其显示文字
         public void AddParameter(Autodesk.Revit.DB.Parameter parameter)
         {
             string name = parameter.Definition.Name;
@@ -77,7 +77,21 @@ namespace CALMELIOExporterForRevit
                     ReplaceParameter(name, parameter.AsInteger(), 10, "");
                     break;
                 case Autodesk.Revit.DB.StorageType.Double:
-                    ReplaceParameter(name, parameter.AsDouble() * 304.8, 11, "mm");
+                    switch (parameter.Definition.ParameterType)
+                    {
+                        case Autodesk.Revit.DB.ParameterType.Length:
+                            ReplaceParameter(name, parameter.AsDouble() * 304.8, 11, "mm");
+                            break;
+                        case Autodesk.Revit.DB.ParameterType.Area:
+                            ReplaceParameter(name, parameter.AsDouble() * 92903.04, 11, "mm2");
+                            break;
+                        case Autodesk.Revit.DB.ParameterType.Volume:
+                            ReplaceParameter(name, parameter.AsDouble() * 2.8316846592e+07, 11, "mm3");
+                            break;
+                        default:
+                            ReplaceParameter(name, parameter.AsDouble(), 11, "");
+                            break;
+                    }
                     break;
                 case Autodesk.Revit.DB.StorageType.String:
                     ReplaceParameter(name, parameter.AsString(), 12, "");
