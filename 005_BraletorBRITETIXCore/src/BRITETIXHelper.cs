@@ -301,8 +301,7 @@ namespace Braletor.BRITETIX.Core
 
         public static bool IsInteger(object AValue)
         {
-            int n;
-            return AValue != null && int.TryParse(AValue.ToString().Trim(), out n);
+            return AValue != null && GrandStrUtils.IsInteger(AValue.ToString().Trim());
         }
 
         public static bool IsInt64(object AValue)
@@ -313,8 +312,7 @@ namespace Braletor.BRITETIX.Core
 
         public static bool IsFloat(object AValue)
         {
-            double d;
-            return AValue != null && double.TryParse(AValue.ToString().Trim(), out d);
+            return AValue != null && GrandStrUtils.IsNumeric(AValue.ToString().Trim());
         }
 
         public static bool IsDatetime(object AValue)
@@ -325,14 +323,7 @@ namespace Braletor.BRITETIX.Core
 
         public static bool StrToBoolDef(string AValue, bool ADefault)
         {
-            if (string.IsNullOrEmpty(AValue))
-                return ADefault;
-            string s = AValue.Trim().ToLower();
-            if (s == "true" || s == "1" || s == "yes")
-                return true;
-            if (s == "false" || s == "0" || s == "no")
-                return false;
-            return ADefault;
+            return GrandStrUtils.StrToBoolDef(AValue, ADefault);
         }
 
         /// <summary>

@@ -51,6 +51,19 @@ namespace Braletor.BRITETIX.Core
 			set { base.AsVariant = value; }
 		}
 
+		// A null value reads as ""; an invalid one raises error 81.
+		public override string AsString
+		{
+			get
+			{
+				if ( IsInvalid )
+				{
+					BRITETIXException.BRITETIXError( "数据值非法", 81 );
+				}
+				return IsNull ? "" : FValue.AsString;
+			}
+		}
+
 		public override bool IsNull
 		{
 			get { return FValue == null || FValue.IsNull; }
@@ -65,22 +78,10 @@ namespace Braletor.BRITETIX.Core
 	}
 
 	/// <summary>
-	/// Provider value for a string, data type 32. A null value reads as "".
+	/// Provider value for a string, data type 32.
 	/// </summary>
 	public class TGEPSProviderData : TGEPProviderData
 	{
-		public override string AsString
-		{
-			get
-			{
-				if ( IsInvalid )
-				{
-					BRITETIXException.BRITETIXError( "数据值非法", 81 );
-				}
-				return IsNull ? "" : FValue.AsString;
-			}
-		}
-
 		public override byte DataType
 		{
 			get { return 32; }
@@ -101,18 +102,6 @@ namespace Braletor.BRITETIX.Core
 					BRITETIXException.BRITETIXError( "数据值非法", 81 );
 				}
 				return IsNull ? false : FValue.AsBoolean;
-			}
-		}
-
-		public override string AsString
-		{
-			get
-			{
-				if ( IsInvalid )
-				{
-					BRITETIXException.BRITETIXError( "数据值非法", 81 );
-				}
-				return IsNull ? "" : FValue.AsString;
 			}
 		}
 

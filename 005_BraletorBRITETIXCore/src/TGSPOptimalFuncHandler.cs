@@ -341,17 +341,31 @@ namespace Braletor.BRITETIX.Core
                         LResult = AData2.IsNull;
                         break;
                     case TGEPDataType.dtInteger:
+#if false // no GEP data type has this code
+                    case (int)TGEPDataType.gdRowIndex:
+#endif
                         LResult = AData1.AsInteger == AData2.AsInteger;
                         break;
                     case TGEPDataType.dtFloat:
+#if false // no GEP data type has these codes
+                    case (int)TGEPDataType.gdCurrency:
+                    case (int)TGEPDataType.gdRowRect:
+                    case (int)TGEPDataType.gdRowPoint:
+#endif
                         // Float-like types are compared with SameValue rather than ==, so values
                         // that differ by tiny rounding still match.
                         LResult = GrandSysUtils.SameValue(AData1.AsFloat, AData2.AsFloat);
                         break;
                     case TGEPDataType.dtBoolean:
+#if false // no GEP data type has this code
+                    case (int)TGEPDataType.gdColIndex:
+#endif
                         LResult = AData1.AsBoolean == AData2.AsBoolean;
                         break;
                     case TGEPDataType.dtString:
+#if false // no GEP data type has this code
+                    case (int)TGEPDataType.gdCollection:
+#endif
                         LResult = AData1.AsString == AData2.AsString;
                         break;
                     default:

@@ -101,6 +101,9 @@ namespace Braletor.BRITETIX.Core
         public void DoAddOptimalField_DoCheck(TGSPParser AParser, TGSPRefInfos ARefFieldInfos, IGEPNode ANode) {
             switch (ANode.NodeType) {
                 case TGEPNodeType.ntConst:
+#if false // GEP has no NULL node type
+                case TGEPNodeType.geNULL:
+#endif
                 default:
                     break;
                 case TGEPNodeType.ntVar:
@@ -136,6 +139,9 @@ namespace Braletor.BRITETIX.Core
             switch (ANode.NodeType) {
                 case TGEPNodeType.ntConst:
                 case TGEPNodeType.ntVar:
+#if false // GEP has no NULL node type
+                case TGEPNodeType.geNULL:
+#endif
                 default:
                     break;
                 case TGEPNodeType.ntLeftParamUnaryOperator:
@@ -189,6 +195,9 @@ namespace Braletor.BRITETIX.Core
         public void IsSimpleCondition_DoCheck(TGSPParser AParser, IGEPNode ANode, ref bool result) {
             switch (ANode.NodeType) {
                 case TGEPNodeType.ntConst:
+#if false // GEP has no NULL node type
+                case TGEPNodeType.geNULL:
+#endif
                 default:
                     break;
                 case TGEPNodeType.ntVar:
@@ -237,6 +246,9 @@ namespace Braletor.BRITETIX.Core
         public void IsConstNode_DoCheck(IGEPNode ANode, ref bool result) {
             switch (ANode.NodeType) {
                 case TGEPNodeType.ntConst:
+#if false // GEP has no NULL node type
+                case TGEPNodeType.geNULL:
+#endif
                 default:
                     break;
                 case TGEPNodeType.ntVar:

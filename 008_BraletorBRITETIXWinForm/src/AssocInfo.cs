@@ -44,4 +44,11 @@ namespace Braletor.BRITETIX.WinForm
             set { _DisplayLevel = value; }
         }
     }
+
+    /// <summary>
+    /// The header and total entries of a data source's rows.
+    /// </summary>
+    public class AssocInfoCollection : System.Collections.Generic.List<AssocInfo>
+    {
+    }
 }

@@ -1,14 +1,8 @@
 using System;
-using Braletor.BRITETIX.Grids.GridRules;
-using Braletor.BRITETIX.Grids.Attribute;
-using Braletor.BRITETIX.DataSource.Validation;
-using Braletor.BRITETIX.Grids;
 using Braletor.BRITETIX.Core;
 using System.Reflection;
 using System.Windows.Forms;
 using System.ComponentModel;
-using Braletor.BRITETIX.Data;
-using Braletor.BRITETIX.Grids.Shared;
 
 namespace Braletor.BRITETIX.WinForm
 {
@@ -257,7 +251,7 @@ namespace Braletor.BRITETIX.WinForm
             }
             else if (this.Field != null)
             {
-                if (Field.FieldKind == Core.TGSPFieldKind.Calculated)
+                if (Field.FieldKind == Core.TGSPFieldKind.fkCalc)
                 {
                     _ctrl.SetDisplayText(Field.Expression);
                 }

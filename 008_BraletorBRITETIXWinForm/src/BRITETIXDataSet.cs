@@ -227,8 +227,8 @@ namespace Braletor.BRITETIX.WinForm
 
 		/// <summary>
 		/// All tables are replaced by one table built from the provider's field schemas. Date/time
-		/// becomes a string column, matching the formatted text written in OnRebuild. Every integer
-		/// kind, including BLOB and Int64, maps to Int32. Types not listed keep the DataColumn
+		/// becomes a string column, matching the formatted text written in OnRebuild. BLOB becomes
+		/// byte[], Int64 Int64 and the other integer kinds Int32. Types not listed keep the DataColumn
 		/// default of string.
 		/// </summary>
 		private void BuildSchema()
@@ -247,19 +247,24 @@ namespace Braletor.BRITETIX.WinForm
 					case TGSPDataType.dtDateTime:
 						tmpColumn.DataType = typeof(string);
 						break;
-					case TGSPDataType.dtBLOB:
-					case TGSPDataType.dtByte:
-					case TGSPDataType.dtInt16:
-					case TGSPDataType.dtInt32:
+					case TGSPDataType.dtBlob:
+						tmpColumn.DataType = typeof(byte[]);
+						break;
 					case TGSPDataType.dtInt64:
-					case TGSPDataType.dtUInt:
+						tmpColumn.DataType = typeof(Int64);
+						break;
+					case TGSPDataType.dtByte:
+					case TGSPDataType.dtSmallInt:
+					case TGSPDataType.dtLongInt:
 						tmpColumn.DataType = typeof(Int32);
 						break;
-					case TGSPDataType.dtCurrency:
+					case TGSPDataType.dtDecimal:
 					case TGSPDataType.dtDouble:
 						tmpColumn.DataType = typeof(double);
 						break;
+#if false // 005 has no ANSI string type
 					case TGSPDataType.dtAnsiString:
+#endif
 					case TGSPDataType.dtString:
 						tmpColumn.DataType = typeof(string);
 						break;
@@ -617,18 +622,19 @@ namespace Braletor.BRITETIX.WinForm
 								// 45000.5 becomes "2023-03-15 12:00:00".
 								tmpRow[tmpField.FieldName] = DateTime.FromOADate(tmpField.AsFloat).ToString("yyyy-MM-dd HH:mm:ss");
 								break;
-							case TGSPDataType.dtBLOB:
+							case TGSPDataType.dtBlob:
 							case TGSPDataType.dtByte:
-							case TGSPDataType.dtInt16:
-							case TGSPDataType.dtInt32:
+							case TGSPDataType.dtSmallInt:
+							case TGSPDataType.dtLongInt:
 							case TGSPDataType.dtInt64:
-							case TGSPDataType.dtUInt:
-							case TGSPDataType.dtCurrency:
+							case TGSPDataType.dtDecimal:
 							case TGSPDataType.dtDouble:
 								tmpRow[tmpField.FieldName] = tmpField.Value;
 								break;
 							case TGSPDataType.dtString:
+#if false // 005 has no ANSI string type
                             case TGSPDataType.dtAnsiString:
+#endif
 								tmpRow[tmpField.FieldName] = tmpField.AsString;
 								break;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Braletor.BRITETIX.Core;
 using System.ComponentModel;
-using Braletor.Common.Localize;
 
 namespace Braletor.BRITETIX.WinForm
 {
@@ -234,7 +233,7 @@ namespace Braletor.BRITETIX.WinForm
                 {
                     // Children of a master-table record are built with no parent record. They are
                     // then treated as master views themselves rather than filtered by a key.
-                    if(record.Table.TableKind == TGSPTableKind.gpdtMasterTable)
+                    if(record.Table.TableKind == TGSPTableKind.tkPropTable)
                     {
                         // A child that is a tree under a master view is indented one display level
                         // deeper, while the logical level always grows by one.
@@ -363,7 +362,7 @@ namespace Braletor.BRITETIX.WinForm
             IGSPTable table = viewNode.ViewIntf as IGSPTable;
             // A master-kind table shows only its first record. Its children are built without a
             // parent record.
-            if (table.TableKind == TGSPTableKind.gpdtMasterTable)
+            if (table.TableKind == TGSPTableKind.tkPropTable)
             {
                 RowNodes.Add(viewNode, viewNode.ViewIntf.GetRecords(0), level, displayLevel);
                 ViewNode firstNode = viewNode.FirstChild;
@@ -470,7 +469,7 @@ namespace Braletor.BRITETIX.WinForm
                 return;
             }
             AddHeaderInfo(viewNode, RowNodes.Count, level, displayLevel);
-            if (viewNode.TableIntf.TableKind == TGSPTableKind.gpdtMasterTable)
+            if (viewNode.TableIntf.TableKind == TGSPTableKind.tkPropTable)
             {
                 RowNodes.Add(viewNode, viewNode.ViewIntf.GetRecords(0), level, displayLevel);
                 ViewNode firstNode = viewNode.FirstChild;
@@ -666,9 +665,9 @@ namespace Braletor.BRITETIX.WinForm
                 // then Node AB will be displayed as sub tree of Record a, both in level 1, but displayLevel 0 and 1
                 // then Node ABC will be displayed as sub detail-view of Record ab, both in level 2, but displayLevel 0 and 2
                 // then Node ABCD will be displayed as sub tree of Record abc, both in level 3, but displayLevel 0 and 3, and 3 and 4
-                if ((viewNode.ParentKeyIndex == -1) || (viewNode.ViewIntf.Table.Mode != TGSPMode.gpmOnlyTree))
+                if (viewNode.ParentKeyIndex == -1)
                 {
-                    if (level == 0 || viewNode.Parent != null && viewNode.Parent.TableIntf.TableKind == TGSPTableKind.gpdtMasterTable)
+                    if (level == 0 || viewNode.Parent != null && viewNode.Parent.TableIntf.TableKind == TGSPTableKind.tkPropTable)
                     {
                         BuildMasterView(viewNode, level, displayLevel);
                     }
@@ -681,7 +680,7 @@ namespace Braletor.BRITETIX.WinForm
                         BuildDetailView(viewNode, level, displayLevel, parentRecord, viewNode.ForeignKeyHash);
                     }
                 }
-                else if (level == 0 || viewNode.Parent != null && viewNode.Parent.ViewIntf.Table.TableKind == TGSPTableKind.gpdtMasterTable)
+                else if (level == 0 || viewNode.Parent != null && viewNode.Parent.ViewIntf.Table.TableKind == TGSPTableKind.tkPropTable)
                 { //  Build master tree
                     if (viewNode.ViewIsTable)
                     {

@@ -303,4 +303,198 @@ namespace Braletor.BRITETIX.WinForm
             return new BRITETIXDataSourceVarCodeTransfer(sender, filter, varValues, parseDSVarCodeProc).Execute();
         }
     }
+
+    /// <summary>
+    /// Resolves the data-source variables of an expression ("@DataSource.Field", or
+    /// "@DataSource.ViewProvider.Field") to the current record of the named GSPDBDataSource, and
+    /// writes their values into TransExpr. It watches the data sources and raises the refresh
+    /// handler when their current record changes.
+    /// </summary>
+    public class BRITETIXDataSourceVarHandler : IGSPDataSourceObserver, IDisposable
+    {
+        private IGSPComponent _sender;
+        private string _expr;
+        private GSPDSVRefreshValueEventHandler _refreshValue;
+        private GSPDSVQueryVarValueEventHandler _queryVarValue;
+        private BRITETIXParseDSVarCodeEventHandler _parseDSVarCode;
+        private List<GSPDBDataSource> _dataSources = new List<GSPDBDataSource>();
+
+        public BRITETIXDataSourceVarHandler(IGSPComponent sender, string expr,
+            GSPDSVRefreshValueEventHandler refreshValue, GSPDSVQueryVarValueEventHandler queryVarValue,
+            BRITETIXParseDSVarCodeEventHandler parseDSVarCode)
+        {
+            _sender = sender;
+            _expr = expr ?? string.Empty;
+            _refreshValue = refreshValue;
+            _queryVarValue = queryVarValue;
+            _parseDSVarCode = parseDSVarCode;
+            VarInfos = new List<GSPDBVarCodeInfo>();
+            foreach (string varCode in BRITETIXDataSourceVarCodeBuilder.Execute(sender, _expr, parseDSVarCode))
+            {
+                GSPDBVarCodeInfo info;
+                if (!ParserDataSourceVarCode(varCode, out info))
+                    info = new GSPDBVarCodeInfo() { VarCode = varCode };
+                VarInfos.Add(info);
+                if (info.DataSource != null && !_dataSources.Contains(info.DataSource))
+                {
+                    _dataSources.Add(info.DataSource);
+                    info.DataSource.AttachObserver(this);
+                }
+            }
+        }
+
+        /// <summary>
+        /// One entry per variable of the expression, in order; DataSource is null for a variable
+        /// that names no data source.
+        /// </summary>
+        public List<GSPDBVarCodeInfo> VarInfos { get; private set; }
+
+        public int VarCount
+        {
+            get { return VarInfos.Count; }
+        }
+
+        public bool CanTransExpr
+        {
+            get { return TransExpr != null; }
+        }
+
+        /// <summary>
+        /// The expression with every variable replaced by its value; null when a variable has no
+        /// value (no current record and no handler that supplies one).
+        /// </summary>
+        public string TransExpr
+        {
+            get
+            {
+                if (VarInfos.Count == 0)
+                    return _expr;
+                List<string> values = new List<string>();
+                foreach (GSPDBVarCodeInfo info in VarInfos)
+                {
+                    string value = GetVarValue(info);
+                    if (value == null)
+                        return null;
+                    values.Add(value);
+                }
+                return BRITETIXDataSourceVarCodeTransfer.Execute(_sender, _expr, values, _parseDSVarCode);
+            }
+        }
+
+        /// <summary>
+        /// Evaluates TransExpr; null when it cannot be translated.
+        /// </summary>
+        public IGEPData Evaluate()
+        {
+            string expr = TransExpr;
+            if (string.IsNullOrEmpty(expr))
+                return null;
+            IGEPParser parser = BRITETIXEngine.Instance().DefaultGEPEngine.CreateParser();
+            try
+            {
+                parser.SetExpression(expr);
+                parser.Evaluate();
+                return parser.Result;
+            }
+            finally
+            {
+                GrandSysUtils.DisposeObject(parser, true);
+            }
+        }
+
+        /// <summary>
+        /// Splits "@DataSource[.ViewProvider].VarCode"; the data source is looked up by name from
+        /// the sender through BRITETIXComponentManager. A parse handler may answer first.
+        /// </summary>
+        public bool ParserDataSourceVarCode(string varCode, out GSPDBVarCodeInfo info)
+        {
+            info = null;
+            if (_parseDSVarCode != null)
+            {
+                BRITETIXParseDSVarCodeEventArgs e = new BRITETIXParseDSVarCodeEventArgs(varCode);
+                _parseDSVarCode(this, e);
+                if (e.Info != null)
+                {
+                    info = e.Info;
+                    return true;
+                }
+            }
+            GSPDBVarCodeInfo result = new GSPDBVarCodeInfo();
+            if (!GSPDBUtils.ParserDataSourceVarCode(_sender, varCode, ref result))
+                return false;
+            info = result;
+            return true;
+        }
+
+        private string GetVarValue(GSPDBVarCodeInfo info)
+        {
+            string value = null;
+            IGEPData data = null;
+            if (info.DataSource != null && info.DataSource.CurrentRecord != null)
+                data = info.DataSource.CurrentRecord.EvalExpr(info.VarCode);
+            else if (info.View != null && info.View.TableIntf != null)
+                data = info.View.TableIntf.EvalExpr(info.VarCode);
+            if (data != null && !data.IsInvalid)
+                value = ToLiteral(data);
+            if (_queryVarValue != null)
+            {
+                GSPDSVQueryVarValueEventArgs e = new GSPDSVQueryVarValueEventArgs(info.VarCode, value);
+                _queryVarValue(this, e);
+                if (e.Handled)
+                    value = e.Value;
+            }
+            return value;
+        }
+
+        /// <summary>
+        /// The value as expression text: strings quoted, booleans as a comparison, dates as their
+        /// day number. A field value comes as provider data and is read by its base type.
+        /// </summary>
+        private static string ToLiteral(IGEPData data)
+        {
+            if (data.IsNull)
+                return GrandStrUtils.QuotedStr(string.Empty, '\'');
+            switch (BRITETIXHelper.TransProviderDataType(data.DataType))
+            {
+                case TGEPDataType.dtString:
+                    return GrandStrUtils.QuotedStr(data.AsString, '\'');
+                case TGEPDataType.dtBoolean:
+                    return data.AsBoolean ? "(1=1)" : "(1=0)";
+                case TGEPDataType.dtDateTime:
+                case TGEPDataType.dtFloat:
+                    return data.AsFloat.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                default:
+                    return data.AsString;
+            }
+        }
+
+        private void DoRefreshValue()
+        {
+            if (_refreshValue != null)
+                _refreshValue(this, new GSPDSVRefreshValueEventArgs(this));
+        }
+
+        #region IGSPDataSourceObserver
+        public void OnBeforeRecordChange(IGSPRecord oldRecord, IGSPRecord newRecord, ref bool allowChange)
+        {
+        }
+
+        public void OnAfterRecordChange(IGSPRecord record)
+        {
+            DoRefreshValue();
+        }
+
+        public void OnAfterCursorChange(int cursor)
+        {
+        }
+        #endregion
+
+        public void Dispose()
+        {
+            foreach (GSPDBDataSource dataSource in _dataSources)
+                dataSource.DetachObserver(this);
+            _dataSources.Clear();
+            _refreshValue = null;
+        }
+    }
 }

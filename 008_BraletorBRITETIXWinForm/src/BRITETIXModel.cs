@@ -100,7 +100,7 @@ namespace Braletor.BRITETIX.WinForm
             }
             // The mode is set after loading, and commands are fetched before the model is
             // returned.
-            result.Mode = TGSPMode.gmDefault;
+            result.Mode = TGSPMode.gmRuntime;
             result.FetchCommand();
             return result;
         }

@@ -2,6 +2,7 @@ using System.ComponentModel;
 using System.Drawing.Design;
 
 using Braletor.BRITETIX.Core;
+using Braletor.Common.Xml;
 
 namespace Braletor.BRITETIX.WinForm
 {
@@ -96,7 +97,7 @@ namespace Braletor.BRITETIX.WinForm
         {
             var xmlDoc = XMLUtils.Create();
             // The XML style parses PersistentValue directly; any other style loads from FileName.
-            if(this.PersistentStyle == Braletor.BRITETIX.WinForm.PersistentStyle.psFromXML)
+            if(this.PersistentStyle == Braletor.BRITETIX.WinForm.PersistentStyle.psFromDFM)
             {
                 xmlDoc.XML = this.PersistentValue;
             }else
@@ -152,7 +153,7 @@ namespace Braletor.BRITETIX.WinForm
                 // The handler sees the model before its mode is set to the default.
                 BeforeSwitchToRuntime(this,result);
             }
-            result.Mode = TGSPMode.gmDefault;
+            result.Mode = TGSPMode.gmRuntime;
             return result;
         }
     }

@@ -247,7 +247,7 @@ namespace Braletor.BRITETIX.WinForm
             {
                 IGSPField field = _controlHandler.Field;
                 // A calculated field takes the text as its expression rather than as a value.
-                if (field.FieldKind == TGSPFieldKind.fkCalculated)
+                if (field.FieldKind == TGSPFieldKind.fkCalc)
                 {
                     field.Expression = Text;
                 }
@@ -506,7 +506,7 @@ namespace Braletor.BRITETIX.WinForm
                 base.OnSelectedIndexChanged(e);
                 return;
             }
-            if (field.FieldKind == TGSPFieldKind.fkCalculated)
+            if (field.FieldKind == TGSPFieldKind.fkCalc)
             {
                 field.Expression = _pickList[SelectedIndex].PickResult;
             }
@@ -556,7 +556,7 @@ namespace Braletor.BRITETIX.WinForm
                 IGSPField field = record.FindField(FieldName);
                 if (field != null)
                 {
-                    if (field.FieldSchema.LookupKind == TGSPLookupKind.lkUseLookupCondition)
+                    if (field.FieldSchema.LookupKind == TGSPLookupKind.lkTable)
                     {
                         _lookupFields = GSPDBUtils.ExtractParamVarCode(field.FieldSchema.LookupCondition);
                         if (_lookupFields != null)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using Braletor.Common;
 using Braletor.BRITETIX.Core;
 
@@ -88,7 +89,7 @@ namespace Braletor.BRITETIX.WinForm
         /// <returns>对应的记录队列</returns>
         public List<IGSPRecord> GetRecords(object key)
         {
-            if (_hash != null)
+            if (_keySortedView == null)
             {
                 // Null keys are kept apart from the dictionary, which cannot hold a null key.
                 if (key == null)
@@ -102,16 +103,14 @@ namespace Braletor.BRITETIX.WinForm
             {
                 // Non-integer keys use a sorted view instead of a dictionary: seek the first match
                 // and read forward while the key stays equal.
-                int index = _keySortedView.Seek(key, TGSPSeekOption.First) ;
+                int index = _keySortedView.Seek(key, TGSPSeekOption.gsoFirst) ;
                 if (index == -1)
                     return new List<IGSPRecord>();
                 List<IGSPRecord> rt = new List<IGSPRecord>() ;
                 for (; index < _keySortedView.RecordCount; index++)
                 {
                     IGSPRecord record = _keySortedView.GetRecords(index);
-                    // Compared with != on object, which is reference inequality, not value
-                    // equality.
-                    if (record.GetValueOf(_keyFieldIndex) != key)
+                    if (!object.Equals(record.GetValueOf(_keyFieldIndex), key))
                         break;
                     rt.Add(record);
                 }
@@ -124,9 +123,9 @@ namespace Braletor.BRITETIX.WinForm
         private void BuildHash()
         {
             // Integer key fields are bucketed by value; other types fall back to the sorted view,
-            // and _hash stays set either way.
+            // which GetRecords uses whenever it exists.
             _keyFieldIndex = _view.Table.TableSchema.FieldSchemas.IndexOf(_keyFieldName);
-            if (_view.Table.TableSchema.FieldSchemas[_keyFieldIndex].BaseDataType == TGSPBaseDataType.Integer)
+            if (_view.Table.TableSchema.FieldSchemas[_keyFieldIndex].BaseDataType == TGSPBaseDataType.bdtInteger)
             {
                 for (int i = 0; i < _view.RecordCount; i++)
                 {
@@ -373,4 +372,350 @@ namespace Braletor.BRITETIX.WinForm
         }
     }
 
+    /// <summary>
+    /// The rows of a BRITETIXDataSource in display order. After BuildRecordsHash, FindRows looks
+    /// a record up in a hash; any later Add drops the hash and FindRows scans the list.
+    /// </summary>
+    public class RowNodeCollection : List<RowNode>
+    {
+        private Dictionary<IGSPRecord, List<int>> _recordsHash;
+
+        public RowNode Add(ViewNode viewNode, IGSPRecord record, int level, int displayLevel)
+        {
+            RowNode node = new RowNode();
+            node.ViewNode = viewNode;
+            node.RecordIntf = record;
+            node.Level = level;
+            node.DisplayLevel = displayLevel;
+            node.Visible = true;
+            node.Index = Count;
+            node.ParentRowIndex = -1;
+            base.Add(node);
+            _recordsHash = null;
+            return node;
+        }
+
+        public new void Clear()
+        {
+            _recordsHash = null;
+            base.Clear();
+        }
+
+        public void BuildRecordsHash()
+        {
+            _recordsHash = new Dictionary<IGSPRecord, List<int>>();
+            for (int i = 0; i < Count; i++)
+            {
+                IGSPRecord record = this[i].RecordIntf;
+                if (record == null)
+                    continue;
+                List<int> rows;
+                if (!_recordsHash.TryGetValue(record, out rows))
+                {
+                    rows = new List<int>();
+                    _recordsHash.Add(record, rows);
+                }
+                rows.Add(i);
+            }
+        }
+
+        /// <summary>
+        /// The rows that show the record, in row order; empty when none does.
+        /// </summary>
+        public IList<int> FindRows(IGSPRecord record)
+        {
+            List<int> rows;
+            if (record == null)
+                return new List<int>();
+            if (_recordsHash != null)
+                return _recordsHash.TryGetValue(record, out rows) ? rows : new List<int>();
+            rows = new List<int>();
+            for (int i = 0; i < Count; i++)
+            {
+                if (this[i].RecordIntf == record)
+                    rows.Add(i);
+            }
+            return rows;
+        }
+
+        /// <summary>
+        /// The nearest row above with a lower Level, which holds the master or parent record; -1
+        /// for a top row.
+        /// </summary>
+        private int GetMasterRow(int row)
+        {
+            for (int i = row - 1; i >= 0; i--)
+            {
+                if (this[i].Level < this[row].Level)
+                    return i;
+            }
+            return -1;
+        }
+
+        /// <summary>
+        /// How row2 relates to row1: MasterDetail when row2 lies under row1, DetailMaster the other
+        /// way round, EqualLevel for rows on one level under the same master.
+        /// </summary>
+        public RowRelation GetRowRelation(int row1, int row2)
+        {
+            if (row1 < 0 || row2 < 0 || row1 >= Count || row2 >= Count)
+                return RowRelation.None;
+            if (row1 == row2)
+                return RowRelation.Same;
+            for (int i = GetMasterRow(row2); i != -1; i = GetMasterRow(i))
+            {
+                if (i == row1)
+                    return RowRelation.MasterDetail;
+            }
+            for (int i = GetMasterRow(row1); i != -1; i = GetMasterRow(i))
+            {
+                if (i == row2)
+                    return RowRelation.DetailMaster;
+            }
+            if (this[row1].Level == this[row2].Level && GetMasterRow(row1) == GetMasterRow(row2))
+                return RowRelation.EqualLevel;
+            return RowRelation.None;
+        }
+    }
+
+    /// <summary>
+    /// Every view node of a data source; RootNodes holds the top nodes, linked as siblings.
+    /// </summary>
+    public class ViewNodeCollection : List<ViewNode>
+    {
+        public ViewNodeCollection()
+        {
+            RootNodes = new List<ViewNode>();
+        }
+
+        public List<ViewNode> RootNodes { get; private set; }
+
+        /// <summary>
+        /// Adds a node for the view, as the last child of parent, or as the last root when parent
+        /// is null.
+        /// </summary>
+        public ViewNode Add(IGSPView view, ViewNode parent = null)
+        {
+            ViewNode node = new ViewNode();
+            node.ViewIntf = view;
+            node.Parent = parent;
+            IList<ViewNode> siblings = (parent == null) ? RootNodes : parent.Childs;
+            if (siblings.Count > 0)
+            {
+                ViewNode last = siblings[siblings.Count - 1];
+                last.NextSibling = node;
+                node.PrevSibling = last;
+            }
+            siblings.Add(node);
+            base.Add(node);
+            return node;
+        }
+
+        public new void Clear()
+        {
+            RootNodes.Clear();
+            base.Clear();
+        }
+    }
+
+    /// <summary>
+    /// Data source component: it owns a BRITETIXDataSource and, on activation, activates its view
+    /// provider items and builds the data source's view nodes from them (an item's MasterIndex
+    /// makes its view a detail of that item's view). The cursor members forward to DataSource.
+    /// </summary>
+    [ToolboxItem(true), DesignTimeVisible(true), DefaultProperty("ViewProviders")]
+    public class GSPDBDataSource : BRITETIXComponent
+    {
+        private BRITETIXModelProvider _modelProvider;
+
+        public GSPDBDataSource()
+            : this(null)
+        {
+        }
+
+        public GSPDBDataSource(IGSPComponent owner)
+            : base(owner)
+        {
+            this.DataSource = new BRITETIXDataSource();
+            this.ViewProviders = new BRITETIXViewProviderList(this);
+        }
+
+        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public BRITETIXDataSource DataSource { get; private set; }
+
+        [Category("BRITETIX"), DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        public BRITETIXViewProviderList ViewProviders { get; private set; }
+
+        /// <summary>
+        /// The model whose commands the bound controls log.
+        /// </summary>
+        [Category("BRITETIX"), DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
+        public BRITETIXModelProvider ModelProvider
+        {
+            get { return _modelProvider; }
+            set
+            {
+                if (_modelProvider == value)
+                    return;
+                if (_modelProvider != null)
+                    _modelProvider.BeforeDispose -= OnModelProviderBeforeDispose;
+                _modelProvider = value;
+                if (_modelProvider != null)
+                    _modelProvider.BeforeDispose += OnModelProviderBeforeDispose;
+            }
+        }
+
+        /// <summary>
+        /// Set when an item setting changed; the next activation or rebuild builds the view nodes
+        /// again and clears it.
+        /// </summary>
+        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public bool NeedRebuild { get; set; }
+
+        #region Cursor
+        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public int Cursor
+        {
+            get { return DataSource.Cursor; }
+            set { DataSource.Cursor = value; }
+        }
+
+        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public IGSPRecord CurrentRecord
+        {
+            get { return DataSource.CurrentRecord; }
+            set { DataSource.CurrentRecord = value; }
+        }
+
+        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public ViewNode CurrentViewNode
+        {
+            get { return DataSource.CurrentViewNode; }
+        }
+
+        [Category("BRITETIX"), DefaultValue(CursorMoveKind.Auto)]
+        public CursorMoveKind CursorMoveKind
+        {
+            get { return DataSource.CursorMoveKind; }
+            set { DataSource.CursorMoveKind = value; }
+        }
+
+        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public RowNodeCollection RowNodes
+        {
+            get { return DataSource.RowNodes; }
+        }
+
+        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public ViewNodeCollection ViewNodes
+        {
+            get { return DataSource.ViewNodes; }
+        }
+
+        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public bool IsFirst
+        {
+            get { return DataSource.IsFirst; }
+        }
+
+        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public bool IsLast
+        {
+            get { return DataSource.IsLast; }
+        }
+
+        public void First()
+        {
+            DataSource.First();
+        }
+
+        public void Prior()
+        {
+            DataSource.Prior();
+        }
+
+        public void Next()
+        {
+            DataSource.Next();
+        }
+
+        public void Last()
+        {
+            DataSource.Last();
+        }
+
+        public void AttachObserver(IGSPDataSourceObserver observer)
+        {
+            DataSource.AttachObserver(observer);
+        }
+
+        public void DetachObserver(IGSPDataSourceObserver observer)
+        {
+            DataSource.DetachObserver(observer);
+        }
+        #endregion
+
+        /// <summary>
+        /// Activates the items in order and hangs each item's view under its master's node, then
+        /// binds the data source.
+        /// </summary>
+        protected override void OnActive()
+        {
+            DataSource.UnBind();
+            DataSource.ViewNodes.Clear();
+            ViewNode[] nodes = new ViewNode[ViewProviders.Count];
+            for (int i = 0; i < ViewProviders.Count; i++)
+            {
+                BRITETIXViewProviderItem item = ViewProviders[i];
+                item.Active();
+                ViewNode master = (item.MasterIndex >= 0 && item.MasterIndex < i) ? nodes[item.MasterIndex] : null;
+                ViewNode node = DataSource.ViewNodes.Add(item.View, master);
+                node.IsDefault = item.IsDefault;
+                node.IsTree = item.IsTree;
+                node.IsTreeWithMasterView = item.IsTreeWithMasterView;
+                if (!item.IsDefault)
+                {
+                    node.ForeignKeyFieldName = item.ForeignKeyFieldName;
+                    node.MasterPrimaryKeyFieldName = item.MasterPrimaryKeyFieldName;
+                    node.ParentKeyFieldName = item.ParentKeyFieldName;
+                    node.PrimaryKeyFieldName = item.PrimaryKeyFieldName;
+                }
+                nodes[i] = node;
+            }
+            if (DataSource.ViewNodes.RootNodes.Count > 0)
+                DataSource.Bind();
+            NeedRebuild = false;
+        }
+
+        protected override void OnDeactive()
+        {
+            DataSource.UnBind();
+            DataSource.ViewNodes.Clear();
+            for (int i = 0; i < ViewProviders.Count; i++)
+                ViewProviders[i].Deactive();
+        }
+
+        /// <summary>
+        /// A rebuild that an item's view starts while the data source is inactive waits for the
+        /// next activation.
+        /// </summary>
+        protected override void OnRebuild()
+        {
+            if (this.Actived)
+                this.OnActive();
+        }
+
+        protected override void OnDispose()
+        {
+            this.Deactive();
+            this.ModelProvider = null;
+            base.OnDispose();
+            DataSource.Dispose();
+        }
+
+        private void OnModelProviderBeforeDispose(object sender, EventArgs e)
+        {
+            this.ModelProvider = null;
+        }
+    }
 }

@@ -220,7 +220,7 @@ namespace Braletor.BRITETIX.WinForm
                     }
                     else
                     {
-                        if (field.FieldKind == TGSPFieldKind.fkCalculated)
+                        if (field.FieldKind == TGSPFieldKind.fkCalc)
                         {
                             field.Expression = objdate.Value.ToOADate().ToString();
                         }

@@ -66,16 +66,16 @@ namespace Braletor.BRITETIX.WinForm
                     varInfo = varCodeInfo.View.ViewIntf.Table.AnalyzeVarCode(varCodeInfo.VarCode);
 
                 if (varInfo != null)
-                    ADataType = BRITETIXHelper.TransToGEPBaseDataType(varInfo.DataType);
+                    ADataType = BRITETIXHelper.TransProviderDataType(varInfo.DataType);
                 else
-                    ADataType = (byte)TGEPBaseDataType.gbdtUnknown;
+                    ADataType = (byte)TGEPBaseDataType.bdtUnknown;
             }
             else
             {
                 // Any other token requires a non-null record and a known variable, because varInfo
                 // is used without a null check.
                 varInfo = _record.AnalyzeVarCode(ANode.Token);
-                ADataType = BRITETIXHelper.TransToGEPBaseDataType(varInfo.DataType);
+                ADataType = BRITETIXHelper.TransProviderDataType(varInfo.DataType);
             }
         }
 

@@ -118,7 +118,7 @@ namespace Braletor.BRITETIX.WinForm
                 try
                 {
                     IGSPField field = this._controlHandler.Field;
-                    if (field.FieldKind == TGSPFieldKind.CalcExpr)
+                    if (field.FieldKind == TGSPFieldKind.fkExpr)
                         field.Expression = this.Text;
                     else
                         field.AsString = this.Text;
@@ -184,7 +184,7 @@ namespace Braletor.BRITETIX.WinForm
                 // edited. Otherwise it shows the formatted text.
                 if (this.Focused && field != null)
                 {
-                    if (field.FieldKind == TGSPFieldKind.CalcExpr)
+                    if (field.FieldKind == TGSPFieldKind.fkExpr)
                         this.Text = field.Expression;
                     else
                         this.Text = field.AsString;

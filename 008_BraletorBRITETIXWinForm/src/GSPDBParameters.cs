@@ -171,7 +171,7 @@ namespace Braletor.BRITETIX.WinForm
             get
             {
                 if (this.TableIntf == null)
-                    return Core.TGSPTableKind.Unknow;
+                    return Core.TGSPTableKind.tkNormalTable;
                 return this.TableIntf.TableKind;
             }
         }
@@ -222,7 +222,7 @@ namespace Braletor.BRITETIX.WinForm
             get
             {
                 if (this.TableIntf != null)
-                    return this.TableIntf;
+                    return this.TableIntf as Core.IGSPView;
                 return null;
             }
 
@@ -828,7 +828,7 @@ namespace Braletor.BRITETIX.WinForm
                 this.TableIntf = Core.BRITETIXEngine.Instance().CreateTempTable("",
                                                                       null,
                                                                       null);
-                if (PersistentStyle == WinForm.PersistentStyle.psText)
+                if (PersistentStyle == WinForm.PersistentStyle.psFromDFM)
                 {
                     // An empty text value leaves the table empty and is not an error, unlike a
                     // missing file in file mode.

@@ -138,7 +138,7 @@ namespace Braletor.BRITETIX.WinForm
                 {
                     // A calculated field takes the value as its expression; any other field stores
                     // it as its string value.
-                    if (_controlHandler.Field.FieldKind == TGSPFieldKind.Calculated)
+                    if (_controlHandler.Field.FieldKind == TGSPFieldKind.fkCalc)
                     {
                         _controlHandler.Field.Expression = _checkedFieldValue;
                     }

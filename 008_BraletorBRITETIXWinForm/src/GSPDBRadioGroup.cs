@@ -237,7 +237,7 @@ namespace Braletor.BRITETIX.WinForm
             {
                 // For a calculated field the Tag becomes its expression; for other fields it is
                 // stored as the value.
-                if (field.FieldKind == TGSPFieldKind.Calculate)
+                if (field.FieldKind == TGSPFieldKind.fkCalc)
                 { field.Expression = Items[SelectedIndex].Tag.ToString(); }
                 else
                 { field.AsString = Items[SelectedIndex].Tag.ToString(); }
@@ -793,7 +793,7 @@ namespace Braletor.BRITETIX.WinForm
             IGSPField field = _controlHandler.Field;
             if (field != null)
             {
-                if (field.BaseDataType != TGSPBaseDataType.Integer)
+                if (field.BaseDataType != TGSPBaseDataType.bdtInteger)
                     BRITETIXException.BRITETIXError(string.Format("非法整数值[{0}]", this.FieldName), -1);
                 _controlHandler.RefreshDisplayText();
                 //设置系统的上下限，否则无法修改
@@ -801,22 +801,22 @@ namespace Braletor.BRITETIX.WinForm
                 {
                     switch (field.DataType)
                     {
-                        case TGSPDataType.Int8:
+                        case TGSPDataType.dtShortInt:
                             this.Minimum = -0x80 - 1;
                             this.Maximum = 0x7F + 1;
                             break;
-                        case TGSPDataType.UInt8:
+                        case TGSPDataType.dtByte:
                             this.Minimum = -1;
                             this.Maximum = 0xFF + 1;
                             break;
-                        case TGSPDataType.Int16:
+                        case TGSPDataType.dtSmallInt:
                             this.Minimum = -0x8000 - 1;
                             this.Maximum = 0x7FFF;
                             break;
-                        case TGSPDataType.UInt16:
+                        case TGSPDataType.dtWord:
                             this.Maximum = 0xFFFF;
                             break;
-                        case TGSPDataType.Int32:
+                        case TGSPDataType.dtLongInt:
                             this.Minimum = Convert.ToDecimal(int.MinValue) - 1;
                             this.Maximum = int.MaxValue;
                             break;
@@ -865,13 +865,13 @@ namespace Braletor.BRITETIX.WinForm
             {
                 try
                 {
-                    if (field.FieldKind == TGSPFieldKind.Calculate)
+                    if (field.FieldKind == TGSPFieldKind.fkCalc)
                     {
                         field.Expression = txtBox.Text;
                     }
                     else
                     {
-                        if (field.BaseDataType != TGSPBaseDataType.Integer)
+                        if (field.BaseDataType != TGSPBaseDataType.bdtInteger)
                             BRITETIXException.BRITETIXError(string.Format("非法整数值[{0}]", this.FieldName), -1);
                         field.AsInteger = Convert.ToInt32(this.Value);
                     }
@@ -963,7 +963,7 @@ namespace Braletor.BRITETIX.WinForm
                         i = txtBox.SelectionStart;
                     else i = -1;
 
-                    if (field.FieldKind == TGSPFieldKind.Calculate)
+                    if (field.FieldKind == TGSPFieldKind.fkCalc)
                     {
                         txtBox.Text = field.Expression;
                     }

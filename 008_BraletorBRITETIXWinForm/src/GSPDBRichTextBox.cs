@@ -200,7 +200,7 @@ namespace Braletor.BRITETIX.WinForm
             {
                 try
                 {
-                    if (_controlHandler.Field.FieldKind == TGSPFieldKind.Calculated)
+                    if (_controlHandler.Field.FieldKind == TGSPFieldKind.fkCalc)
                     {
                         _controlHandler.Field.Expression = this.Rtf;
                     }
@@ -292,7 +292,7 @@ namespace Braletor.BRITETIX.WinForm
             try {
                 if (this.Focused && _controlHandler.Field != null)
                 {
-                    if (_controlHandler.Field.FieldKind == TGSPFieldKind.Calculated)
+                    if (_controlHandler.Field.FieldKind == TGSPFieldKind.fkCalc)
                     {
                         DoSetValue(_controlHandler.Field.Expression);
                     }

@@ -198,7 +198,7 @@ namespace Braletor.BRITETIX.WinForm
             {
                 try
                 {
-                    if (_controlHandler.Field.FieldKind == TGSPFieldKind.Calculated)
+                    if (_controlHandler.Field.FieldKind == TGSPFieldKind.fkCalc)
                     {
                         _controlHandler.Field.Expression = this.Text;
                     }
@@ -287,7 +287,7 @@ namespace Braletor.BRITETIX.WinForm
             try {
                 if (this.Focused && _controlHandler.Field != null)
                 {
-                    if (_controlHandler.Field.FieldKind == TGSPFieldKind.Calculated)
+                    if (_controlHandler.Field.FieldKind == TGSPFieldKind.fkCalc)
                     {
                         Text = _controlHandler.Field.Expression;
                     }

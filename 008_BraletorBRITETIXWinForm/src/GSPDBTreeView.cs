@@ -373,7 +373,7 @@ namespace Braletor.BRITETIX.WinForm
                 for (int i = 0; i < r.FieldCount; i++)
                 {
                     IGSPField f = r.GetFields(i);
-                    if (f.DataType != TGSPDataType.dtFile && !r.GetIsNullOf(i))
+                    if (f.DataType != TGSPDataType.dtBlob && !r.GetIsNullOf(i))
                     {
                         object o=null;
                         switch (f.DataType)
@@ -384,15 +384,17 @@ namespace Braletor.BRITETIX.WinForm
                             case TGSPDataType.dtBlob:
                                 o = r.GetValueOf(i);
                                 break;
-                            case TGSPDataType.dtMemo:
+                            case TGSPDataType.dtText:
                                 o =r.GetValueOf(i).ToString();
                                 break;
-                            case TGSPDataType.dtInteger:
+                            case TGSPDataType.dtLongInt:
                                 o =r.GetAsIntegerOf(i).ToString();
                                 break;
+#if false // 005 has no GUID type
                             case TGSPDataType.dtGUID:
                                 o =r.GetValueOf(i).ToString();
                                 break;
+#endif
                             case TGSPDataType.dtBoolean:
                                 o = r.GetAsBooleanOf(i).ToString();
                                 break;
@@ -483,12 +485,12 @@ namespace Braletor.BRITETIX.WinForm
         /// <remarks>用于数据表重新绑定后得到通知同步视图</remarks>
         public void ReBindRecords()
         {
-            _state.Selected = true;
+            _state.Selected = null;
             _dataSource.Active();
             SaveState();
             BindRecords();
             RestoreState();
-            _state.Selected = false;
+            _state.Selected = null;
         }
 
         private BRITETIXTreeNode FindTreeNode(IGSPRecord iBRITETIXRecord)
@@ -1304,7 +1306,7 @@ namespace Braletor.BRITETIX.WinForm
             IGSPField g = FindField(e.Node);
             // Calculated fields store the edit as their expression and other fields as their
             // value; the old text goes into the logged command.
-            if (g.FieldKind == TGSPFieldKind.fkCalculated)
+            if (g.FieldKind == TGSPFieldKind.fkCalc)
             {
                 oldValue = g.Expression;
                 g.Expression = e.Label;

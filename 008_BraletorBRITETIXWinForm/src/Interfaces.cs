@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using Braletor.BRITETIX.Core;
-using Braletor.BRITETIX.MetaData;
 using System.Windows.Forms;
 using System.ComponentModel.Design.Serialization;
 using Braletor.BRITETIX.WinForm.Grids;
@@ -9,12 +8,13 @@ using Braletor.BRITETIX.WinForm.Actions.Transfer;
 using Braletor.BRITETIX.WinForm.Actions;
 using Braletor.Common.Xml;
 #if !NET4
-using Braletor.Common.Xml.Linq.Extensions;
 #endif
 
 namespace Braletor.BRITETIX.WinForm
 {
+#if false // also declared in BRITETIXSubModel.cs, its only user
     public delegate void BeforeSwitchToRuntimeHandler(object sender, IGSPModel model);
+#endif
 
     #region Event delegates
     public delegate void ENavClickEventHandler(object sender, NavButton button);
@@ -247,7 +247,7 @@ namespace Braletor.BRITETIX.WinForm
 
     public interface IGSPParamOwner
     {
-        void OnParamChanged(BRITETIXViewParameter param);
+        void OnParamChanged(GSPDBParam param);
 
     }
     #endregion
@@ -292,6 +292,7 @@ namespace Braletor.BRITETIX.WinForm
 
     #region BRITETIXTreeNode
 
+#if false // also declared in GSPDBTreeView.cs, its user
     /// <summary>
     /// 节点移动方向
     /// </summary>
@@ -307,6 +308,7 @@ namespace Braletor.BRITETIX.WinForm
         /// </summary>
         Down = 1
     }
+#endif
 
     /// <summary>
     /// 视图节点宏触发类型

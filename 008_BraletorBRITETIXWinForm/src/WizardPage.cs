@@ -3,14 +3,9 @@ using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Design;
 using System.Windows.Forms;
-using Braletor.Common.Algorithms;
-using Braletor.Common.Efficiency;
 #if NET4
 using System.Drawing.Design;
 #else
-using Braletor.Common.Misc;
-using Braletor.Common.Properties;
-using Braletor.Common.TypeConverters;
 #endif
 
 namespace Braletor.BRITETIX.WinForm

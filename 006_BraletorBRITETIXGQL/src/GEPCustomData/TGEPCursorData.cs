@@ -3,6 +3,7 @@ using Braletor.GEP.Core;
 
 namespace Braletor.BRITETIX.GQL.GEPCustomData
 {
+#if false // a repeat of 004's TGEPCustomData (TGEPCustomData.cs), which is built
     /// <summary>
     /// Base for script values that carry no scalar payload: every As* accessor raises the
     /// not-implemented error unless a subclass overrides it, and the null, invalid and assigned
@@ -373,6 +374,7 @@ namespace Braletor.BRITETIX.GQL.GEPCustomData
             GEPUtils.GEPErrorFmt(SMethodNotImpl, "SaveToStream");
         }
     }
+#endif
 
     /// <summary>
     /// Cursor value type; it only reports its type code, so its value accessors fall back to the
@@ -380,9 +382,9 @@ namespace Braletor.BRITETIX.GQL.GEPCustomData
     /// </summary>
     public class TGEPCursorData : TGEPCustomData
     {
-        protected override byte GetDataType()
+        public override byte DataType
         {
-            return (byte)TGEPGQLDataType.dtCursor;
+            get { return (byte)TGEPGQLDataType.dtCursor; }
         }
     }
 }

@@ -2,6 +2,27 @@ using Braletor.GEP.Core;
 
 namespace Braletor.BRITETIX.GQL.GEPCustomData
 {
+#if false // a repeat of 004's TGEPCustomDataFactory (GDataTypeFunc.cs), which is built
+    /// <summary>
+    /// Base for data factories; SupportDataType simply reports DataType().
+    /// </summary>
+    public abstract class TGEPCustomDataFactory : IGEPDataFactory
+    {
+        #region IGEPDataFactory 成员
+
+        public abstract byte DataType();
+        public abstract IGEPData CreateData();
+        public abstract TGEPDataMatchType MatchDataType(byte AAssignTo);
+
+        #endregion
+
+        public byte SupportDataType()
+        {
+            return DataType();
+        }
+    }
+#endif
+
     public class TGEPCursorDataFactory : TGEPCustomDataFactory
     {
         public override IGEPData CreateData()
@@ -23,19 +44,6 @@ namespace Braletor.BRITETIX.GQL.GEPCustomData
                 return TGEPDataMatchType.dmtExact;
             else
                 return TGEPDataMatchType.dmtNone;
-        }
-    }
-
-    /// <summary>
-    /// Cursor value type; it only reports its type code, so its value accessors fall back to the
-    /// base errors. (Its first copy in TGEPCursorData.cs derives from a repeat of 004's
-    /// TGEPCustomData and is left out of the build.)
-    /// </summary>
-    public class TGEPCursorData : TGEPCustomData
-    {
-        public override byte DataType
-        {
-            get { return (byte)TGEPGQLDataType.dtCursor; }
         }
     }
 }

@@ -194,6 +194,9 @@ namespace Braletor.BRITETIX.GQL.GQLObject
             vTokenStr = vParser.ReadNext();
             while (!string.IsNullOrEmpty(vTokenStr))
             {
+#if false // TypeHelper exists nowhere, and the instance is never used
+                new TypeHelper(false);
+#endif
                 // A sort keyword counts only as the very last token, so a column named Desc
                 // earlier in the expression stays part of it. Example: "Desc DESC" sorts by the
                 // column Desc in reverse.

@@ -98,14 +98,13 @@ namespace Braletor.BRITETIX.Core
     public enum GEPDataType : byte
     {
         Unknown = GEPConsts.edtUnknown, UnKnown = Unknown, gdUnknown = Unknown, gdtUndefined = Unknown, Any = Unknown,
-        gdNull = GEPConsts.edtNull, dtNull = gdNull,
+        gdNull = GEPConsts.edtNull,
         gdEmptyList = GEPConsts.edtNullList,
         gdInteger = GEPConsts.edtInteger, dtInteger = gdInteger, Integer = gdInteger, Byte = gdInteger, Short = gdInteger, Long = gdInteger,
-        dtFloat = GEPConsts.edtFloat, Decimal = dtFloat, dtCurrency = dtFloat,
+        dtFloat = GEPConsts.edtFloat, Decimal = dtFloat,
         gdString = GEPConsts.edtString, dtString = gdString, String_4 = gdString, String_8 = gdString,
         dtBoolean = GEPConsts.edtBoolean, Boolean = dtBoolean, TreeNodeState = dtBoolean,
         dtDatetime = GEPConsts.edtDatetime, DateTime = dtDatetime, Date = dtDatetime, Time = dtDatetime,
-        dtInterface = GEPConsts.edtInterface,
         gdInt64 = GEPConsts.edtInt64, dtInt64 = gdInt64,
         gdIntegerList = GEPConsts.edtIntegerList, dtIntegerList = gdIntegerList,
         gdFloatList = GEPConsts.edtFloatList, dtFloatList = gdFloatList,

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Braletor.BRITETIX.MetaData;
 
 namespace Braletor.BRITETIX.WinForm.Actions
 {

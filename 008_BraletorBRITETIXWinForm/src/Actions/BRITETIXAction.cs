@@ -9,7 +9,7 @@ namespace Braletor.BRITETIX.WinForm.Actions
     /// Action 基类
     /// </summary>
     [BRITETIXActionAttribute]
-    public class BRITETIXAction : System.Windows.Forms.Action, IGSPComponentStateSetter
+    public class BRITETIXAction : Action, IGSPComponentStateSetter
     {
         /// <summary>
         /// Enable 的属性表达式

@@ -141,7 +141,7 @@ namespace Braletor.BRITETIX.WinForm.Actions
             set
             {
                 _persistentValue = value;
-                if (PersistentStyle == PersistentStyle.psFromXML)
+                if (PersistentStyle == PersistentStyle.psFromDFM)
                 {
                     // An empty XML value leaves the previously loaded rule untouched.
                     if (!String.IsNullOrEmpty(_persistentValue))

@@ -6,7 +6,6 @@ namespace Braletor.BRITETIX.WinForm.Actions
     using System.Windows.Forms.Design;
     using Braletor.Common;
     using Braletor.Common.Text;
-    using Braletor.Common.Util;
     using Braletor.Common.Xml;
     using Braletor.BRITETIX.Core;
     using Braletor.BRITETIX.WinForm.Actions.Clipboard;
@@ -414,7 +413,7 @@ namespace Braletor.BRITETIX.WinForm.Actions
             ClipbrdRule = new BRITETIXClipbrdRule();
             if (!String.IsNullOrEmpty(PersistentValue))
             {
-                if (PersistentStyle == PersistentStyle.psFromXMLString)
+                if (PersistentStyle == PersistentStyle.psFromDFM)
                 {
                     IXMLDocument doc = XMLUtils.Create(false);
                     doc.XML = PersistentValue;

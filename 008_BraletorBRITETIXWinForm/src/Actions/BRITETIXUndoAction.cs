@@ -1,7 +1,6 @@
 using System;
 using System.Drawing.Design;
 
-using Braletor.BRITETIX.WinForm.Actions.UnDoRedo;
 
 namespace Braletor.BRITETIX.WinForm.Actions
 {

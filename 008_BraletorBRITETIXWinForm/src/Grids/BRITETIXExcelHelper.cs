@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Braletor.Common;
 using Braletor.BRITETIX.Core;
-using Braletor.BRITETIX.Exceptions;
 using Braletor.BRITETIX.WinForm.Grids.Settings;
 
 namespace Braletor.BRITETIX.WinForm.Grids
@@ -46,7 +45,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
 
 			// A calculated field takes an expression string instead of a value, so the parsed date
 			// is formatted back to text.
-			if(AField.FieldKind == TGSPFieldKind.Calculated)
+			if(AField.FieldKind == TGSPFieldKind.fkCalc)
 				AField.Expression = GrandStrUtils.DateTimeToChsStr(value);
 			else 
             {
@@ -87,7 +86,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
 
 			// The calculated expression uses the comma-free text, not iValue, so "1,234" becomes
 			// the expression "1234".
-			if(AField.FieldKind == TGSPFieldKind.Calculated)
+			if(AField.FieldKind == TGSPFieldKind.fkCalc)
 				AField.Expression = fieldValue;
 			else 
             {
@@ -117,7 +116,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
 				throw e;
 			}
 
-			if(AField.FieldKind == TGSPFieldKind.Calculated)
+			if(AField.FieldKind == TGSPFieldKind.fkCalc)
 				AField.Expression = fieldValue;
 			else 
             {
@@ -161,7 +160,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
             }
 
 			// For calculated fields the bool is turned back into text through BoolToStr.
-			if(AField.FieldKind == TGSPFieldKind.Calculated)
+			if(AField.FieldKind == TGSPFieldKind.fkCalc)
                 AField.Expression = GrandStrUtils.BoolToStr(value, true);
 			else 
             {
@@ -178,7 +177,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
         /// <param name="ACellValue"></param>
         public static void SetStrValue(IGSPField AField, string ACellValue)
         {
-            if (AField.FieldKind == TGSPFieldKind.Calculated)
+            if (AField.FieldKind == TGSPFieldKind.fkCalc)
                 AField.Expression = GrandStrUtils.QuotedStr(ACellValue, '\'');
             else
             {
@@ -199,6 +198,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
             if (string.IsNullOrEmpty(ACellValue)) return;
 
             bool flag = false;
+#if false // 005 has no row-number field kind and no dtChars type (dtString would read every text cell as a date)
             //行号
             if (AField.FieldKind == TGSPFieldKind.RowNo)
             {
@@ -218,8 +218,9 @@ namespace Braletor.BRITETIX.WinForm.Grids
                 SetDatetimeValue(AField, ACellValue);
                 return;
             }
+#endif
             //如果FieldKind为Field，则是引用类型，需转成主键ID
-            if (AField.FieldKind == TGSPFieldKind.Field)
+            if (AField.FieldKind == TGSPFieldKind.fkForeignKey)
             {
                 if (!string.IsNullOrEmpty(ADisplayExpr))
                 {
@@ -261,16 +262,16 @@ namespace Braletor.BRITETIX.WinForm.Grids
                  * 所以直接调动类似SetStrValue的方法处理 */
                 switch (BRITETIXHelper.BaseDataTypeOf(AField.DataType))
                 {
-                    case TGSPBaseDataType.dtInteger://整数场合
+                    case TGSPBaseDataType.bdtInteger://整数场合
                         SetIntValue(AField, ACellValue);
                         break;
-                    case TGSPBaseDataType.dtFloat://浮点数场合
+                    case TGSPBaseDataType.bdtFloat://浮点数场合
                         SetFloatValue(AField, ACellValue);
                         break;
-                    case TGSPBaseDataType.dtDateTime://日期时间的场合
+                    case TGSPBaseDataType.bdtDatetime://日期时间的场合
                         SetDatetimeValue(AField, ACellValue);
                         break;
-                    case TGSPBaseDataType.dtBoolean://布尔的场合
+                    case TGSPBaseDataType.bdtBoolean://布尔的场合
                         SetBooleanValue(AField, ACellValue);
                         break;
                     default://其他的场合按文本方式赋值
@@ -315,7 +316,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
                     throw new Exception(string.Format("{0}不是合法的值，只能为\"是\"或者\"否\"", ACellValue));
                 }
             }
-            if (AField.FieldKind == TGSPFieldKind.Calculated)
+            if (AField.FieldKind == TGSPFieldKind.fkCalc)
                 AField.Expression = GrandStrUtils.BoolToStr(value, true);
             else
                 AField.AsBoolean = value;
@@ -341,7 +342,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
                 // text in the message.
                 throw new Exception(string.Format("{0}不是合法的整数", ACellValue));
             }
-            if (AField.FieldKind == TGSPFieldKind.Calculated)
+            if (AField.FieldKind == TGSPFieldKind.fkCalc)
                 AField.Expression = fieldValue;
             else
                 AField.AsInteger = iValue;
@@ -365,7 +366,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
             {
                 throw new Exception(string.Format("{0}不是合法的数字", ACellValue));
             }
-            if (AField.FieldKind == TGSPFieldKind.Calculated)
+            if (AField.FieldKind == TGSPFieldKind.fkCalc)
                 AField.Expression = fieldValue;
             else
                 AField.AsFloat = fValue;
@@ -386,7 +387,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
             {
                 throw new Exception(string.Format("{0}不是合法的时间日期", ACellValue));
             }
-            if (AField.FieldKind == TGSPFieldKind.Calculated)
+            if (AField.FieldKind == TGSPFieldKind.fkCalc)
                 AField.Expression = Convert.ToString(value);
             else
                 AField.AsFloat = value.ToOADate();
@@ -399,7 +400,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
         /// <param name="ACellValue"></param>
         public static void SetStrVal(IGSPField AField, string ACellValue)
         {
-            if (AField.FieldKind == TGSPFieldKind.Calculated)
+            if (AField.FieldKind == TGSPFieldKind.fkCalc)
                 AField.Expression = GrandStrUtils.QuotedStr(ACellValue, '\'');
             else
                 AField.AsString = ACellValue;
@@ -449,6 +450,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
             if (AField.Readonly)
                 AField.AsString = string.Empty;
 
+#if false // 005 has no row-number field kind and no dtChars type (dtString would read every text cell as a date)
             if (AField.FieldKind == TGSPFieldKind.RowNo)
             {
                 try
@@ -469,8 +471,9 @@ namespace Braletor.BRITETIX.WinForm.Grids
                 SetDateTimeVal(AField, ACellValue);
                 return;
             }
+#endif
             //如果FieldKind为Field，则是引用类型，需转成主键ID
-            if (AField.FieldKind == TGSPFieldKind.Field)
+            if (AField.FieldKind == TGSPFieldKind.fkForeignKey)
             {
                 // Field-kind columns that are not foreign keys get no value at all in this
                 // overload.
@@ -480,6 +483,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
                     var masterTable = ((IGSPForeignKeyFieldSchema)AField.FieldSchema).MasterTableSchema.Table;
                     //根据界面上导入的列与行主记录的关系找到应该导入的模型行
                     IGSPRecord masterRecord = null;
+#if false // 005 has no row-number field kind and no dtChars type
                     // When the master display column is a row number, the master record comes from
                     // the records already collected for this row rather than from a lookup.
                     if (masterTable.TableSchema.FieldSchemas[AFieldInfo.MasterFieldIndex].FieldKind == TGSPFieldKind.RowNo)
@@ -494,6 +498,9 @@ namespace Braletor.BRITETIX.WinForm.Grids
                         masterRecord = masterTable.Locate(AFieldInfo.MasterFieldName, dateTimeValue);
                     }
                     else if (masterTable.TableSchema.FieldSchemas[AFieldInfo.MasterFieldIndex].FieldKind == TGSPFieldKind.Field)
+#else
+                    if (masterTable.TableSchema.FieldSchemas[AFieldInfo.MasterFieldIndex].FieldKind == TGSPFieldKind.fkForeignKey)
+#endif
                     {
                         object stateValue = ACellValue;
                         string[] fieldNames = AFieldInfo.DisplayExpr.Split('.');
@@ -540,16 +547,16 @@ namespace Braletor.BRITETIX.WinForm.Grids
                  * 所以直接调动类似SetStrValue的方法处理 */
                 switch (BRITETIXHelper.BaseDataTypeOf(AField.DataType))
                 {
-                    case TGSPBaseDataType.dtInteger://整数场合
+                    case TGSPBaseDataType.bdtInteger://整数场合
                         SetIntVal(AField, ACellValue);
                         break;
-                    case TGSPBaseDataType.dtFloat://浮点数场合
+                    case TGSPBaseDataType.bdtFloat://浮点数场合
                         SetFloatVal(AField, ACellValue);
                         break;
-                    case TGSPBaseDataType.dtDateTime://日期时间的场合
+                    case TGSPBaseDataType.bdtDatetime://日期时间的场合
                         SetDateTimeVal(AField, ACellValue);
                         break;
-                    case TGSPBaseDataType.dtBoolean://布尔的场合
+                    case TGSPBaseDataType.bdtBoolean://布尔的场合
                         SetBooleanVal(AField, ACellValue);
                         break;
                     default://其他的场合按文本方式赋值

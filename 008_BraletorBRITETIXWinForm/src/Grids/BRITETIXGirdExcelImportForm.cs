@@ -7,7 +7,6 @@ namespace Braletor.BRITETIX.WinForm.Grids
     using System.Reflection;
     using System.Windows.Forms;
     using Braletor.BRITETIX.Core;
-    using Braletor.BRITETIX.Core.Common;
     using System.Data;
     using Braletor.BRITETIX.GQL;
     using System.Collections;

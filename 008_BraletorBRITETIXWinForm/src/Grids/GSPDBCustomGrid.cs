@@ -159,9 +159,9 @@ namespace Braletor.BRITETIX.WinForm.Grids
 
 				if (NativeGrid != null)
 				{
-					// The native grid is a COM object. Releasing it here frees it now rather than
-					// when the runtime wrapper is finalized.
-					System.Runtime.InteropServices.Marshal.ReleaseComObject(NativeGrid);
+					// A COM grid is released here rather than when the runtime wrapper is finalized;
+					// a managed grid is disposed.
+					Braletor.Common.GrandSysUtils.DisposeObject(NativeGrid, false);
 					NativeGrid = null;
 				}
 
@@ -1127,9 +1127,9 @@ namespace Braletor.BRITETIX.WinForm.Grids
 		{
 			string result=string.Empty;
 
-			// Only tables in memory mode resolve lookups. In any other mode, and for detached
-			// fields, the raw field text is shown.
-			if ( AField.Record==null || AField.Record.Table==null || !(AField.Record.Table.Mode==TGSPMode.mdMemory) )
+			// Every table is held in memory, so lookups resolve unless the field is detached, which
+			// shows the raw field text.
+			if ( AField.Record==null || AField.Record.Table==null )
 			{
 				result = AField.AsString;
 				return result;
@@ -1149,7 +1149,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
 						result = tempResult.AsString;
 				} 
 			}
-			else if ( (AField.FieldSchema.LookupKind==TGSPLookupKind.lkBelongsTo) && string.IsNullOrEmpty(AField.FieldSchema.LookupCondition) ) 
+			else if ( (AField.FieldSchema.LookupKind==TGSPLookupKind.lkTable) && string.IsNullOrEmpty(AField.FieldSchema.LookupCondition) ) 
 			{
 				IGSPTable lookupTable = AField.Record.Table;
 				if (!AField.FieldSchema.LookupTableName.ToLower().Equals(lookupTable.FullName.ToLower()))
@@ -1259,14 +1259,14 @@ namespace Braletor.BRITETIX.WinForm.Grids
 			// prefix selects the lookup display.
 			if ( settings.EditFieldName[0] == '&' ) 
 			{
-				if ( field.FieldKind == TGSPFieldKind.fkExpression ) 
+				if ( field.FieldKind == TGSPFieldKind.fkExpr ) 
 				{
 					AValue = field.Expression;
 					return;
 				} 
 				else 
 				{ 
-					if( !field.IsInvalid && ( (field.FieldSchema.FieldKind == TGSPFieldKind.fkChoice) || 
+					if( !field.IsInvalid && ( (field.FieldSchema.FieldKind == TGSPFieldKind.fkEnum) || 
 						(field.DataType == TGSPDataType.dtDateTime) ) )
 					{
 						AValue = field.AsString;
@@ -1294,7 +1294,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
 					return;
 				} 
 
-				if( field.FieldKind == TGSPFieldKind.fkChoice ) 
+				if( field.FieldKind == TGSPFieldKind.fkEnum ) 
 				{
 					// Choice fields edit as their integer code, and date-time fields as their raw
 					// double value, rather than as display text.
@@ -1499,7 +1499,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
 					if( field.IsInvalid ) 
 					{
 						// 公式字段设置过代码时，不应显示错误
-						if ( ( fieldSetting.DisplayFieldName[0] == '&') && (field.FieldKind == TGSPFieldKind.fkExpression) )
+						if ( ( fieldSetting.DisplayFieldName[0] == '&') && (field.FieldKind == TGSPFieldKind.fkExpr) )
 							result = field.Expression;
 						else
 							result = _GridHandler.GetInvalidValueLabel();
@@ -1510,9 +1510,9 @@ namespace Braletor.BRITETIX.WinForm.Grids
 						isNull = false;
 						if ( fieldSetting.DisplayFieldName[0] == '&' ) 
 						{
-							if ( field.FieldKind == TGSPFieldKind.fkExpression )
+							if ( field.FieldKind == TGSPFieldKind.fkExpr )
 								result = field.Expression;
-							else if ( (field.FieldSchema.FieldKind==TGSPFieldKind.fkChoice) || (field.DataType == TGSPDataType.dtDateTime) )
+							else if ( (field.FieldSchema.FieldKind==TGSPFieldKind.fkEnum) || (field.DataType == TGSPDataType.dtDateTime) )
 								result = field.AsString;
 							isNull = false;
 						} 
@@ -1521,12 +1521,12 @@ namespace Braletor.BRITETIX.WinForm.Grids
 							if( field.FieldSchema.IsLookupField() ) 
 								result = GetLookupValue(field, fieldSetting) ;
 
-							if ( field.FieldKind == TGSPFieldKind.fkDataExpr )
+							if ( field.FieldKind == TGSPFieldKind.fkExpr )
 								isNull = field.DataIsNull;
 							else
 								isNull = false;
 						}
-						else if( field.FieldKind == TGSPFieldKind.fkDataExpr ) 
+						else if( field.FieldKind == TGSPFieldKind.fkExpr ) 
 						{ 
 							if(field.IsNull) 
 								result = String.Empty;
@@ -1539,7 +1539,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
 							isNull = field.IsNull;
 							if (isNull)
 								result = String.Empty;
-							else if ( field.FieldKind == TGSPFieldKind.fkChoice ) 
+							else if ( field.FieldKind == TGSPFieldKind.fkEnum ) 
 								result = field.AsInteger.ToString();
 							else if( field.DataType == TGSPDataType.dtDateTime ) 
 								result = Convert.ToString(field.AsFloat) ;
@@ -1764,25 +1764,21 @@ namespace Braletor.BRITETIX.WinForm.Grids
 
 				if (!setResult)
 				{
-					// The data type comes from the display parser's result type. Wide-string and
-					// invalid results map to numeric. A unicode display field set above takes
+					// The data type comes from the display parser's result type. Invalid results map
+					// to numeric. A unicode display field set above takes
 					// precedence.
 					switch (fieldSetting.DisplayParser.Parser.ResultDataType)
 					{
-						case TGEPDataType.gdString:
-						case TGEPDataType.gdBCD:
-						case TGEPDataType.gdStream:
-						case TGEPDataType.gdPicture:
+						case TGEPDataType.dtString:
 							ACellAttribute.DataType = TCellDataType.cdtString;
 							break;
-						case TGEPDataType.gdBoolean:
-						case TGEPDataType.gdObject:
+						case TGEPDataType.dtBoolean:
+						case TGEPDataType.dtInterface:
 							ACellAttribute.DataType = TCellDataType.cdtBoolean;
 							break;
-						case TGEPDataType.gdInteger:
-						case TGEPDataType.gdFloat:
-						case TGEPDataType.gdWideString:
-						case TGEPDataType.gdInvalid:
+						case TGEPDataType.dtInteger:
+						case TGEPDataType.dtFloat:
+						case TGEPDataType.dtNone:
 							ACellAttribute.DataType = TCellDataType.cdtNumeric;
 							break;
 					}
@@ -2007,15 +2003,15 @@ namespace Braletor.BRITETIX.WinForm.Grids
 				{
 					if ( AField == null ) 
 						result = TEditStyle.esSimple;
-					else if ( AField.FieldKind == TGSPFieldKind.fkExpression ) 
+					else if ( AField.FieldKind == TGSPFieldKind.fkExpr ) 
 						result = TEditStyle.esEllipsis;
 					else if ( AField.FieldSchema.IsLookupField()  )
 						result = TEditStyle.esDropDown;
 					else if (AField.DataType == TGSPDataType.dtDateTime ) 
 						result = TEditStyle.esMonthCalendar;
-					else if ( AField.FieldSchema.FieldKind == TGSPFieldKind.fkChoice ) 
+					else if ( AField.FieldSchema.FieldKind == TGSPFieldKind.fkEnum ) 
 						result = TEditStyle.esDropDownList;
-					else if ( new ArrayList(new TGSPDataType[]{ TGSPDataType.dtJSON, TGSPDataType.dtStream, TGSPDataType.dtBlob}).Contains(AField.DataType) )
+					else if ( new ArrayList(new TGSPDataType[]{ TGSPDataType.dtText, TGSPDataType.dtBlob, TGSPDataType.dtBlob}).Contains(AField.DataType) )
 						result = TEditStyle.esEllipsis;
 					else
 						result = TEditStyle.esSimple ;
@@ -2284,7 +2280,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
 			// Boolean cells store the parsed boolean text. The raw input stays in inputText so it
 			// can be restored into the editor when saving fails.
 			if (GetCellDataType(ACol, ARow) == TCellDataType.cdtBoolean)
-				AEditText = BRITETIXHelper.Str2Bool(AEditText).ToString();
+				AEditText = BRITETIXHelper.StrToBoolDef(AEditText, false).ToString();
 
 			GSPDBCustomFieldSetting setting;
 			setting = _GridHandler.GetFieldSetting(ACol, ARow) ;
@@ -3368,13 +3364,13 @@ namespace Braletor.BRITETIX.WinForm.Grids
 				// name throws IndexOutOfRangeException here.
 				if((saveFieldName)[0] == '&')		// 公式字段
 				{
-					if(field.FieldSchema.FieldKind == TGSPFieldKind.fkChoice) 
+					if(field.FieldSchema.FieldKind == TGSPFieldKind.fkEnum) 
 					{
 						field.AsString = AValue	;
 						return;
 					}
 
-					if((field.FieldKind!=TGSPFieldKind.fkExpression) && (field.DataType == TGSPDataType.dtDateTime) ) 
+					if((field.FieldKind!=TGSPFieldKind.fkExpr) && (field.DataType == TGSPDataType.dtDateTime) ) 
 					{
 						SetCellValue_SetFieldValue(field, AValue, ACol, ARow);
 						return;
@@ -3403,7 +3399,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
 						return ;
 					}
 
-					if (field.Record!=null && field.Record.Table!=null && field.Record.Table.Mode == TGSPMode.mdMemory)
+					if (field.Record!=null && field.Record.Table!=null)
 					{
 						IList<TGSPPickItem> fieldPickList = GetFieldPickList(ACol, ARow);
 						
@@ -3427,13 +3423,13 @@ namespace Braletor.BRITETIX.WinForm.Grids
 						}
 
 						// 进行动态查找
-						if ( field.FieldKind == TGSPFieldKind.fkData ) 
+						if ( field.FieldKind == TGSPFieldKind.fkNormalData ) 
 						{// 数据字段应存代码
 							field.AsString = AValue;
 							return;
 						}
 
-						if ( (field.FieldKind == TGSPFieldKind.fkLookup) 
+						if ( (field.FieldKind == TGSPFieldKind.fkForeignKey) 
 							&& (((IGSPForeignKeyFieldSchema)field.FieldSchema).ConstraintErrMsg!=String.Empty) )  
 						{
 							throw new BRITETIXException(((IGSPForeignKeyFieldSchema)field.FieldSchema).ConstraintErrMsg);
@@ -3445,7 +3441,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
 				} 
 				else 
 				{
-					if ( String.IsNullOrEmpty(AValue) || (field.BaseDataType == TGSPBaseDataType.bdtData) )
+					if ( String.IsNullOrEmpty(AValue) || (field.BaseDataType == TGSPBaseDataType.bdtString) )
 					{
 						SetCellValue_SetFieldValue(field, AValue, ACol, ARow);
 						return;
@@ -3482,7 +3478,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
 
 				if((saveFieldName)[0] == '&')		// 公式字段
 				{
-					if(field.FieldSchema.FieldKind == TGSPFieldKind.fkChoice) 
+					if(field.FieldSchema.FieldKind == TGSPFieldKind.fkEnum) 
 					{
 						field.AsString = AParser.Parser.Result.AsString;
 						return;
@@ -3532,7 +3528,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
 				} 
 				throw new BRITETIXException(String.Format("[{0}]不是合法的日期时间", AValue)) ;
 			}
-			if ( field.FieldKind == TGSPFieldKind.fkChoice ) 
+			if ( field.FieldKind == TGSPFieldKind.fkEnum ) 
 			{
 				if ( AValue.Trim() == "" ) 
 				{
@@ -3549,7 +3545,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
 				return ;
 			}
 
-			if( new ArrayList(new TGSPDataType[]{TGSPDataType.dtSByte,TGSPDataType.dtInt16,TGSPDataType.dtInt32,TGSPDataType.dtInt64,TGSPDataType.dtByte}).Contains(field.DataType) ) 
+			if( new ArrayList(new TGSPDataType[]{TGSPDataType.dtShortInt,TGSPDataType.dtSmallInt,TGSPDataType.dtLongInt,TGSPDataType.dtInt64,TGSPDataType.dtByte}).Contains(field.DataType) ) 
 			{
 				// Integer types round-trip through Int64, so "007" is stored as "7". Non-numeric
 				// text throws FormatException, which DoQueryEditHide turns into an input-error
@@ -3559,7 +3555,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
 				else 
 					field.AsString = (Convert.ToInt64(AValue)).ToString();
 			} 
-			else if(new ArrayList(new TGSPDataType[]{TGSPDataType.dtSingle, TGSPDataType.dtDouble}).Contains(field.DataType) ) 
+			else if(new ArrayList(new TGSPDataType[]{TGSPDataType.dtDouble, TGSPDataType.dtDouble}).Contains(field.DataType) ) 
 			{
 				if( string.IsNullOrEmpty(AValue) ) 
 					field.IsNull = true;
@@ -4253,7 +4249,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
 
 				if(field.IsNull) 
 					e.Node.IsNull = true;
-				else if ( (field.FieldSchema.FieldKind == TGSPFieldKind.fkChoice) || (field.DataType == TGSPDataType.dtDateTime) ) 
+				else if ( (field.FieldSchema.FieldKind == TGSPFieldKind.fkEnum) || (field.DataType == TGSPDataType.dtDateTime) ) 
 				{
 					e.Node.AsString =  record.FindField(sCode.Substring(1,sCode.Length-1)).AsString;
 				}
@@ -4283,28 +4279,24 @@ namespace Braletor.BRITETIX.WinForm.Grids
 				{
 					switch (e.Node.DataType) 
 					{
-						case TGEPDataType.gdString :
+						case TGEPDataType.dtString :
 							e.Node.AsString = record.GetFields(tag).AsString ;
 							break;
 
-						case TGEPDataType.gdBCD :
-						case TGEPDataType.gdFloat :
+						case TGEPDataType.dtFloat :
 							e.Node.AsFloat = record.GetFields(tag).AsFloat ;
 							break;
 
-						case TGEPDataType.gdInteger :
+						case TGEPDataType.dtInteger :
 							e.Node.AsInteger = record.GetFields(tag).AsInteger ;
 							break;
 
-						case TGEPDataType.gdBoolean :
+						case TGEPDataType.dtBoolean :
 							e.Node.AsBoolean = record.GetFields(tag).AsBoolean ;
 							break;
 
-						case TGEPDataType.gdInvalid:
-						case TGEPDataType.gdObject:
-						case TGEPDataType.gdStream:
-						case TGEPDataType.gdPicture:
-						case TGEPDataType.gdWideString:
+						case TGEPDataType.dtNone:
+						case TGEPDataType.dtInterface:
 							e.Node.AsInterface = record.GetFields(tag) ;
 							break;
 					}
@@ -4834,7 +4826,21 @@ namespace Braletor.BRITETIX.WinForm.Grids
 		}
 		#endregion
 
-        [DllImport("user32.dll", EntryPoint = "PostMessage", CharSet = CharSet.Auto)]
-        public static extern bool PostMessage(IntPtr hwnd, int msg, IntPtr wparam, IntPtr lparam);
+        /// <summary>
+        /// Posts a grid message (GM_FocusRecord, GM_Rebind) to the grid that owns the window: its
+        /// WndProc handles it from the message loop, after the current handler has returned.
+        /// </summary>
+        public static bool PostMessage(IntPtr hwnd, int msg, IntPtr wparam, IntPtr lparam)
+        {
+            GSPDBCustomGrid grid = Control.FromHandle(hwnd) as GSPDBCustomGrid;
+            if (grid == null)
+                return false;
+            grid.BeginInvoke((MethodInvoker)delegate
+            {
+                Message m = Message.Create(hwnd, msg, wparam, lparam);
+                grid.WndProc(ref m);
+            });
+            return true;
+        }
 	}
 }

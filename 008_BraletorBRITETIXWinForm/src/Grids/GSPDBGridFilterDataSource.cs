@@ -142,23 +142,23 @@ namespace Braletor.BRITETIX.WinForm.Grids
             if ((_Grid.DataSource != null) && (_Grid.DataSource.Actived))
             {
                 _FilterModel = BRITETIXEngine.Instance().CreateModel(false, null);
-                _FilterModel.Mode = TGSPMode.mdDesign;
+                _FilterModel.Mode = TGSPMode.gmDesign;
                 _FilterModel.Add(_FilterModel.New("FilterDB",""));
-                table = _FilterModel.GetDatabases(0).Tables.New(TGSPTableKind.tkDB_TABLE);
+                table = _FilterModel.GetDatabases(0).Tables.New(TGSPTableKind.tkPropTable);
                 table.Name = "Condition";
                 #region 产生用来保存自动生成的过滤表达式的数据库
                 IGSPTable genTable;
-                genTable = _FilterModel.GetDatabases(0).Tables.New(TGSPTableKind.tkDB_TABLE);
+                genTable = _FilterModel.GetDatabases(0).Tables.New(TGSPTableKind.tkPropTable);
                 genTable.Name = "GenCondition";
                 #endregion
                 _ColCanFilters = new Boolean[_Grid.GridSetting.ColSettings.Count];
                 for (i = 0; i < _Grid.GridSetting.ColSettings.Count; i++)
                 {
-                    fieldSchema = table.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkData);
+                    fieldSchema = table.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkNormalData);
                     fieldSchema.FieldName = "Field" + i.ToString();
                     fieldSchema.DataType = TGSPDataType.dtString;
 
-                    fieldSchema = genTable.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkData);
+                    fieldSchema = genTable.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkNormalData);
                     fieldSchema.FieldName = "Field" + i.ToString();
                     fieldSchema.DataType = TGSPDataType.dtString;
 
@@ -178,7 +178,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
                 _FilterModel.GetDatabases(0).Tables.Add(genTable);
                 // Switching to run mode only after both tables are added lets record 0 of each be
                 // read as the single working record.
-                _FilterModel.Mode = TGSPMode.mdRun;
+                _FilterModel.Mode = TGSPMode.gmRuntime;
                 _FilterRecord = _FilterModel.GetDatabases(0).Tables[0].GetRecords(0);
                 _GenFilterRecord = _FilterModel.GetDatabases(0).Tables[1].GetRecords(0);
             }
@@ -323,8 +323,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
             if (fieldSchema == null)
                 return false;
 
-            if ((fieldSchema.LookupKind != TGSPLookupKind.lkNone) &&
-                (fieldSchema.LookupKind != TGSPLookupKind.lkLookupSchema))
+            if (fieldSchema.LookupKind != TGSPLookupKind.lkNone)
             {
                 return false;
             }

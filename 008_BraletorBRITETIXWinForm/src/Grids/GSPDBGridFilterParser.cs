@@ -380,7 +380,7 @@ static public IList<string> ParserMultiCondition(string ACondition)
     if ((vTemp[0] == '[') && (vTemp[vTemp.Length - 1] == ']'))
       vTemp = vTemp.Substring(1, vTemp.Length - 2);
   if (vTemp == "") return result;
-  return BRITETIXHelper.CreateDelimitedStringList(vTemp, ',');
+  return BRITETIXHelper.ExtractDelimitedStrings(vTemp, ',');
 }
 
 ///<summary>
@@ -562,7 +562,7 @@ public void DoLocalTransToken(IGEPNode ANode, ref string AToken, object AInfo)
     // 当无外键时，表达式中的字段名增加前缀
     if (vVarInfo.ForeignKeyCount == 0)
     {
-      if (vFieldSchema.FieldKind != TGSPFieldKind.fkCalculated)
+      if (vFieldSchema.FieldKind != TGSPFieldKind.fkCalc)
       {
         if (!String.IsNullOrEmpty(FForeignKeyPrefix))
           AToken = FForeignKeyPrefix + '.' + vOriginFieldName;
@@ -580,7 +580,7 @@ public void DoLocalTransToken(IGEPNode ANode, ref string AToken, object AInfo)
     // "~A.~B.Field".
     if (!String.IsNullOrEmpty(FForeignKeyPrefix))
       vForeignKeyPrefix = FForeignKeyPrefix + '.' + vForeignKeyPrefix;
-    if (vFieldSchema.FieldKind != TGSPFieldKind.fkCalculated)
+    if (vFieldSchema.FieldKind != TGSPFieldKind.fkCalc)
       AToken = vForeignKeyPrefix + '.' + vOriginFieldName;
     else AToken = Execute(((IGSPCalcFieldSchema)vFieldSchema).CalcExpr,
       vForeignKeyPrefix, vVarInfo.TableSchema.Table, FIsRemoteFilter);

@@ -318,8 +318,8 @@ namespace Braletor.BRITETIX.WinForm.Grids
                 LFieldInfo.MasterFieldName = "";
                 LFieldInfo.MasterFieldIndex = -1;
                 LFieldInfo.FieldSetting = LFieldSetting;
-                LFieldName = BRITETIXHelper.TrimFieldName(LFieldSetting.EditFieldName);
-                LDisplayExpr = BRITETIXHelper.TrimExpression(LFieldSetting.DisplayExpr);
+                LFieldName = ConfigurationHelper.TrimFieldName(LFieldSetting.EditFieldName);
+                LDisplayExpr = ConfigurationHelper.TrimExpression(LFieldSetting.DisplayExpr);
                 LFieldInfo.FieldName = LFieldName;
                 LFieldInfo.DisplayExpr = LDisplayExpr;
                 if (String.IsNullOrEmpty(LFieldName))
@@ -333,7 +333,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
                     {
                         // A calculated field is mapped through its display expression when
                         // possible, falling back to the field itself.
-                        if (LTableSchema.FieldSchemas[LIndex].FieldKind == TGSPFieldKind.fkCalculated)
+                        if (LTableSchema.FieldSchemas[LIndex].FieldKind == TGSPFieldKind.fkCalc)
                         {
                             if (LDisplayExpr != "")
                             {

@@ -67,7 +67,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
                     // A default alignment is replaced by left justification when the edit field
                     // name starts with '&' or '#'. This writes into the field setting's own format
                     // object whenever that object is returned by reference.
-                    if (result.HorzAlignment == BRITETIXHorzAlignment.haDefault)
+                    if (result.HorzAlignment == BRITETIXHorzAlignment.haAuto)
                     {
                         if (!string.IsNullOrEmpty(fieldSetting.EditFieldName))
                             if (fieldSetting.EditFieldName[0] == '&' || fieldSetting.EditFieldName[0] == '#')

@@ -50,7 +50,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
             {
                 for (int i = 0; i < e.Record.FieldCount; i++)
                 {
-                    if (e.Record.GetFields(i).FieldKind == TGSPFieldKind.fkInternalCalc)
+                    if (e.Record.GetFields(i).FieldKind == TGSPFieldKind.fkForeignKey)
                     {
                         for (int j = 0; j < FAggregateMasterRecords.Count; j++)
                         {
@@ -165,7 +165,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
             IGSPTable table = e.Model.TableByName(e.Rule.TableName, "");
             for (int i = 0; i < table.TableSchema.FieldSchemas.Count; i++)
             {
-                if (table.TableSchema.FieldSchemas[i].FieldKind == TGSPFieldKind.fkInternalCalc)
+                if (table.TableSchema.FieldSchemas[i].FieldKind == TGSPFieldKind.fkForeignKey)
                 {
                     IGSPForeignKeyFieldSchema tempSchema = (IGSPForeignKeyFieldSchema)table.TableSchema.FieldSchemas[i];
                     if (tempSchema.Aggregate)

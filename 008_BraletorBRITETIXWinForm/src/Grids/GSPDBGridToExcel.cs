@@ -1,3 +1,4 @@
+using Braletor.GEP.Core;
 using Braletor.Common;
 using Braletor.BRITETIX.WinForm.Grids;
 using Braletor.BRITETIX.WinForm.Grids.Settings;
@@ -362,8 +363,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
                                             {
                                                 switch (fieldSetting.DisplayExprDataType)
                                                 {
-                                                    case (int)TDataType.dtInteger:
-                                                    case (int)TDataType.dtBigInt:
+                                                    case TGEPDataType.dtInteger:
                                                         if (GrandStrUtils.IsInteger(cellValue))
                                                         {
                                                             ASheet[i, colIndex].Value = Convert.ToInt32(cellValue);
@@ -374,8 +374,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
                                                         }
 
                                                         break;
-                                                    case (int)TDataType.dtNumeric:
-                                                    case (int)TDataType.dtDecimal:
+                                                    case TGEPDataType.dtFloat:
                                                         if (GrandStrUtils.IsNumeric(cellValue))
                                                         {
                                                             ASheet[i, colIndex].Value = Convert.ToDouble(cellValue);
@@ -385,8 +384,8 @@ namespace Braletor.BRITETIX.WinForm.Grids
                                                             ASheet[i, colIndex].Value = cellValue;
                                                         }
                                                         break;
-                                                    case (int)TDataType.dtBoolean:
-                                                    case (int)TDataType.dtString:
+                                                    case TGEPDataType.dtBoolean:
+                                                    case TGEPDataType.dtString:
                                                         ASheet[i, colIndex].Value = cellValue;
                                                         break;
                                                     default:

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using Braletor.BRITETIX;
 using Braletor.BRITETIX.Core;
 using Braletor.BRITETIX.GQL;
-using Braletor.BRITETIX.WinForm.Grids.Json;
 using Braletor.BRITETIX.WinForm.Grids.Settings;
 
 namespace Braletor.BRITETIX.WinForm.Grids
@@ -448,17 +447,17 @@ namespace Braletor.BRITETIX.WinForm.Grids
             else
                 NativeGrid.Options = DecludeOption(NativeGrid.Options, TGridOptions.goRangeSelect);
             if (GridSetting.AllowSelectRow)
-                NativeGrid.OptionExs = IncludeOptionEx(NativeGrid.OptionExs, TGridOptionExs.goSelectRow);
+                NativeGrid.OptionExs = IncludeOptionEx(NativeGrid.OptionExs, TGridOptionExs.goAllowSelectRow);
             else
-                NativeGrid.OptionExs = DecludeOptionEx(NativeGrid.OptionExs, TGridOptionExs.goSelectRow);
+                NativeGrid.OptionExs = DecludeOptionEx(NativeGrid.OptionExs, TGridOptionExs.goAllowSelectRow);
             if (GridSetting.AllowSelectCol)
-                NativeGrid.OptionExs = IncludeOptionEx(NativeGrid.OptionExs, TGridOptionExs.goSelectCol);
+                NativeGrid.OptionExs = IncludeOptionEx(NativeGrid.OptionExs, TGridOptionExs.goAllowSelectCol);
             else
-                NativeGrid.OptionExs = DecludeOptionEx(NativeGrid.OptionExs, TGridOptionExs.goSelectCol);
+                NativeGrid.OptionExs = DecludeOptionEx(NativeGrid.OptionExs, TGridOptionExs.goAllowSelectCol);
             if (GridSetting.AllowSelectAll)
-                NativeGrid.OptionExs = IncludeOptionEx(NativeGrid.OptionExs, TGridOptionExs.goSelectAll);
+                NativeGrid.OptionExs = IncludeOptionEx(NativeGrid.OptionExs, TGridOptionExs.goAllowSelectAll);
             else
-                NativeGrid.OptionExs = DecludeOptionEx(NativeGrid.OptionExs, TGridOptionExs.goSelectAll);
+                NativeGrid.OptionExs = DecludeOptionEx(NativeGrid.OptionExs, TGridOptionExs.goAllowSelectAll);
             if (GridSetting.MultiSelection)
                 NativeGrid.Options = IncludeOption(NativeGrid.Options, TGridOptions.goMultiSelection);
             else

@@ -39,7 +39,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
                 result = null;
             // fieldSetting is non-null whenever result is, so reading EditFieldName here cannot
             // hit null.
-            if (result != null && result.HorzAlignment == BRITETIXHorzAlignment.haDefault)
+            if (result != null && result.HorzAlignment == BRITETIXHorzAlignment.haAuto)
             {
                 if (!string.IsNullOrEmpty(fieldSetting.EditFieldName))
                     if (fieldSetting.EditFieldName[0] == '&' || fieldSetting.EditFieldName[0] == '#')

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using C1.C1Excel;
 using System.Windows.Forms;
+using Braletor.GEP.Core;
 using Braletor.BRITETIX.WinForm.Grids.Settings;
 
 namespace Braletor.BRITETIX.WinForm.Grids
@@ -193,8 +194,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
                         {
                             switch (LFieldSetting.DisplayExprDataType)
                             {
-                                case BRITETIXDataType.gsString://文本类型
-                                case BRITETIXDataType.gsText:
+                                case TGEPDataType.dtString://文本类型
                                     LStrField = true;
                                     // Text that reads as an integer is written as a number so that
                                     // Excel stores it as numeric. Convert.ToInt32 throws for
@@ -208,8 +208,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
                                         ASheet[LExcelRow, LExcelCol].Value = LValue;
                                     }
                                     break;
-                                case BRITETIXDataType.gsDouble://double类型
-                                case BRITETIXDataType.gsCurrency:
+                                case TGEPDataType.dtFloat://double类型
                                     // Double and currency values that do not parse are kept as
                                     // text and marked as text, which changes their default
                                     // alignment below.
@@ -225,7 +224,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
                                     break;
                                 // Date-time values are written as their display text, not as Excel
                                 // dates.
-                                case BRITETIXDataType.gsDateTime://TDateTime类型
+                                case TGEPDataType.dtDateTime://TDateTime类型
                                     ASheet[LExcelRow, LExcelCol].Value = LValue;
                                     break;
                                 default:
@@ -479,7 +478,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
                 // original cause is dropped.
                 LToExcel._xlBook.Save(LFileName);
                 Result = true;
-                Braletor.BRITETIX.WinForm.Grids.MsgBox.PromptDlg("导出到Excel文件完成");
+                Braletor.BRITETIX.WinForm.MsgBox.PromptDlg("导出到Excel文件完成");
             }
             catch
             {
@@ -528,7 +527,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
                 {
                     LToExcel._xlBook.Save(LFileName);
                     Result = true;
-                    Braletor.BRITETIX.WinForm.Grids.MsgBox.PromptDlg("导出到Excel文件完成！");
+                    Braletor.BRITETIX.WinForm.MsgBox.PromptDlg("导出到Excel文件完成！");
                 }
                 catch
                 {

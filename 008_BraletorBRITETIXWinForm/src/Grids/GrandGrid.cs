@@ -42,7 +42,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
       }
       if (NativeGrid != null)
       {
-        System.Runtime.InteropServices.Marshal.ReleaseComObject(NativeGrid);
+        Braletor.Common.GrandSysUtils.DisposeObject(NativeGrid, false);
         NativeGrid = null;
       }
       base.Dispose(disposing);

@@ -600,9 +600,9 @@ namespace Braletor.BRITETIX.WinForm.Grids
                 // cannot call back into a control that is being torn down.
                 NativeGrid.CallBack = null;
                 NativeGrid.Events = null;
-                // ReleaseComObject drops the runtime wrapper's reference; NativeGrid is set to
+                // DisposeObject releases a COM grid (or disposes a managed one); NativeGrid is set to
                 // null afterwards so a second Dispose call skips this block.
-                Marshal.ReleaseComObject(NativeGrid);
+                Braletor.Common.GrandSysUtils.DisposeObject(NativeGrid, false);
                 NativeGrid = null;
             }
             base.Dispose(disposing);

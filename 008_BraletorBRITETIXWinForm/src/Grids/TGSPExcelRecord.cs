@@ -1,10 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Braletor.BRITETIX.DataBase;
 using Braletor.BRITETIX.Core;
 using Braletor.BRITETIX.WinForm.Grids.Settings;
-using Braletor.BRITETIX.Exceptions;
 
 namespace Braletor.BRITETIX.WinForm.Grids
 {

@@ -1,5 +1,4 @@
 using System;
-using Braletor.Common.Windows.Events;
 using Braletor.BRITETIX.Core;
 
 namespace Braletor.BRITETIX.WinForm.Actions.Clipboard

@@ -5,15 +5,8 @@ using System.Windows.Forms;
 
 using Braletor.Common.Xml;
 using Braletor.Common.Text;
-using Braletor.Common.Log;
 using Braletor.BRITETIX.GQL;
 using Braletor.BRITETIX.Core;
-using Braletor.BRITETIX.Core.DataObject;
-using Braletor.BRITETIX.Core.Data;
-using Braletor.BRITETIX.Core.Data.Info;
-using Braletor.BRITETIX.Core.Data.IO;
-using Braletor.BRITETIX.Core.Data.Query;
-using Braletor.BRITETIX.WinForm.Utils;
 using Braletor.BRITETIX.WinForm.Actions.Transfer;
 using Braletor.BRITETIX.WinForm.Actions.Transfer.Rule;
 
@@ -437,14 +430,14 @@ namespace Braletor.BRITETIX.WinForm.Actions.Clipboard
                         newFieldInfo.FieldName = clipbrdTable.Fields[i].FieldName;
                         fieldSchema = clipbrdTable.TableSchema.FieldSchemas.Find(newFieldInfo.FieldName);
                     }
-                    // Hetero, calculated and nested fields are described as plain schema fields
+                    // Calculated and nested fields are described as plain schema fields
                     // with an explicit data type. Nested fields use the table type.
-                    if (new ArrayList(new object[] { TGSPFieldKind.fkHetero, TGSPFieldKind.fkCalculate, TGSPFieldKind.fkNestedField }).Contains(fieldSchema.FieldKind))
+                    if (new ArrayList(new object[] { TGSPFieldKind.fkCalc, TGSPFieldKind.fkNestedTable }).Contains(fieldSchema.FieldKind))
                     {
                         newFieldInfo.UsePropNames.Add("FieldKind");
-                        newFieldInfo.FieldKind = TGSPFieldKind.fkSchema;
+                        newFieldInfo.FieldKind = TGSPFieldKind.fkNormalData;
                         newFieldInfo.UsePropNames.Add("DataType");
-                        if (fieldSchema.FieldKind == TGSPFieldKind.fkNestedField)
+                        if (fieldSchema.FieldKind == TGSPFieldKind.fkNestedTable)
                             newFieldInfo.DataType = TGSPDataType.dtTable;
                         else
                             newFieldInfo.DataType = fieldSchema.DataType;
@@ -465,12 +458,12 @@ namespace Braletor.BRITETIX.WinForm.Actions.Clipboard
                         newFieldInfo = subModelTable.FieldInfos.Insert(-1, fieldSchema.FieldName);
                         newFieldInfo.FieldName = fieldSchema.FieldName;
 
-                        if (new ArrayList(new object[] { TGSPFieldKind.fkNestedField, TGSPFieldKind.fkHetero, TGSPFieldKind.fkCalculate }).Contains(fieldSchema.FieldKind))
+                        if (new ArrayList(new object[] { TGSPFieldKind.fkNestedTable, TGSPFieldKind.fkCalc }).Contains(fieldSchema.FieldKind))
                         {
                             newFieldInfo.UsePropNames.Add("FieldKind");
-                            newFieldInfo.FieldKind = TGSPFieldKind.fkSchema;
+                            newFieldInfo.FieldKind = TGSPFieldKind.fkNormalData;
                             newFieldInfo.UsePropNames.Add("DataType");
-                            if (fieldSchema.FieldKind == TGSPFieldKind.fkNestedField)
+                            if (fieldSchema.FieldKind == TGSPFieldKind.fkNestedTable)
                                 newFieldInfo.DataType = TGSPDataType.dtTable;
                             else
                                 newFieldInfo.DataType = fieldSchema.DataType;
@@ -491,7 +484,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Clipboard
         /// </summary>
         public static void GetStreamFromClipBoard(Stream oStream, string format)
         {
-            string data = (string)Clipboard.GetData(format);
+            string data = (string)System.Windows.Forms.Clipboard.GetData(format);
             byte[] bytData = Convert.FromBase64String(data);
             int si64DataSize = bytData.Length;
             oStream.Write(bytData, 0, si64DataSize);
@@ -507,7 +500,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Clipboard
             byte[] bytData = new byte[stream.Length];
             stream.Read(bytData, 0, bytData.Length);
             str = Convert.ToBase64String(bytData);
-            Clipboard.SetData(format, str);
+            System.Windows.Forms.Clipboard.SetData(format, str);
         }
     }
 }

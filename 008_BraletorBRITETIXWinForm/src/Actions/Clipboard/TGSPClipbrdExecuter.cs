@@ -279,9 +279,9 @@ namespace Braletor.BRITETIX.WinForm.Actions.Clipboard
                 model = BRITETIXEngine.Instance().CreateModel(false, BRITETIXEngine.Instance().DefaultGEPEngine);
                 // The model is read in design mode and then switched to runtime, matching the mode
                 // switches used when it was built.
-                model.Mode = TGSPMode.msDesign;
+                model.Mode = TGSPMode.gmDesign;
                 BRITETIXModelStreamBuilder.Read(sw, model, false);
-                model.Mode = TGSPMode.msRuntime;
+                model.Mode = TGSPMode.gmRuntime;
                 // The rule is read from the same stream straight after the model, relying on the
                 // write order in copy.
                 this._curClipbrdRule.LoadFromStream(copyStream);
@@ -448,7 +448,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Clipboard
 
             // The GEP engine is passed as null on purpose. The copy needs only schema and data.
             copyModel = BRITETIXEngine.Instance().CreateModel(false, gepEngine);
-            copyModel.Mode = TGSPMode.msDesign;
+            copyModel.Mode = TGSPMode.gmDesign;
 
             using (StreamReaderWriter sw = new StreamReaderWriter(new MemoryStreamEx(), true))
             {
@@ -465,7 +465,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Clipboard
             }
             // Native mode is set before AssignData so that appends and field writes on the copy
             // are allowed.
-            copyModel.Mode = TGSPMode.msNative;
+            copyModel.Mode = TGSPMode.gmLoad;
             for (int dataBaseIndex = 0; dataBaseIndex < copyModel.DatabaseCount; dataBaseIndex++)
             {
                 for (int tableIndex = 0; tableIndex < copyModel.GetDatabases(dataBaseIndex).Tables.Count; tableIndex++)
@@ -496,14 +496,10 @@ namespace Braletor.BRITETIX.WinForm.Actions.Clipboard
                 IGSPFieldSchema fieldSchema = tableSchema.FieldSchemas[iProp];
                 switch (fieldSchema.FieldKind)
                 {
-                    case TGSPFieldKind.fkEnumField:
+                    case TGSPFieldKind.fkEnum:
                         //枚举字段统一处理成类文本字段
-                        fieldSchema.DataType = TGSPDataType.dttString;
-                        tableSchema.FieldSchemas.ChangeFieldKind(fieldSchema.Index, TGSPFieldKind.fkTextField);
-                        break;
-                    case TGSPFieldKind.fkKeyValueBinaryField:
-                        //类文本字段统一处理成类文本字段
-                        tableSchema.FieldSchemas.ChangeFieldKind(fieldSchema.Index, TGSPFieldKind.fkTextField);
+                        fieldSchema.DataType = TGSPDataType.dtString;
+                        tableSchema.FieldSchemas.ChangeFieldKind(fieldSchema.Index, TGSPFieldKind.fkNormalData);
                         break;
                     case TGSPFieldKind.fkNestedTable:
                         //继续处理

@@ -4,14 +4,6 @@ using System.Windows.Forms;
 
 
 using Braletor.BRITETIX.Core;
-using Braletor.BRITETIX.Core.DataObject;
-using Braletor.BRITETIX.Core.Data;
-using Braletor.BRITETIX.Core.Data.Info;
-using Braletor.BRITETIX.Core.Data.IO;
-using Braletor.BRITETIX.Core.Data.Query;
-using Braletor.BRITETIX.Core.MetaData;
-using Braletor.BRITETIX.Core.MetaData.Info;
-using Braletor.BRITETIX.Core.MetaData.IO;
 using Braletor.Common.Xml;
 using Braletor.Common.Text;
 using Braletor.BRITETIX.WinForm.Actions.Transfer.Rule;

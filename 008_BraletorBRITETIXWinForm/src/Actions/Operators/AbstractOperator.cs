@@ -156,7 +156,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
 			{
 				IGSPModel model = null;
 				IGSPView view = DataSource.ViewNodes[i].ViewIntf;
-				if ((view != null) && (view.Table.TableKind != TGSPTableKind.LogicTable))
+				if ((view != null) && (view.Table.TableKind != TGSPTableKind.tkTempTable))
 				{
 					model = view.Table.Model;
 				}
@@ -212,7 +212,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
 		/// </exception>
 		protected void CheckView(IGSPView view)
 		{
-			if (view.Table.TableKind == TGSPTableKind.PropTable)
+			if (view.Table.TableKind == TGSPTableKind.tkPropTable)
 			{
 				throw new BRITETIXException(SPropTableCanNotInsert);
 			}
@@ -303,13 +303,23 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
 		}
 
 		/// <summary>
+		/// Stands for the remote table mode, whose models delay observer notifications and run
+		/// transactions. Every model of this engine does both; only a table without a model
+		/// (a free temp table) does not.
+		/// </summary>
+		private static bool InRemoteMode(IGSPModel model)
+		{
+			return model != null;
+		}
+
+		/// <summary>
 		/// 开始数据源更新
 		/// </summary>
 		protected void BeginUpdate()
 		{			
 			for (int i = 0; i < DataSource.ViewNodes.Count; ++i)
 			{
-				if (DataSource.ViewNodes[i].TableIntf.Mode == TGSPMode.Remote)
+				if (InRemoteMode(DataSource.ViewNodes[i].TableIntf.Model))
 				{
 					DataSource.ViewNodes[i].TableIntf.Model.BeginLockObservers();
 				}
@@ -326,7 +336,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
 			bool isDelayDirty = false;
 			for (int i = 0; i < DataSource.ViewNodes.Count; ++i)
 			{
-				if (DataSource.ViewNodes[i].TableIntf.Mode != TGSPMode.Remote)
+				if (!InRemoteMode(DataSource.ViewNodes[i].TableIntf.Model))
 				{
 					isDelayDirty = true;
 				}
@@ -350,7 +360,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
 			List<IGSPModel> refList = BuildRefModels();
 			for (int i = 0; i < refList.Count; ++i)
 			{
-				if (refList[i].Mode == TGSPMode.Remote)
+				if (InRemoteMode(refList[i]))
 				{
 					refList[i].BeginTransaction();
 				}
@@ -365,7 +375,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
 			List<IGSPModel> refList = BuildRefModels();
 			for (int i = 0; i < refList.Count; ++i)
 			{
-				if (refList[i].Mode == TGSPMode.Remote)
+				if (InRemoteMode(refList[i]))
 				{
 					refList[i].EndTransaction();
 				}
@@ -380,7 +390,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
 			List<IGSPModel> refList = BuildRefModels();
 			for (int i = 0; i < refList.Count; ++i)
 			{
-				if (refList[i].Mode == TGSPMode.Remote)
+				if (InRemoteMode(refList[i]))
 				{
 					refList[i].Rollback();
 				}
@@ -807,7 +817,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
 			for (int i = 0; i < view.Table.TableSchema.FieldSchemas.Count; ++i)
 			{
 				IGSPFieldSchema field = view.Table.TableSchema.FieldSchemas[i];
-				if (field.FieldKind != TGSPFieldKind.ForeignKey)
+				if (field.FieldKind != TGSPFieldKind.fkForeignKey)
 				{
 					continue;
 				}

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Braletor.BRITETIX.Core;
 using Braletor.BRITETIX.GQL;
-using Braletor.BRITETIX.WinForm.Actions.Rules;
 
 namespace Braletor.BRITETIX.WinForm.Actions.Operators
 {

@@ -223,7 +223,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
             //循环设置所有非关联字段值(外键)
             for (int i = 0; i < view.Table.TableSchema.FieldSchemas.Count; ++i)
             {
-                if (view.Table.TableSchema.FieldSchemas[i].FieldKind == TGSPFieldKind.General)
+                if (view.Table.TableSchema.FieldSchemas[i].FieldKind == TGSPFieldKind.fkNormalData)
                 {
                     if (GetRowNode(rowNo).RecordIntf.GetIsNullOf(i))
                         record.SetIsNull(record.GetFields(i).FieldName, true);
@@ -509,7 +509,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
             }
             // 维护外键
             if (viewNode.Parent != null &&
-                viewNode.Parent.TableIntf.TableKind != TGSPTableKind.Master)
+                viewNode.Parent.TableIntf.TableKind != TGSPTableKind.tkPropTable)
             {
                 RowNode parentNode = GetParent(rowNo);
                 if (parentNode != null)
@@ -764,7 +764,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
         {
             IGSPRecord result = view.NewRecord();
             Insert(view, rowNo, result, before, isTree, orderFieldName, level);
-            if (!result.IsAlone() && DataSource.CursorMoveKind == (TGSPDSCursorMoveKind.Strained))
+            if (!result.IsAlone() && DataSource.CursorMoveKind == CursorMoveKind.Auto)
                 DataSource.CurrentRecord = result;
             DoLogCommand();
             return result;
@@ -825,7 +825,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
                 EndUpdate();
             }
             // Unlike Insert, the command is logged here before AfterInsert fires.
-            if (!record.IsAlone() && DataSource.CursorMoveKind == (TGSPDSCursorMoveKind.Strained))
+            if (!record.IsAlone() && DataSource.CursorMoveKind == CursorMoveKind.Auto)
                 DataSource.CurrentRecord = record;
             DoLogCommand();
             DoDSAfterInsert(record);
@@ -848,7 +848,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
             {
                 EndUpdate();
             }
-            if (!record.IsAlone() && DataSource.CursorMoveKind == TGSPDSCursorMoveKind.Strained)
+            if (!record.IsAlone() && DataSource.CursorMoveKind == CursorMoveKind.Auto)
                 DataSource.CurrentRecord = record;
             DoLogCommand();
             DoDSAfterInsert(record);

@@ -221,7 +221,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
 
             // 缩进成功后，定位到该记录
             IGSPRecord rec = GetRowNode(rowNo).RecordIntf;
-            if (!rec.IsAlone() && (DataSource.CursorMoveKind == CursorMoveKind.BRITETIX_CMK_MILLRegion))
+            if (!rec.IsAlone() && (DataSource.CursorMoveKind == CursorMoveKind.Auto))
                 DataSource.CurrentRecord = rec;
 
             // Logged only after a successful change, since any exception above skips this.

@@ -250,7 +250,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
             }
 
             // 缩进成功后，定位到该记录
-            if (!rec.IsAlone() && (DataSource.CursorMoveKind == CursorMoveKind.BRITETIX_CMK_MILLRegion))
+            if (!rec.IsAlone() && (DataSource.CursorMoveKind == CursorMoveKind.Auto))
                 DataSource.CurrentRecord = rec;
 
             DoLogCommand();

@@ -84,7 +84,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
             }
             // This runs after EndUpdate and only on success. The moved record becomes current
             // again only if it is not alone and the cursor follows the record.
-            if (!record.IsAlone() && base.DataSource.CursorMoveKind == CursorMoveKind.FollowRecord)
+            if (!record.IsAlone() && base.DataSource.CursorMoveKind == CursorMoveKind.Auto)
             {
                 base.DataSource.CurrentRecord = record;
             }

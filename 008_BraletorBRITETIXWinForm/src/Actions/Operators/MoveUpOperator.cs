@@ -188,7 +188,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
             }
             // The current record is restored only after EndUpdate, only on success, and only for a
             // record that is not alone and with FollowRecord cursor movement.
-            if (!record.IsAlone() && base.DataSource.CursorMoveKind == CursorMoveKind.FollowRecord)
+            if (!record.IsAlone() && base.DataSource.CursorMoveKind == CursorMoveKind.Auto)
             {
                 base.DataSource.CurrentRecord = record;
             }

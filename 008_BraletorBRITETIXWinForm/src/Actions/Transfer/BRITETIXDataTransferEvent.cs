@@ -1,5 +1,4 @@
 using System;
-using Braletor.Common.Windows.Events;
 using Braletor.BRITETIX.Core;
 using Braletor.BRITETIX.WinForm.Actions.Transfer.Rule;
 

@@ -118,7 +118,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer
         {
             if (NeedRestoreOnRollBack)
             {
-                if (NeedLoadModeInTransfer || (_originMode == TGSPMode.LoadMode))
+                if (NeedLoadModeInTransfer || (_originMode == TGSPMode.gmLoad))
                 {
                     if (_originData == null)
                         _originData = new MemoryStreamEx();
@@ -133,14 +133,14 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer
         {
             if (NeedRestoreOnRollBack)
             {
-                if (NeedLoadModeInTransfer || (_originMode == TGSPMode.LoadMode))
+                if (NeedLoadModeInTransfer || (_originMode == TGSPMode.gmLoad))
 	            {
                     // The save left the stream positioned at its end, so it is rewound before
                     // reading back.
                     _originData.Position = 0;
                     // The snapshot is read in load mode, and the mode the target had before
                     // Execute is restored afterwards.
-                    _targetModel.Mode = TGSPMode.LoadMode;
+                    _targetModel.Mode = TGSPMode.gmLoad;
                     using (StreamReaderWriter reader = new StreamReaderWriter(_originData, false))
                         BRITETIXModelStreamBuilder.Read(reader, _targetModel, false);
                     _targetModel.Mode = _originMode;
@@ -154,7 +154,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer
         {
             if (NeedRestoreOnRollBack)
             {
-                if (NeedLoadModeInTransfer || (_originMode == TGSPMode.LoadMode))
+                if (NeedLoadModeInTransfer || (_originMode == TGSPMode.gmLoad))
                 {
                     // The snapshot is released and nulled so the next run saves into a fresh
                     // stream.
@@ -200,7 +200,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer
             this.NeedRestoreOnRollBack = needRestoreOnRollBack;
 
             if (NeedLoadModeInTransfer)
-                _targetModel.Mode = TGSPMode.LoadMode;
+                _targetModel.Mode = TGSPMode.gmLoad;
             // A run that threw never reaches the clear after the formula pass, so leftovers from
             // it are dropped here.
             _exprFieldBuffer.Clear();
@@ -259,9 +259,9 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer
                 _exprFieldBuffer.Clear();
                 // The switch to response mode happens only when the caller asked for it and the
                 // model is not already in that mode.
-                if (_needRuntimeModeOnFinish && this._targetModel.Mode != TGSPMode.ResponseMode)
+                if (_needRuntimeModeOnFinish && this._targetModel.Mode != TGSPMode.gmRuntime)
                 {
-                    _targetModel.Mode = TGSPMode.ResponseMode;
+                    _targetModel.Mode = TGSPMode.gmRuntime;
                 }
 
                 // EndTransfer is inside the try, so if it throws, CancelTransfer still runs.
@@ -380,7 +380,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer
         private IGSPTable GetTable(IGSPTableSchema tableSchema)
         {
             //如果是扩展表，取主表
-            if (tableSchema.TableKind == TGSPTableKind.ctkExtended)
+            if (tableSchema.TableKind == TGSPTableKind.tkNestedTable)
                 return tableSchema.OwnerFieldSchema.TableSchema.Table;
             else
                 return tableSchema.Table;
@@ -547,7 +547,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer
             {
                 IGSPField field = record.GetFields(i);
                 //只对主外键字段进行处理
-                if (field.FieldKind == TGSPFieldKind.fkMasterFK)
+                if (field.FieldKind == TGSPFieldKind.fkForeignKey)
                 {
                     if (!field.IsNull)
                     {
@@ -572,7 +572,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer
         /// </summary>
         private bool CheckCanTransferRecord(IGSPRecord sourceRecord, IGSPTable sourceTable, IGSPTable targetTable, BRITETIXTableRule tableRule)
         {
-            if ((targetTable.TableKind == TGSPTableKind.ctkExtended) && (sourceTable.TableKind != TGSPTableKind.ctkExtended) && tableRule.NestedMasterTables.Count > 0)
+            if ((targetTable.TableKind == TGSPTableKind.tkNestedTable) && (sourceTable.TableKind != TGSPTableKind.tkNestedTable) && tableRule.NestedMasterTables.Count > 0)
             {
                 for (int i = 0; i < tableRule.NestedMasterTables.Count; i++)
                 {
@@ -644,7 +644,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer
                         matchFieldNames += ';' + fieldRules[i].TargetFieldName;
                     IGSPFieldSchema field = targetTable.TableSchema.FieldSchemas.Find(fieldRules[i].TargetFieldName);
                     object value = sourceRecord.EvalExpr(fieldRules[i].SourceExpr).AsVariant;
-                    if ((fieldRules[i].SourceFieldIsForeignKey) && (field.FieldKind == TGSPFieldKind.fkMasterFK))
+                    if ((fieldRules[i].SourceFieldIsForeignKey) && (field.FieldKind == TGSPFieldKind.fkForeignKey))
                     {
                         IGSPTableSchema srcMaster = (sourceTable.TableSchema.FieldSchemas[fieldRules[i].SourceFieldIndex] as IGSPForeignKeyFieldSchema).MasterTableSchema;
                         BRITETIXSourceTable sourceMasterTable = Rule.SourceTables.Find(srcMaster.Table.Database.Name, srcMaster.FullName);//源主表
@@ -675,7 +675,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer
                     // exception leaves FindMatchRecord.
                     switch (field.DataType)
                     {
-                        case TGSPDataType.dtCurrency:
+                        case TGSPDataType.dtDecimal:
                             value = decimal.Parse(value.ToString());
                             break;
                         case TGSPDataType.dtDateTime:
@@ -684,14 +684,14 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer
                         case TGSPDataType.dtInt64:
                             value = long.Parse(value.ToString());
                             break;
-                        case TGSPDataType.dtInt16:
-                        case TGSPDataType.dtUInt16:
+                        case TGSPDataType.dtSmallInt:
+                        case TGSPDataType.dtWord:
                             value = short.Parse(value.ToString());
                             break;
-                        case TGSPDataType.dtUInt8:
+                        case TGSPDataType.dtByte:
                             value = byte.Parse(value.ToString());
                             break;
-                        case TGSPDataType.dtInt32:
+                        case TGSPDataType.dtLongInt:
                             value = int.Parse(value.ToString());
                             break;
                     }
@@ -744,7 +744,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer
         private IGSPRecord GetTargetRecord(IGSPRecord sourceRecord, BRITETIXRecordRule recordRule, IGSPTable sourceTable, IGSPTable targetTable, ref TGSPTransferMode transferMode, ref bool needOverride)
         {
             IGSPRecord targetRecord = null;
-            if (targetTable.TableKind == TGSPTableKind.ctkCommon)   //取普通表第一个记录
+            if (targetTable.TableKind == TGSPTableKind.tkPropTable)   //取属性表第一个记录
             {
                 targetRecord = targetTable.GetRecords(0);
                 transferMode = TGSPTransferMode.gtmOverride;
@@ -1334,16 +1334,16 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer
                                         continue;
                                     }
 
-                                    // Numeric text from an untyped or text-expression source is
+                                    // Numeric text from a string or text source is
                                     // parsed with double.Parse, so "12.5" becomes 12.5. Formula
                                     // targets take the text as an expression instead.
-                                    if ((baseFieldType == TGSPBaseDataType.gtInteger ||
-                                        baseFieldType == TGSPBaseDataType.gtFloat) &&
-                                        (sourceField.DataType == TGSPDataType.dtUnknown || sourceField.DataType == TGSPDataType.dtTextExpr)
+                                    if ((baseFieldType == TGSPBaseDataType.bdtInteger ||
+                                        baseFieldType == TGSPBaseDataType.bdtFloat) &&
+                                        (sourceField.DataType == TGSPDataType.dtString || sourceField.DataType == TGSPDataType.dtText)
                                         && !sourceField.IsInvalid)
                                     {
                                         //源字段为文本格式的数字强制转换
-                                        if (targetField.FieldKind == TGSPFieldKind.fkCalculate)
+                                        if (targetField.FieldKind == TGSPFieldKind.fkCalc)
                                             AddToExprFieldBuffer(sourceField, targetField, sourceField.AsString);
                                         else
                                             targetField.AsFloat = double.Parse(sourceField.AsString);
@@ -1392,12 +1392,12 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer
         /// <param name="isAssignExpression">是否赋值表达式(浅绿色&公式)</param>
         public void AssignFieldValue(IGSPField sourceField, IGSPField targetField, bool isNegative, bool isAssignExpression)
         {
-            if (sourceField.FieldKind == TGSPFieldKind.fkCalculate)
+            if (sourceField.FieldKind == TGSPFieldKind.fkCalc)
             {
                 //公式源字段
                 if (isAssignExpression)
                 {
-                    if (targetField.FieldKind == TGSPFieldKind.fkCalculate)
+                    if (targetField.FieldKind == TGSPFieldKind.fkCalc)
                         AddToExprFieldBuffer(sourceField, targetField, sourceField.Expression);
                     else
                         targetField.AsString = sourceField.Expression;
@@ -1409,8 +1409,8 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer
                 return;
 
             if (isAssignExpression && 
-                (sourceField.FieldKind == TGSPFieldKind.fkData) && sourceField.DataIsNull &&
-                (targetField.FieldKind == TGSPFieldKind.fkData))
+                (sourceField.FieldKind == TGSPFieldKind.fkNormalData) && sourceField.DataIsNull &&
+                (targetField.FieldKind == TGSPFieldKind.fkNormalData))
             {
                 //clear historical assigned expression here
                 targetField.IsNull = true;
@@ -1423,9 +1423,9 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer
                 return;
             }
 
-            if (targetField.FieldKind == TGSPFieldKind.fkCalculate)
+            if (targetField.FieldKind == TGSPFieldKind.fkCalc)
             {
-                if (targetField.BaseDataType == TGSPBaseDataType.gtString)
+                if (targetField.BaseDataType == TGSPBaseDataType.bdtString)
                     AddToExprFieldBuffer(sourceField, targetField, "'" + sourceField.AsString + "'");
                 else
                     AddToExprFieldBuffer(sourceField, targetField, sourceField.AsString);
@@ -1434,30 +1434,30 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer
 
             switch (targetField.BaseDataType)
             {
-                case TGSPBaseDataType.gtInteger:
+                case TGSPBaseDataType.bdtInteger:
                     if (isNegative)
                         targetField.AsInteger = -sourceField.AsInteger;
                     else
                         targetField.AsInteger = sourceField.AsInteger;
                     break;
-                case TGSPBaseDataType.gtFloat:
+                case TGSPBaseDataType.bdtFloat:
                     if (isNegative)
                         targetField.AsFloat = -sourceField.AsFloat;
                     else
                         targetField.AsFloat = sourceField.AsFloat;
                     break;
-                case TGSPBaseDataType.gtDateTime:
+                case TGSPBaseDataType.bdtDatetime:
                     if (isNegative)
                         throw new BRITETIXException("表达式结果数据类型非法", 13);
                     targetField.AsFloat = sourceField.AsFloat;
                     break;
-                case TGSPBaseDataType.gtString:
+                case TGSPBaseDataType.bdtString:
                     if (targetField.FieldSchema.IsUniCode && sourceField.FieldSchema.IsUniCode)
                         targetField.AsWideString = sourceField.AsWideString;
                     else
                         targetField.AsString = sourceField.AsString;
                     break;
-                case TGSPBaseDataType.gtBoolean:
+                case TGSPBaseDataType.bdtBoolean:
                     targetField.AsBoolean = sourceField.AsBoolean;
                     break;
                 default:

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Security.Permissions;
-using Braletor.Common.Util;
 using Braletor.BRITETIX.Core;
 using Braletor.BRITETIX.GQL;
 using Braletor.BRITETIX.WinForm.Actions;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Braletor.Common.Xml;
 using Braletor.GEP.Core;
 using Braletor.BRITETIX.Core;
-using Braletor.BRITETIX.WinForm.Controls;
 
 namespace Braletor.BRITETIX.WinForm.Grids.Settings
 {

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using Braletor.Common;
-using Braletor.Common.Util;
 using Braletor.Common.IO;
 using Braletor.GEP.Core;
 using Braletor.BRITETIX.Core;
@@ -201,6 +200,7 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
 		public static int TransDataType(TGSPDataType ADataType)
 		{
 			int result;
+#if false // 005 has no Guid, NText or XML type
 			// A Guid type is mapped before taking the base type, so it yields 12 even if its base
 			// type would fall into another case.
 			if (ADataType == TGSPDataType.dtGuid)
@@ -209,31 +209,38 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
 			}
 			else
 			{
+#endif
 				switch (BRITETIXHelper.BaseDataTypeOf(ADataType))
 				{
-					case TGSPBaseDataType.dtString:
+					case TGSPBaseDataType.bdtString:
 						result = 10;
 						break;
+#if false // 005 has no Guid, NText or XML type
 					case TGSPBaseDataType.dtNText:
 						result = 17;
 						break;
 					case TGSPBaseDataType.dtXML:
 						result = 11;
 						break;
-					case TGSPBaseDataType.dtDate:
+#endif
+					case TGSPBaseDataType.bdtDatetime:
 						result = 14;
 						break;
-					case TGSPBaseDataType.dtBoolean:
+					case TGSPBaseDataType.bdtBoolean:
 						result = 13;
 						break;
+#if false // 005 has no Guid, NText or XML type
 					case TGSPBaseDataType.dtGuid:
 						result = 12;
 						break;
+#endif
 					default:
 						result = 0;
 						break;
 				}
+#if false // 005 has no Guid, NText or XML type
 			}
+#endif
 
 			return result;
 		}
@@ -246,34 +253,42 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
 		public static int TransFieldDataType(TGSPDataType ADataType)
 		{
 			int result;
+#if false // 005 has no Guid, NText or XML type
 			if (ADataType == TGSPDataType.dtGuid)
 			{
 				result = 12;
 			}
 			else
 			{
+#endif
 				switch (BRITETIXHelper.BaseDataTypeOf(ADataType))
 				{
-					case TGSPBaseDataType.dtString:
+					case TGSPBaseDataType.bdtString:
 						result = 30;
 						break;
+#if false // 005 has no Guid, NText or XML type
 					case TGSPBaseDataType.dtXML:
 						result = 31;
 						break;
-					case TGSPBaseDataType.dtDate:
+#endif
+					case TGSPBaseDataType.bdtDatetime:
 						result = 34;
 						break;
-					case TGSPBaseDataType.dtBoolean:
+					case TGSPBaseDataType.bdtBoolean:
 						result = 33;
 						break;
+#if false // 005 has no Guid, NText or XML type
 					case TGSPBaseDataType.dtGuid:
 						result = 32;
 						break;
+#endif
 					default:
 						result = 0;
 						break;
 				}
+#if false // 005 has no Guid, NText or XML type
 			}
+#endif
 			return result;
 		}
 

@@ -5,7 +5,6 @@ using System.Collections;
 using Braletor.BRITETIX.WinForm;
 using Braletor.BRITETIX.Core;
 using Braletor.Common.Xml;
-using Braletor.BRITETIX.Core.Mapping;
 
 namespace Braletor.BRITETIX.WinForm.Grids.Settings
 {

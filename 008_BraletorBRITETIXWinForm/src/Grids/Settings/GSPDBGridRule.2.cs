@@ -1,5 +1,3 @@
-using Braletor.Common.GDI;
-using Braletor.Common.GQL.Expression;
 using Braletor.Common.IO;
 using Braletor.BRITETIX.Core;
 using System.IO;

@@ -1,4 +1,3 @@
-using Braletor.Common.GDI;
 using Braletor.Common.IO;
 using Braletor.BRITETIX.Core;
 using System;

@@ -6,7 +6,6 @@ using Braletor.BRITETIX.WinForm;
 using Braletor.BRITETIX.WinForm.Grids;
 using Braletor.BRITETIX.Core;
 using Braletor.Common.Xml;
-using Braletor.BRITETIX.Core.Mapping;
 
 namespace Braletor.BRITETIX.WinForm.Grids.Settings
 {

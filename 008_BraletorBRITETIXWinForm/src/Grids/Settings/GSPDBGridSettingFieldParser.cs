@@ -118,8 +118,8 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
                         node.Data.AsBoolean = Field.Readonly;
                         break;
                     case fvIsExprField:
-                        // Both calculated and lookup fields count as expression fields.
-                        node.Data.AsBoolean = (new ArrayList(new TGSPFieldKind[] { TGSPFieldKind.fkCalculated, TGSPFieldKind.fkLookup }).Contains(Field.FieldSchema.FieldKind));
+                        // Both calculated and expression fields count as expression fields.
+                        node.Data.AsBoolean = (new ArrayList(new TGSPFieldKind[] { TGSPFieldKind.fkCalc, TGSPFieldKind.fkExpr }).Contains(Field.FieldSchema.FieldKind));
                         break;
                     case fvIsNull:
                         node.Data.AsBoolean = Field.IsNull;

@@ -164,7 +164,7 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings {
 			} else {
 				// An empty variable code after a data-source prefix is typed as an integer.
 				if(aInfo.VarCode == "") {
-					datetype = BRITETIXDataType.sdtInteger;
+					datetype = TGEPDataType.dtInteger;
 					return;
 				}
 				
@@ -198,37 +198,37 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings {
 			bool result = true;
 
 			if (varCode.ToLower().Equals( "@Level".ToLower()) ){
-				datatype = BRITETIXDataType.sdtInteger;
+				datatype = TGEPDataType.dtInteger;
 				node.Tag = -2;
 			} else if (varCode.ToLower().Equals( "@RowNo".ToLower()) ){
-				datatype = BRITETIXDataType.sdtInteger;
+				datatype = TGEPDataType.dtInteger;
 				node.Tag = -3;
 			} else if (varCode.ToLower().Equals( "@OrderNo".ToLower()) ){
-				datatype = BRITETIXDataType.sdtInteger;
+				datatype = TGEPDataType.dtInteger;
 				node.Tag = -4;
 			} else if (varCode.ToLower().Equals( "@IsRoot".ToLower()) ){
-				datatype = BRITETIXDataType.sdtBoolean;
+				datatype = TGEPDataType.dtBoolean;
 				node.Tag = -5;
 			} else if (varCode.ToLower().Equals( "@IsLeaf".ToLower()) ){
-				datatype = BRITETIXDataType.sdtBoolean;
+				datatype = TGEPDataType.dtBoolean;
 				node.Tag = -6;
 			} else if (varCode.ToLower().Equals( "@IsTotal".ToLower()) ){
-				datatype = BRITETIXDataType.sdtBoolean;
+				datatype = TGEPDataType.dtBoolean;
 				node.Tag = -7;
 			} else if (varCode.ToLower().Equals( "@IsLabel".ToLower()) ){
-				datatype = BRITETIXDataType.sdtBoolean;
+				datatype = TGEPDataType.dtBoolean;
 				node.Tag = -8;
 			} else if (varCode.ToLower().Equals( "@CurrentRowNo".ToLower()) ){
-				datatype = BRITETIXDataType.sdtInteger;
+				datatype = TGEPDataType.dtInteger;
 				node.Tag = -9;
 			} else if (varCode.ToLower().Equals( "@CellValue".ToLower()) ){
-				datatype = BRITETIXDataType.sdtString;
+				datatype = TGEPDataType.dtString;
 				node.Tag = -10;
 			} else if (varCode.ToLower().Equals( "@RecNo".ToLower()) ){
-				datatype = BRITETIXDataType.sdtInteger;
+				datatype = TGEPDataType.dtInteger;
 				node.Tag = -11;
 			} else if (varCode.ToLower().Equals( "@ColNo".ToLower()) ){
-				datatype = BRITETIXDataType.sdtInteger;
+				datatype = TGEPDataType.dtInteger;
 				node.Tag = -12;
 			} else {
 				datatype = 0;
@@ -256,7 +256,7 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings {
 				IGSPVarInfo varInfo;
 				AddVarCode(varCode.Substring(1), out varInfo);
 				if(nInd != -1) {
-					datetype = BRITETIXDataType.sdtString;
+					datetype = TGEPDataType.dtString;
 					return result;
 				}
 				if(varInfo == null || varInfo.FieldIndex == -1) {
@@ -265,20 +265,20 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings {
 				if(varInfo.TableSchema != this.TableSchema()) {
 					return false;
 				}
-				datetype = BRITETIXDataType.sdtString;
+				datetype = TGEPDataType.dtString;
 				node.Tag = varInfo.FieldIndex;
 			} else {
 				int nInd = this.TableSchema().FieldSchemas.IndexOf(varCode);
 				if(nInd != -1) {
 					// Expression fields are tagged -100, which matches CExtPropsTag, and are typed
 					// as strings.
-					if(this.TableSchema().FieldSchemas[nInd].FieldKind == TGSPFieldKind.fkExprField) {
+					if(this.TableSchema().FieldSchemas[nInd].FieldKind == TGSPFieldKind.fkExpr) {
 						node.Tag = -100;
-						datetype = BRITETIXDataType.sdtString;
+						datetype = TGEPDataType.dtString;
 						return result;
 					}
 					node.Tag = nInd;
-					datetype = (byte)ConfigurationHelper.TransFieldDataType(this.TableSchema().FieldSchemas[nInd].DataType);
+					datetype = BRITETIXHelper.TransDataType(this.TableSchema().FieldSchemas[nInd].DataType);
 					IGSPVarInfo aVarInfo;
 					AddVarCode(varCode, out aVarInfo);
 				} else {
@@ -416,36 +416,40 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings {
 					case TGSPBaseDataType.bdtInteger:
 						datetime = 21;
 						break;
+#if false // 005 has no currency base type (decimal is a float)
 					case TGSPBaseDataType.bdtCurrency:
 						datetime = 22;
 						break;
+#endif
 					case TGSPBaseDataType.bdtFloat:
-						datetime = 23;
+						datetime = 22;
 						break;
-					case TGSPBaseDataType.bdtDateTime:
+					case TGSPBaseDataType.bdtDatetime:
 						datetime = 24;
 						break;
 					}
 
 				}else if (funcName.ToLower().Equals( "Count".ToLower())) {
-					datetime = BRITETIXDataType.sdtInteger;
+					datetime = TGEPDataType.dtInteger;
 				}else if (funcName.ToLower().Equals( "Average".ToLower())) {
 					datetime = 11;
 				} else{
 					switch(fieldDateType) {
 					case TGSPBaseDataType.bdtString:
-						datetime = BRITETIXDataType.sdtInteger;
+						datetime = TGEPDataType.dtInteger;
 						break;
 					case TGSPBaseDataType.bdtInteger:
 						datetime = 11;
 						break;
+#if false // 005 has no currency base type (decimal is a float)
 					case TGSPBaseDataType.bdtCurrency:
 						datetime = 12;
 						break;
+#endif
 					case TGSPBaseDataType.bdtFloat:
-						datetime = 13;
+						datetime = 12;
 						break;
-					case TGSPBaseDataType.bdtDateTime:
+					case TGSPBaseDataType.bdtDatetime:
 						datetime = 14;
 						break;
 					}

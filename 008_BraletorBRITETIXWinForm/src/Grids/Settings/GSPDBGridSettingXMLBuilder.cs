@@ -2,7 +2,6 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
 {
     using Braletor.Common.Xml;
     using Braletor.BRITETIX.Core;
-    using Braletor.BRITETIX.WinForm.Interfaces;
     using System;
     using System.Collections;
     using System.Drawing;

@@ -2,7 +2,6 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
 {
     using Braletor.Common.Xml;
     using Braletor.BRITETIX.Core;
-    using Braletor.BRITETIX.WinForm.GridUtils;
     using System;
     using System.Collections;
     using System.Drawing;
@@ -21,13 +20,12 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
         /// Converts an option bit set from a 1.0.3-or-earlier file into the newer BRITETIXGridOption
         /// numbering. ggoShowFieldName and ggoShowRowNo have no newer counterpart and are dropped.
         /// Values below 1 keep their number, values 2 to 8 move down by one, and values from 9 up
-        /// move down by two. For example, old 5 becomes 4 and old 10 becomes 8. The returned list
-        /// holds ints, not BRITETIXGridOption values.
+        /// move down by two. For example, old 5 becomes 4 and old 10 becomes 8.
         /// </summary>
         public static ArrayList Read_ReadOldVertionOptions_TransOptions(int aOldOptions)
         {
             ArrayList list;
-            ArrayList list2 = new ArrayList(aOldOptions);
+            ArrayList list2 = ReadOptionSet(aOldOptions, typeof(BRITETIXOldGridOption));
             ArrayList list3 = new ArrayList();
             // Walks every defined old option instead of the input, so only declared enum members
             // can come out of the mapping.
@@ -61,12 +59,26 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
                         {
                             num = ((int) option) - 2;
                         }
-                        list3.Add(num);
+                        list3.Add((BRITETIXGridOption)num);
                         break;
                     }
                 }
             }
             return (list = list3);
+        }
+
+        /// <summary>
+        /// The options of a packed option set: bit n stands for the option whose value is n.
+        /// </summary>
+        public static ArrayList ReadOptionSet(int bits, Type optionType)
+        {
+            ArrayList result = new ArrayList();
+            foreach (object option in Enum.GetValues(optionType))
+            {
+                if ((bits & (1 << (int)option)) != 0)
+                    result.Add(option);
+            }
+            return result;
         }
 
         /// <summary>
@@ -86,7 +98,7 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
             }
             else
             {
-                list = new ArrayList(asInteger);
+                list = ReadOptionSet(asInteger, typeof(BRITETIXGridOption));
             }
             // Each of these options first appeared in the version named in its check. Files older
             // than that never stored it, so it is forced on to keep the behaviour those files had.

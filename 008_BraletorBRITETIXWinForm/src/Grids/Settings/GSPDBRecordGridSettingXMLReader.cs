@@ -15,7 +15,7 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
 	{
 		public static void ReadOldVertionOptions(IXMLNode node, GSPDBRecordGridSetting gridSetting)
 		{
-            ArrayList optionSet = new ArrayList(node.AsInteger);
+            ArrayList optionSet = GSPDBGridSettingXMLReader.ReadOptionSet(node.AsInteger, typeof(BRITETIXGridOption));
             // Files older than these versions have no flag for these options, and their grids
             // showed them as on. The flags are added so those grids keep their former look.
             if (BRITETIXHelper.EvaluateVersion(GSPDBGridSettingXMLBuilder.GOldVersion) < BRITETIXHelper.EvaluateVersion("1.0.17"))

@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Braletor.BRITETIX.Grids.Attribute;
 using Braletor.Common.Xml;
-using Braletor.Common.GrandDataStructure;
-using Braletor.BRITETIX.Grids.GridRules;
-using Braletor.BRITETIX.Grids.Shared;
 
 namespace Braletor.BRITETIX.WinForm.Grids.Settings
 {

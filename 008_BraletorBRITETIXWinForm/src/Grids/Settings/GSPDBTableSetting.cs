@@ -4,7 +4,6 @@ using System.Collections;
 using Braletor.BRITETIX.WinForm;
 using Braletor.BRITETIX.Core;
 using Braletor.Common.IO;
-using Braletor.BRITETIX.Core.Mapping;
 
 
 namespace Braletor.BRITETIX.WinForm.Grids.Settings

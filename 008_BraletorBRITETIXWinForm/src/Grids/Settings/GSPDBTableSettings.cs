@@ -3,7 +3,6 @@ using System.IO;
 using Braletor.BRITETIX.WinForm;
 using Braletor.Common.IO;
 using Braletor.BRITETIX.Core;
-using Braletor.BRITETIX.Core.Mapping;
 
 namespace Braletor.BRITETIX.WinForm.Grids.Settings
 {

@@ -25,7 +25,7 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings {
 		/// </summary>
 		public GSPDBTitleCell this[string caption] {
 			get {
-				foreach (var item in Cells) {
+				foreach (GSPDBTitleCell item in Cells) {
 					if(string.Compare(item.Caption, caption, true) == 0) {
 						return item;
 					}

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Braletor.GEP.Core;
 using Braletor.BRITETIX.Core;
 using System.IO;
-using Braletor.Common.Utility;
 
 namespace Braletor.BRITETIX.WinForm.Grids.Settings
 {
@@ -334,7 +333,7 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
 
                         // The expression is a plain field name only when it is a single resolved
                         // name variable pointing at a real field.
-                        _displayExprIsFieldName = DisplayParser.Parser.Root.NodeType == TGEPNodeType.ntvNameInited &&
+                        _displayExprIsFieldName = DisplayParser.Parser.Root.NodeType == TGEPNodeType.ntVar &&
                             DisplayParser.VarCount == 1 &&
                             DisplayParser.VarInfos[0] != null &&
                             DisplayParser.VarInfos[0].FieldIndex != -1;
@@ -560,8 +559,8 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
             }
 
             return fieldSchema.FieldKind == TGSPFieldKind.fkEnum
-                || fieldSchema.FieldKind == TGSPFieldKind.fkSubEnum
-                || fieldSchema.DataType == TGSPDataType.dtTime;
+                || fieldSchema.FieldKind == TGSPFieldKind.fkEnum
+                || fieldSchema.DataType == TGSPDataType.dtDateTime;
         }
         protected bool IsValidFieldName(string fieldName)
         {

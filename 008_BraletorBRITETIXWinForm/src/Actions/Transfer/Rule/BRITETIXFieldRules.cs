@@ -47,8 +47,8 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer.Rule
             // NestedTable targets are dropped only after they have compiled.
             for (int i = Count - 1; i >= 0; i--)
             {
-                if ((this[i].TargetFieldSchema.FieldKind == Core.TGSPFieldKind.Calc) || 
-                    (this[i].TargetFieldSchema.FieldKind == Core.TGSPFieldKind.NestedTable))
+                if ((this[i].TargetFieldSchema.FieldKind == Core.TGSPFieldKind.fkCalc) || 
+                    (this[i].TargetFieldSchema.FieldKind == Core.TGSPFieldKind.fkNestedTable))
                 {
                     RemoveAt(i);
                 }

@@ -95,7 +95,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer.Rule
             // evaluate to Boolean against the source table.
             if (!String.IsNullOrEmpty(_matchExpr))
             {
-                if (!context.SourceTable.TableSchema.CheckExpr(_matchExpr, Core.TGSPDataType.Boolean))
+                if (!context.SourceTable.TableSchema.CheckExpr(_matchExpr, Core.TGSPDataType.dtBoolean))
                 {
                     throw new BRITETIXRecordLevelRuleException(
                         String.Format(

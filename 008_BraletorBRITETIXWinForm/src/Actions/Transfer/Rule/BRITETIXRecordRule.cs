@@ -189,9 +189,8 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer.Rule
                     IGSPFieldSchema targetFieldSchema =
                         context.TargetTable.TableSchema.FieldSchemas[i];
                     //计算字段不需要同步
-                    if ((targetFieldSchema.FieldKind != TGSPFieldKind.Detail) &&
-                        (targetFieldSchema.FieldKind != TGSPFieldKind.Calc) &&
-                        (targetFieldSchema.FieldKind != TGSPFieldKind.NestedTable))
+                    if ((targetFieldSchema.FieldKind != TGSPFieldKind.fkCalc) &&
+                        (targetFieldSchema.FieldKind != TGSPFieldKind.fkNestedTable))
                     {
                         String tmpFieldName = targetFieldSchema.FieldName;
                         if (_compiledFieldRules.FindTarget(tmpFieldName) == null)
@@ -199,7 +198,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer.Rule
                             IGSPFieldSchema sourceFieldSchema =
                                 context.SourceTable.TableSchema.FieldSchemas.Find(tmpFieldName);
                             if ((sourceFieldSchema != null) &&
-                                (sourceFieldSchema.FieldKind != TGSPFieldKind.NestedTable) &&
+                                (sourceFieldSchema.FieldKind != TGSPFieldKind.fkNestedTable) &&
                                 (!_allFieldRuleNames.Contains(tmpFieldName)))
                             {
                                 BRITETIXFieldRule newFieldRule = new BRITETIXFieldRule();
@@ -207,8 +206,8 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer.Rule
                                 // the same object, the later assignments still reach the list.
                                 _compiledFieldRules.Add(newFieldRule);
                                 //如果是主表索引则用“&”否则值会传不进去
-                                if ((sourceFieldSchema.FieldKind == TGSPFieldKind.MasterIndex) &&
-                                    targetFieldSchema.FieldKind == TGSPFieldKind.MasterIndex)
+                                if ((sourceFieldSchema.FieldKind == TGSPFieldKind.fkForeignKey) &&
+                                    targetFieldSchema.FieldKind == TGSPFieldKind.fkForeignKey)
                                 {
                                     newFieldRule.SourceExpr = "&" + tmpFieldName;
                                 }
@@ -230,14 +229,14 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer.Rule
                 }
             }
 
-            // For each unmapped Master field whose master table is also a transfer target fed from
+            // For each unmapped foreign key field whose master table is also a transfer target fed from
             // this same source, link it with "?". When the source is a nested detail and the
             // target is not, link it with "??" through the source's owner table instead.
             for (int i = 0; i < context.TargetTable.TableSchema.FieldSchemas.Count; i++)
             {
                 IGSPFieldSchema targetFieldSchema =
                     context.TargetTable.TableSchema.FieldSchemas[i];
-                if ((targetFieldSchema.FieldKind == TGSPFieldKind.Master) &&
+                if ((targetFieldSchema.FieldKind == TGSPFieldKind.fkForeignKey) &&
                     (_compiledFieldRules.FindTarget(targetFieldSchema.FieldName) == null))
                 {
                         IGSPTableSchema masterTableSchema =
@@ -256,9 +255,9 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer.Rule
                             }
                             //如果源表是从表，目标表是主表,找到源表上面一层的主表
                             else if((context.SourceTable.TableSchema.TableKind
-                                == TGSPTableKind.Detail2) &&
+                                == TGSPTableKind.tkNestedTable) &&
                                 (context.TargetTable.TableSchema.TableKind !=
-                                TGSPTableKind.Detail2))
+                                TGSPTableKind.tkNestedTable))
                             {
                                 masterTableSchema = context.SourceTable.TableSchema.OwnerFieldSchema.TableSchema;
                                 BRITETIXSourceTable sourceTable = context.SourceTables.Find(masterTableSchema);
@@ -282,7 +281,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer.Rule
             _extendRecordRules.Compile(context);
             if (!String.IsNullOrEmpty(_matchExpr))
             {
-                if (!context.SourceTable.TableSchema.CheckExpr(_matchExpr, TGSPDataType.Boolean))
+                if (!context.SourceTable.TableSchema.CheckExpr(_matchExpr, TGSPDataType.dtBoolean))
                 {
                     throw new BRITETIXRecordRuleException(
                         String.Format(

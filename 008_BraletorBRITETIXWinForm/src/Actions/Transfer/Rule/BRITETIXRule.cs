@@ -1,5 +1,3 @@
-using Braletor.BRITETIX.MetaData;
-using Braletor.Common.XMLPersistent;
 using Braletor.BRITETIX.Core;
 using Braletor.Common.Xml;
 

@@ -172,9 +172,9 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer.Rule
                 }
                 _tableSchema = _tempTable.TableSchema;
             }
-            // A Detail2 table finds its master source table among the sources. If that master is
+            // A nested table finds its master source table among the sources. If that master is
             // not a source, the reference stays null.
-            if (_tableSchema.TableKind == TGSPTableKind.Detail2)
+            if (_tableSchema.TableKind == TGSPTableKind.tkNestedTable)
             {
                 _nestedTableMasterSourceTable =
                     context.SourceTables.Find(_tableSchema.OwnerFieldSchema.TableSchema.Table.Database.Name,
@@ -191,7 +191,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer.Rule
             }
             else
             {
-                if (!_tableSchema.CheckExpr(_enableExpr, TGSPDataType.Boolean))
+                if (!_tableSchema.CheckExpr(_enableExpr, TGSPDataType.dtBoolean))
                 {
                     throw new BRITETIXSourceTableException(
                     String.Format(
@@ -199,12 +199,12 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer.Rule
                         FullName,
                         _enableExpr), this);
                 }
-                // The expression is evaluated once, here, against the current data. For Detail2
+                // The expression is evaluated once, here, against the current data. For nested
                 // tables it is evaluated on the master source's table. Any failure during
                 // evaluation, including a null master, disables the table instead of throwing.
                 try
                 {
-                    if (_tableSchema.TableKind == TGSPTableKind.Detail2)
+                    if (_tableSchema.TableKind == TGSPTableKind.tkNestedTable)
                     {
                         _enabled =
                             _nestedTableMasterSourceTable.TableSchema.Table.EvalExpr(EnableExpr).AsBoolean;
@@ -221,7 +221,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer.Rule
             }
             // The filter is only validated for enabled, non-SQL tables, so a disabled table with a
             // bad filter still compiles.
-            if ((Enabled == true) && !_isSQL && !string.IsNullOrEmpty(_filter) && !_tableSchema.CheckExpr(_filter, TGSPDataType.Boolean))
+            if ((Enabled == true) && !_isSQL && !string.IsNullOrEmpty(_filter) && !_tableSchema.CheckExpr(_filter, TGSPDataType.dtBoolean))
             {
                 throw new BRITETIXSourceTableException(
                                         String.Format(

@@ -99,8 +99,8 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer.Rule
 
       // When both sides are nested, the owners of both must be configured and paired by another
       // rule, or compilation fails.
-      if ((SourceTable.TableSchema.TableKind == TGSPTableKind.tkNested) &&
-           (TargetTable.TableSchema.TableKind == TGSPTableKind.tkNested))
+      if ((SourceTable.TableSchema.TableKind == TGSPTableKind.tkNestedTable) &&
+           (TargetTable.TableSchema.TableKind == TGSPTableKind.tkNestedTable))
       {
         IGSPTableSchema tbl = SourceTable.TableSchema.OwnerFieldSchema.TableSchema;
         BRITETIXSourceTable sourceTab = context.SourceTables.Find(tbl);
@@ -115,7 +115,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer.Rule
       // Rebuilt on every compile; left empty unless a non-nested source feeds a nested target.
       _nestedFKIndexs = new List<List<int>>();
       _nestedMasterTables = new List<BRITETIXSourceTable>();
-      if ((SourceTable.TableSchema.TableKind != TGSPTableKind.tkNested) && (TargetTable.TableSchema.TableKind == TGSPTableKind.tkNested))
+      if ((SourceTable.TableSchema.TableKind != TGSPTableKind.tkNestedTable) && (TargetTable.TableSchema.TableKind == TGSPTableKind.tkNestedTable))
       {
         // Target's owning table, found among the configured targets; if absent, no masters are
         // collected.

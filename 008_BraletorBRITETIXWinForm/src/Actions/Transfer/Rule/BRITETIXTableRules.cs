@@ -4,7 +4,6 @@ using Braletor.Common.Xml;
 using Braletor.BRITETIX.Core;
 using Braletor.BRITETIX.WinForm.Actions.Transfer.Rule;
 using System.Xml.Serialization;
-using Braletor.Common.Util;
 
 namespace Braletor.BRITETIX.WinForm.Actions.Transfer.Rule
 {

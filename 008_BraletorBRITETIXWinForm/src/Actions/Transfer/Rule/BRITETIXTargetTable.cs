@@ -1,7 +1,6 @@
 using System;
 using Braletor.BRITETIX.Core;
 using Braletor.Common.Xml;
-using Braletor.Common.Util;
 using Braletor.BRITETIX.WinForm.Actions;
 using Braletor.BRITETIX.WinForm.Actions.Transfer.Rule;
 

@@ -106,7 +106,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer.Rule
                 if (tmpTable != null)
                 {
                     tmpFieldSchema = tmpTable.TableSchema.FieldSchemas.Find(tmpFieldName);
-                    if ((tmpFieldSchema != null) && (tmpFieldSchema.FieldKind == TGSPFieldKind.NestedTable))
+                    if ((tmpFieldSchema != null) && (tmpFieldSchema.FieldKind == TGSPFieldKind.fkNestedTable))
                     {
                         tableSchema = ((IGSPNestedTableFieldSchema)tmpFieldSchema).NestedTableSchema;
                     }

@@ -287,9 +287,9 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer.Rule {
 			if (sourceExpr[1] == '&') { // 构造的外键字段
 				sourceExpr = this._sourceExpr.Substring(1);
 				sourceField = context.SourceTable.TableSchema.FieldSchemas.Find(sourceExpr);
-				// The constructed form must name a lookup or association field; any other kind is
+				// The constructed form must name a foreign key field; any other kind is
 				// rejected.
-				if (sourceField == null || (sourceField.FieldKind != TGSPFieldKind.fkLookup && sourceField.FieldKind != TGSPFieldKind.fkAssociation)) {
+				if (sourceField == null || sourceField.FieldKind != TGSPFieldKind.fkForeignKey) {
 					throw new BRITETIXFieldRuleException(string.Format(SInvalidFieldName, context.SourceTable.FullName, context.TargetTable.FullName, this._targetFieldName),
 					context.FieldRule, context.RecordRule, context.TableRule, context.RecordRules is BRITETIXExtendRecordRules);
 				}
@@ -325,7 +325,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer.Rule {
 
             // A foreign key target needs an integer source expression, except for custom
             // variables.
-            if (_targetFieldIsForeignKey && SourceExpr[1] != '?' && !context.SourceTable.TableSchema.CheckExpr(_sourceExpr, TGSPDataType.dtInt)) {
+            if (_targetFieldIsForeignKey && SourceExpr[1] != '?' && !context.SourceTable.TableSchema.CheckExpr(_sourceExpr, TGSPDataType.dtLongInt)) {
 			    throw new BRITETIXException(String.Format(SSourceExprIsNotInt, _sourceExpr));
 			}
 		}

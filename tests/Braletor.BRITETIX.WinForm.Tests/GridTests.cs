@@ -1,0 +1,319 @@
+using System;
+using System.IO;
+using System.Reflection;
+using C1.C1Excel;
+using System.Windows.Forms;
+using Braletor.BRITETIX.Core;
+using Braletor.BRITETIX.WinForm;
+using Braletor.BRITETIX.WinForm.Actions;
+using Braletor.BRITETIX.WinForm.Grids;
+using Braletor.BRITETIX.WinForm.Grids.Settings;
+using Braletor.GEP.Core;
+using Xunit;
+
+// Issue 13: GSPDBGrid and GSPDBRecordGrid over a model made here, drawn by the managed stand-in
+// of the native grid engine; the grid actions; Excel export and import. Run under xvfb-run.
+public class GridTests
+{
+    static IGSPFieldSchema AddField(IGSPTable table, TGSPFieldKind kind, string name, TGSPDataType type)
+    {
+        IGSPFieldSchema f = table.TableSchema.FieldSchemas.Add(kind);
+        f.FieldName = name;
+        f.DataType = type;
+        return f;
+    }
+
+    // Database "Cfg": Items (ID, Name, Qty: A 1, B 2) and Tree, whose MasterID points at itself
+    // (root r with children c1, c2).
+    static BRITETIXModelProxy CreateModel()
+    {
+        IGSPModel model = BRITETIXEngine.Instance().CreateModel(true, (IGEPEngine)null);
+        model.Mode = TGSPMode.gmDesign;
+        IGSPDatabase db = model.New("Cfg");
+        model.Add(db);
+        IGSPTable items = db.Tables.New(TGSPTableKind.tkNormalTable);
+        items.TableSchema.Name = "Items";
+        AddField(items, TGSPFieldKind.fkPrimaryKey, "ID", TGSPDataType.dtLongInt);
+        AddField(items, TGSPFieldKind.fkNormalData, "Name", TGSPDataType.dtString);
+        AddField(items, TGSPFieldKind.fkNormalData, "Qty", TGSPDataType.dtLongInt);
+        db.Tables.Add(items);
+        IGSPTable tree = db.Tables.New(TGSPTableKind.tkNormalTable);
+        tree.TableSchema.Name = "Tree";
+        AddField(tree, TGSPFieldKind.fkPrimaryKey, "ID", TGSPDataType.dtLongInt);
+        AddField(tree, TGSPFieldKind.fkNormalData, "Name", TGSPDataType.dtString);
+        ((IGSPForeignKeyFieldSchema)AddField(tree, TGSPFieldKind.fkForeignKey, "MasterID", TGSPDataType.dtLongInt)).MasterTableName = "Tree";
+        db.Tables.Add(tree);
+        model.Mode = TGSPMode.gmRuntime;
+        foreach (string name in new[] { "A", "B" })
+        {
+            IGSPRecord r = items.NewRecord();
+            items.Append(r);
+            r.SetAsString("Name", name);
+            r.SetAsInteger("Qty", name == "A" ? 1 : 2);
+        }
+        IGSPRecord root = null;
+        foreach (string name in new[] { "r", "c1", "c2" })
+        {
+            IGSPRecord r = tree.NewRecord();
+            tree.Append(r);
+            r.SetAsString("Name", name);
+            if (root != null)
+                r.SetAsInteger("MasterID", root.ID);
+            else
+                root = r;
+        }
+        return new BRITETIXModelProxy { ModelIntf = model };
+    }
+
+    static GSPDBDataSource DataSource(BRITETIXModelProxy model, string table)
+    {
+        GSPDBDataSource ds = new GSPDBDataSource { ModelProvider = model };
+        BRITETIXDatabase db = new BRITETIXDatabase { Model = model, DatabaseName = "Cfg" };
+        ds.ViewProviders.Add(new BRITETIXViewProviderItem { ViewProvider = new BRITETIXTable { Database = db, TableName = table } });
+        return ds;
+    }
+
+    static GSPDBGrid Grid(GSPDBDataSource ds, string settingFile = null, bool tree = false)
+    {
+        Form form = new Form();
+        GSPDBGrid grid = new GSPDBGrid { Dock = DockStyle.Fill };
+        form.Controls.Add(grid);
+        form.Show();
+        grid.PersistentValue = settingFile;
+        grid.GridSetting.ShowAsTree = tree;
+        grid.DataSource = ds;
+        grid.Active = true;
+        return grid;
+    }
+
+    [Fact]
+    public void Grid_ShowsRecordsInDefaultColumnsAndWritesAnEditBack()
+    {
+        GSPDBDataSource ds = DataSource(CreateModel(), "Items");
+        GSPDBGrid grid = Grid(ds);
+        Assert.Equal(1, grid.TitleRowCount);
+        Assert.Equal(3, grid.RowCount);
+        Assert.Equal("Name", grid.GetCellValue(2, 0));
+        Assert.Equal("B", grid.GetCellValue(2, 2));
+        grid.NativeGrid.SetColRow(2, 2);
+        Assert.Equal("B", ds.CurrentRecord.GetAsString("Name"));
+        grid.NativeGrid.EditorMode = true;
+        grid.NativeGrid.InplaceEditText = "Bee";
+        grid.NativeGrid.EditorMode = false;
+        Assert.Equal("Bee", ds.CurrentRecord.GetAsString("Name"));
+        Assert.Equal("Bee", grid.GetCellValue(2, 2));
+    }
+
+    [Fact]
+    public void Grid_SettingsSaveToAGsfFileAndLoadBack()
+    {
+        BRITETIXModelProxy model = CreateModel();
+        GSPDBGrid grid = Grid(DataSource(model, "Items"));
+        grid.GridSetting.TitleRows[0][2].Caption = "名称";
+        grid.GridSetting.ColSettings[3].DisplayWidth = 77;
+        grid.GridSetting.ShowAsTree = true;
+        GSPDBTableSetting items = grid.GridSetting.TableSettings[0];
+        items.TotalRows.Add(new GSPDBTotalRowFieldSettings(items));
+        items.TotalRows[0][2].Value = "'合计'";
+        string file = Path.Combine(Path.GetTempPath(), "GridTests.GSF");
+        grid.GridSetting.SaveToFile(file);
+        GSPDBGrid loaded = Grid(DataSource(model, "Items"), file);
+        Assert.True(loaded.GridSetting.ShowAsTree);
+        Assert.Equal(4, loaded.ColCount);
+        Assert.Equal("名称", loaded.GetCellValue(2, 0));
+        Assert.Equal(77, loaded.NativeGrid.GetColWidths(3));
+        Assert.Equal("2", loaded.GetCellValue(3, 2));
+        Assert.Equal(GSPDBGridRowType.grtTotal, loaded.GetNodeType(3));
+        Assert.Equal("合计", loaded.GetCellValue(2, 3));
+    }
+
+    [Fact]
+    public void Grid_FilterRowFiltersTheRecordsUnderAHeaderRow()
+    {
+        GSPDBGrid grid = Grid(DataSource(CreateModel(), "Items"));
+        grid.Active = false;
+        grid.GridSetting.FilterRows.Add(new GSPDBFilterRow(grid.GridSetting));
+        GSPDBTableSetting items = grid.GridSetting.TableSettings[0];
+        items.HeaderRows.Add(new GSPDBHeaderRowFieldSettings(items));
+        items.HeaderRows[0][2].Value = "'Items'";
+        grid.Active = true;
+        Assert.Equal(GSPDBGridRowType.grtFilter, grid.GetNodeType(1));
+        Assert.Equal("Items", grid.GetCellValue(2, 2));
+        Assert.Equal("A", grid.GetCellValue(2, 3));
+        grid.NativeGrid.SetColRow(2, 1);
+        grid.NativeGrid.EditorMode = true;
+        grid.NativeGrid.InplaceEditText = "B";
+        grid.NativeGrid.EditorMode = false;
+        Assert.Equal(4, grid.RowCount);
+        Assert.Equal("Items", grid.GetCellValue(2, 2));
+        Assert.Equal("B", grid.GetCellValue(2, 3));
+    }
+
+    [Fact]
+    public void Grid_RulesColourAndLockTheRowsTheyMatch()
+    {
+        GSPDBGrid grid = Grid(DataSource(CreateModel(), "Items"));
+        grid.Active = false;
+        GSPDBGridRules rules = grid.GridSetting.TableSettings[0].Rules;
+        rules.Insert(-1, BRITETIXGridRuleType.grtReadonly).RecordCondition = "=Qty>1";
+        GSPDBBackColorRule red = (GSPDBBackColorRule)rules.Insert(-1, BRITETIXGridRuleType.grtBackColor);
+        red.RecordCondition = "=Qty>1";
+        red.BackColor = System.Drawing.Color.Red;
+        grid.Active = true;
+        Assert.True(grid.GetCellEditable(2, 1));
+        Assert.False(grid.GetCellEditable(2, 2));
+        Assert.Equal(System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Red), grid.GetCellAttr(2, 2, TCellAttributes.caBackColor).BackColor);
+        Assert.NotEqual(System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Red), grid.GetCellAttr(2, 1, TCellAttributes.caBackColor).BackColor);
+    }
+
+    [Fact]
+    public void Grid_TreeTableExpandsAndCollapses()
+    {
+        GSPDBGrid grid = Grid(DataSource(CreateModel(), "Tree"), null, true);
+        Assert.Equal(4, grid.NativeGrid.VisibleRowCount);
+        Assert.Equal("c1", grid.GetCellValue(2, 2));
+        grid.NativeGrid.SetColRow(2, 1);
+        grid.CollapseCurRow(0);
+        Assert.Equal(2, grid.NativeGrid.VisibleRowCount);
+        grid.ExpandAll(0);
+        Assert.Equal(4, grid.NativeGrid.VisibleRowCount);
+    }
+
+    [Fact]
+    public void RecordGrid_ShowsFieldsOfSeveralDataSourcesAndWritesEditsBack()
+    {
+        BRITETIXModelProxy model = CreateModel();
+        GSPDBDataSource items = DataSource(model, "Items"), tree = DataSource(model, "Tree");
+        items.Active();
+        items.Last();
+        Form form = new Form();
+        GSPDBRecordGrid grid = new GSPDBRecordGrid { Dock = DockStyle.Fill };
+        form.Controls.Add(grid);
+        form.Show();
+        grid.GridSetting.ColCount = 2;
+        grid.GridSetting.RowCount = 2;
+        grid.GridSetting.Cells(0, 0).DisplayExpr = "名称";
+        grid.GridSetting.Cells(1, 0).EditFieldName = "Name";
+        grid.GridSetting.Cells(1, 1).EditFieldName = "Name";
+        grid.GridSetting.Cells(1, 1).DataSourceID = 1;
+        grid.GridSetting.RecordSettings.Insert(-1).RefTableName = "Items";
+        grid.GridSetting.RecordSettings.Insert(-1).RefTableName = "Tree";
+        grid.DataSourceList.Add(items);
+        grid.DataSourceList.Add(tree);
+        grid.Active = true;
+        Assert.Equal("名称", grid.GetCellValue(0, 0));
+        Assert.Equal("B", grid.GetCellValue(1, 0));
+        Assert.Equal("r", grid.GetCellValue(1, 1));
+        grid.NativeGrid.SetColRow(1, 1);
+        grid.NativeGrid.EditorMode = true;
+        grid.NativeGrid.InplaceEditText = "root";
+        grid.NativeGrid.EditorMode = false;
+        Assert.Equal("root", tree.CurrentRecord.GetAsString("Name"));
+    }
+
+    static void SelectRow(GSPDBGrid grid, int row)
+    {
+        grid.NativeGrid.SetColRow(1, row);
+        grid.NativeGrid.Selections.Clear();
+        grid.NativeGrid.Selections.Add(new TGridRect { Left = 0, Top = row, Right = grid.ColCount - 1, Bottom = row }, TSelectionType.stRowSelection);
+    }
+
+    const string ItemsRule =
+        "<BRITETIXClipbrdRule xmlns:a=\"attribute\" xmlns:c=\"collection\" xmlns:o=\"object\">" +
+        "<c:ClipbrdTables><o:ClipbrdTable>" +
+        "<a:DatabaseName>Cfg</a:DatabaseName><a:TableName>Items</a:TableName>" +
+        "<c:Fields><o:Field><a:FieldName>Name</a:FieldName></o:Field></c:Fields>" +
+        "</o:ClipbrdTable></c:ClipbrdTables></BRITETIXClipbrdRule>";
+
+    [Fact]
+    public void GridActions_CopyCutPasteDeleteRowsAndExpandCollapse()
+    {
+        BRITETIXModelProxy model = CreateModel();
+        GSPDBDataSource ds = DataSource(model, "Items");
+        GSPDBGrid grid = Grid(ds);
+        SelectRow(grid, 2);
+        new BRITETIXGridCopyAction { Grid = grid, PersistentStyle = PersistentStyle.psFromDFM, PersistentValue = ItemsRule }.Execute();
+        new BRITETIXGridPasteAction { Grid = grid }.Execute();
+        Assert.Equal(4, grid.RowCount);
+        Assert.Equal("B", grid.GetCellValue(2, 3));
+        SelectRow(grid, 1);
+        new BRITETIXGridDeleteAction { Grid = grid }.Execute();
+        Assert.Equal(3, grid.RowCount);
+        Assert.Equal("B", grid.GetCellValue(2, 1));
+        SelectRow(grid, 2);
+        new BRITETIXGridCutAction { Grid = grid, PersistentStyle = PersistentStyle.psFromDFM, PersistentValue = ItemsRule }.Execute();
+        Assert.Equal(2, grid.RowCount);
+
+        GSPDBGrid tree = Grid(DataSource(model, "Tree"), null, true);
+        tree.NativeGrid.SetColRow(2, 1);
+        new BRITETIXGridCollapseAction { Grid = tree }.Execute();
+        Assert.Equal(2, tree.NativeGrid.VisibleRowCount);
+        new BRITETIXGridExpandAction { Grid = tree, ExpandType = BRITETIXExpandType.getExpandAll }.Execute();
+        Assert.Equal(4, tree.NativeGrid.VisibleRowCount);
+    }
+
+    // The export and import entry points ask for the file in a file dialog; the test hands the
+    // file to the steps behind them and answers the import form and the closing message box.
+    static object Call(object target, string method, params object[] args)
+    {
+        return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
+    }
+
+    static void Import(GSPDBGrid grid, string file)
+    {
+        Timer answer = new Timer { Interval = 100 };
+        answer.Tick += (s, e) =>
+        {
+            foreach (Form form in new System.Collections.ArrayList(Application.OpenForms))
+                if (form is BRITETIXGirdExcelImportForm)
+                    ((Button)typeof(BRITETIXGirdExcelImportForm).GetField("btnImportAndClose", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).PerformClick();
+                else if (form.Modal)
+                    form.DialogResult = DialogResult.OK;
+        };
+        answer.Start();
+        object[] args = { file, 0 };
+        Assert.True((bool)Call(new GSPDBGridFromExcel(grid), "DoImport", args));
+        answer.Dispose();
+    }
+
+    // Columns: the row number, Name and Qty (the key ID is left to the table).
+    const string NameQtySetting =
+        "<o:GridSetting xmlns:a=\"attribute\" xmlns:c=\"collection\" xmlns:o=\"object\" Version=\"2.2.3\">" +
+        "<a:FixedCols>1</a:FixedCols><c:ColSettings><o:ColSetting/><o:ColSetting/><o:ColSetting/></c:ColSettings>" +
+        "<c:TitleRows><o:TitleRow><c:TitleCells><o:TitleCell Index=\"1\" Caption=\"Name\"/><o:TitleCell Index=\"2\" Caption=\"Qty\"/>" +
+        "</c:TitleCells></o:TitleRow></c:TitleRows><c:TableSettings><o:TableSetting><a:RefTableName>Items</a:RefTableName>" +
+        "<c:FieldSettings><o:FieldSetting Index=\"0\" DisplayExpr=\"=@RowNo\"/><o:FieldSetting Index=\"1\" EditFieldName=\"Name\"/>" +
+        "<o:FieldSetting Index=\"2\" EditFieldName=\"Qty\"/></c:FieldSettings></o:TableSetting></c:TableSettings></o:GridSetting>";
+
+    [Fact]
+    public void Grid_ExportsToXlsAndImportsBackFromXlsAndXlsx()
+    {
+        string setting = Path.Combine(Path.GetTempPath(), "GridTestsNameQty.GSF");
+        File.WriteAllText(setting, NameQtySetting);
+        GSPDBGrid grid = Grid(DataSource(CreateModel(), "Items"), setting);
+        string xls = Path.Combine(Path.GetTempPath(), "GridTests.xls");
+        GSPDBGridToExcel export = new GSPDBGridToExcel(grid);
+        C1XLBook book = (C1XLBook)typeof(GSPDBGridToExcel).GetField("_xlBook", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(export);
+        Call(export, "DoExport", book.Sheets[0], grid);
+        book.Save(xls);
+        C1XLBook saved = new C1XLBook();
+        saved.Load(xls);
+        Assert.Equal("Name", saved.Sheets[0][0, 1].Text);
+        Assert.Equal("B", saved.Sheets[0][2, 1].Text);
+        Import(grid, xls);
+        Assert.Equal(5, grid.RowCount);
+        Assert.Equal("B", grid.GetCellValue(1, 4));
+        Assert.Equal("2", grid.GetCellValue(2, 4));
+
+        string xlsx = Path.Combine(Path.GetTempPath(), "GridTests.xlsx");
+        NPOI.XSSF.UserModel.XSSFWorkbook workbook = new NPOI.XSSF.UserModel.XSSFWorkbook();
+        NPOI.SS.UserModel.ISheet sheet = workbook.CreateSheet("Items");
+        sheet.CreateRow(0).CreateCell(0).SetCellValue("Name");
+        sheet.CreateRow(1).CreateCell(0).SetCellValue("C");
+        using (FileStream stream = File.Create(xlsx))
+            workbook.Write(stream);
+        Import(grid, xlsx);
+        Assert.Equal(6, grid.RowCount);
+        Assert.Equal("C", grid.GetCellValue(1, 5));
+    }
+}

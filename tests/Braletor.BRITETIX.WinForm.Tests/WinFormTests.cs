@@ -1,0 +1,398 @@
+using System;
+using System.Data;
+using System.Windows.Forms;
+using Braletor.BRITETIX.Core;
+using Braletor.BRITETIX.WinForm;
+using Braletor.BRITETIX.WinForm.Actions;
+using Braletor.GEP.Core;
+using Xunit;
+
+// Issue 12: the components, data source, bound controls, actions and dataset mirror of
+// Braletor.BRITETIX.WinForm over a model made here. WinForms parts run under xvfb-run.
+public class WinFormTests
+{
+    static IGSPFieldSchema AddField(IGSPTable table, TGSPFieldKind kind, string name, TGSPDataType type)
+    {
+        IGSPFieldSchema f = table.TableSchema.FieldSchemas.Add(kind);
+        f.FieldName = name;
+        f.DataType = type;
+        return f;
+    }
+
+    static IGSPTable AddTable(IGSPDatabase db, string name, string masterName = null)
+    {
+        IGSPTable t = db.Tables.New(TGSPTableKind.tkNormalTable);
+        t.TableSchema.Name = name;
+        AddField(t, TGSPFieldKind.fkPrimaryKey, "ID", TGSPDataType.dtLongInt);
+        AddField(t, TGSPFieldKind.fkNormalData, "Name", TGSPDataType.dtString);
+        if (masterName != null)
+            ((IGSPForeignKeyFieldSchema)AddField(t, TGSPFieldKind.fkForeignKey, "MasterID", TGSPDataType.dtLongInt)).MasterTableName = masterName;
+        db.Tables.Add(t);
+        return t;
+    }
+
+    static IGSPRecord AddRow(IGSPTable t, string name, IGSPRecord master = null)
+    {
+        IGSPRecord r = t.NewRecord();
+        t.Append(r);
+        r.SetAsString("Name", name);
+        if (master != null)
+            r.SetAsInteger("MasterID", master.ID);
+        return r;
+    }
+
+    // Database "Cfg": Orders (A, B, numbered 1, 2 in _SeqNo) with Lines (a1, a2 under A; b1 under B, also named in their
+    // OrderName), and Tree, a table
+    // whose MasterID points at itself (root r with children c1, c2).
+    static IGSPModel CreateModel()
+    {
+        IGSPModel model = BRITETIXEngine.Instance().CreateModel(true, (IGEPEngine)null);
+        model.Mode = TGSPMode.gmDesign;
+        IGSPDatabase db = model.New("Cfg");
+        model.Add(db);
+        IGSPTable orders = AddTable(db, "Orders");
+        AddField(orders, TGSPFieldKind.fkNormalData, "_SeqNo", TGSPDataType.dtLongInt);
+        IGSPTable lines = AddTable(db, "Lines", "Orders");
+        AddField(lines, TGSPFieldKind.fkNormalData, "OrderName", TGSPDataType.dtString);
+        IGSPTable tree = AddTable(db, "Tree", "Tree");
+        model.Mode = TGSPMode.gmRuntime;
+        IGSPRecord a = AddRow(orders, "A");
+        IGSPRecord b = AddRow(orders, "B");
+        a.SetAsInteger("_SeqNo", 1);
+        b.SetAsInteger("_SeqNo", 2);
+        AddRow(lines, "a1", a).SetAsString("OrderName", "A");
+        AddRow(lines, "a2", a).SetAsString("OrderName", "A");
+        AddRow(lines, "b1", b).SetAsString("OrderName", "B");
+        IGSPRecord r = AddRow(tree, "r");
+        AddRow(tree, "c1", r);
+        AddRow(tree, "c2", r);
+        return model;
+    }
+
+    static BRITETIXTable Table(BRITETIXModelProxy model, string name)
+    {
+        BRITETIXDatabase db = new BRITETIXDatabase { Model = model, DatabaseName = "Cfg" };
+        return new BRITETIXTable { Database = db, TableName = name };
+    }
+
+    static GSPDBDataSource MasterDetail(out BRITETIXModelProxy model)
+    {
+        model = new BRITETIXModelProxy { ModelIntf = CreateModel() };
+        GSPDBDataSource ds = new GSPDBDataSource { ModelProvider = model };
+        ds.ViewProviders.Add(new BRITETIXViewProviderItem { ViewProvider = Table(model, "Orders") });
+        ds.ViewProviders.Add(new BRITETIXViewProviderItem { ViewProvider = Table(model, "Lines"), MasterIndex = 0 });
+        ds.Active();
+        return ds;
+    }
+
+    static string Current(GSPDBDataSource ds)
+    {
+        return ds.CurrentRecord.GetAsString("Name");
+    }
+
+    [Fact]
+    public void Table_ActivatesAndRebuildsWithEvents()
+    {
+        BRITETIXModelProxy model = new BRITETIXModelProxy { ModelIntf = CreateModel() };
+        BRITETIXTable table = Table(model, "Orders");
+        string log = "";
+        table.AfterActive += (s, e) => log += "A";
+        table.AfterRebuild += (s, e) => log += "R";
+        table.AfterDeactive += (s, e) => log += "D";
+        table.Active();
+        Assert.Equal(2, table.RecordCount);
+        Assert.Equal("B", table[1].GetAsString("Name"));
+        table.TableName = "Lines";
+        Assert.Equal(3, table.RecordCount);
+        table.Deactive();
+        Assert.Equal("ARD", log);
+    }
+
+    [Fact]
+    public void DataSource_CursorWalksMastersWithTheirDetails()
+    {
+        GSPDBDataSource ds = MasterDetail(out _);
+        Assert.Equal(5, ds.RowNodes.Count);
+        ds.First();
+        Assert.True(ds.IsFirst);
+        Assert.Equal("A", Current(ds));
+        ds.Next();
+        Assert.Equal("a1", Current(ds));
+        ds.Next();
+        ds.Next();
+        Assert.Equal("B", Current(ds));
+        ds.Next();
+        Assert.Equal("b1", Current(ds));
+        Assert.True(ds.IsLast);
+        ds.Prior();
+        Assert.Equal("B", Current(ds));
+        ds.Last();
+        Assert.Equal("b1", Current(ds));
+        Assert.Equal(RowRelation.MasterDetail, ds.RowNodes.GetRowRelation(0, 2));
+        Assert.Equal(RowRelation.None, ds.RowNodes.GetRowRelation(0, 4));
+    }
+
+    [Fact]
+    public void DataSource_TreeTableNestsChildrenUnderTheirParent()
+    {
+        BRITETIXModelProxy model = new BRITETIXModelProxy { ModelIntf = CreateModel() };
+        GSPDBDataSource ds = new GSPDBDataSource();
+        ds.ViewProviders.Add(new BRITETIXViewProviderItem { ViewProvider = Table(model, "Tree") });
+        ds.Active();
+        Assert.Equal(3, ds.RowNodes.Count);
+        Assert.Equal("r", ds.RowNodes[0].RecordIntf.GetAsString("Name"));
+        Assert.Equal(1, ds.RowNodes[1].Level);
+        Assert.Equal(0, ds.RowNodes[2].ParentRowIndex);
+    }
+
+    [Fact]
+    public void DataSet_MirrorsTheViewAndFollowsItsChanges()
+    {
+        BRITETIXModelProxy model = new BRITETIXModelProxy { ModelIntf = CreateModel() };
+        BRITETIXTable orders = Table(model, "Orders");
+        BRITETIXDataSet set = new BRITETIXDataSet { ViewProvider = orders };
+        set.Active();
+        DataTable table = set.Tables[0];
+        Assert.Equal(2, table.Rows.Count);
+        Assert.Equal("A", table.Rows[0]["Name"]);
+        AddRow(orders.TableIntf, "C");
+        Assert.Equal(3, set.Tables[0].Rows.Count);
+        Assert.Equal("C", set.Tables[0].Rows[2]["Name"]);
+    }
+
+    class TestTextBox : GSPDBTextBox
+    {
+        public void Commit() { OnLeave(EventArgs.Empty); }
+    }
+
+    [Fact]
+    public void TextBox_ShowsTheCurrentFieldAndWritesAnEditBack()
+    {
+        BRITETIXModelProxy model = new BRITETIXModelProxy { ModelIntf = CreateModel() };
+        GSPDBDataSource ds = new GSPDBDataSource { ModelProvider = model };
+        ds.ViewProviders.Add(new BRITETIXViewProviderItem { ViewProvider = Table(model, "Orders") });
+        ds.Active();
+        using (Form form = new Form())
+        {
+            TestTextBox box = new TestTextBox { DataSource = ds, FieldName = "Name", EnableExpr = "Name <> 'B'" };
+            form.Controls.Add(box);
+            form.Show();
+            ds.First();
+            Assert.Equal("A", box.Text);
+            Assert.True(box.Enabled);
+            box.Text = "Z";
+            box.Commit();
+            Assert.Equal("Z", ds.CurrentRecord.GetAsString("Name"));
+            ds.Next();
+            Assert.Equal("B", box.Text);
+            Assert.False(box.Enabled);
+        }
+    }
+
+    [Fact]
+    public void TextBox_EnableFollowsAVariableOfAnotherDataSource()
+    {
+        BRITETIXModelProxy model = new BRITETIXModelProxy { ModelIntf = CreateModel() };
+        GSPDBDataSource orders = new GSPDBDataSource { Name = "OrdersOfTextBoxTest" };
+        orders.ViewProviders.Add(new BRITETIXViewProviderItem { ViewProvider = Table(model, "Orders") });
+        orders.Active();
+        BRITETIXComponentManager.Instance.Register(orders);
+        GSPDBDataSource lines = new GSPDBDataSource();
+        lines.ViewProviders.Add(new BRITETIXViewProviderItem { ViewProvider = Table(model, "Lines") });
+        lines.Active();
+        using (Form form = new Form())
+        {
+            GSPDBTextBox box = new GSPDBTextBox { DataSource = lines, FieldName = "Name", EnableExpr = "@OrdersOfTextBoxTest.Name = 'A'" };
+            form.Controls.Add(box);
+            form.Show();
+            orders.First();
+            Assert.True(box.Enabled);
+            orders.Next();
+            Assert.False(box.Enabled);
+        }
+    }
+
+    [Fact]
+    public void Actions_NavigateFromButtons()
+    {
+        GSPDBDataSource ds = MasterDetail(out _);
+        using (Form form = new Form())
+        {
+            ActionList actions = new ActionList();
+            BRITETIXNextAction next = new BRITETIXNextAction { DataSource = ds };
+            BRITETIXLastAction last = new BRITETIXLastAction { DataSource = ds };
+            actions.Actions.Add(next);
+            actions.Actions.Add(last);
+            Button nextButton = new Button();
+            Button lastButton = new Button();
+            form.Controls.Add(nextButton);
+            form.Controls.Add(lastButton);
+            actions.SetAction(nextButton, next);
+            actions.SetAction(lastButton, last);
+            form.Show();
+            ds.First();
+            Assert.Equal("下一行", nextButton.Text);
+            nextButton.PerformClick();
+            Assert.Equal("a1", Current(ds));
+            lastButton.PerformClick();
+            Assert.Equal("b1", Current(ds));
+        }
+    }
+
+    [Fact]
+    public void Actions_InsertDeleteAndUndoThroughTheCommandLog()
+    {
+        BRITETIXModelProxy model;
+        GSPDBDataSource ds = MasterDetail(out model);
+        model.AllowLogCommand = true;
+        GSPDBStreamCommandLog log = new GSPDBStreamCommandLog { TargetModel = model };
+        log.Active();
+        BRITETIXTableProvider orders = (BRITETIXTableProvider)ds.ViewProviders[0].ViewProvider;
+        BRITETIXInsertAction append = new BRITETIXInsertAction { DataSource = ds, ViewProvider = orders, Kind = BRITETIXInsertKind.gikAppend };
+        BRITETIXDeleteAction delete = new BRITETIXDeleteAction { DataSource = ds };
+        BRITETIXUndoAction undo = new BRITETIXUndoAction { CommandLogger = log };
+        append.Execute();
+        Assert.True(append.Successed);
+        Assert.Equal(3, orders.RecordCount);
+        Assert.Equal(6, ds.RowNodes.Count);
+        ds.First();
+        ds.Next();
+        Assert.Equal("a1", Current(ds));
+        delete.Execute();
+        Assert.Equal(5, ds.RowNodes.Count);
+        Assert.Equal("a2", ds.RowNodes[1].RecordIntf.GetAsString("Name"));
+        undo.Execute();
+        Assert.Equal(6, ds.RowNodes.Count);
+        Assert.Equal("a1", ds.RowNodes[1].RecordIntf.GetAsString("Name"));
+    }
+
+    [Fact]
+    public void Actions_InsertNumbersTheRecordInTheOrderField()
+    {
+        BRITETIXModelProxy model = new BRITETIXModelProxy { ModelIntf = CreateModel() };
+        BRITETIXTable orders = Table(model, "Orders");
+        GSPDBDataSource ds = new GSPDBDataSource { ModelProvider = model };
+        ds.ViewProviders.Add(new BRITETIXViewProviderItem { ViewProvider = orders });
+        ds.Active();
+        ds.Last();
+        new BRITETIXInsertAction { DataSource = ds, ViewProvider = orders }.Execute();
+        Assert.Equal("B", orders[2].GetAsString("Name"));
+        Assert.Equal(new[] { 1, 2, 3 }, new[] { orders[0].GetAsInteger("_SeqNo"), orders[1].GetAsInteger("_SeqNo"), orders[2].GetAsInteger("_SeqNo") });
+    }
+
+    [Fact]
+    public void TreeView_ShowsDisplayExpressionsAndFollowsTheCursor()
+    {
+        BRITETIXModelProxy model = new BRITETIXModelProxy { ModelIntf = CreateModel() };
+        GSPDBDataSource ds = new GSPDBDataSource();
+        ds.ViewProviders.Add(new BRITETIXViewProviderItem { ViewProvider = Table(model, "Tree") });
+        ds.Active();
+        using (Form form = new Form())
+        {
+            GSPDBTreeView tree = new GSPDBTreeView();
+            tree.DisplayExprList.Add(new BRITETIXTreeViewDisplayExprItem { DisplayExpr = "Name + '!'" });
+            form.Controls.Add(tree);
+            form.Show();
+            tree.DataSource = ds;
+            tree.Active();
+            Assert.Equal(1, tree.Nodes.Count);
+            Assert.Equal("r!", tree.Nodes[0].Text);
+            Assert.Equal("c2!", tree.Nodes[0].Nodes[1].Text);
+            ds.Last();
+            Assert.Equal("c2!", tree.SelectedNode.Text);
+            ds.RowNodes[1].RecordIntf.SetAsString("Name", "x");
+            Assert.Equal("x!", tree.Nodes[0].Nodes[0].Text);
+        }
+    }
+
+    const string TempTableXml =
+        "<BRITETIXTempTable DataFormatVersion=\"2.3.11\" xmlns:a=\"attribute\" xmlns:c=\"collection\" xmlns:o=\"object\">" +
+        "<o:TableSchema>" +
+        "<a:Name>Temp</a:Name><c:FieldSchemas>" +
+        "<o:FieldSchema FieldKind=\"0\"><a:FieldName>ID</a:FieldName><a:DataType>2</a:DataType></o:FieldSchema>" +
+        "<o:FieldSchema FieldKind=\"2\"><a:FieldName>Name</a:FieldName></o:FieldSchema>" +
+        "</c:FieldSchemas></o:TableSchema><o:TableData><c:Records Format=\"0\">" +
+        "<o:Record><ID>0</ID><Name>A</Name></o:Record><o:Record><ID>1</ID><Name>B</Name></o:Record>" +
+        "</c:Records></o:TableData></BRITETIXTempTable>";
+
+    [Fact]
+    public void Model_LoadsAFileAndProxyAndTempTableExposeTables()
+    {
+        string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".BRITETIX");
+        try
+        {
+            BRITETIXModelHelper.SaveModelToXMLFile(CreateModel(), file, false, false);
+            BRITETIXModel model = new BRITETIXModel { PersistentValue = file };
+            BRITETIXTable lines = new BRITETIXTable { Database = new BRITETIXDatabase { Model = model, DatabaseName = "Cfg" }, TableName = "Lines" };
+            lines.Active();
+            Assert.True(model.Actived);
+            Assert.Equal(3, lines.RecordCount);
+            BRITETIXTableProxy proxy = new BRITETIXTableProxy { TableIntf = model.ModelIntf.GetDatabases(0).TableByName("Tree") };
+            Assert.True(proxy.Actived);
+            Assert.Equal("c1", proxy.Locate("Name", "c1").GetAsString("Name"));
+            BRITETIXTempTable temp = new BRITETIXTempTable { PersistentStyle = PersistentStyle.psFromDFM, PersistentValue = TempTableXml };
+            temp.Active();
+            Assert.Equal(2, temp.RecordCount);
+            Assert.Equal("B", temp[1].GetAsString("Name"));
+        }
+        finally
+        {
+            System.IO.File.Delete(file);
+        }
+    }
+
+    [Fact]
+    public void Actions_MoveAndIndentTreeRows()
+    {
+        BRITETIXModelProxy model = new BRITETIXModelProxy { ModelIntf = CreateModel() };
+        GSPDBDataSource ds = new GSPDBDataSource();
+        ds.ViewProviders.Add(new BRITETIXViewProviderItem { ViewProvider = Table(model, "Tree") });
+        ds.Active();
+        ds.Last();
+        new BRITETIXMoveUpAction { DataSource = ds, IsTree = true }.Execute();
+        Assert.Equal("c2", ds.RowNodes[1].RecordIntf.GetAsString("Name"));
+        ds.Last();
+        new BRITETIXLevelDownAction { DataSource = ds, IsTree = true }.Execute();
+        Assert.Equal(2, ds.RowNodes[2].Level);
+        Assert.Equal(1, ds.RowNodes[2].ParentRowIndex);
+    }
+
+    [Fact]
+    public void DataSource_LinksDetailsByAStringKey()
+    {
+        BRITETIXModelProxy model = new BRITETIXModelProxy { ModelIntf = CreateModel() };
+        GSPDBDataSource ds = new GSPDBDataSource();
+        ds.ViewProviders.Add(new BRITETIXViewProviderItem { ViewProvider = Table(model, "Orders") });
+        ds.ViewProviders.Add(new BRITETIXViewProviderItem
+        {
+            ViewProvider = Table(model, "Lines"), MasterIndex = 0, IsDefault = false,
+            ForeignKeyFieldName = "OrderName", MasterPrimaryKeyFieldName = "Name", PrimaryKeyFieldName = "ID"
+        });
+        ds.Active();
+        Assert.Equal(5, ds.RowNodes.Count);
+        Assert.Equal("b1", ds.RowNodes[4].RecordIntf.GetAsString("Name"));
+    }
+
+    const string OrdersRule =
+        "<BRITETIXClipbrdRule xmlns:a=\"attribute\" xmlns:c=\"collection\" xmlns:o=\"object\">" +
+        "<c:ClipbrdTables><o:ClipbrdTable>" +
+        "<a:DatabaseName>Cfg</a:DatabaseName><a:TableName>Orders</a:TableName>" +
+        "<c:Fields><o:Field><a:FieldName>Name</a:FieldName></o:Field></c:Fields>" +
+        "</o:ClipbrdTable></c:ClipbrdTables></BRITETIXClipbrdRule>";
+
+    [Fact]
+    public void Actions_CopyAndPasteARecordByAClipboardRule()
+    {
+        BRITETIXModelProxy model = new BRITETIXModelProxy { ModelIntf = CreateModel() };
+        GSPDBDataSource ds = new GSPDBDataSource { ModelProvider = model };
+        ds.ViewProviders.Add(new BRITETIXViewProviderItem { ViewProvider = Table(model, "Orders") });
+        ds.Active();
+        BRITETIXCopyAction copy = new BRITETIXCopyAction { DataSource = ds, PersistentStyle = PersistentStyle.psFromDFM };
+        copy.PersistentValue = OrdersRule;
+        ds.Last();
+        copy.Execute();
+        new BRITETIXPasteAction { DataSource = ds }.Execute();
+        Assert.Equal(3, ds.RowNodes.Count);
+        Assert.Equal("B", ds.RowNodes[2].RecordIntf.GetAsString("Name"));
+    }
+}
