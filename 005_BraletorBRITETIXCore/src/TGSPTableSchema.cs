@@ -3162,6 +3162,8 @@ namespace Braletor.BRITETIX.Core
         {
             get
             {
+                if (MasterTableSchemas == null)
+                    return new IGSPTableSchema[0];
                 return MasterTableSchemas.ToArray();
             }
         }

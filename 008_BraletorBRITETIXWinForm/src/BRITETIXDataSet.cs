@@ -256,6 +256,9 @@ namespace Braletor.BRITETIX.WinForm
 					case TGSPDataType.dtByte:
 					case TGSPDataType.dtSmallInt:
 					case TGSPDataType.dtLongInt:
+#if false // 005 has no unsigned 32-bit type
+					case TGSPDataType.dtUInt:
+#endif
 						tmpColumn.DataType = typeof(Int32);
 						break;
 					case TGSPDataType.dtDecimal:
@@ -627,6 +630,9 @@ namespace Braletor.BRITETIX.WinForm
 							case TGSPDataType.dtSmallInt:
 							case TGSPDataType.dtLongInt:
 							case TGSPDataType.dtInt64:
+#if false // 005 has no unsigned 32-bit type
+							case TGSPDataType.dtUInt:
+#endif
 							case TGSPDataType.dtDecimal:
 							case TGSPDataType.dtDouble:
 								tmpRow[tmpField.FieldName] = tmpField.Value;

@@ -125,6 +125,9 @@ public class GridTests
         Assert.Equal("2", loaded.GetCellValue(3, 2));
         Assert.Equal(GSPDBGridRowType.grtTotal, loaded.GetNodeType(3));
         Assert.Equal("合计", loaded.GetCellValue(2, 3));
+        // An old-format file keeps its options in one packed integer.
+        File.WriteAllText(file, NameQtySetting.Replace("Version=\"2.2.3\">", "Version=\"2.0.2\"><a:Options>" + (1 << (int)BRITETIXGridOption.ggoShowAsTree) + "</a:Options>"));
+        Assert.True(Grid(DataSource(model, "Items"), file).GridSetting.ShowAsTree);
     }
 
     [Fact]
@@ -164,19 +167,6 @@ public class GridTests
         Assert.False(grid.GetCellEditable(2, 2));
         Assert.Equal(System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Red), grid.GetCellAttr(2, 2, TCellAttributes.caBackColor).BackColor);
         Assert.NotEqual(System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Red), grid.GetCellAttr(2, 1, TCellAttributes.caBackColor).BackColor);
-    }
-
-    [Fact]
-    public void Grid_TreeTableExpandsAndCollapses()
-    {
-        GSPDBGrid grid = Grid(DataSource(CreateModel(), "Tree"), null, true);
-        Assert.Equal(4, grid.NativeGrid.VisibleRowCount);
-        Assert.Equal("c1", grid.GetCellValue(2, 2));
-        grid.NativeGrid.SetColRow(2, 1);
-        grid.CollapseCurRow(0);
-        Assert.Equal(2, grid.NativeGrid.VisibleRowCount);
-        grid.ExpandAll(0);
-        Assert.Equal(4, grid.NativeGrid.VisibleRowCount);
     }
 
     [Fact]
@@ -241,10 +231,14 @@ public class GridTests
         Assert.Equal(3, grid.RowCount);
         Assert.Equal("B", grid.GetCellValue(2, 1));
         SelectRow(grid, 2);
-        new BRITETIXGridCutAction { Grid = grid, PersistentStyle = PersistentStyle.psFromDFM, PersistentValue = ItemsRule }.Execute();
+        new BRITETIXGridCutAction { Grid = grid }.Execute(); // the rule built from the table (AutoClipbrdRule)
         Assert.Equal(2, grid.RowCount);
+        new BRITETIXGridPasteAction { Grid = grid }.Execute();
+        Assert.Equal("B", grid.GetCellValue(2, 2));
 
         GSPDBGrid tree = Grid(DataSource(model, "Tree"), null, true);
+        Assert.Equal(4, tree.NativeGrid.VisibleRowCount);
+        Assert.Equal("c1", tree.GetCellValue(2, 2));
         tree.NativeGrid.SetColRow(2, 1);
         new BRITETIXGridCollapseAction { Grid = tree }.Execute();
         Assert.Equal(2, tree.NativeGrid.VisibleRowCount);

@@ -41,7 +41,7 @@ public class WinFormTests
         return r;
     }
 
-    // Database "Cfg": Orders (A, B, numbered 1, 2 in _SeqNo) with Lines (a1, a2 under A; b1 under B, also named in their
+    // Database "Cfg": Orders (A, B, numbered 1, 2 in _SeqNo, Done unset) with Lines (a1, a2 under A; b1 under B, also named in their
     // OrderName), and Tree, a table
     // whose MasterID points at itself (root r with children c1, c2).
     static IGSPModel CreateModel()
@@ -52,6 +52,7 @@ public class WinFormTests
         model.Add(db);
         IGSPTable orders = AddTable(db, "Orders");
         AddField(orders, TGSPFieldKind.fkNormalData, "_SeqNo", TGSPDataType.dtLongInt);
+        AddField(orders, TGSPFieldKind.fkNormalData, "Done", TGSPDataType.dtBoolean);
         IGSPTable lines = AddTable(db, "Lines", "Orders");
         AddField(lines, TGSPFieldKind.fkNormalData, "OrderName", TGSPDataType.dtString);
         IGSPTable tree = AddTable(db, "Tree", "Tree");
@@ -166,7 +167,7 @@ public class WinFormTests
     }
 
     [Fact]
-    public void TextBox_ShowsTheCurrentFieldAndWritesAnEditBack()
+    public void BoundControls_ShowTheCurrentFieldAndWriteAnEditBack()
     {
         BRITETIXModelProxy model = new BRITETIXModelProxy { ModelIntf = CreateModel() };
         GSPDBDataSource ds = new GSPDBDataSource { ModelProvider = model };
@@ -175,7 +176,9 @@ public class WinFormTests
         using (Form form = new Form())
         {
             TestTextBox box = new TestTextBox { DataSource = ds, FieldName = "Name", EnableExpr = "Name <> 'B'" };
+            GSPDBCheckBox check = new GSPDBCheckBox { DataSource = ds, FieldName = "Done", VisibleExpr = "Name <> 'B'" };
             form.Controls.Add(box);
+            form.Controls.Add(check);
             form.Show();
             ds.First();
             Assert.Equal("A", box.Text);
@@ -183,9 +186,16 @@ public class WinFormTests
             box.Text = "Z";
             box.Commit();
             Assert.Equal("Z", ds.CurrentRecord.GetAsString("Name"));
+            check.CheckState = CheckState.Checked;
+            Assert.True(ds.CurrentRecord.FindField("Done").AsBoolean);
+            Assert.True(check.Visible);
             ds.Next();
             Assert.Equal("B", box.Text);
             Assert.False(box.Enabled);
+            Assert.Equal(CheckState.Indeterminate, check.CheckState);
+            Assert.False(check.Visible);
+            ds.Prior();
+            Assert.Equal(CheckState.Checked, check.CheckState);
         }
     }
 
@@ -240,7 +250,7 @@ public class WinFormTests
     }
 
     [Fact]
-    public void Actions_InsertDeleteAndUndoThroughTheCommandLog()
+    public void Actions_InsertDeleteUndoAndRedoThroughTheCommandLog()
     {
         BRITETIXModelProxy model;
         GSPDBDataSource ds = MasterDetail(out model);
@@ -264,6 +274,8 @@ public class WinFormTests
         undo.Execute();
         Assert.Equal(6, ds.RowNodes.Count);
         Assert.Equal("a1", ds.RowNodes[1].RecordIntf.GetAsString("Name"));
+        new BRITETIXRedoAction { CommandLogger = log }.Execute();
+        Assert.Equal("a2", ds.RowNodes[1].RecordIntf.GetAsString("Name"));
     }
 
     [Fact]
@@ -355,6 +367,8 @@ public class WinFormTests
         new BRITETIXLevelDownAction { DataSource = ds, IsTree = true }.Execute();
         Assert.Equal(2, ds.RowNodes[2].Level);
         Assert.Equal(1, ds.RowNodes[2].ParentRowIndex);
+        new BRITETIXLevelUpAction { DataSource = ds, IsTree = true }.Execute();
+        Assert.Equal(1, ds.RowNodes[2].Level);
     }
 
     [Fact]

@@ -1770,6 +1770,11 @@ namespace Braletor.BRITETIX.WinForm.Grids
 					switch (fieldSetting.DisplayParser.Parser.ResultDataType)
 					{
 						case TGEPDataType.dtString:
+#if false // 004 has no BCD, stream or picture data type
+						case TGEPDataType.gdBCD:
+						case TGEPDataType.gdStream:
+						case TGEPDataType.gdPicture:
+#endif
 							ACellAttribute.DataType = TCellDataType.cdtString;
 							break;
 						case TGEPDataType.dtBoolean:
@@ -1778,6 +1783,9 @@ namespace Braletor.BRITETIX.WinForm.Grids
 							break;
 						case TGEPDataType.dtInteger:
 						case TGEPDataType.dtFloat:
+#if false // 004 has no wide-string data type
+						case TGEPDataType.gdWideString:
+#endif
 						case TGEPDataType.dtNone:
 							ACellAttribute.DataType = TCellDataType.cdtNumeric;
 							break;
@@ -4283,6 +4291,9 @@ namespace Braletor.BRITETIX.WinForm.Grids
 							e.Node.AsString = record.GetFields(tag).AsString ;
 							break;
 
+#if false // 004 has no BCD data type
+						case TGEPDataType.gdBCD :
+#endif
 						case TGEPDataType.dtFloat :
 							e.Node.AsFloat = record.GetFields(tag).AsFloat ;
 							break;
@@ -4297,6 +4308,11 @@ namespace Braletor.BRITETIX.WinForm.Grids
 
 						case TGEPDataType.dtNone:
 						case TGEPDataType.dtInterface:
+#if false // 004 has no stream, picture or wide-string data type
+						case TGEPDataType.gdStream:
+						case TGEPDataType.gdPicture:
+						case TGEPDataType.gdWideString:
+#endif
 							e.Node.AsInterface = record.GetFields(tag) ;
 							break;
 					}

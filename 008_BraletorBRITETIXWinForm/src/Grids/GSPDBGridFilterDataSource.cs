@@ -323,7 +323,12 @@ namespace Braletor.BRITETIX.WinForm.Grids
             if (fieldSchema == null)
                 return false;
 
+#if false // 005 has no lookup-schema kind
+            if ((fieldSchema.LookupKind != TGSPLookupKind.lkNone) &&
+                (fieldSchema.LookupKind != TGSPLookupKind.lkLookupSchema))
+#else
             if (fieldSchema.LookupKind != TGSPLookupKind.lkNone)
+#endif
             {
                 return false;
             }

@@ -364,6 +364,9 @@ namespace Braletor.BRITETIX.WinForm.Grids
                                                 switch (fieldSetting.DisplayExprDataType)
                                                 {
                                                     case TGEPDataType.dtInteger:
+#if false // the GEP types have one integer and one float type
+                                                    case (int)TDataType.dtBigInt:
+#endif
                                                         if (GrandStrUtils.IsInteger(cellValue))
                                                         {
                                                             ASheet[i, colIndex].Value = Convert.ToInt32(cellValue);
@@ -375,6 +378,9 @@ namespace Braletor.BRITETIX.WinForm.Grids
 
                                                         break;
                                                     case TGEPDataType.dtFloat:
+#if false // the GEP types have one integer and one float type
+                                                    case (int)TDataType.dtDecimal:
+#endif
                                                         if (GrandStrUtils.IsNumeric(cellValue))
                                                         {
                                                             ASheet[i, colIndex].Value = Convert.ToDouble(cellValue);

@@ -195,6 +195,9 @@ namespace Braletor.BRITETIX.WinForm.Grids
                             switch (LFieldSetting.DisplayExprDataType)
                             {
                                 case TGEPDataType.dtString://文本类型
+#if false // the GEP types have one string and one float type
+                                case BRITETIXDataType.gsText:
+#endif
                                     LStrField = true;
                                     // Text that reads as an integer is written as a number so that
                                     // Excel stores it as numeric. Convert.ToInt32 throws for
@@ -209,6 +212,9 @@ namespace Braletor.BRITETIX.WinForm.Grids
                                     }
                                     break;
                                 case TGEPDataType.dtFloat://double类型
+#if false // the GEP types have one string and one float type
+                                case BRITETIXDataType.gsCurrency:
+#endif
                                     // Double and currency values that do not parse are kept as
                                     // text and marked as text, which changes their default
                                     // alignment below.

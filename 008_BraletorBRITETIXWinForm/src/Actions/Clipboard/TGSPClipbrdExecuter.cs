@@ -501,6 +501,12 @@ namespace Braletor.BRITETIX.WinForm.Actions.Clipboard
                         fieldSchema.DataType = TGSPDataType.dtString;
                         tableSchema.FieldSchemas.ChangeFieldKind(fieldSchema.Index, TGSPFieldKind.fkNormalData);
                         break;
+#if false // 005 has no key-value binary field kind
+                    case TGSPFieldKind.fkKeyValueBinaryField:
+                        //类文本字段统一处理成类文本字段
+                        tableSchema.FieldSchemas.ChangeFieldKind(fieldSchema.Index, TGSPFieldKind.fkTextField);
+                        break;
+#endif
                     case TGSPFieldKind.fkNestedTable:
                         //继续处理
                         this.ProcessTable(((IGSPNestedTableFieldSchema)fieldSchema).TableSchema);

@@ -189,7 +189,11 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer.Rule
                     IGSPFieldSchema targetFieldSchema =
                         context.TargetTable.TableSchema.FieldSchemas[i];
                     //计算字段不需要同步
-                    if ((targetFieldSchema.FieldKind != TGSPFieldKind.fkCalc) &&
+                    if (
+#if false // 005 has no detail field kind
+                        (targetFieldSchema.FieldKind != TGSPFieldKind.Detail) &&
+#endif
+                        (targetFieldSchema.FieldKind != TGSPFieldKind.fkCalc) &&
                         (targetFieldSchema.FieldKind != TGSPFieldKind.fkNestedTable))
                     {
                         String tmpFieldName = targetFieldSchema.FieldName;
