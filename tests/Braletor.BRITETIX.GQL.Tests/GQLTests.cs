@@ -140,12 +140,15 @@ public class GQLTests
     {
         IGSPModel model = CreateModel("CREATE FUNCTION F2(@x: Float): Float BEGIN @Result := @x * 2; END",
             "CREATE VIEW V1 AS SELECT Code, Amount FROM Orders WHERE Amount > 0",
-            "CREATE PROCEDURE P1(@a: Integer) BEGIN SELECT ID FROM Orders; END");
+            "CREATE PROCEDURE P1(@a: Integer) BEGIN SELECT ID FROM Orders; END",
+            "CREATE INSERT RULE R1 ON Orders AS Amount > 0 MESSAGE 'positive'");
         TGQLModelScriptsInfo info = new TGQLModelScriptsInfo(model.Find("Business"));
         GQLModelScriptsCenter center = new GQLModelScriptsCenter(model, info, GQLProviderType.ptSQLServer);
         Assert.NotNull(center.FindProcedure("P1"));
         Assert.NotNull(center.FindViewTable("V1"));
         Assert.Null(center.FindProcedure("P2"));
+        Assert.NotNull(center.FindInsertRules("Orders"));
+        Assert.Null(center.FindDeleteRules("Orders"));
         string sql = OneLine(GQLTransferFactory.Create(GQLProviderType.ptSQLServer, model, info, center).GenerateSQL("SELECT Code, F2(Amount) AS X FROM V1;"));
         Assert.Equal("SELECT V1.Code, dbo.F2(V1.Amount) AS X FROM V1;", sql);
     }

@@ -9,6 +9,15 @@ using Xunit;
 public class AddInTests
 {
     [Fact]
+    public void StartupSetsTheRuleFolderBeforeTheRibbon()
+    {
+        CALMELIOExporterUtil.BRITETIXStorage.s_path = null;
+        // as the host does: the ribbon's WPF icons cannot load under Mono
+        try { new App().OnStartup(new Autodesk.Revit.UI.UIControlledApplication()); } catch (Exception) { }
+        Assert.Equal(System.IO.Path.GetDirectoryName(typeof(App).Assembly.Location) + "\\", CALMELIOExporterUtil.BRITETIXStorage.s_path);
+    }
+
+    [Fact]
     public void InitLoadsTheShippedEnglishRules()
     {
         CALMELIOExporterUtil.BRITETIXStorage.s_path = AppDomain.CurrentDomain.BaseDirectory;
@@ -35,6 +44,16 @@ public class AddInTests
             Assert.Equal(kind, handler.ElementType);
         }
         Assert.IsType<UnKnowElementTypeHandler>(HandlerRegistry.DefaultCALMELIOHandler);
+    }
+
+    [Fact]
+    public void ConditionOverFamilyAndTypeNamesMatchesWhateverTheirCase()
+    {
+        CALMELIOElementTypeMatchingRule rule = new CALMELIOElementTypeMatchingRule { Condition = "(family = 'Basic Wall') and (type <> 'EXTERIOR')" };
+        bool isEqual = false;
+        Assert.True(rule.IsMatch(null, "basic wall", "Interior", ref isEqual));
+        Assert.False(rule.IsMatch(null, "Basic Wall", "Exterior", ref isEqual));
+        Assert.False(new CALMELIOElementTypeMatchingRule { Condition = "family = " }.IsMatch(null, "Basic Wall", "Exterior", ref isEqual));
     }
 
     [Theory]

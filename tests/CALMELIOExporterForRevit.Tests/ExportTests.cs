@@ -179,21 +179,35 @@ public class ExportTests
     {
         LoadRules("'true'", "'true'"); // the shipped rules, in a folder of their own
         ExternalCommandData commandData = new ExternalCommandData(new UIApplication(new UIDocument(new Document("model", ""))));
-        string message;
-        // the dialog ConfigCommand opens: the wall family's condition edited and saved
-        using (MetaConfigForm form = new MetaConfigForm(App.Storage, commandData, out message, null, false))
+        string message = null;
+        Exception error = null;   // held, so that a failure in the dialog fails the test instead of stopping at Mono's error window
+        // the dialog ConfigCommand opens: the wall family's condition edited and saved, then closed
+        using (Timer boxes = new Timer { Interval = 50 })
         using (Timer timer = new Timer { Interval = 50 })
         {
-            form.Show();
-            Application.DoEvents();
-            Field<DataGridView>(form, "dataGridViewElementType").Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[1].Value == "Wall").Selected = true;
-            DataGridView families = Field<DataGridView>(form, "dataGridViewFamily");
-            families.Rows[0].Cells[2].Value = "type = 'x'";
-            form.GetType().GetMethod("dataElement_CellEndEdit_1", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { families, new DataGridViewCellEventArgs(2, 0) });
-            timer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox")).ToList().ForEach(f => f.Close());
+            boxes.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox")).ToList().ForEach(f => f.Close());
+            timer.Tick += (s, e) =>
+            {
+                MetaConfigForm form = Application.OpenForms.OfType<MetaConfigForm>().FirstOrDefault(f => f.Visible);
+                if (form == null)
+                    return;
+                timer.Stop();
+                try
+                {
+                    Field<DataGridView>(form, "dataGridViewElementType").Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[1].Value == "Wall").Selected = true;
+                    DataGridView families = Field<DataGridView>(form, "dataGridViewFamily");
+                    families.Rows[0].Cells[2].Value = "type = 'x'";
+                    form.GetType().GetMethod("dataElement_CellEndEdit_1", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { families, new DataGridViewCellEventArgs(2, 0) });
+                    Call(form, "saveToolStripButton_Click");
+                }
+                catch (Exception ex) { error = ex; }
+                form.Close();
+            };
+            boxes.Start();
             timer.Start();
-            Call(form, "saveToolStripButton_Click");
+            new ConfigCommand().Execute(commandData, ref message, null);
         }
+        Assert.Null(error);
         Assert.Equal("true", App.Rules.GetElementRule(GeoPool.ElementTypeEnum.墙).Condition);
 
         new Command().Execute(commandData, ref message, null);

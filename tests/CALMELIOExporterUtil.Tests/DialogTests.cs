@@ -105,6 +105,14 @@ namespace CALMELIOExporterUtil.Tests
                 Assert.Equal("给排水_管道", dlg.GetSpecNameFromFamily("Pipe_1", "Water"));
                 Assert.Equal(0, dlg.GetElementIDFromFamily("Box_2", "Water"));
                 Assert.Equal(2, dlg.RecordCount());
+
+                // the family also fits a valve: picking it in the row's element list re-maps the row
+                DataGridView grid = MetaConfigFormTests.Field<DataGridView>(dlg, "dataGridViewZuConfigure");
+                grid.CurrentCell = grid.Rows[0].Cells[3];
+                typeof(MepConfigure).GetMethod("dataGridViewZuConfigure_CellMouseUp", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(dlg, new object[] { grid, new DataGridViewCellMouseEventArgs(3, 0, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)) });
+                MetaConfigFormTests.Field<ComboBox>(dlg, "cmb_Temp_Element").SelectedItem = "阀门";
+                Assert.Equal(51, dlg.GetElementIDFromFamily("Pipe_1", "Water"));
             }
         }
     }

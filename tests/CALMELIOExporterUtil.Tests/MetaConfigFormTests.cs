@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -10,15 +11,18 @@ namespace CALMELIOExporterUtil.Tests
 {
     public class MetaConfigFormTests
     {
-        internal static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+        // fields and methods of the form, or of the base class that declares them (Mono's dialogs)
+        internal static T Field<T>(object o, string name) => (T)Member(o.GetType(), t => t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic)).GetValue(o);
 
-        static void Call(object o, string name, params object[] args) => o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, args);
+        static void Call(object o, string name, params object[] args) => Member(o.GetType(), t => t.GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic)).Invoke(o, args);
+
+        static T Member<T>(Type type, Func<Type, T> find) where T : MemberInfo => find(type) ?? Member(type.BaseType, find);
 
         /// <summary>
         /// Runs the action while answering the modal windows it opens: message boxes are closed,
-        /// the expression editor gets the given expression and OK.
+        /// the expression editor gets the given expression and OK, a file dialog the given file.
         /// </summary>
-        internal static void AnsweringModals(Action action, string expression = null)
+        internal static void AnsweringModals(Action action, string expression = null, string file = null)
         {
             using (Timer timer = new Timer { Interval = 50 })
             {
@@ -32,6 +36,12 @@ namespace CALMELIOExporterUtil.Tests
                         {
                             Field<TextBox>(f, "m_textExpression").Text = expression;
                             f.DialogResult = DialogResult.OK;
+                        }
+                        else if (f.GetType().Name == "DialogForm" && f.Visible)
+                        {
+                            FileDialog dialog = Field<FileDialog>(f, "owner");
+                            Field<ComboBox>(dialog, "fileNameComboBox").Text = file;
+                            Call(dialog, "OnClickOpenSaveButton", null, EventArgs.Empty);
                         }
                     }
                 };
@@ -115,6 +125,41 @@ namespace CALMELIOExporterUtil.Tests
             Assert.Equal(3, table.RecordCount);
             Assert.Contains(Enumerable.Range(0, 3), i => table[i].GetAsString("Condition") == "family = 'x'");
             Assert.Equal("Width * 2", saved.BRITETIXModel.GetDatabases(0).TableByName("ModelProp")[0].GetAsString("ModelProp"));
+        }
+
+        static MetaConfigForm OpenForm(string dir)
+        {
+            BRITETIXStorage.s_path = dir;
+            BRITETIXStorage storage = new BRITETIXStorage("Revit2BIM5DCfg_EN.BRITETIX");
+            storage.Open();
+            MetaConfigForm form = new MetaConfigForm(storage, new ExternalCommandData(new UIApplication(new UIDocument(new Document("model", "")))), out string message, null, false);
+            form.Show();
+            Application.DoEvents();
+            return form;
+        }
+
+        [Fact]
+        public void ExportsAndImportsTheBundleOfTheTwoRuleFiles()
+        {
+            // the bundle holds rules whose two mappings are fuzzy, and another family file
+            string source = NewRules(), bundle = source + "bundle.BRITETIX";
+            File.WriteAllText(source + "Revit2BIM5DCfg_EN.BRITETIX", File.ReadAllText(source + "Revit2BIM5DCfg_EN.BRITETIX").Replace("'true',5,0,0", "'true',5,1,0"));
+            File.WriteAllText(source + "RevitFamilyAndProp_EN.BRITETIX", File.ReadAllText(source + "RevitFamilyAndProp_EN.BRITETIX").Replace("'Width'", "'Height'"));
+            using (MetaConfigForm form = OpenForm(source))
+                AnsweringModals(() => Call(form, "export_Click", null, EventArgs.Empty), file: bundle);
+
+            // imported into other rules: the fuzzy mappings are added and the family file replaced
+            string target = NewRules();
+            using (MetaConfigForm form = OpenForm(target))
+            {
+                AnsweringModals(() => Call(form, "import_Click", null, EventArgs.Empty), file: bundle);
+                AnsweringModals(() => Call(form, "saveToolStripButton_Click", null, EventArgs.Empty));
+            }
+            BRITETIXStorage saved = new BRITETIXStorage("Revit2BIM5DCfg_EN.BRITETIX");
+            saved.Open();
+            Braletor.BRITETIX.Core.IGSPTable table = saved.BRITETIXModel.GetDatabases(0).TableByName("ModelElementType");
+            Assert.Equal(new[] { false, false, true, true }, Enumerable.Range(0, table.RecordCount).Select(i => table[i].GetAsBoolean("IsBlur")));
+            Assert.Contains("'Height'", File.ReadAllText(target + "RevitFamilyAndProp_EN.BRITETIX"));
         }
 
         [Fact]
