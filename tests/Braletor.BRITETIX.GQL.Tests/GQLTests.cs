@@ -31,17 +31,10 @@ public class GQLTests
         return string.Join(" ", s.Split(new[] { ' ', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries));
     }
 
-    // Database "Business" with Orders (ID, Code, Amount, Day) and the given scripts, in runtime.
-    static IGSPModel CreateModel(params string[] scripts)
+    static void AddTable(IGSPDatabase db, string name, string[] names, params TGSPDataType[] types)
     {
-        IGSPModel model = BRITETIXEngine.Instance().CreateModel(true, (IGEPEngine)null);
-        model.Mode = TGSPMode.gmDesign;
-        IGSPDatabase db = model.New("Business");
-        model.Add(db);
         IGSPTable t = db.Tables.New(TGSPTableKind.tkNormalTable);
-        t.TableSchema.Name = "Orders";
-        string[] names = { "ID", "Code", "Amount", "Day" };
-        TGSPDataType[] types = { TGSPDataType.dtLongInt, TGSPDataType.dtString, TGSPDataType.dtDouble, TGSPDataType.dtDateTime };
+        t.TableSchema.Name = name;
         for (int i = 0; i < names.Length; i++)
         {
             IGSPFieldSchema f = t.TableSchema.FieldSchemas.Add(i == 0 ? TGSPFieldKind.fkPrimaryKey : TGSPFieldKind.fkNormalData);
@@ -49,6 +42,19 @@ public class GQLTests
             f.DataType = types[i];
         }
         db.Tables.Add(t);
+    }
+
+    // Database "Business" with Orders (ID, Code, Amount, Day, CustID), Customer (ID, Name) and the
+    // given scripts, in runtime.
+    static IGSPModel CreateModel(params string[] scripts)
+    {
+        IGSPModel model = BRITETIXEngine.Instance().CreateModel(true, (IGEPEngine)null);
+        model.Mode = TGSPMode.gmDesign;
+        IGSPDatabase db = model.New("Business");
+        model.Add(db);
+        AddTable(db, "Orders", new[] { "ID", "Code", "Amount", "Day", "CustID" },
+            TGSPDataType.dtLongInt, TGSPDataType.dtString, TGSPDataType.dtDouble, TGSPDataType.dtDateTime, TGSPDataType.dtLongInt);
+        AddTable(db, "Customer", new[] { "ID", "Name" }, TGSPDataType.dtLongInt, TGSPDataType.dtString);
         foreach (string s in scripts)
             db.Scripts.Add().ScriptText = s;
         model.Mode = TGSPMode.gmRuntime;
@@ -133,6 +139,15 @@ public class GQLTests
             + "SELECT Orders.Code FROM Orders WHERE (Orders.ID IN (SELECT Data FROM @L));", sql);
         Assert.ThrowsAny<EGQLException>(() => transfer.GenerateSQL("SELECT Nothing FROM Orders;"));
         Assert.Throws<NotSupportedException>(() => { GQLTransferFactory.Create(GQLProviderType.ptOracle, CreateModel(), null, null); });
+    }
+
+    // A joined table's fields are its columns, not one-row property values.
+    [Fact]
+    public void GenerateSQL_LeftJoinReadsTheJoinedTablesColumns()
+    {
+        string sql = OneLine(GQLTransferFactory.Create(GQLProviderType.ptSQLServer, CreateModel(), null, null)
+            .GenerateSQL("SELECT O.Code, C.Name FROM Orders AS O LEFT JOIN Customer AS C ON O.CustID = C.ID ORDER BY C.Name;"));
+        Assert.Equal("SELECT O.Code AS Code, C.Name AS Name FROM Orders AS O LEFT JOIN Customer AS C ON (O.CustID = C.ID) ORDER BY C.Name;", sql);
     }
 
     [Fact]

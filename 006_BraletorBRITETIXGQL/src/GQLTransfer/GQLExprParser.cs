@@ -292,7 +292,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer
             if (AVarInfo.RefPaths.Count == 1 && AVarInfo.RefPaths[0].FieldSchema == null)
             {
                 if (AVarInfo.TableSchema == null
-                    || AVarInfo.TableSchema.TableKind != TGSPTableKind.tkNormalTable
+                    || AVarInfo.TableSchema.TableKind != TGSPTableKind.tkPropTable
                     || AVarInfo.FieldIndex == -1)
                 {
                     throw new GQLTransferException();
@@ -614,16 +614,16 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer
         }
 
         /// <summary>
-        /// Sorts a resolved variable: a plain local field of another table is a property reference,
-        /// read with SELECT TOP 1; a variable with foreign-key steps is a master reference. A local
-        /// field of the current or parameter table, matched by the '?' prefix, is neither.
+        /// Sorts a resolved variable: a plain field of another property table is a property reference,
+        /// read with SELECT TOP 1; a variable with foreign-key steps is a master reference. A field
+        /// of the current or parameter table, matched by the '?' prefix, is neither.
         /// </summary>
         private void AnalyzeRefType(ref string AVarCode, GQLVarInfo AVarInfo, out bool AIsMasterRef, out bool AIsPropRef)
         {
             AIsMasterRef = false;
             AIsPropRef = false;
             if ((AVarInfo.RefPaths == null || AVarInfo.RefPaths.Count == 0)
-                && (AVarInfo.TableSchema != null) && (AVarInfo.TableSchema.TableKind == TGSPTableKind.tkNormalTable)
+                && (AVarInfo.TableSchema != null) && (AVarInfo.TableSchema.TableKind == TGSPTableKind.tkPropTable)
                 && (AVarInfo.FieldIndex != -1))
             {
                 if (AVarCode[0] == '?' && AVarInfo.TableSchema.Table == FParamTable)
