@@ -13,6 +13,7 @@ namespace Braletor.BRITETIX.Core
 		/// 唯一实例
 		/// </summary>
 		public static IGSPEngine FInstance;
+		private static IGEPEngine FGEPEngine;
 
 		public static IGSPEngine Instance()
 		{
@@ -36,6 +37,8 @@ namespace Braletor.BRITETIX.Core
 				new BRITETIXPropTableInit().Initialization();
 				new BRITETIXDataFieldInit().Initialization();
 				new BRITETIXTableInit().Initialization();
+				// Made after the registrations, so it has them even if a program made a GEP engine before.
+				FGEPEngine = new TGEPEngineSvr();
 			}
 			catch
 			{
@@ -57,7 +60,7 @@ namespace Braletor.BRITETIX.Core
 
 		public IGEPEngine DefaultGEPEngine
         {
-        	get { return TGEPEngineSvr.GEPEngine(); }
+        	get { return FGEPEngine; }
         }
         
         public IGEPEngine CreateGEPEngine()

@@ -66,6 +66,31 @@ public class EngineTests
         Assert.True(t[0].ID != t[2].ID);
     }
 
+    // A program that evaluates a GEP expression before its first model; a fresh AppDomain, because
+    // the engines are statics that the other tests have already made.
+    [Fact]
+    public void CreateModel_AfterAGEPExpression()
+    {
+        AppDomain domain = AppDomain.CreateDomain("fresh", null, AppDomain.CurrentDomain.SetupInformation);
+        try
+        {
+            domain.DoCallBack(GEPExpressionThenModel);
+        }
+        finally
+        {
+            AppDomain.Unload(domain);
+        }
+    }
+
+    static void GEPExpressionThenModel()
+    {
+        IGEPParser p = TGEPEngineSvr.GEPEngine().CreateParser();
+        p.SetExpression("1 + 1");
+        p.Evaluate();
+        if (Filled()[1].GetAsString("Label") != "Door!")
+            throw new Exception("wrong calc value");
+    }
+
     [Fact]
     public void Query_FiltersLocateAndViews()
     {
