@@ -125,26 +125,8 @@ public class ExportTests
         GridType gridType = Add(doc, new GridType { Name = "Bubble" }, null, "Grid");
         Add(doc, new Grid { Name = "A", Curve = Line.CreateBound(new XYZ(0, -5, 0), new XYZ(0, 5, 0)) }, gridType);
 
-        // the wizard as the export command runs it: levels and civil type, a file, Export
-        string file = dir + "model.E5D";
         UserOptions.ExportAxisGrid = true;
-        ExternalCommandData commandData = new ExternalCommandData(new UIApplication(new UIDocument(doc)));
-        App.Manager.Handle(file, ref commandData);
-        SelectFloorForm floors = Field<SelectFloorForm>(App.Manager, "m_dlgFloor");
-        foreach (TreeNode node in Field<TreeNode>(floors, "m_rootNode").Nodes)
-            node.Checked = true;
-        Field<RadioButton>(floors, "m_radioCivil").Checked = true;
-        using (Timer timer = new Timer { Interval = 100 })
-        {
-            // the save dialog is cancelled: the path given to the manager is kept
-            timer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Modal && !(f is ExportProgressBar)).ToList().ForEach(f => f.Close());
-            timer.Start();
-            Call(App.Manager, "button_NextStep_Click");
-        }
-        Call(App.Manager, "button_Exprot_Click");
-        Assert.Equal(0, Field<MainForm>(App.Manager, "m_dlgMainForm").CurStep());
-
-        XElement root = XDocument.Load(file).Root;
+        XElement root = Export(doc, dir + "model.E5D", "m_radioCivil");
         XElement building = Assert.Single(root.Elements("building"));
         // the levels highest first, as the collector walks them
         Assert.Equal(new[] { "L2", "L1" }, building.Elements("floor").Select(f => (string)f.Attribute("name")));
@@ -172,6 +154,45 @@ public class ExportTests
         Assert.Contains(unknown.Elements("attr"), a => (string)a.Attribute("name") == "Type" && (string)a.Attribute("value") == CALMELIOExporterUtil.Properties.Resources.mainForm_unknow);
         Assert.Single(unknown.Elements("mesh"));
         Assert.Equal("A", (string)Assert.Single(root.Descendants("axis")).Attribute("name"));
+    }
+
+    // the wizard as the export command runs it: the floors ticked (all when none is named), the export type, a file, Export
+    static XElement Export(Document doc, string file, string type, params string[] levels)
+    {
+        ExternalCommandData commandData = new ExternalCommandData(new UIApplication(new UIDocument(doc)));
+        App.Manager.Handle(file, ref commandData);
+        SelectFloorForm floors = Field<SelectFloorForm>(App.Manager, "m_dlgFloor");
+        foreach (TreeNode node in Field<TreeNode>(floors, "m_rootNode").Nodes)
+            node.Checked = levels.Length == 0 || levels.Contains(node.Text);
+        Field<RadioButton>(floors, type).Checked = true;
+        using (Timer timer = new Timer { Interval = 100 })
+        {
+            // the save dialog is cancelled: the path given to the manager is kept
+            timer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Modal && !(f is ExportProgressBar)).ToList().ForEach(f => f.Close());
+            timer.Start();
+            Call(App.Manager, "button_NextStep_Click");
+        }
+        Call(App.Manager, "button_Exprot_Click");
+        Assert.Equal(0, Field<MainForm>(App.Manager, "m_dlgMainForm").CurStep());
+        Call(App.Manager, "button_Close_Click");
+        return XDocument.Load(file).Root;
+    }
+
+    // read by the host's reader: a column on each of two storeys, and a family no rule names
+    static XElement[] ExportModel(string type, params string[] levels)
+    {
+        string dir = LoadRules("'true'", "'true'");
+        File.WriteAllText(dir + "m.model", "[Level L1]\nelevation = 0\n[Level L2]\nelevation = 3000\n"
+            + "[FamilySymbol C]\nfamily = Concrete-Rectangular-Column\nbox = -150,-150,0 150,150,3000\n[FamilySymbol T]\nfamily = Tree\nbox = 0,0,0 900,900,900\n"
+            + "[FamilyInstance C1]\ntype = C\nlevel = L1\nat = 0,0,0\n[FamilyInstance C2]\ntype = C\nlevel = L2\nat = 0,0,3000\n[FamilyInstance T1]\ntype = T\nlevel = L1\nat = 2000,0,0\n");
+        Document doc = (Document)Type.GetType("RevitHost.ModelReader, RevitHost").GetMethod("Read").Invoke(null, new object[] { dir + "m.model" });
+        return Export(doc, dir + "m.E5D", type, levels).Elements("edo").ToArray();
+    }
+
+    [Fact]
+    public void OnlyTheTickedStoreysElementsAreExported()
+    {
+        Assert.Single(ExportModel("m_radioCivil", "L1"), e => (string)e.Attribute("name") == "Concrete-Rectangular-Column");
     }
 
     [Fact]

@@ -280,7 +280,7 @@ namespace CALMELIOExporterForRevit
                     m_progress = new ProgressWorker(m_dlgMainForm);
                     m_progress.SetCount(1, Resources.export_collecting);
                     m_progress.UpdateProgressBar();
-                    List<CALMELIOExporterUtil.ElementCollectorUtil.CollectedItem> list = CALMELIOExporterUtil.ElementCollectorUtil.Collect(document2, m_levels.to_array(), UserOptions.ExportAxisGrid);
+                    List<CALMELIOExporterUtil.ElementCollectorUtil.CollectedItem> list = CALMELIOExporterUtil.ElementCollectorUtil.Collect(document2, new FilteredElementCollector(document2).OfClass(typeof(Level)).ToElements().OfType<Level>().OrderByDescending(l => l.ProjectElevation).ToArray(), UserOptions.ExportAxisGrid);
                     int count = list.Count;
                     m_progress.SetCount(count, Resources.export_matching);
                     cliext.ScopeGuard scopeGuard = new cliext.ScopeGuard();
