@@ -196,6 +196,13 @@ public class ExportTests
     }
 
     [Fact]
+    public void ASiteExportWritesAnUnmappedFamilyAsASiteComponent()
+    {
+        XElement tree = ExportModel("m_radioSite").Single(e => (string)e.Attribute("name") == "Tree");
+        Assert.Equal((int)GeoPool.ElementTypeEnum.场地构件, (int)tree.Attribute("type"));
+    }
+
+    [Fact]
     public void AConditionSavedInTheConfigDialogIsReloadedByTheNextCommand()
     {
         LoadRules("'true'", "'true'"); // the shipped rules, in a folder of their own
