@@ -117,16 +117,18 @@ namespace RevitHost
                 ((HostObjAttributes)element).SetCompoundStructure(new CompoundStructure(layers));
 
             // Geometry: a box "min max", a location line "start end" (walls, pipes, grids).
+            // A family instance has the box of its type, and like walls and floors Revit's computed volume.
             List<GeometryObject> geometry = new List<GeometryObject>();
+            Solid solid = element is FamilyInstance ? type.get_Geometry(null)?.OfType<Solid>().FirstOrDefault() : null;
             if (get("box") != null)
             {
                 XYZ[] box = get("box").Split(' ').Select(Point).ToArray();
                 List<XYZ> profile = new List<XYZ> { box[0], new XYZ(box[1].X, box[0].Y, box[0].Z), new XYZ(box[1].X, box[1].Y, box[0].Z), new XYZ(box[0].X, box[1].Y, box[0].Z) };
-                Solid solid = Solid.CreateExtrusion(profile, new XYZ(0, 0, box[1].Z - box[0].Z));
+                solid = Solid.CreateExtrusion(profile, new XYZ(0, 0, box[1].Z - box[0].Z));
                 geometry.Add(solid);
-                if (element is Wall || element is Floor)
-                    element.AddParameter(new Parameter(new InternalDefinition("体积", BuiltInParameterGroup.INVALID, BuiltInParameter.HOST_VOLUME_COMPUTED) { ParameterType = ParameterType.Volume }, solid.Volume, (solid.Volume * MM * MM * MM / 1e9).ToString("0.000", CultureInfo.InvariantCulture) + " m³"));
             }
+            if (solid != null && (element is Wall || element is Floor || element is FamilyInstance))
+                element.AddParameter(new Parameter(new InternalDefinition("体积", BuiltInParameterGroup.INVALID, BuiltInParameter.HOST_VOLUME_COMPUTED) { ParameterType = ParameterType.Volume }, solid.Volume, (solid.Volume * MM * MM * MM / 1e9).ToString("0.000", CultureInfo.InvariantCulture) + " m³"));
             if (get("line") != null)
             {
                 XYZ[] ends = get("line").Split(' ').Select(Point).ToArray();

@@ -203,6 +203,13 @@ public class ExportTests
     }
 
     [Fact]
+    public void AColumnsVolumeIsItsBoxVolume()
+    {
+        XElement column = ExportModel("m_radioCivil").First(e => (string)e.Attribute("name") == "Concrete-Rectangular-Column");
+        Assert.Equal(0.27, (double)column.Elements("attr").Single(a => (string)a.Attribute("displayName") == "Volume").Attribute("value"), 6);
+    }
+
+    [Fact]
     public void AConditionSavedInTheConfigDialogIsReloadedByTheNextCommand()
     {
         LoadRules("'true'", "'true'"); // the shipped rules, in a folder of their own
