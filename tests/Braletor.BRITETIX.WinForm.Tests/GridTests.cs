@@ -131,6 +131,21 @@ public class GridTests
     }
 
     [Fact]
+    public void Grid_TotalRowOfAGsfFileTypesTheTotalsOfAFloatField()
+    {
+        BRITETIXModelProxy model = CreateModel();
+        model.ModelIntf.Mode = TGSPMode.gmDesign;
+        AddField(model.ModelIntf.Find("Cfg").Tables.Find("Items"), TGSPFieldKind.fkNormalData, "Price", TGSPDataType.dtDouble);
+        model.ModelIntf.Mode = TGSPMode.gmRuntime;
+        string file = Path.Combine(Path.GetTempPath(), "GridTestsTotal.GSF");
+        File.WriteAllText(file, NameQtySetting.Replace("</c:FieldSettings></o:TableSetting>", "</c:FieldSettings><c:TotalRows><o:TotalRow><c:FieldSettings>" +
+            "<o:FieldSetting Index=\"1\" Value=\"=GridTotalExpr_Price_Sum\"/><o:FieldSetting Index=\"2\" Value=\"=GridTotalExpr_Price_Distinct\"/></c:FieldSettings></o:TotalRow></c:TotalRows></o:TableSetting>"));
+        GSPDBTotalRowFieldSettings total = Grid(DataSource(model, "Items"), file).GridSetting.TableSettings[0].TotalRows[0];
+        Assert.Equal(13, total[1].Parser.ResultDataType);
+        Assert.Equal(23, total[2].Parser.ResultDataType);
+    }
+
+    [Fact]
     public void Grid_FilterRowFiltersTheRecordsUnderAHeaderRow()
     {
         GSPDBGrid grid = Grid(DataSource(CreateModel(), "Items"));

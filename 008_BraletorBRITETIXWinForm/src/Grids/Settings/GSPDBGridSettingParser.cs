@@ -422,7 +422,7 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings {
 						break;
 #endif
 					case TGSPBaseDataType.bdtFloat:
-						datetime = 22;
+						datetime = 23;
 						break;
 					case TGSPBaseDataType.bdtDatetime:
 						datetime = 24;
@@ -447,7 +447,7 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings {
 						break;
 #endif
 					case TGSPBaseDataType.bdtFloat:
-						datetime = 12;
+						datetime = 13;
 						break;
 					case TGSPBaseDataType.bdtDatetime:
 						datetime = 14;
