@@ -236,7 +236,10 @@ namespace Braletor.BRITETIX.WinForm
     {
         public Dictionary<object, int> ExpandMarks { get; private set; } = new Dictionary<object, int>();
 
-        public TreeNode Selected { get; set; }
+        /// <summary>
+        /// The node SaveState found selected; ReBindRecords sets true before a rebind and false after it.
+        /// </summary>
+        public object Selected { get; set; }
 
         public IGSPRecord SelectedRecord { get; set; }
 

@@ -485,12 +485,12 @@ namespace Braletor.BRITETIX.WinForm
         /// <remarks>用于数据表重新绑定后得到通知同步视图</remarks>
         public void ReBindRecords()
         {
-            _state.Selected = null;
+            _state.Selected = true;
             _dataSource.Active();
             SaveState();
             BindRecords();
             RestoreState();
-            _state.Selected = null;
+            _state.Selected = false;
         }
 
         private BRITETIXTreeNode FindTreeNode(IGSPRecord iBRITETIXRecord)
