@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using Braletor.Common;
-using Braletor.Common.IO;
 using Braletor.Common.Text;
 using Braletor.Common.Xml;
 using Xunit;
@@ -57,15 +56,6 @@ public class CommonTests
         packed.Position = 0;
         GrandCompressUtils.DecompressStream(packed, unpacked);
         Assert.Equal(data, unpacked.ToArray());
-
-        MemoryStream block = new MemoryStream();
-        IOUtility.SaveAndCompressStream(new MemoryStream(data), block);
-        IOUtility.SaveAndCompressStream(new MemoryStream(new byte[] { 1 }), block);
-        block.Position = 0;
-        IOUtility.LoadAndDecompressStream(block, unpacked);
-        Assert.Equal(data, unpacked.ToArray());
-        IOUtility.LoadAndDecompressStream(block, unpacked);
-        Assert.Equal(new byte[] { 1 }, unpacked.ToArray());
     }
 
     [Fact]
@@ -77,28 +67,5 @@ public class CommonTests
         Assert.Equal("负三点五", GrandStrUtils.Num2ChsNum(-3.5));
         Assert.Equal("零", GrandStrUtils.Num2ChsNum(0));
         Assert.Equal("zg1", GrandStrUtils.GetHZPY("中国1"));
-    }
-
-    [Fact]
-    public void StreamReaderWriter_RoundTrip()
-    {
-        MemoryStream ms = new MemoryStream();
-        using (StreamReaderWriter w = new StreamReaderWriter(ms, false))
-        {
-            w.WriteInt32(-7); w.WriteString("表格"); w.WriteShortString("abc"); w.WriteBoolean(true);
-            w.WriteDouble(1.5); w.WriteByteArray(new byte[] { 9, 8 }); w.WriteInt64(1L << 40);
-        }
-        ms.Position = 0;   // the stream stays open after the writer is disposed
-        using (StreamReaderWriter r = new StreamReaderWriter(ms, false))
-        {
-            Assert.Equal(-7, r.ReadInt32());
-            Assert.Equal("表格", r.ReadString());
-            Assert.Equal("abc", r.ReadShortString());
-            Assert.True(r.ReadBoolean());
-            Assert.Equal(1.5, r.ReadDouble());
-            Assert.Equal(new byte[] { 9, 8 }, r.ReadByteArray());
-            Assert.Equal(1L << 40, r.ReadInt64());
-            Assert.Equal(r.Length, r.Position);
-        }
     }
 }

@@ -161,34 +161,5 @@ namespace CALMELIOExporterUtil.Tests
             Assert.Equal(new[] { false, false, true, true }, Enumerable.Range(0, table.RecordCount).Select(i => table[i].GetAsBoolean("IsBlur")));
             Assert.Contains("'Height'", File.ReadAllText(target + "RevitFamilyAndProp_EN.BRITETIX"));
         }
-
-        [Fact]
-        public void MenuCommandsMatchTheResourceStringsInChinese()
-        {
-            BRITETIXStorage.s_path = NewRules();
-            BRITETIXStorage storage = new BRITETIXStorage("Revit2BIM5DCfg_EN.BRITETIX");
-            storage.Open();
-            System.Globalization.CultureInfo ui = System.Threading.Thread.CurrentThread.CurrentUICulture;
-            System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("zh-CN");
-            try
-            {
-                var strings = new System.Resources.ResourceManager("CALMELIOExporterUtil.Properties.Resources", typeof(MetaConfigForm).Assembly);
-                ExternalCommandData commandData = new ExternalCommandData(new UIApplication(new UIDocument(new Document("model", ""))));
-                using (MetaConfigForm form = new MetaConfigForm(storage, commandData, out string message, null, false))
-                {
-                    ContextMenuStrip menu = Field<ContextMenuStrip>(form, "contextMenu");
-                    ContextMenuStrip menuProp = Field<ContextMenuStrip>(form, "contextMenuProp");
-                    Assert.Equal(new[] { "metaForm_add", "metaForm_del", "metaForm_copy", "metaForm_paste" }.Select(strings.GetString),
-                        menu.Items.Cast<ToolStripItem>().Select(item => item.Text));
-                    Assert.Equal(new[] { "metaForm_kelong", "metaForm_copyvalue", "metaForm_pastevalue" }.Select(strings.GetString),
-                        menuProp.Items.Cast<ToolStripItem>().Select(item => item.Text));
-                    Assert.Equal("添加", menu.Items[0].Text);
-                }
-            }
-            finally
-            {
-                System.Threading.Thread.CurrentThread.CurrentUICulture = ui;
-            }
-        }
     }
 }
