@@ -121,7 +121,8 @@ namespace Autodesk.Revit.DB
         /// </summary>
         public GeometryElement get_Geometry(Options options) => m_geometry;
 
-        public bool IsHidden(View view) => view != null && view.m_hiddenIds.Contains(Id);
+        /// <summary>The stand-in host hides no element in a view.</summary>
+        public bool IsHidden(View view) => false;
 
         /// <summary>
         /// A copy of the entity of the schema stored on the element, or null.
@@ -153,7 +154,6 @@ namespace Autodesk.Revit.DB
     public class Category
     {
         internal readonly BuiltInCategory m_builtInCategory;
-        private readonly HashSet<View> m_hiddenIn = new HashSet<View>();
 
         /// <summary>
         /// Stand-in's own: a category with its display name.
@@ -166,15 +166,8 @@ namespace Autodesk.Revit.DB
 
         public string Name { get; }
 
-        public bool get_Visible(View view) => !m_hiddenIn.Contains(view);
-
-        public void set_Visible(View view, bool visible)
-        {
-            if (visible)
-                m_hiddenIn.Remove(view);
-            else
-                m_hiddenIn.Add(view);
-        }
+        /// <summary>The stand-in host hides no category in a view.</summary>
+        public bool get_Visible(View view) => true;
     }
 
     public enum BuiltInCategory
@@ -325,12 +318,6 @@ namespace Autodesk.Revit.DB
         internal List<Action> m_undo;
 
         /// <summary>
-        /// Stand-in's own: the family files LoadFamily can load, by path; each call makes a new
-        /// family (with its symbols) for the loading document.
-        /// </summary>
-        public static readonly Dictionary<string, Func<Family>> FamilyFiles = new Dictionary<string, Func<Family>>(StringComparer.OrdinalIgnoreCase);
-
-        /// <summary>
         /// Stand-in's own: an empty project document.
         /// </summary>
         public Document(string title, string pathName)
@@ -362,20 +349,12 @@ namespace Autodesk.Revit.DB
         public WorksetTable GetWorksetTable() => m_worksetTable;
 
         /// <summary>
-        /// Loads the family registered in FamilyFiles under the path. False when there is none, or
-        /// when a family of that name is already in the document.
+        /// The stand-in host has no family files: nothing is loaded, and the result is false.
         /// </summary>
         public bool LoadFamily(string filename, out Family family)
         {
             family = null;
-            Func<Family> load;
-            if (!FamilyFiles.TryGetValue(filename, out load))
-                return false;
-            Family loaded = load();
-            if (m_order.OfType<Family>().Any(f => f.Name == loaded.Name))
-                return false;
-            family = AddElement(loaded);
-            return true;
+            return false;
         }
 
         // ---- stand-in's own ----

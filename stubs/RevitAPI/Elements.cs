@@ -9,13 +9,7 @@ namespace Autodesk.Revit.DB
 {
     public class ProjectInfo : Element { }
 
-    public class View : Element
-    {
-        internal readonly HashSet<ElementId> m_hiddenIds = new HashSet<ElementId>();
-
-        /// <summary>Stand-in's own.</summary>
-        public void HideElements(ICollection<ElementId> elementIds) => m_hiddenIds.UnionWith(elementIds);
-    }
+    public class View : Element { }
 
     public class Level : Element
     {
@@ -133,10 +127,8 @@ namespace Autodesk.Revit.DB
     {
         public FamilySymbol Symbol => Document?.GetElement(GetTypeId()) as FamilySymbol;
 
-        /// <summary>Stand-in's own setter: the instance this one is a sub-component of.</summary>
-        public Element SuperComponent { get; set; }
-
-        public ICollection<ElementId> GetSubComponentIds() => Document.Elements.OfType<FamilyInstance>().Where(e => e.SuperComponent == this).Select(e => e.Id).ToList();
+        /// <summary>The stand-in host builds no nested family instances.</summary>
+        public ICollection<ElementId> GetSubComponentIds() => new List<ElementId>();
     }
 
     public class Panel : FamilyInstance { }

@@ -13,18 +13,17 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     {
         private readonly Guid m_guid;
         private readonly List<FieldBuilder> m_fields = new List<FieldBuilder>();
-        private string m_schemaName;
 
         public SchemaBuilder(Guid guid) => m_guid = guid;
 
-        // Access levels and the vendor guard other add-ins' access; the stand-in host has none.
+        // Access levels, the vendor and the name serve other add-ins; the stand-in host has none.
         public void SetReadAccessLevel(AccessLevel readAccessLevel) { }
 
         public void SetWriteAccessLevel(AccessLevel writeAccessLevel) { }
 
         public void SetVendorId(string vendorId) { }
 
-        public void SetSchemaName(string schemaName) => m_schemaName = schemaName;
+        public void SetSchemaName(string schemaName) { }
 
         public FieldBuilder AddSimpleField(string fieldName, Type fieldType)
         {
@@ -38,7 +37,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         /// </summary>
         public Schema Finish()
         {
-            Schema schema = new Schema(m_guid, m_schemaName, m_fields);
+            Schema schema = new Schema(m_guid, m_fields);
             Schema.s_schemas.Add(schema);
             return schema;
         }
@@ -80,16 +79,13 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         internal static readonly List<Schema> s_schemas = new List<Schema>();
         private readonly List<Field> m_fields;
 
-        internal Schema(Guid guid, string schemaName, IEnumerable<FieldBuilder> fields)
+        internal Schema(Guid guid, IEnumerable<FieldBuilder> fields)
         {
             GUID = guid;
-            SchemaName = schemaName;
             m_fields = fields.Select(f => new Field(this, f)).ToList();
         }
 
         public Guid GUID { get; }
-
-        public string SchemaName { get; }
 
         public static IList<Schema> ListSchemas() => new List<Schema>(s_schemas);
 

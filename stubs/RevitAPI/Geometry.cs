@@ -120,8 +120,6 @@ namespace Autodesk.Revit.DB
 
     public abstract class Curve : GeometryObject
     {
-        public bool IsBound => true;
-
         public XYZ GetEndPoint(int index) => Evaluate(index == 0 ? 0 : 1);
 
         public abstract IList<XYZ> Tessellate();
