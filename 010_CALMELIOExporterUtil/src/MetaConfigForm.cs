@@ -1523,6 +1523,7 @@ namespace CALMELIOExporterUtil
             familyProp.Add("family");
             familyProp.Add("type");
 
+            dataGridViewFamily.EndEdit();
             string strExpression = dataGridViewFamily.Rows[dataGridViewFamily.CurrentCell.RowIndex].Cells[dataGridViewFamily.CurrentCell.ColumnIndex].Value.ToString();
             mcf.Init(familyProp, elementProp, strExpression, dicPropType, true);
             DialogResult result = mcf.ShowDialog();

@@ -127,6 +127,21 @@ namespace CALMELIOExporterUtil.Tests
             Assert.Equal("Width * 2", saved.BRITETIXModel.GetDatabases(0).TableByName("ModelProp")[0].GetAsString("ModelProp"));
         }
 
+        [Fact]
+        public void AConditionEnteredInTheEditorWhileItsCellIsEditedIsSaved()
+        {
+            string dir = NewRules();
+            using (MetaConfigForm form = OpenForm(dir))
+            {
+                DataGridView families = Field<DataGridView>(form, "dataGridViewFamily");
+                families.CurrentCell = families.Rows[0].Cells[2];
+                families.BeginEdit(true);   // the "..." button shows on a cell being edited
+                AnsweringModals(() => Call(form, "btn_Expression_Click_Family", null, EventArgs.Empty), "family = 'x'");
+                AnsweringModals(() => Call(form, "saveToolStripButton_Click", null, EventArgs.Empty));
+            }
+            Assert.Contains("family = ''x''", File.ReadAllText(dir + "Revit2BIM5DCfg_EN.BRITETIX"));
+        }
+
         static MetaConfigForm OpenForm(string dir)
         {
             BRITETIXStorage.s_path = dir;
