@@ -1902,7 +1902,7 @@ namespace CALMELIOExporterUtil
             }
             // With rowIndex -1 (no current row), the record and the grid row both go to position
             // 0.
-            iBritetixModelElementType.Insert(rowIndex + 1, rec);
+            elementFamilyList.Insert(rowIndex + 1, rec);
             // The ID is read after Insert and shown in hidden column 0.
             int Id = rec.GetAsInteger("ModelElementTypeID");
 

@@ -142,6 +142,36 @@ namespace CALMELIOExporterUtil.Tests
             Assert.Contains("family = ''x''", File.ReadAllText(dir + "Revit2BIM5DCfg_EN.BRITETIX"));
         }
 
+        [Fact]
+        public void RowsAddedToTheShippedRulesStayOnTheirTabAndMoveAsShown()
+        {
+            string dir = RuleModel.NewFolder();
+            foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.BRITETIX"))
+                File.Copy(file, dir + Path.GetFileName(file));
+            using (MetaConfigForm form = OpenForm(dir))
+            {
+                DataGridView families = Field<DataGridView>(form, "dataGridViewFamily");
+                TabControl tabs = Field<TabControl>(form, "tabControl1");
+                string add = Field<ContextMenuStrip>(form, "contextMenu").Items[0].Text;
+                Call(form, "contextMenuElement", add);
+                tabs.SelectedIndex = 1;
+                Call(form, "contextMenuElement", add);
+                tabs.SelectedIndex = 0;
+                Assert.Equal(2, families.Rows.Count);
+                tabs.SelectedIndex = 1;
+                Assert.Equal(1, families.Rows.Count);
+
+                // a row added below the slab's family moves up above it
+                tabs.SelectedIndex = 0;
+                DataGridView types = Field<DataGridView>(form, "dataGridViewElementType");
+                types.CurrentCell = types.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[1].Value == "Slab").Cells[1];
+                Call(form, "contextMenuElement", add);
+                families.CurrentCell = families.Rows[1].Cells[1];
+                Call(form, "toolStripButton_FUp_Click", null, EventArgs.Empty);
+                Assert.Equal(new object[] { "", "系统族:Floor" }, families.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[1].Value));
+            }
+        }
+
         static MetaConfigForm OpenForm(string dir)
         {
             BRITETIXStorage.s_path = dir;
