@@ -1041,6 +1041,7 @@ namespace CALMELIOExporterUtil
             // Move reorders the view. BindData then re-reads it, and the moved row is selected
             // again at its new index.
             elementFamilyList.Move(row, (row - 1));
+            isModifed = true;
             BindData();
             dataGridViewFamily.Rows[(row - 1)].Selected = true;
             dataGridViewFamily.CurrentCell = dataGridViewFamily.Rows[row - 1].Cells[1];
@@ -1063,6 +1064,7 @@ namespace CALMELIOExporterUtil
                 return;
             }
             elementFamilyList.Move(row, (row + 1));
+            isModifed = true;
             BindData();
             dataGridViewFamily.Rows[row + 1].Selected = true;
             dataGridViewFamily.CurrentCell = dataGridViewFamily.Rows[row+1].Cells[1];

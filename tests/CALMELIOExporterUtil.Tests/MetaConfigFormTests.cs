@@ -143,6 +143,24 @@ namespace CALMELIOExporterUtil.Tests
         }
 
         [Fact]
+        public void AMoveUpOrDownAloneIsSaved()
+        {
+            string dir = NewRules();
+            using (MetaConfigForm form = OpenForm(dir))
+            {
+                DataGridView families = Field<DataGridView>(form, "dataGridViewFamily");
+                families.CurrentCell = families.Rows[1].Cells[1];
+                foreach (string move in new[] { "toolStripButton_FUp_Click", "toolStripButton_FDown_Click" })
+                {
+                    Call(form, move, null, EventArgs.Empty);
+                    AnsweringModals(() => Call(form, "saveToolStripButton_Click", null, EventArgs.Empty));
+                    string saved = File.ReadAllText(dir + "Revit2BIM5DCfg_EN.BRITETIX");
+                    Assert.Equal(move.Contains("Up"), saved.IndexOf("叠层墙") < saved.IndexOf("基本墙"));
+                }
+            }
+        }
+
+        [Fact]
         public void RowsAddedToTheShippedRulesStayOnTheirTabAndMoveAsShown()
         {
             string dir = RuleModel.NewFolder();
