@@ -190,6 +190,17 @@ namespace CALMELIOExporterUtil.Tests
             }
         }
 
+        [Fact]
+        public void TheFamilyIdIsHiddenAndTheSearchBoxHasRoom()
+        {
+            using (MetaConfigForm form = OpenForm(NewRules()))
+            {
+                Assert.Equal(new[] { "_ModelType", "_Condition", "_Remark" },
+                    Field<DataGridView>(form, "dataGridViewFamily").Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).Select(c => c.Name));
+                Assert.Equal(100, Field<ToolStripTextBox>(form, "toolStripTextBox1SearchElement").TextBox.Width);
+            }
+        }
+
         static MetaConfigForm OpenForm(string dir)
         {
             BRITETIXStorage.s_path = dir;
