@@ -46,6 +46,16 @@ public class CommonTests
     }
 
     [Fact]
+    public void TextParser_ReadsNumbers()
+    {
+        IGrandTextParser parser = TGrandTextParser.CreateTextParser("7 42 0.5", TGTPOption.None);
+        var tokens = new List<string>();
+        for (string s = parser.ReadNext(); parser.TokenKind != TGTPTokenKind.tkEof; s = parser.ReadNext())
+            tokens.Add(parser.TokenKind + ":" + s);
+        Assert.Equal(new[] { "tkIntegerConst:7", "tkIntegerConst:42", "tkFloatConst:0.5" }, tokens);
+    }
+
+    [Fact]
     public void Compress_RoundTrip()
     {
         byte[] data = Encoding.UTF8.GetBytes(new string('x', 10000) + "end");

@@ -292,9 +292,9 @@ namespace Braletor.Common.Text
                     case '.':
                         Result = false;
                         continue;
-                    // Only '0', '.', 'e' and 'E' continue the number; any other character,
-                    // including other digits, ends it.
+                    // Digits, 'e' and 'E' continue the number; any other character ends it.
                     case '0':
+                    case '1': case '2': case '3': case '4': case '5': case '6': case '7': case '8': case '9':
                     case 'e':
                     case 'E':
                         // 允许科学计数法
@@ -382,8 +382,9 @@ namespace Braletor.Common.Text
             // Dispatch on the first non-blank character; the cases below decide the token kind.
             switch (Text[_position])
             {
-                // Only '0' or '.' starts a number; other digits fall to the symbol branch below.
+                // A digit or '.' starts a number.
                 case '0':
+                case '1': case '2': case '3': case '4': case '5': case '6': case '7': case '8': case '9':
                 case '.':
                     if (DoReadNumericConst())
                     {
