@@ -71,6 +71,7 @@ namespace Braletor.BRITETIX.Core
 			{
 				model.Mode = TGSPMode.gmLoad;
 				BRITETIXModelStreamBuilder.ReadData(srw, model, simpleDataIntf);
+				model.Mode = TGSPMode.gmRuntime;
 			}
 		}
 
