@@ -117,6 +117,7 @@ namespace Braletor.BRITETIX.Core
             header.LoadFromStream(stream);
             if (header.Version != BRITETIXEncrypt.defEncryptVersion)
             {
+                BRITETIXException.BRITETIXError("配置文件非法");
                 return null;
             }
 
