@@ -222,6 +222,7 @@ public class EngineTests
         IGSPTable t2 = model.GetDatabases(0).TableByName("ElementType");
         Assert.Equal(new[] { "Wall", "Door", "Window" }, new[] { t2[0].GetAsString("Name"), t2[1].GetAsString("Name"), t2[2].GetAsString("Name") });
         Assert.Equal("Door!", t2[1].GetAsString("Label"));
+        Assert.Equal("Roof!", AddRow(t2, "Roof", 3, false).GetAsString("Label"));   // issue 18: the reloaded model is in runtime
     }
 
     // A file written by hand in the reader's format, as the add-in's configuration files are.
@@ -298,6 +299,23 @@ public class EngineTests
             t.TableSchema.Name = "Roof";
             var ex = Assert.ThrowsAny<BRITETIXException>(() => BRITETIXEngine.Instance().CreateModelXMLReader().ReadData(file, t.Database.Model));
             Assert.Contains("Roof", ex.Message);
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
+
+    // Issue 18: a file that is no model, neither XML, binary nor encrypted.
+    [Fact]
+    public void LoadJunkFile_RaisesTheEnginesError()
+    {
+        string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".BRITETIX");
+        File.WriteAllText(file, "this is no model, only some junk text");
+        try
+        {
+            IGSPModel model = BRITETIXEngine.Instance().CreateModel(true, (IGEPEngine)null);
+            Assert.ThrowsAny<BRITETIXException>(() => BRITETIXModelHelper.LoadModelFromFile(model, file));
         }
         finally
         {
