@@ -80,7 +80,7 @@ public class GQLTests
     public void SyntaxErrorsRaiseEGQLExceptionAtTheirPosition()
     {
         EGQLException e = Assert.Throws<EGQLException>(() => Parse("DECLARE @a: Integer; SELECT a FROM T WHERE x > 1;\nSELECT b FROM 1T;", true));
-        Assert.Contains("1T", e.Message);
+        Assert.Contains("[1]", e.Message);   // "1T" reads as the number 1, then T
         Assert.Equal(64, e.ErrorPostion);
         Assert.Throws<EGQLException>(() => Parse("CREATE TABLE T1 (ID Integer);"));
         // CheckSyntax finds what parsing lets through: a wrong name, a broken expression.
