@@ -130,19 +130,30 @@ public class GridTests
         Assert.True(Grid(DataSource(model, "Items"), file).GridSetting.ShowAsTree);
     }
 
+    // A total row's GridTotalExpr_[Table.]Field_Func cells: the statistic over the records of the row's view.
     [Fact]
-    public void Grid_TotalRowOfAGsfFileTypesTheTotalsOfAFloatField()
+    public void Grid_TotalRowOfAGsfFileShowsTheTotalsOfItsView()
     {
         BRITETIXModelProxy model = CreateModel();
         model.ModelIntf.Mode = TGSPMode.gmDesign;
-        AddField(model.ModelIntf.Find("Cfg").Tables.Find("Items"), TGSPFieldKind.fkNormalData, "Price", TGSPDataType.dtDouble);
+        IGSPTable items = model.ModelIntf.Find("Cfg").Tables.Find("Items");
+        AddField(items, TGSPFieldKind.fkNormalData, "Price", TGSPDataType.dtDouble);
         model.ModelIntf.Mode = TGSPMode.gmRuntime;
+        items[0].SetAsFloat("Price", 1.5);
+        items[1].SetAsFloat("Price", 2.25);
         string file = Path.Combine(Path.GetTempPath(), "GridTestsTotal.GSF");
-        File.WriteAllText(file, NameQtySetting.Replace("</c:FieldSettings></o:TableSetting>", "</c:FieldSettings><c:TotalRows><o:TotalRow><c:FieldSettings>" +
-            "<o:FieldSetting Index=\"1\" Value=\"=GridTotalExpr_Price_Sum\"/><o:FieldSetting Index=\"2\" Value=\"=GridTotalExpr_Price_Distinct\"/></c:FieldSettings></o:TotalRow></c:TotalRows></o:TableSetting>"));
-        GSPDBTotalRowFieldSettings total = Grid(DataSource(model, "Items"), file).GridSetting.TableSettings[0].TotalRows[0];
-        Assert.Equal(13, total[1].Parser.ResultDataType);
-        Assert.Equal(23, total[2].Parser.ResultDataType);
+        File.WriteAllText(file, NameQtySetting.Replace("</c:FieldSettings></o:TableSetting>", "</c:FieldSettings><c:TotalRows>" +
+            "<o:TotalRow><c:FieldSettings><o:FieldSetting Index=\"1\" Value=\"=GridTotalExpr_Name_Count\"/><o:FieldSetting Index=\"2\" Value=\"=GridTotalExpr_Items.Qty_Sum\"/></c:FieldSettings></o:TotalRow>" +
+            "<o:TotalRow><c:FieldSettings><o:FieldSetting Index=\"1\" Value=\"=GridTotalExpr_Price_Sum\"/><o:FieldSetting Index=\"2\" Value=\"=GridTotalExpr_Qty_Average\"/></c:FieldSettings></o:TotalRow>" +
+            "<o:TotalRow><c:FieldSettings><o:FieldSetting Index=\"1\" Value=\"=GridTotalExpr_Price_Distinct\"/><o:FieldSetting Index=\"2\" Value=\"=GridTotalExpr_Qty_Distinct\"/></c:FieldSettings></o:TotalRow>" +
+            "</c:TotalRows></o:TableSetting>"));
+        GSPDBGrid grid = Grid(DataSource(model, "Items"), file);
+        Assert.Equal("2", grid.GetCellValue(1, 3));
+        Assert.Equal("3", grid.GetCellValue(2, 3));
+        Assert.Equal("3.75", grid.GetCellValue(1, 4));
+        Assert.Equal("1.5", grid.GetCellValue(2, 4));
+        Assert.Equal("1.5, 2.25", grid.GetCellValue(1, 5));
+        Assert.Equal("1, 2", grid.GetCellValue(2, 5));
     }
 
     [Fact]

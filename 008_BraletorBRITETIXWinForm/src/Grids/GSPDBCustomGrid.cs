@@ -4123,6 +4123,45 @@ namespace Braletor.BRITETIX.WinForm.Grids
                 e.Node.Data.IsNull = true ;
         }
 
+		/// <summary>
+		/// GridTotalExpr_[Table.]Field_Func of a total row: Count, Average, Distinct or else Sum of the
+		/// field's values in the records of the row's view, or of the named table's view; nulls are skipped.
+		/// </summary>
+		private void DoGetVarValue_SetTotalValue(GSPDBTableSetting ATableSetting, string AExpr, BRITETIXGetGridRecordVarValueEventArgs e)
+		{
+			string tableName, fieldName, funcName;
+			ConfigurationHelper.ExtractTotalExpr(AExpr, out tableName, out fieldName, out funcName);
+			funcName = funcName.ToLower();
+			if (!string.IsNullOrEmpty(tableName))
+				ATableSetting = ATableSetting.GridSetting.TableSettings.Find(t => t.RefTableName.ToLower().Equals(tableName.ToLower()));
+			IGEPListData list = e.Node.Data as IGEPListData;
+			if (list != null)
+				list.Clear();
+			double sum = 0;
+			int count = 0;
+			for (int i = 0; i < ATableSetting.View.RecordCount; i++)
+			{
+				IGSPField field = ATableSetting.View[i].FindField(fieldName);
+				if (field.IsNull)
+					continue;
+				count++;
+				if (funcName == "count")
+					continue;
+				if (list == null)
+					sum += field.AsFloat;
+				else if (!list.ValueExisted(field.AsFloat))
+					list.Add(field.AsFloat);
+			}
+			if (funcName == "count")
+				e.Node.AsInteger = count;
+			else if (funcName == "average" && count == 0)
+				e.Node.IsNull = true;
+			else if (funcName == "average")
+				e.Node.AsFloat = sum / count;
+			else if (list == null)
+				e.Node.AsFloat = sum;
+		}
+
 		protected virtual void DoGetVarValue(System.Object sender, BRITETIXGetGridRecordVarValueEventArgs e)
 		{
 			bool isHeaderRow = false;
@@ -4147,7 +4186,9 @@ namespace Braletor.BRITETIX.WinForm.Grids
 			int tag = (int)e.Node.Tag;
 			if ( tag == -1) 
 			{
-				if ( isHeaderRow || isTotalRow) 
+				if (isTotalRow && ConfigurationHelper.IsTotalExpr(sCode))
+					DoGetVarValue_SetTotalValue(_GridHandler.GetTotalRowFieldSetting(e.Col, e.Row).Owner.TableSetting, sCode, e);
+				else if ( isHeaderRow || isTotalRow) 
 				{
 					IGSPExprEvaluator expr = DoGetVarValue_EvaluateExpr(_GridHandler.GetTable(e.Col, e.Row),sCode, e);
 					try

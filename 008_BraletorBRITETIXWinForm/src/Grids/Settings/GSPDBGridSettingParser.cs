@@ -422,7 +422,7 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings {
 						break;
 #endif
 					case TGSPBaseDataType.bdtFloat:
-						datetime = 23;
+						datetime = 21; // a float list, as GEP's codes go (23 is its boolean list)
 						break;
 					case TGSPBaseDataType.bdtDatetime:
 						datetime = 24;
@@ -447,7 +447,7 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings {
 						break;
 #endif
 					case TGSPBaseDataType.bdtFloat:
-						datetime = 13;
+						datetime = 11; // a float, as GEP's codes go (13 is its boolean)
 						break;
 					case TGSPBaseDataType.bdtDatetime:
 						datetime = 14;
