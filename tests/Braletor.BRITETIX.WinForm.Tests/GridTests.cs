@@ -146,6 +146,7 @@ public class GridTests
             "<o:TotalRow><c:FieldSettings><o:FieldSetting Index=\"1\" Value=\"=GridTotalExpr_Name_Count\"/><o:FieldSetting Index=\"2\" Value=\"=GridTotalExpr_Items.Qty_Sum\"/></c:FieldSettings></o:TotalRow>" +
             "<o:TotalRow><c:FieldSettings><o:FieldSetting Index=\"1\" Value=\"=GridTotalExpr_Price_Sum\"/><o:FieldSetting Index=\"2\" Value=\"=GridTotalExpr_Qty_Average\"/></c:FieldSettings></o:TotalRow>" +
             "<o:TotalRow><c:FieldSettings><o:FieldSetting Index=\"1\" Value=\"=GridTotalExpr_Price_Distinct\"/><o:FieldSetting Index=\"2\" Value=\"=GridTotalExpr_Qty_Distinct\"/></c:FieldSettings></o:TotalRow>" +
+            "<o:TotalRow><c:FieldSettings><o:FieldSetting Index=\"1\" Value=\"=GridTotalExpr_Name_Distinct\"/></c:FieldSettings></o:TotalRow>" +
             "</c:TotalRows></o:TableSetting>"));
         GSPDBGrid grid = Grid(DataSource(model, "Items"), file);
         Assert.Equal("2", grid.GetCellValue(1, 3));
@@ -154,6 +155,7 @@ public class GridTests
         Assert.Equal("1.5", grid.GetCellValue(2, 4));
         Assert.Equal("1.5, 2.25", grid.GetCellValue(1, 5));
         Assert.Equal("1, 2", grid.GetCellValue(2, 5));
+        Assert.Equal("'A', 'B'", grid.GetCellValue(1, 6));
     }
 
     [Fact]

@@ -4149,6 +4149,11 @@ namespace Braletor.BRITETIX.WinForm.Grids
 					continue;
 				if (list == null)
 					sum += field.AsFloat;
+				else if (list is TGEPStringListData)
+				{
+					if (!list.ValueExisted(field.AsString))
+						list.Add(field.AsString);
+				}
 				else if (!list.ValueExisted(field.AsFloat))
 					list.Add(field.AsFloat);
 			}

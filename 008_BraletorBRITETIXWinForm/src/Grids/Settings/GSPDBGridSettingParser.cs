@@ -411,7 +411,7 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings {
 				if (funcName.ToLower().Equals( "Distinct".ToLower())) {
 					switch(fieldDateType) {
 					case TGSPBaseDataType.bdtString:
-						datetime = 20;
+						datetime = 22; // a string list, as GEP's codes go (20 is its integer list)
 						break;
 					case TGSPBaseDataType.bdtInteger:
 						datetime = 21;
