@@ -59,10 +59,7 @@ internal partial class BrepBuilder : IDisposable
 	[HandleProcessCorruptedStateExceptions]
 	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 	{
-		if (!disposing)
-		{
-			this.ReleaseResources();
-		}
+		this.ReleaseResources();
 	}
 
 	public void Dispose()
