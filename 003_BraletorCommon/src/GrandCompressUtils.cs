@@ -47,7 +47,7 @@ namespace Braletor.Common
                 count = input.Read(buffer, 0, Math.Min(left, buffer.Length));
                 output.Write(buffer, 0, count);
                 left -= count;
-            } while (count == buffer.Length && left > 0);
+            } while (count > 0 && left > 0);
 
             output.Flush();
         }
