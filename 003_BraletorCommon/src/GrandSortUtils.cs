@@ -35,6 +35,10 @@ namespace Braletor.Common
                 if (AHigh == 0x7fffffff)
                 {
                     AHigh = ADoubleArr.GetUpperBound(0);
+                    if (AHigh == -1)
+                    {
+                        return;
+                    }
                 }
                 int high = AHigh;
                 // The pivot is the middle element by value. For indexes 0..4 the middle index is
@@ -88,6 +92,10 @@ namespace Braletor.Common
                 if (AHigh == 0x7fffffff)
                 {
                     AHigh = AIntArr.GetUpperBound(0);
+                    if (AHigh == -1)
+                    {
+                        return;
+                    }
                 }
                 int high = AHigh;
                 int num3 = AIntArr[(low + high) / 2];
