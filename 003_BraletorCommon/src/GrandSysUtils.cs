@@ -125,8 +125,8 @@ namespace Braletor.Common {
         //■ 浮点数加法计算的精度处理
         public static double DoubleAdd(double d1, double d2) {
             double vResult = 0;
-            string vT1 = d1.ToString();
-            string vT2 = d2.ToString();
+            string vT1 = d1.ToString("0.####################");
+            string vT2 = d2.ToString("0.####################");
             // The number of decimals comes from the text form of each operand. For 0.1 + 0.2 both
             // give 1, so the sum is rounded to 0.3.
             int i = Math.Max(vT1.Length - vT1.LastIndexOf('.') - 1, vT2.Length - vT2.LastIndexOf('.') - 1);
@@ -179,9 +179,9 @@ namespace Braletor.Common {
             var weekCount = 0;
             var yearfirstDay = DateTime.Parse(dtime.Year.ToString() + "-1-1");
             var firstDay = yearfirstDay.DayOfWeek;
-            // The count grows at DayOfYear firstDay+1 and every 7 days after. If January 1 is
-            // Wednesday (3), days 1 to 3 return 0, day 4 returns 1 and day 11 returns 2.
-            for (int i = (int)firstDay + 1; i <= dtime.DayOfYear; i += 7) {
+            // The count grows at the first Sunday and every 7 days after. If January 1 is
+            // Wednesday (3), days 1 to 4 return 0, day 5 returns 1 and day 12 returns 2.
+            for (int i = (7 - (int)firstDay) % 7 + 1; i <= dtime.DayOfYear; i += 7) {
                 weekCount++;
             }
             return weekCount;
