@@ -168,10 +168,10 @@ namespace Braletor.Common.Xml.Impl2
             get
             {
                 UTF8Encoding UT = new UTF8Encoding();
-                // Returns the Base64 form of the UTF-8 bytes of the text, not the text itself. For
-                // example, "AB" gives "QUI=". The setter stores the Base64 form of
-                // value.ToString() the same way.
-                return Convert.ToBase64String(UT.GetBytes(Text.ToString()));
+                // Decodes the text from Base64 and returns it as a UTF-8 string. For example,
+                // "QUI=" gives "AB". The setter stores the Base64 form of value.ToString(), so
+                // the two round-trip.
+                return UT.GetString(Convert.FromBase64String(Text));
             }
             set
             {
