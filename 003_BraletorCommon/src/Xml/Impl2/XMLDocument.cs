@@ -39,7 +39,7 @@ namespace Braletor.Common.Xml.Impl2
 
         public static IXMLDocument CreateXMLDocument(bool includeHeader, bool autoIndent)
         {
-            return new XMLDocument() { AutoIndent = autoIndent };
+            return new XMLDocument() { AutoIndent = autoIndent, IncludeHeader = includeHeader };
         }
 
         public void LoadXMLDocument(string fileName)
@@ -255,7 +255,7 @@ namespace Braletor.Common.Xml.Impl2
             node = _netXmlDoc.CreateElement(nodeName);
             //设置node text，xml不需要校验
             node.InnerXml = xmlString;
-            return Xml2XML.ConvertNodeForNet(node);
+            return Xml2XML.ConvertNodeForNet(node.RemoveChild(node.FirstChild));
         }
 
         public IXMLNode CreateNode(string nodeName, XMLNodeType nodeType)
