@@ -231,6 +231,7 @@ namespace Braletor.Common.Xml.Impl2
             try
             {
                 this.XML = Xml2XML.ReadFromStream(stream);
+                _Validate = true;
             }
             catch (Exception)
             {
@@ -494,15 +495,16 @@ namespace Braletor.Common.Xml.Impl2
             else
             {
                 XmlNode oldNode = this.NetXmlDoc.CreateElement(name);
-                foreach (XmlAttribute attr in _netXmlNode.Attributes)
+                while (_netXmlNode.Attributes.Count > 0)
                 {
-                    oldNode.Attributes.Append(attr);
+                    oldNode.Attributes.Append(_netXmlNode.Attributes[0]);
                 }
-                foreach (XmlNode children in _netXmlNode.ChildNodes)
+                while (_netXmlNode.FirstChild != null)
                 {
-                    oldNode.AppendChild(children);
+                    oldNode.AppendChild(_netXmlNode.FirstChild);
                 }
                 _netXmlNode.ParentNode.ReplaceChild(oldNode, _netXmlNode);
+                _netXmlNode = oldNode;
             }
         }
         /// <summary>
