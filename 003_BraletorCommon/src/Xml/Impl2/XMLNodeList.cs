@@ -103,16 +103,16 @@ namespace Braletor.Common.Xml.Impl2
             return -1;
         }
         /// <summary>
-        /// 插入的位置是该节点之后
+        /// 插入的位置是该节点之前
         /// </summary>
         public void Insert(int index, IXMLNode item)
         {
-            // Inserts a deep copy, imported into this document, after the child at index, so it
-            // lands at index + 1: [a, b, c] with Insert(0, x) gives [a, x, b, c]. An index past
-            // the end gives a null reference child, and the copy goes first. The caller's node
+            // Inserts a deep copy, imported into this document, before the child at index, so it
+            // lands at index: [a, b, c] with Insert(0, x) gives [x, a, b, c]. An index equal to
+            // the count gives a null reference child, and the copy goes last. The caller's node
             // itself is not inserted.
             XmlNode node = this._netXmlNode.OwnerDocument.ImportNode((item as XMLNode).NetXmlNode.CloneNode(true), true);
-            this._netXmlNode.InsertAfter(node, this._netXmlNode.ChildNodes[index]);
+            this._netXmlNode.InsertBefore(node, this._netXmlNode.ChildNodes[index]);
             //每次使用插入方法时，都要重新计算子节点数目，所以需要重置
             this._childCount = null;
         }
@@ -133,15 +133,15 @@ namespace Braletor.Common.Xml.Impl2
             //index->节点在节点中的位置
             get { return Xml2XML.ConvertNodeForNet(_netXmlNode.ChildNodes[index]); }
             //通过序号，重新设置该节点
-            set { _netXmlNode.ReplaceChild((value as XMLNode).NetXmlNode.CloneNode(true), _netXmlNode.ChildNodes[index]); }
+            set { _netXmlNode.ReplaceChild(_netXmlNode.OwnerDocument.ImportNode((value as XMLNode).NetXmlNode.CloneNode(true), true), _netXmlNode.ChildNodes[index]); }
         }
         public void Add(IXMLNode item)
         {
             //节点的深度拷贝,后面的比较，都是比较深度复制的节点
             XmlNode node = this._netXmlNode.OwnerDocument.ImportNode((item as XMLNode).NetXmlNode, true);
-            // Goes after the first child, not at the end: [a, b] plus x gives [a, x, b]. With no
+            // Goes at the end: [a, b] plus x gives [a, b, x]. With no
             // children, it becomes the only child.
-            this._netXmlNode.InsertAfter(node, this._netXmlNode.FirstChild);
+            this._netXmlNode.AppendChild(node);
             this._childCount = null;
         }
 
@@ -174,15 +174,14 @@ namespace Braletor.Common.Xml.Impl2
             return false;
         }
         /// <summary>
-        /// Inserts clones of every array element right after the child at arrayIndex, each after
-        /// that same child, so they end up reversed: [x, y] after r gives r, y, x. Count is not
-        /// reset here.
+        /// Copies a wrapper of every child into array, starting at arrayIndex. The children are
+        /// not changed.
         /// </summary>
         public void CopyTo(IXMLNode[] array, int arrayIndex)
         {
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < _netXmlNode.ChildNodes.Count; i++)
             {
-                _netXmlNode.InsertAfter((array[i] as XMLNode).NetXmlNode.CloneNode(true), _netXmlNode.ChildNodes[arrayIndex]);
+                array[arrayIndex + i] = Xml2XML.ConvertNodeForNet(_netXmlNode.ChildNodes[i]);
             }
         }
         /// <summary>
@@ -210,8 +209,9 @@ namespace Braletor.Common.Xml.Impl2
         /// </summary>
         public bool Remove(IXMLNode item)
         {
-            // Returns true even when nothing matched, and false only when an exception is thrown.
+            // Returns true when a child was removed, and false when nothing matched or an exception is thrown.
             XmlNode node;
+            bool removed = false;
 
             try
             {
@@ -221,10 +221,12 @@ namespace Braletor.Common.Xml.Impl2
                     if (node.Equals(nodeSource))
                     {
                         _netXmlNode.RemoveChild(nodeSource);
+                        removed = true;
+                        break;
                     }
                 }
                 this._childCount = null;
-                return true;
+                return removed;
             }
             catch (Exception)
             {
