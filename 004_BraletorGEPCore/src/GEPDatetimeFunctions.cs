@@ -779,12 +779,16 @@ namespace Braletor.GEP.Core
 
 			// The format is split on spaces so that "mm" can be rewritten in the date part only.
 			var vFormats = AParams[0].AsString.Split(' ');
-			// With two or more tokens, only the first two are used and rejoined with one space.
-			// Only the first token has "mm" turned into "MM" (month), so "yyyy-mm-dd hh:mm"
-			// becomes "yyyy-MM-dd hh:mm" and the time part keeps mm as minutes.
+			// With two or more tokens, all are rejoined with one space. The first token, and each
+			// following token before the first one holding 'h', 'H' or ':', has "mm" turned into
+			// "MM" (month), so "yyyy-mm-dd hh:mm" becomes "yyyy-MM-dd hh:mm" and the time part
+			// keeps mm as minutes.
 			if (vFormats.Length > 1)
             {
-				AResult.AsString = DateTime.FromOADate(AParams[1].AsFloat).ToString(vFormats[0].Replace("mm", "MM") + " " + vFormats[1]);
+				vFormats[0] = vFormats[0].Replace("mm", "MM");
+				for (int i = 1; i < vFormats.Length && vFormats[i].IndexOfAny(new[] { 'h', 'H', ':' }) < 0; i++)
+					vFormats[i] = vFormats[i].Replace("mm", "MM");
+				AResult.AsString = DateTime.FromOADate(AParams[1].AsFloat).ToString(string.Join(" ", vFormats));
             }
 			else
 			{
@@ -868,8 +872,8 @@ namespace Braletor.GEP.Core
 			// date is later.
 			TimeSpan vSpan = DateTime.FromOADate(AParams[1].AsFloat) - DateTime.FromOADate(AParams[0].AsFloat);
 			// The cast truncates toward zero; int holds only about 24.8 days' worth of
-			// milliseconds before overflowing.
-			AResult.AsInteger = (int)vSpan.TotalMilliseconds;
+			// milliseconds, and a longer span throws OverflowException.
+			AResult.AsInteger = checked((int)vSpan.TotalMilliseconds);
 		}
 
 		public override string Name
