@@ -900,7 +900,7 @@ namespace Braletor.GEP.Core
     {
         protected override byte ParamDataType()
         {
-            return (byte)TGEPDataType.dtFloatList;
+            return (byte)TGEPDataType.dtDateTimeList;
         }
     }
     public class TGEPDistinctListIFunc : TGEPDistinctListFunc
