@@ -239,7 +239,7 @@ namespace Braletor.GEP.Core
 
 		public override string ParamProposal()
 		{
-			string result = "Base: Float, X: Float";
+			string result = "X: Float, Base: Float";
 			return result;
 		}
 	}
