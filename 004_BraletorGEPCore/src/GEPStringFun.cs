@@ -252,7 +252,9 @@ namespace Braletor.GEP.Core
 			if (String.IsNullOrEmpty(str) == false)
 			{
 				// substr的功能是截取字符串,Start表示开始的位置,Length表示要截取的字符串长度
-				str = str.Substring(AParams[1].AsInteger - 1, AParams[2].AsInteger);
+				int index = Math.Min(Math.Max(AParams[1].AsInteger - 1, 0), str.Length);
+				int count = Math.Max(Math.Min(AParams[2].AsInteger, str.Length - index), 0);
+				str = str.Substring(index, count);
 			}
 
 			AResult.AsString = str;
