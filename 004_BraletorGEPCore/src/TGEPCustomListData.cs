@@ -260,7 +260,7 @@ namespace Braletor.GEP.Core
         /// </summary>
         public void Sort(bool AAscend)
         {
-            this.FValues.Sort();
+            this.FValues.Sort(this.Compare);
             if (!AAscend)
             {
                 this.FValues.Reverse();
