@@ -19,11 +19,11 @@ namespace Braletor.GEP.Core
             if (AIndex < 0 || AIndex >= Count)
                 GEPUtils.GEPErrorFmt("下标[{0}]越界", AIndex);
 
-            // Non-null items are unboxed as Int32, so only boxed ints may be added to this list.
+            // Non-null items are returned as the stored objects.
             if (GetNullValues(AIndex))
                 Result = null;
             else
-                Result = (Int32)FValues[AIndex];
+                Result = FValues[AIndex];
 
             return Result;
         }
@@ -133,11 +133,10 @@ namespace Braletor.GEP.Core
             }
             else
             {
-                // A non-null test value must be a boxed int, or this cast throws.
-                Item = (int)AValue;
+                // A non-null test value is matched by object reference.
                 for (int I = 0; I < Count; I++)
                 {
-                    if (!GetNullValues(I) && (int)FValues[I] == Item)
+                    if (!GetNullValues(I) && Object.ReferenceEquals(FValues[I], AValue))
                         return Result;
                 }
             }
