@@ -188,9 +188,9 @@ namespace Braletor.GEP.Core
 
             String Val1 = AItem1 as String;
             String Val2 = AItem2 as String;
-            // Ordinal ordering comes from String.CompareTo with the current culture; a null first
-            // item would throw here.
-            int CompRes = Val1.CompareTo(Val2);
+            // Ordinal ordering comes from String.Compare with the current culture; null items
+            // sort before any string.
+            int CompRes = String.Compare(Val1, Val2);
             if (CompRes == 0)
                 Result = TCompareResult.crEqual;
             else if (CompRes < 0)
