@@ -138,6 +138,7 @@ namespace Braletor.BRITETIX.Core
 			// turns the last index into a count: three parameters get 0, 1, 2 and a count of 3,
 			// and none gives 0.
 			FParamCount = -1;
+			FParamInfos.Clear();
 			for (int I = 0; I < VarCount; I++)
 			{
 				if (VarInfos[I] is TGSPRefParamInfo)
