@@ -115,7 +115,7 @@ namespace Braletor.BRITETIX.Core
                 GSPAUCExceptResult vResult;
                 // Codes above -100 (including -1) default to stopping execution; codes of -100 and
                 // below, such as -103, -104 and -105, default to being ignored. A handler may
-                // change vArgs.Result, but the state below follows the default chosen here.
+                // change vArgs.Result, and the state below follows the handler's choice.
                 if (code > -100)
                 {
                     vResult = GSPAUCExceptResult.gaerExcept;
@@ -131,7 +131,7 @@ namespace Braletor.BRITETIX.Core
                     vArgs.Result = vResult;
                 };
                 OnExcept(Sender, vArgs);
-                if (vResult == GSPAUCExceptResult.gaerExcept)
+                if (vArgs.Result == GSPAUCExceptResult.gaerExcept)
                 {
                     Sender.ExecuteState = GSPAUCExecuteState.gaesExcept;
                 }
