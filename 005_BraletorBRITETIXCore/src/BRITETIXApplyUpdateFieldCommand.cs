@@ -208,9 +208,13 @@ namespace Braletor.BRITETIX.Core
             }
             if (!String.IsNullOrEmpty(vErrMsg))
             {
-                // A mismatch between the live value and the expected old value is reported but
-                // never stops the command here; the new value is still written.
+                // A mismatch between the live value and the expected old value is reported; unless
+                // the handler stops execution, the new value is still written.
                 FOwner.DoExcept(this, AModel, new BRITETIXException(vErrMsg), -104);
+                if (ExecuteState == GSPAUCExecuteState.gaesExcept)
+                {
+                    throw new BRITETIXException(vErrMsg, -104);
+                }
             }
 
             vOldField = null;
