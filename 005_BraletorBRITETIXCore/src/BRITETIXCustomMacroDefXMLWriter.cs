@@ -13,8 +13,8 @@ namespace Braletor.BRITETIX.Core
             XmlConfigWriter.WriteChild(AXMLNode, "a:AliasCode", ACustomMacroDef.AliasCode, null);
             XmlConfigWriter.WriteChild(AXMLNode, "a:Description", ACustomMacroDef.Description, null);
             XmlConfigWriter.WriteChild(AXMLNode, "a:ValueExpr", ACustomMacroDef.ValueExpr, null);
-            // ExtData is filled from Code, so the written ExtData always matches the macro code.
-            XmlConfigWriter.WriteChild(AXMLNode, "a:ExtData", ACustomMacroDef.Code, null);
+            // ExtData is written from the macro definition's own ExtData.
+            XmlConfigWriter.WriteChild(AXMLNode, "a:ExtData", ACustomMacroDef.ExtData, null);
             XmlConfigWriter.WriteChild(AXMLNode, "a:Remark", ACustomMacroDef.Remark, null);
         }
     }
