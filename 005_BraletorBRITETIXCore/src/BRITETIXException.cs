@@ -142,7 +142,7 @@ namespace Braletor.BRITETIX.Core
             {
                 try
                 {
-                    realMsg = ATable.EvalExpr(realMsg.Substring(0)).AsString;
+                    realMsg = ATable.EvalExpr(realMsg.Substring(1)).AsString;
                 }
                 catch { }
             }
