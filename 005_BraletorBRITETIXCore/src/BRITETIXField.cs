@@ -224,9 +224,18 @@ namespace Braletor.BRITETIX.Core
 
                 // The loop ends only at a record whose key is null, at a missing master (7016), or
                 // on reaching the owner again (7017). A chain that loops without passing through
-                // the owner is never detected and keeps this loop running.
+                // the owner is also reported as 7017 when a key is visited twice.
+                var visitedPKValues = new System.Collections.Generic.HashSet<int>();
                 while (true)
                 {
+                    if (!visitedPKValues.Add(masterTablePKValue))
+                    {
+                        AErrMsg = string.Format("[{0}]表外键字段[{1}]的字段值[{2}]循环引用", this.Owner.Table.Name, this.FieldName, masterTablePKValue);
+                        AErrCode = 7017;
+                        result = false;
+                        return result;
+                    }
+
                     var indexRecord = masterTableIndex.IntFind(masterTablePKValue);
                     if ((indexRecord == null))
                     {
