@@ -173,7 +173,8 @@ namespace Braletor.BRITETIX.Core
             if (AParams[0].DataType == 54)
             {
                 // 兼容字段接口
-                AResult.AsString = ((IGSPField)AParams[0].AsInterface).Expression;
+                IGSPField _fieldIntf = (IGSPField)AParams[0].AsInterface;
+                AResult.AsString = _fieldIntf == null ? "" : _fieldIntf.Expression;
             }
             else
             {
@@ -218,9 +219,8 @@ namespace Braletor.BRITETIX.Core
             else
             {
                 TGSPProvider _provider = (TGSPProvider)AParams[0].AsPointer;
-                // A pointer that is not a field yields an empty result. A null pointer is not
-                // checked here and would throw.
-                if (_provider.ProviderType == TGSPProviderType.ptField)
+                // A pointer that is not a field, or a null pointer, yields an empty result.
+                if (_provider != null && _provider.ProviderType == TGSPProviderType.ptField)
                     _field = (TGSPField)_provider;
                 else
                     _field = null;
