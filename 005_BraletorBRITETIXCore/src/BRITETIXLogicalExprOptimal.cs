@@ -43,11 +43,12 @@ namespace Braletor.BRITETIX.Core
                     {
                         if (FGLogicalOperatorNames == null)
                         {
-                            FGLogicalOperatorNames = new Dictionary<string, int>(StringComparer.CurrentCultureIgnoreCase);
+                            var names = new Dictionary<string, int>(StringComparer.CurrentCultureIgnoreCase);
                             for (Int32 I = 1; I <= (int)TGSPLogicalOperatorType.lotLike; I++)
                             {
-                                FGLogicalOperatorNames.Add(CLogicalOperatorNames[I], I);
+                                names.Add(CLogicalOperatorNames[I], I);
                             }
+                            System.Threading.Volatile.Write(ref FGLogicalOperatorNames, names);
                         }
                     }
                 }
