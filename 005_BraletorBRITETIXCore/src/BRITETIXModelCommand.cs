@@ -76,8 +76,8 @@ namespace Braletor.BRITETIX.Core
 	public class TGSPModelClearCommand : TGSPModelCommand
 	{
 		/// <summary>
-		/// No RestoreData override here, so undo or redo on this command reaches the base
-		/// RestoreData, which throws.
+		/// Undo and redo both go through the base class, which rebuilds the model from the OldModel
+		/// or NewModel snapshot via RestoreData.
 		/// </summary>
 		public TGSPModelClearCommand(TGSPModel AModel)
 			: base(AModel)
@@ -114,6 +114,18 @@ namespace Braletor.BRITETIX.Core
 			{
 				base.RedoPrompt = value;
 			}
+		}
+
+		protected override void RestoreData(Stream ASource)
+		{
+			BRITETIXDebug.Assert(ASource != null);
+			TGSPModel model = Model;
+			BRITETIXDebug.Assert(model != null);
+			TGSPModel temp = new TGSPModel(false, model.GEPEngine);
+			temp.Mode = model.Mode;
+			ASource.Position = 0;
+			BRITETIXModelObjStreamBuilder.Read(ASource, temp, false);
+			TGSPModelSynchronize.Synchronize(temp, model);
 		}
 	}
 
