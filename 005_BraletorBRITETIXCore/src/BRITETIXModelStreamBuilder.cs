@@ -530,9 +530,11 @@ namespace Braletor.BRITETIX.Core
 				field.AsBoolean = srw.ReadBoolean();
 				return;
 			case TGSPDataType.dtShortInt:
+				// dtShortInt is stored as a single byte, as is dtByte, and is read back signed so
+				// a negative value survives a round trip.
+				field.AsInteger = (sbyte)srw.ReadByte();
+				return;
 			case TGSPDataType.dtByte:
-				// dtShortInt is stored as a single unsigned byte, as is dtByte, so a negative
-				// value does not survive a round trip.
 				field.AsInteger = srw.ReadByte();
 				return;
 			case TGSPDataType.dtSmallInt:
