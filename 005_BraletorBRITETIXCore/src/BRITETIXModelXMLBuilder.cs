@@ -144,8 +144,8 @@ namespace Braletor.BRITETIX.Core
         /// </summary>
         public static string TransStatTypeCaption(string AExpr)
         {
-            AExpr = Regex.Replace(AExpr, @"\].CNT", @"\].Count", RegexOptions.IgnoreCase);
-            AExpr = Regex.Replace(AExpr, @"\].AVG", @"\].Average", RegexOptions.IgnoreCase);
+            AExpr = Regex.Replace(AExpr, @"\].CNT", @"].Count", RegexOptions.IgnoreCase);
+            AExpr = Regex.Replace(AExpr, @"\].AVG", @"].Average", RegexOptions.IgnoreCase);
             for (int LIdx = AExpr.LastIndexOf(']'); LIdx >= 0; LIdx = LIdx > 0 ? AExpr.LastIndexOf(']', LIdx - 1) : -1)
             {
                 if (LIdx == AExpr.Length - 1)
