@@ -91,14 +91,14 @@ namespace Braletor.BRITETIX.Core
 			if (!IsRowRefIndex(tableQuery))
 				return;
 
-			// Cuts at i - 1, which drops the character just before '['. The same -1 offset is
-			// applied to the table name before the last '.'.
-			string tableAndFieldName = varCode.Substring(0, i - 1);
+			// Cuts at i, keeping everything before '['. The table name is the text before the
+			// last '.'.
+			string tableAndFieldName = varCode.Substring(0, i);
 			string tableName = null ;
 			int ii = tableAndFieldName.LastIndexOf('.');
 			if (ii != -1)
 			{
-				tableName = tableAndFieldName.Substring(0, ii - 1);
+				tableName = tableAndFieldName.Substring(0, ii);
 				tableAndFieldName = tableAndFieldName.Substring(ii + 1);
 			}
 
