@@ -204,14 +204,16 @@ namespace Braletor.BRITETIX.Core
                 // NextSub表达式中的父对象字段名
                 string lRefParentFieldName = string.Empty;
                 IGSPFieldSchema fieldSchema;
-                // The first foreign key whose MasterTableName equals this table's Name, ignoring
-                // case, becomes the parent reference. Later matches are ignored.
+                // The first foreign key whose MasterTableName equals this table's Name or FullName,
+                // ignoring case, becomes the parent reference. Later matches are ignored.
                 for (int i = 0; i < ATableSchema.FieldSchemas.Count; i++)
                 {
                     fieldSchema = ATableSchema.FieldSchemas[i];
                     if (fieldSchema.FieldKind == TGSPFieldKind.fkForeignKey
-                        && string.Compare(
-                        (fieldSchema as IGSPForeignKeyFieldSchema).MasterTableName, ATableSchema.Name, true) == 0)
+                        && (string.Compare(
+                        (fieldSchema as IGSPForeignKeyFieldSchema).MasterTableName, ATableSchema.Name, true) == 0
+                        || string.Compare(
+                        (fieldSchema as IGSPForeignKeyFieldSchema).MasterTableName, ATableSchema.FullName, true) == 0))
                     {
                         lRefParentFieldName = fieldSchema.FieldName;
                         break;
