@@ -257,8 +257,13 @@ namespace Braletor.BRITETIX.Core {
                     // parser goes through the same variable and constant callbacks as the first.
                     LParser = CreateParser(LNewExpression, parserType);
                     if (LParser is TGSPMacroConditionParser) {
-                        BRITETIXDebug.Assert(FModel != null);
-                        ((TGSPMacroConditionParser)LParser).VariableRegister = FModel.Context.VariableRegister;
+                        if (FModel != null) {
+                            ((TGSPMacroConditionParser)LParser).VariableRegister = FModel.Context.VariableRegister;
+                        } else if (FTable != null && FTable.ContextModel != null) {
+                            ((TGSPMacroConditionParser)LParser).VariableRegister = FTable.ContextModel.Context.VariableRegister;
+                        } else {
+                            BRITETIXDebug.Assert(FModel != null);
+                        }
                     }
                 }
             }
