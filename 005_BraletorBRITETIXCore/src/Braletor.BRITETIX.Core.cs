@@ -786,7 +786,7 @@ namespace Braletor.BRITETIX.Core
             set
             {
                 _owner.OnChanging();
-                BRITETIXHelper.CheckStrLenOverflow(value.Trim());
+                BRITETIXHelper.CheckStrLenOverflow(string.IsNullOrEmpty(value) ? "" : value.Trim());
 
                 // The stored code is always trimmed and never null.
                 _code = string.IsNullOrEmpty(value) ? "" : value.Trim();
