@@ -123,8 +123,7 @@ namespace Braletor.BRITETIX.Core
         /// <returns><see cref="ReaderWriterLockObject"/> 实例</returns>
         public ReaderWriterLockObject CreateAcquireOrUpgradeToWriterLocker(int miniseconds)
         {
-            // The timeout argument is passed along, but this class always waits with -1 and
-            // ignores it.
+            // The timeout argument is passed along and bounds the wait for the writer lock.
             return new AcquireOrUpgradeToWriterLocker(_locker, miniseconds);
         }
 
@@ -151,8 +150,7 @@ namespace Braletor.BRITETIX.Core
         /// <returns><see cref="ReaderWriterLockObject"/> 实例</returns>
         public ReaderWriterLockObject CreateAcquireReaderOrWriterLocker(int miniseconds)
         {
-            // The timeout argument is ignored; the reader lock is always requested with an
-            // infinite wait.
+            // The timeout argument bounds the wait for the reader lock.
             return new AcquireReaderOrWriterLocker(_locker, miniseconds);
         }
 
@@ -334,12 +332,12 @@ namespace Braletor.BRITETIX.Core
                 // 如果ReaderLock已经被持有，升级获取WriterLock
                 if (_readerLockHeld)
                 {
-                    // An infinite wait is used here, not the caller's timeout.
-                    _cookie = _locker.UpgradeToWriterLock(-1);
+                    // The caller's timeout bounds the wait here.
+                    _cookie = _locker.UpgradeToWriterLock(miniseconds);
                 }
                 else if (!hasWriterLockHeld)
                 {
-                    _locker.AcquireWriterLock(-1);
+                    _locker.AcquireWriterLock(miniseconds);
                 }
                 else
                 {
@@ -401,7 +399,7 @@ namespace Braletor.BRITETIX.Core
                     _locker = locker;
                     // Only this path stores the lock, so Dispose releases only a lock that this
                     // object itself acquired.
-                    _locker.AcquireReaderLock(-1);
+                    _locker.AcquireReaderLock(miniseconds);
                 }
             }
 
