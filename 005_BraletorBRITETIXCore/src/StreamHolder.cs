@@ -57,7 +57,7 @@ namespace Braletor.BRITETIX.Core
         {
             // The reader lock stays held while initDelegate runs, and the write happens inside an
             // upgrade. The upgrade can release the reader lock briefly, so another thread may
-            // insert the same key in between, and Add would then throw on the duplicate.
+            // insert the same key in between; the write therefore checks the key again first.
             using (_lockHelper.CreateAcquireReaderLocker())
             {
                 WeakReference streamWeakRef = null;
@@ -68,7 +68,24 @@ namespace Braletor.BRITETIX.Core
                     streamWeakRef = new WeakReference(result);
                     using (_lockHelper.CreateUpgradeToWriterLocker())
                     {
-                        _streams.Add(key, streamWeakRef);
+                        WeakReference existingRef;
+                        T existing;
+                        if (_streams.TryGetValue(key, out existingRef) && (existing = existingRef.Target as T) != null)
+                        {
+                            if (result != null && !ReferenceEquals(existing, result))
+                            {
+                                result.Dispose();
+                            }
+                            result = existing;
+                        }
+                        else if (existingRef != null)
+                        {
+                            existingRef.Target = result;
+                        }
+                        else
+                        {
+                            _streams.Add(key, streamWeakRef);
+                        }
                     }
                 }
                 else
