@@ -87,6 +87,7 @@ namespace Braletor.BRITETIX.Core
 					// FValue is assigned before the check, so a wrong type leaves it null.
 					if ( ( FValue = value as IGSPField ) == null )
 					{
+						IsNull = true;
 						BRITETIXException.BRITETIXError( "参数必须是IGEPData类型", 92 );
 					}
 				}
