@@ -37,9 +37,8 @@ namespace Braletor.BRITETIX.Core
 					{
 						vXMLFile.SaveToStream( vMemory );
 						vMemory.Flush();
-						// GetBuffer returns the whole internal buffer, which can be longer than
-						// the data written.
-						return Convert.ToBase64String(vMemory.GetBuffer());
+						// ToArray returns only the data written.
+						return Convert.ToBase64String(vMemory.ToArray());
 					}
 				}
 			}
@@ -57,9 +56,10 @@ namespace Braletor.BRITETIX.Core
 						using (MemoryStreamEx vMemory = new MemoryStreamEx(FBlob))
 						{
 							vDoc.LoadFromStream(vMemory);
-							// The same stream is read by the XML load and then the table load, and
-							// the loaded table is not kept in FValue.
-							BRITETIXTableHelper.LoadTableFromStream(vTable, vMemory, false);
+							// The table is read from the loaded XML document, the form AsString
+							// writes, and the loaded table is kept in FValue.
+							new BRITETIXTableXMLReader().Read(vDoc, vTable);
+							FValue = vTable;
                         }
 					}
 			}
