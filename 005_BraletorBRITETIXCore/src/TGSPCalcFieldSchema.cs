@@ -91,6 +91,7 @@ namespace Braletor.BRITETIX.Core
             if (ASource as TGSPCalcFieldSchema != null)
             {
                 this.FCalcExpr = ((IGSPCalcFieldSchema)ASource).CalcExpr;
+                this.FCalcResultApplyUpdateEnabled = ((TGSPCalcFieldSchema)ASource).CalcResultApplyUpdateEnabled;
             }
         }
 
