@@ -97,8 +97,9 @@ namespace Braletor.BRITETIX.Core
                         {
                             conditionParser.ParamValues = new List<object>();
                         }
-                        // Values are appended without clearing, unlike ConditionValue, so earlier
-                        // parameter values remain in the list ahead of these.
+                        // Values are replaced, as in ConditionValue, so only this macro's
+                        // parameter values remain in the list.
+                        conditionParser.ParamValues.Clear();
                         conditionParser.ParamValues.AddRange(this.FParamValues);
                     }
                     this.SetOptimalInfoParamValue();
