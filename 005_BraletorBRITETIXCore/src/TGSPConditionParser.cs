@@ -264,6 +264,21 @@ namespace Braletor.BRITETIX.Core
             {
                 AConstNode = ANode.LeftChild;
                 AVarNode = ANode.RightChild;
+                switch (AOperatorType)
+                {
+                    case TGSPLogicalOperatorType.lotGreaterThan:
+                        AOperatorType = TGSPLogicalOperatorType.lotLessThan;
+                        break;
+                    case TGSPLogicalOperatorType.lotLessThan:
+                        AOperatorType = TGSPLogicalOperatorType.lotGreaterThan;
+                        break;
+                    case TGSPLogicalOperatorType.lotGreaterEqual:
+                        AOperatorType = TGSPLogicalOperatorType.lotLessEqual;
+                        break;
+                    case TGSPLogicalOperatorType.lotLessEqual:
+                        AOperatorType = TGSPLogicalOperatorType.lotGreaterEqual;
+                        break;
+                }
             }
             else if (DoBuildOptimalInfos_IsConstNode(ANode.RightChild))
             {
