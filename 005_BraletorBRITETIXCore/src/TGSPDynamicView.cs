@@ -67,11 +67,11 @@ namespace Braletor.BRITETIX.Core
                         var trigger = new TGSPViewFilterTrigger(this, ARecord);
                         FFilterTriggers.Add(ARecord, trigger);
                     }
-                    Context.EndUpdate();
-                    Context.EndLockObservers();
                 }
                 finally
                 {
+                    Context.EndUpdate();
+                    Context.EndLockObservers();
                     // Reset in finally so a failed build cannot leave triggers silently ignoring
                     // later changes.
                     FInFilter = false;
@@ -316,13 +316,16 @@ namespace Braletor.BRITETIX.Core
                 {
                     var trigger = new TGSPViewFilterTrigger(this, record);
                     FFilterTriggers.Add(record, trigger);
-                    // EndUpdate is skipped if the trigger constructor throws, so the update count
-                    // stays raised.
-                    Context.EndUpdate();
                 }
                 catch
                 {
                     BRITETIXDebug.Assert(false, "");
+                }
+                finally
+                {
+                    // EndUpdate runs even if the trigger constructor throws, so the update count
+                    // is restored.
+                    Context.EndUpdate();
                 }
             }
         }
