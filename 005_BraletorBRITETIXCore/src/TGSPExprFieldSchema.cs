@@ -56,8 +56,8 @@ namespace Braletor.BRITETIX.Core
 
         protected override void CheckNullExpr()
         {
-            // An empty null expression is allowed here as long as the field is not required.
-            if (Required && string.IsNullOrEmpty(NullExpr))
+            // A null expression is allowed here as long as the field is not required.
+            if (Required && !string.IsNullOrEmpty(NullExpr))
                 BRITETIXException.BRITETIXFieldSchemaError("当前字段已经设为不允许为空，空值表达式无效", this, 8013, null);
         }
     }
