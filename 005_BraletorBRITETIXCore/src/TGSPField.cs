@@ -1619,10 +1619,13 @@ namespace Braletor.BRITETIX.Core
             // Formulas that are not simple need fresh values, so pending update counts are cleared
             // before evaluating them over many records.
             bool NeedClearUpdate = ((Context.UpdateCount > 0) && ((!BRITETIXModelUtils.IsSimpleParser(TFieldSchema.LookupDescriptionParser)) || (!BRITETIXModelUtils.IsSimpleParser(TFieldSchema.LookupResultParser))));
+            int LUpdateCount = 0;
             if (NeedClearUpdate)
             {
-                Context.ProviderCenter.ClearUpdateCount();
+                LUpdateCount = Context.ProviderCenter.ClearUpdateCount();
             }
+            try
+            {
             LRecordList = ReferenceTable.CreateRecordObjectList(LCondition, false, true);
             // One reference cache is shared by all records in the list and released together when
             // the list is finished.
@@ -1654,6 +1657,14 @@ namespace Braletor.BRITETIX.Core
                         LPickItem.PickResult = "";
                     }
                     result.Add(LPickItem);
+                }
+            }
+            }
+            finally
+            {
+                if (NeedClearUpdate)
+                {
+                    Context.ProviderCenter.ResetUpdateCount(LUpdateCount);
                 }
             }
         }
@@ -1882,6 +1893,7 @@ namespace Braletor.BRITETIX.Core
             BRITETIXDebug.Assert(AStream != null, "");
             BRITETIXDebug.Assert(FFieldSchema.DataType == TGSPDataType.dtBlob, "");
             Lblob.Value = BRITETIXHelper.ReadBytesFromStream(AStream);
+            DoSetAsBlob(Lblob.Value);
         }
         protected virtual bool RefExist()
         {
