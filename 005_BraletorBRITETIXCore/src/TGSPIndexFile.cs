@@ -384,7 +384,7 @@ namespace Braletor.BRITETIX.Core {
             if (ANode.IsNull) {
                 result = TGSPCompareResult.gcrLessThan;
             } else {
-                int i = ANode.KeyValue - AKeyValue;
+                int i = ANode.KeyValue.CompareTo(AKeyValue);
                 if (i == 0) {
                     result = TGSPCompareResult.gcrEqual;
                 } else {
