@@ -178,6 +178,10 @@ namespace Braletor.BRITETIX.Core
                             if (AItem.Prev == null)
                             {
                                 FMidListHead = NewItem;
+                                if (NewItem != null)
+                                {
+                                    NewItem.Prev = null;
+                                }
                             }
                             else
                             {
@@ -527,7 +531,7 @@ namespace Braletor.BRITETIX.Core
             {
                 if (AItem2.FItemType == TGSPLogicalExprItemType.itOperator)
                 {
-                    ret = AItem1.FValue == AItem2.FValue;
+                    ret = AItem1.FValue.Equals(AItem2.FValue);
                     if (ret)
                     {
                         if ((TGSPLogicalOperatorType)AItem1.FValue == TGSPLogicalOperatorType.lotNot)
@@ -652,6 +656,10 @@ namespace Braletor.BRITETIX.Core
                         {
                             nStep = 1;
                         }
+                        else
+                        {
+                            return ret;
+                        }
                         break;
                     case 1:
                         if (ret.FItemType == TGSPLogicalExprItemType.itData)
@@ -663,6 +671,10 @@ namespace Braletor.BRITETIX.Core
                             if ((TGSPLogicalOperatorType)ret.Value == TGSPLogicalOperatorType.lotNot)
                             {
                                 nStep = 0;
+                            }
+                            else
+                            {
+                                return ret;
                             }
                         }
                         break;
