@@ -2285,7 +2285,7 @@ namespace Braletor.BRITETIX.Core
 
         public void Merge(ICollection<IGSPDatabase> ADatabases)
         {
-            IGSPDatabase[] LDatabases = new List<IGSPDatabase>().ToArray();
+            IGSPDatabase[] LDatabases = new List<IGSPDatabase>(ADatabases).ToArray();
             if (LDatabases.Length == 0)
             {
                 return;
@@ -2390,7 +2390,7 @@ namespace Braletor.BRITETIX.Core
                 }
                 LSourceModel.ProviderCenter.Merge(LVertices);
             }
-            TGSPDatabase[] LAddedDatabases = null;
+            TGSPDatabase[] LAddedDatabases = new TGSPDatabase[0];
             ArrayList LHash = new ArrayList();
             for (int i = LDatabases.GetLowerBound(0); i <= LDatabases.GetUpperBound(0); i++)
             {
@@ -2431,7 +2431,7 @@ namespace Braletor.BRITETIX.Core
                         LSubDatabase.Tables.Add(LTable);
                         LHash.Add(LTable);
                     }
-                    LAddedDatabases = new TGSPDatabase[LAddedDatabases.Length + 1];
+                    Array.Resize(ref LAddedDatabases, LAddedDatabases.Length + 1);
                     LAddedDatabases[LAddedDatabases.GetUpperBound(0)] = LDatabase;
                     if (FMode != TGSPMode.gmDesign)
                     {
@@ -2685,10 +2685,11 @@ namespace Braletor.BRITETIX.Core
 		{
 			BRITETIXDebug.Assert(FDatabaseNameHash != null, "TGSPModel.RemoveFromDatabaseNameHash FDatabaseNameHash不能为空");
 			foreach(TGSPDatabase LDatabase in ADatabases) {
-				if(FDatabaseNameHash.ContainsKey(LDatabase.Name)) {
+				if(FDatabaseNameHash.ContainsKey(LDatabase.Name) && object.ReferenceEquals(FDatabaseNameHash[LDatabase.Name], LDatabase)) {
 					FDatabaseNameHash.Remove(LDatabase.Name);
 				}
-				if(!string.IsNullOrEmpty(LDatabase.AliasName) && FDatabaseNameHash.ContainsKey(LDatabase.AliasName)) {
+				if(!string.IsNullOrEmpty(LDatabase.AliasName) && FDatabaseNameHash.ContainsKey(LDatabase.AliasName)
+						&& object.ReferenceEquals(FDatabaseNameHash[LDatabase.AliasName], LDatabase)) {
 					FDatabaseNameHash.Remove(LDatabase.AliasName);
 				}
 			}
@@ -3031,9 +3032,9 @@ namespace Braletor.BRITETIX.Core
 			foreach(TGSPMacro LMacro in ATable.RowRefMacros.Values) {
 				string LOldRefString = ((TGSPRowRefMacro)LMacro).RefRows.AsString;
 				if(((TGSPRowRefMacro)LMacro).RefRows.OnDeleteRecord(LDeleteRecNos)) {
-					// The key is the ref string before the change, so that the caller can restore
+					// The value is the ref string before the change, so that the caller can restore
 					// it. Only macros whose references actually changed are collected.
-					ARowRefMacros.Add(LOldRefString, LMacro);
+					ARowRefMacros.Add(LMacro, LOldRefString);
 				}
 			}
 		}
@@ -3108,7 +3109,7 @@ namespace Braletor.BRITETIX.Core
 			// record IDs, so nothing changes here except the returned info.
 			foreach(DictionaryEntry oEntry in LRowRefMacrosHash) {
 				DoDeleteRecords_DoBuildAffectFields(Context.ProviderCenter,
-					(TGSPMacro)oEntry.Value, LAffectFields);
+					(TGSPMacro)oEntry.Key, LAffectFields);
 			}
 			foreach(DictionaryEntry oEntry in LKeyValueMacrosHash) {
 				DoDeleteRecords_DoBuildAffectFields(Context.ProviderCenter,
@@ -3134,7 +3135,7 @@ namespace Braletor.BRITETIX.Core
 				}
 			}
 			foreach(DictionaryEntry oEntry in LRowRefMacrosHash) {
-				((TGSPRowRefMacro)oEntry.Value).RefRows.AsString = oEntry.Key.ToString();
+				((TGSPRowRefMacro)oEntry.Key).RefRows.AsString = oEntry.Value.ToString();
 			}
 			foreach(DictionaryEntry oEntry in LKeyValueMacrosHash) {
 				((TGSPKeyValueMacro)oEntry.Value).RecordID = Convert.ToInt32(oEntry.Key);
@@ -3166,6 +3167,7 @@ namespace Braletor.BRITETIX.Core
 			List<int> LNextRecordIDs = new List<int>();
 			LCommand = null;
 			TGSPTableList LTables = new TGSPTableList();
+			bool LInUpdate = false;
 			Context.BeginLockObservers();
 			Context.CommandCenter.BeginTransaction();
 			try {
@@ -3199,6 +3201,7 @@ namespace Braletor.BRITETIX.Core
                         LCommand = new TGSPDeleteRecordCommand(this);
                     }
                     Context.BeginUpdate();
+                    LInUpdate = true;
 
                     for (int i = 0; i < ARecords.Count; i++)
                     {
@@ -3277,6 +3280,7 @@ namespace Braletor.BRITETIX.Core
                         Context.CommandCenter.AddCommand(LCommand);
                         LCommand = null;
                     }
+                    LInUpdate = false;
                     try
                     {
                         Context.EndUpdate();
@@ -3305,6 +3309,10 @@ namespace Braletor.BRITETIX.Core
                 }
                 catch
                 {
+                    if (LInUpdate)
+                    {
+                        Context.CancelUpdate();
+                    }
                     Context.CommandCenter.Rollback();
                     throw;
                 }
