@@ -105,6 +105,7 @@ namespace Braletor.BRITETIX.Core
             {
                 FNullExpr = ((IGSPNullExprDataFieldSchema)ASource).NullExpr;
                 FConstraintErrMsg = ((IGSPNullExprDataFieldSchema)ASource).ConstraintErrMsg;
+                FCalcResultApplyUpdateEnabled = ((TGSPNullExprDataFieldSchema)ASource).FCalcResultApplyUpdateEnabled;
             }
         }
 
