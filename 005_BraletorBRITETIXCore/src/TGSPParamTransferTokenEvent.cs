@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Braletor.Common;
 using Braletor.GEP.Core;
 
@@ -44,7 +45,7 @@ namespace Braletor.BRITETIX.Core
 				{
 					// Datetimes are emitted as their numeric float value, so the formula compares
 					// numbers and not text.
-					AToken = Convert.ToString(aField.AsFloat);
+					AToken = Convert.ToString(aField.AsFloat, CultureInfo.InvariantCulture);
 					return;
 				}
 				else if (aField.FieldKind == TGSPFieldKind.fkEnum)
