@@ -1016,7 +1016,11 @@ namespace Braletor.BRITETIX.Core
             FContext.EndClearUpdate();
         }
 
-        public int LockOnRemoveProvider { get; set; }
+        public int LockOnRemoveProvider
+        {
+            get { return FLockOnRemoveProviderCount; }
+            set { FLockOnRemoveProviderCount = value; }
+        }
 
         private static void DoClearCalcFieldHandledStatus(TGSPProviderCenter AProviderCenter, TGSPFieldObjectList AFields)
         {
