@@ -22,12 +22,11 @@ namespace Braletor.BRITETIX.Core
         /// <param name="ACompareFunc">比较方法</param>
         public static void Execute(List<IGSPRecord> ARecords, IComparer<IGSPRecord> ACompareFunc = null)
         {
-            // The parameterless path sorts with no sort fields, which fails the assertion in
-            // Compare.
+            // The parameterless path has no sort fields, so it orders records by record number.
             if (ACompareFunc != null)
                 ARecords.Sort(ACompareFunc);
             else
-                ARecords.Sort(new TGSPRecordsSorter());
+                ARecords.Sort((a, b) => GrandSysUtils.CompareValue((double)(a as TGSPRecord).RecNo, (b as TGSPRecord).RecNo));
         }
 
         /// <summary>
