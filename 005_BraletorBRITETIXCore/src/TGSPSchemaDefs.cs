@@ -346,12 +346,13 @@ namespace Braletor.BRITETIX.Core
         }
 
         /// <summary>
-        /// These ICollection members work on the list directly: no modify check, no hash reset and
-        /// no change notice.
+        /// These ICollection members work on the list directly: no modify check and no change
+        /// notice; changes drop the code hash.
         /// </summary>
         public void Add(TGSPSchemaDef item)
         {
             this.FList.Add(item);
+            this.FreeCodeHash();
         }
 
         public bool Contains(TGSPSchemaDef item)
@@ -366,6 +367,7 @@ namespace Braletor.BRITETIX.Core
 
         public bool Remove(TGSPSchemaDef item)
         {
+            this.FreeCodeHash();
             return this.FList.Remove(item);
         }
 
