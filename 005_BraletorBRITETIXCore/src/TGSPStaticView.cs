@@ -245,9 +245,11 @@ namespace Braletor.BRITETIX.Core
         public override void Move(int AFromIndex, int AToIndex)
         {
             base.Move(AFromIndex, AToIndex);
-            // FRecordsHash is not renumbered here, so after a move its indexes can disagree with
-            // FRecords.
+            // Hash entries for every record between the two positions are renumbered so
+            // FRecordsHash agrees with FRecords after the move.
             FRecords.Move(AFromIndex, AToIndex);
+            for (int i = Math.Min(AFromIndex, AToIndex); i <= Math.Max(AFromIndex, AToIndex); i++)
+                FRecordsHash[FRecords[i]] = i;
             NotifyMoveRecord(AFromIndex, AToIndex);
         }
 
