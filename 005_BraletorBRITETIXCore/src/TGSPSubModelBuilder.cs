@@ -1049,7 +1049,7 @@ namespace Braletor.BRITETIX.Core
             BuildTableSchema_DoAddRuleDefs_DoAddRuleDef(ATableInfo.DeleteRuleDefs, ATableSchema.DeleteRuleDefs);
             BuildTableSchema_DoAddRuleDefs_DoAddRuleDef(ATableInfo.MoveRuleDefs, ATableSchema.MoveRuleDefs);
             BuildTableSchema_DoAddRuleDefs_DoAddRuleDef(ATableInfo.ModifyRuleDefs, ATableSchema.ModifyRuleDefs);
-            BuildTableSchema_DoAddRuleDefs_DoAddRuleDef(ATableInfo.ReadonlyRuleDefs, ATableSchema.ReadonlyRuleDefs);
+            BuildTableSchema_DoAddRuleDefs_DoAddReadonlyRuleDef(ATableInfo.ReadonlyRuleDefs, ATableSchema.ReadonlyRuleDefs);
         }
 
         // First copy original fields.
@@ -1898,7 +1898,7 @@ namespace Braletor.BRITETIX.Core
                     // before the outer catch rolls back.
                     ASourceModel.Context.ProviderCenter.ResetUpdateCount(originalDoneCount);
                 }
-                if (!ASchemaOnly)
+                if (!ASchemaOnly && ReturnValue != null)
                 {
                     // Sorting runs after the update count is restored and before the transaction
                     // ends. With ASchemaOnly there are no records, so sorting is skipped.
