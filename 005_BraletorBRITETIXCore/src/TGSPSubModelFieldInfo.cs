@@ -941,6 +941,7 @@ namespace Braletor.BRITETIX.Core
             _aliasName = source.AliasName;
             _displayName = source.DisplayName;
             _expression = source.Expression;
+            _extPropDefs.AsString = source.ExtPropDefs.AsString;
             _dataType = source.DataType;
             _precision = source.Precision;
             _isIndexField = source.IsIndexField;
