@@ -66,7 +66,7 @@ namespace Braletor.BRITETIX.Core
                 {
                     if (!hashtable.ContainsKey(this[i]))
                     {
-                        hashtable.Add(this[i], ((IList<IXMLNode>)node.Childs)[i]);
+                        hashtable.Add(this[i], node);
                         // A "*" entry is written only as the AllFields attribute, and any later
                         // "*" entries are marked as written so they produce nothing.
                         if (this[i].FieldName == "*")
@@ -76,7 +76,7 @@ namespace Braletor.BRITETIX.Core
                             {
                                 if (this[j].FieldName == "*")
                                 {
-                                    hashtable.Add(this[j], ((IList<IXMLNode>)node.Childs)[j]);
+                                    hashtable.Add(this[j], node);
                                 }
                             }
                         }
@@ -89,7 +89,7 @@ namespace Braletor.BRITETIX.Core
                             {
                                 if ((hashtable[this[k]] == null) && this[i].CanMergeFieldName(this[k]))
                                 {
-                                    hashtable.Add(this[k], ((IList<IXMLNode>)node2.Childs)[i]);
+                                    hashtable.Add(this[k], node2);
                                     str = str + ';' + this[k].FieldName;
                                 }
                             }
