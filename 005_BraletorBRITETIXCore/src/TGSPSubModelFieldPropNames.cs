@@ -41,7 +41,7 @@ namespace Braletor.BRITETIX.Core
         public void Assign(TGSPSubModelFieldPropNames source)
         {
             oHash.Clear();
-            foreach (object obj2 in source.oHash)
+            foreach (object obj2 in source.oHash.Keys)
             {
                 oHash.Add(obj2.ToString(), 0);
             }
@@ -62,7 +62,7 @@ namespace Braletor.BRITETIX.Core
                 }
                 else
                 {
-                    foreach (object obj2 in oHash)
+                    foreach (object obj2 in oHash.Keys)
                     {
                         names.Add(obj2.ToString());
                     }
