@@ -141,7 +141,7 @@ namespace Braletor.BRITETIX.Core
                 {
                     using (MemoryStreamEx stream = new MemoryStreamEx())
                     {
-                        using (StreamWriter writer = new StreamWriter(stream, Encoding.UTF8))
+                        using (StreamWriter writer = new StreamWriter(stream, new UTF8Encoding(false)))
                         {
                             writer.Write(value);
                             writer.Flush();
