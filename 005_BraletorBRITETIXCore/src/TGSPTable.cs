@@ -1291,7 +1291,10 @@ namespace Braletor.BRITETIX.Core
 				try
 				{
 					if (!DoBeforeMoveRecord(AFromIndex, AToIndex))
+					{
+						Context.CommandCenter.EndTransaction();
 						return;
+					}
 				
 					TGSPAdjustExprFieldInfos vInfo = null;
 
@@ -2422,8 +2425,10 @@ namespace Braletor.BRITETIX.Core
 				if (!vRecord.GetDataIsNullVal(AFieldSchema))
 				{
 					vParentKeyID = vRecord.GetIntegerVal(AFieldSchema);
+					HashSet<Int32> vVisited = new HashSet<Int32>();
 					while (true)
 					{
+						if (!vVisited.Add(vParentKeyID)) break;
 						vNode = APrimaryIndexFile.IntFind(vParentKeyID);
 						if (vNode == null)
 						{
@@ -3744,7 +3749,7 @@ namespace Braletor.BRITETIX.Core
 					if (vRecord == null) continue;
 
 					vPrimaryKeyID = vRecords[vRecord.RecNo].ID;
-					vForeignRecord.SetIntegerVal(vForeignFieldSchema, vPrimaryKeyID);
+					vRecords[j].SetIntegerVal(vForeignFieldSchema, vPrimaryKeyID);
 				}
 			}
 			ContextModel.BatchInsertRecord(vRecords);
@@ -3762,7 +3767,7 @@ namespace Braletor.BRITETIX.Core
 			
 			CheckReadonly();
 			
-			TGSPRecordList vRecords = DoBuildAppendRecords((TGSPRecordList)ASource);
+			TGSPRecordList vRecords = DoBuildAppendRecords(vSource);
 			ContextModel.BatchInsertRecord(vRecords);
 		}
 		
@@ -4023,9 +4028,9 @@ namespace Braletor.BRITETIX.Core
 			}
 			if (FEvaluators != null)
 			{
-				for (Int32 j = 0; j < ((BraletorHashtable)FEvaluators).Count; j++)
+				foreach (Object vValue in FEvaluators.Values)
 				{
-					vItem = FEvaluators[j] as TGSPProviderHashNode;
+					vItem = vValue as TGSPProviderHashNode;
 					if (vItem != null)
 					{
 						for (Int32 i = 0; i < vItem.ProviderCount; i++)
@@ -4148,6 +4153,7 @@ namespace Braletor.BRITETIX.Core
 			}
 
 			//检查外键关系
+			if (FTableSchema.ForeignKeyFields != null)
 			for (Int32 i = 0; i < FTableSchema.ForeignKeyFields.Count; ++i)
 			{
 				DoCheckForeignKey(FTableSchema.ForeignKeyFields[i]);
