@@ -271,8 +271,8 @@ namespace Braletor.BRITETIX.Core
             {
                 return this.FRefFields[AIndex].Value;
             }
-            // Unlike the cached branch, this returns the provider itself rather than its Value.
-            return this.GetVertice().RefVertices[AIndex].Provider;
+            // Like the cached branch, this returns the provider field's Value.
+            return ((TGSPField) this.GetVertice().RefVertices[AIndex].Provider).Value;
         }
 
         public bool Sorted
