@@ -1535,7 +1535,7 @@ namespace Braletor.BRITETIX.Core
         protected void CompileInsertRuleDefs()
         {
             InsertRuleDefs.Compile();
-            FInsertRulesRefForeignKeyFields = null;
+            FInsertRulesRefForeignKeyFields.Clear();
             for (int I = 0; I < InsertRuleDefs.Count; I++)
             {
                 TGSPParser Parser = InsertRuleDefs.FList[I].Parser;
@@ -1677,7 +1677,7 @@ namespace Braletor.BRITETIX.Core
                 }
                 if (Result)
                 {
-                    ARefPath = RefNames.Delimiter;
+                    ARefPath = string.Join(RefNames.Delimiter, RefNames.ToArray());
                 }
             }
             return Result;
@@ -1709,7 +1709,7 @@ namespace Braletor.BRITETIX.Core
             {
                 TStringDynArray RefNames = CreateRefNameList(ARefPath);
                 RefNames[RefNames.Count - 1] = ANewFieldName;
-                ARefPath = RefNames.Delimiter;
+                ARefPath = string.Join(RefNames.Delimiter, RefNames.ToArray());
             }
             return Result;
         }
@@ -1806,7 +1806,7 @@ namespace Braletor.BRITETIX.Core
                 }
                 if (Result)
                 {
-                    ARefPath = RefNames.Delimiter;
+                    ARefPath = string.Join(RefNames.Delimiter, RefNames.ToArray());
                 }
             }
             return Result;
@@ -2885,7 +2885,7 @@ namespace Braletor.BRITETIX.Core
                 }
 
                 // The reference path is also rewritten, independently of the variable kind.
-                string NewRefPath = string.Empty;
+                string NewRefPath = VarInfo.RefPath ?? string.Empty;
                 if (DoTransRefPath_RenameField(ASourceField, ANewFieldName, VarInfo, ref NewRefPath))
                 {
                     VarInfo.RefPath = NewRefPath;
@@ -2947,7 +2947,7 @@ namespace Braletor.BRITETIX.Core
                     }
                 }
 
-                string NewRefPath = string.Empty;
+                string NewRefPath = VarInfo.RefPath ?? string.Empty;
                 if (this.DoTransRefPath_RenameTable(ASourceTable, ANewFullName, VarInfo, ref NewRefPath))
                 {
                     VarInfo.RefPath = NewRefPath;
