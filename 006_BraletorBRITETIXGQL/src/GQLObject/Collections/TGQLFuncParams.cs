@@ -172,7 +172,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Collections
                     string ioType;
                     // An "out" prefix is taken off by a fixed four characters, which assumes "OUT"
                     // followed by one separator.
-                    if (!VarName.Trim().ToLower().StartsWith("out"))
+                    if (!(VarName.Trim().ToLower().StartsWith("out") && VarName.Trim().Length > 3 && Char.IsWhiteSpace(VarName.Trim()[3])))
                     {
                         ioType = "";
                     }
