@@ -164,10 +164,12 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
 		/// </summary>
 		public override void Clear()
 		{
-			// Clear does not call base.Clear. Setting ConstValue to "" goes through the setter,
-			// which reports a missing value if the current value is not already empty.
+			// Clear calls base.Clear, then resets the value directly to empty with string type,
+			// so the setter's checks are skipped.
+			base.Clear();
 			this.ConstCode = "";
-			this.ConstValue = "";
+			this._constValue = "";
+			this._dataType = TGQLDataType.gdtString;
 		}
 
 		/// <summary>
