@@ -258,12 +258,11 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
                 int offset = _fromTableName.IndexOf('(');
                 if (offset > 0)
                 {
-                    // Substring stops at offset - 1, so for "f(x)" (offset 1) the name is cut to
-                    // an empty string; a name is only looked up when something comes before the
-                    // parenthesis.
-                    var text = _fromTableName.Substring(0, (offset - 1)).Trim();
-                    if (funcNames.ContainsKey(text))
-                        funcNames.Add(offset, text);
+                    // The text before the parenthesis is taken as the name; a name is only looked
+                    // up when something comes before the parenthesis.
+                    var text = _fromTableName.Substring(0, offset).Trim();
+                    if (!funcNames.ContainsKey(text))
+                        funcNames.Add(text, offset);
                 }
             }
         }
@@ -538,7 +537,8 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
 
                 // TOP's value is exactly one word, read with the text parser, rather than running
                 // to the next token.
-                ParseText_ReadToken(gqlText, ref endPos); //将endPos指向下一个token结尾处
+                if (ParseText_ReadToken(gqlText, ref endPos) == "-") //将endPos指向下一个token结尾处
+                    ParseText_ReadToken(gqlText, ref endPos);
 
             }
             else if (InStringArray(tokens[index].TokenName, new string[] { "FROM", "INTO", "AS", "WHERE", "MASTER", ":", "DISPLAYNAME", "PRIMARYKEYMINVAL" }))
@@ -809,8 +809,9 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
                 DisplayName = "";
             if (!String.IsNullOrEmpty(AliasName))
                 AliasName = "";
-            // These reset to the same defaults Initialize sets; Distinct and Top are not reset
-            // here.
+            // These reset to the same defaults Initialize sets, together with Distinct and Top.
+            Distinct = false;
+            Top = "";
             PrimaryKeyMinVal = 1;
             CommandEnable = true;
             ApplyUpdateEnable = true;
@@ -844,6 +845,8 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
             _applyUpdateEnable = src1._applyUpdateEnable;
             _intersectionFilter = src1._intersectionFilter;
             IsPropTable = src1.IsPropTable;
+            _distinct = src1._distinct;
+            _top = src1._top;
         }
 
         /// <summary>
