@@ -90,8 +90,8 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
 
         internal override void DoExpandInclude(TGQLRefFiles refFiles, string baseDir)
         {
-            // The last block is skipped here, so INCLUDE expansion never reaches the final branch.
-            for (int i = 0; i < (this.Count - 1); i++)
+            // Every block, including the final branch, has its INCLUDE directives expanded.
+            for (int i = 0; i < this.Count; i++)
             {
                 this.GetItem(i).DoExpandInclude(refFiles, baseDir);
             }
