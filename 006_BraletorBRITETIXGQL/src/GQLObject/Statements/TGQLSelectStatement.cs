@@ -307,7 +307,13 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements
 
                             // As with FROM, a word after the joined table that is not AS or ON is
                             // an implicit alias.
-                            if (!nextToken.Equals("", StringComparison.OrdinalIgnoreCase) && !nextToken.Equals("AS", StringComparison.OrdinalIgnoreCase) && !nextToken.Equals("ON", StringComparison.OrdinalIgnoreCase))
+                            if (!nextToken.Equals("", StringComparison.OrdinalIgnoreCase) && !nextToken.Equals("AS", StringComparison.OrdinalIgnoreCase) && !nextToken.Equals("ON", StringComparison.OrdinalIgnoreCase)
+                                && !nextToken.Equals("WHERE", StringComparison.OrdinalIgnoreCase) && !nextToken.Equals("INTO", StringComparison.OrdinalIgnoreCase)
+                                && !nextToken.Equals("LEFT", StringComparison.OrdinalIgnoreCase) && !nextToken.Equals("RIGHT", StringComparison.OrdinalIgnoreCase) && !nextToken.Equals("FULL", StringComparison.OrdinalIgnoreCase)
+                                && !nextToken.Equals("INNER", StringComparison.OrdinalIgnoreCase) && !nextToken.Equals("CROSS", StringComparison.OrdinalIgnoreCase) && !nextToken.Equals("JOIN", StringComparison.OrdinalIgnoreCase)
+                                && !nextToken.Equals("GROUP", StringComparison.OrdinalIgnoreCase) && !nextToken.Equals("ORDER", StringComparison.OrdinalIgnoreCase) && !nextToken.Equals("HAVING", StringComparison.OrdinalIgnoreCase)
+                                && !nextToken.Equals("UNION", StringComparison.OrdinalIgnoreCase)
+                                && !nextToken.Equals(")", StringComparison.OrdinalIgnoreCase))
                             {
                                 textParser.ReadNext();  // 别名
                                 tokens.Add("AS", textParser.TokenStartPos, textParser.TokenStartPos);
