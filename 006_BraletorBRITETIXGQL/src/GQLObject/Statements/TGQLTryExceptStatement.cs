@@ -124,9 +124,15 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements{
             begin = textParser.Position;
             textParser.Options = textParser.Options | TGTPOption.None;
             string token = textParser.ReadNext();
-            // The first token equal to Except ends the Try part, so a nested Try block inside the
-            // Try part would end it at its own Except.
-            while (!string.IsNullOrEmpty(token) && !string.Equals(token, "Except", StringComparison.OrdinalIgnoreCase)) {
+            // The first Except not claimed by a nested Try ends the Try part; each nested Try
+            // consumes its own Except.
+            int tryDepth = 0;
+            while (!string.IsNullOrEmpty(token) && (tryDepth > 0 || !string.Equals(token, "Except", StringComparison.OrdinalIgnoreCase))) {
+                if (string.Equals(token, "Try", StringComparison.OrdinalIgnoreCase)) {
+                    tryDepth++;
+                } else if (string.Equals(token, "Except", StringComparison.OrdinalIgnoreCase)) {
+                    tryDepth--;
+                }
                 token = textParser.ReadNext();
             }
             if (string.IsNullOrEmpty(token)) {
