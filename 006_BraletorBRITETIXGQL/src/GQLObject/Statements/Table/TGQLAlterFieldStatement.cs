@@ -160,6 +160,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Table
             // access throws.
             FieldDef.Assign((source as TGQLAlterFieldStatement).FieldDef);
             OriginFieldDef.Assign((source as TGQLAlterFieldStatement).OriginFieldDef);
+            OriginFieldName = (source as TGQLAlterFieldStatement).OriginFieldName;
         }
 
         /// <summary>
