@@ -116,6 +116,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject
 				}
 			}
 			if (string.Equals(FProp, "FileGrowth", StringComparison.OrdinalIgnoreCase)) {
+				FValue = FValue.Trim();
 				if (string.IsNullOrEmpty(FValue)) {
 					throw new EGQLException(item + "值不能为空", 1);
 				}
@@ -168,14 +169,12 @@ namespace Braletor.BRITETIX.GQL.GQLObject
 			if (MaxSize != 0) {
 				FResult.Append(", ").Append("MaxSize = ").Append(MaxSize);
 			}
-			if (FileGrowth != 0) {
-				// Growth 10 in percent is the default and is omitted, while 10 in fixed units is
-				// still written.
-				if (FileGrowth != 10 || !FileGrowthPercent) {
-					FResult.Append(", ").Append("FileGrowth = ").Append(FileGrowth);
-					if (FileGrowthPercent) {
-						FResult.Append('%');
-					}
+			// Growth 10 in percent is the default and is omitted, while 10 in fixed units is
+			// still written.
+			if (FileGrowth != 10 || !FileGrowthPercent) {
+				FResult.Append(", ").Append("FileGrowth = ").Append(FileGrowth);
+				if (FileGrowthPercent) {
+					FResult.Append('%');
 				}
 			}
 			if (IsPrimaryFile) {
