@@ -67,17 +67,16 @@ namespace Braletor.BRITETIX.GQL.GQLObject
 				IndexName = gqlText.Trim();
 			}
 			else {
-				// The table name is taken starting at index 1, so the first character of the text
-				// is always skipped.
-				TableName = gqlText.Substring(1, Parser.TokenStartPos - 1);
+				// The table name is the text before the dot.
+				TableName = gqlText.Substring(0, Parser.TokenStartPos);
 				IndexName = gqlText.Substring(Parser.Position);
 			}
 		}
 
 		public override string GetGQLText(int indentSpace = 0)
 		{
-			// The dot is written even when TableName is empty, which gives ".Index".
-			return GEPUtils.Indent(indentSpace) + TableName + '.' + IndexName;
+			// The dot is written only when TableName is set.
+			return GEPUtils.Indent(indentSpace) + (string.IsNullOrEmpty(TableName) ? string.Empty : TableName + '.') + IndexName;
 
 		}
 
