@@ -271,13 +271,14 @@ namespace Braletor.BRITETIX.GQL.GQLObject
 		/// <param name="paramHash">每个参数与对应实际值的容器</param>
         internal override void DoTransParams(Hashtable paramHash)
         {
-            // Batch assignments are not passed parameters here, unlike the constant and variable
+            // Batch assignments are passed parameters here, like the constant and variable
             // passes.
             base.DoTransParams(paramHash);
             _fromSelect.DoTransParams(paramHash);
             _joins.DoTransParams(paramHash);
             _where.DoTransParams(paramHash);
             _having.DoTransParams(paramHash);
+            _batchAssignVars.DoTransParams(paramHash);
             _fields.DoTransParams(paramHash);
             _groupBy.DoTransParams(paramHash);
             _orderBy.DoTransParams(paramHash);
@@ -383,11 +384,11 @@ namespace Braletor.BRITETIX.GQL.GQLObject
                 vStrBuild = vStrBuild.Append(Environment.NewLine + GEPUtils.Indent(indentSpace) + "WHERE " + _where.AsString);
             if (_groupBy.Count > 0)
                 vStrBuild = vStrBuild.Append(Environment.NewLine + GEPUtils.Indent(indentSpace) + "GROUP BY " + _groupBy.AsString);
-            // ORDER BY is printed before HAVING, which differs from standard SQL clause order.
-            if (_orderBy.Count > 0)
-                vStrBuild = vStrBuild.Append(Environment.NewLine + GEPUtils.Indent(indentSpace) + "ORDER BY " + _orderBy.AsString);
+            // HAVING is printed before ORDER BY, following standard SQL clause order.
             if (_having.Expression != "")
                 vStrBuild = vStrBuild.Append(Environment.NewLine + GEPUtils.Indent(indentSpace) + "HAVING " + _having.AsString);
+            if (_orderBy.Count > 0)
+                vStrBuild = vStrBuild.Append(Environment.NewLine + GEPUtils.Indent(indentSpace) + "ORDER BY " + _orderBy.AsString);
             // The final text goes through ForceOneLine with the block's indent.
             return GQLParserUtils.ForceOneLine(vStrBuild.ToString(), indentSpace, 0);
         }
