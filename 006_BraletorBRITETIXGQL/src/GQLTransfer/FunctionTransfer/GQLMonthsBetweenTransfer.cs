@@ -40,7 +40,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.FunctionTransfer //Braletor.BRITETIX
                 throw new GQLTransferException("NTILE函数需要2到3个参数",1);
             }
             int vNTILE = ANode.Params[0].AsInteger;
-            string vOrderby = ANode.Params[0].AsString;
+            string vOrderby = ANode.Params[ANode.ParamCount - 1].AsString;
             // When a result table is set, the ordering fields are qualified and bracketed against
             // it, so they resolve to that table's columns.
             if (!String.IsNullOrEmpty(AParser.FResultTableName))
