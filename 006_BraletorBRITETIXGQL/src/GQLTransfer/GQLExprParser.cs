@@ -1609,7 +1609,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer
                     {
                         rightExpr = DoGetTransExpr(theNode.RightParam, GQLReturnType.rtAny, false);
                     }
-                    BracketChildNodeExpr(theNode.Operator.Priority, theNode.RightParam, false, ref rightExpr);
+                    BracketChildNodeExpr(theNode.Operator.Priority, theNode.RightParam, true, ref rightExpr);
 
                     // AND and OR between two integers are bitwise in the source language, so they
                     // map to SQL & and | instead of logical operators. Example: 6 AND 3 gives (6 &
