@@ -272,8 +272,8 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer {
 
                 if (AWhereInfo != null) {
                     // In the where-position dialect the row limit is appended to the WHERE
-                    // condition with "and". A limit is therefore only emitted when a where clause
-                    // exists.
+                    // condition with "and". Without a where clause the limit alone forms the
+                    // WHERE condition.
                     if (!string.IsNullOrEmpty(ATop) && (this.GetTopTokenPos() == GQLTopTokenPos.ttpWhere)) {
                         AResult.AppendLine().Append(GEPUtils.Indent(AIndentCount)).Append("WHERE ")
                             .Append(TranslateWhere(AWhereInfo, AFromAliasName, AIsFuncResultTable, AFromTableName, ALocalMap)).Append(" and ").Append(GetTopToken(ATop));
@@ -281,6 +281,8 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer {
                         AResult.AppendLine().Append(GEPUtils.Indent(AIndentCount)).Append("WHERE ")
                             .Append(TranslateWhere(AWhereInfo, AFromAliasName, AIsFuncResultTable, AFromTableName, ALocalMap));
                     }
+                } else if (!string.IsNullOrEmpty(ATop) && (this.GetTopTokenPos() == GQLTopTokenPos.ttpWhere)) {
+                    AResult.AppendLine().Append(GEPUtils.Indent(AIndentCount)).Append("WHERE ").Append(GetTopToken(ATop));
                 }
 
                 if (AGroupByInfos != null && AGroupByInfos.Count > 0) {
