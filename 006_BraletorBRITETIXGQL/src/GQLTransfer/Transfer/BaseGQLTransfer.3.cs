@@ -647,6 +647,11 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
                     Result = Result + GEPUtils.Indent(AIndentCount) + "LOG ON";
                 }
 
+                if (i > 0 && !AFileSpecs[i].IsPrimaryFile && !AFileSpecs[i].IsLogFile)
+                {
+                    Result = Result + ",";
+                }
+
                 Result = Result + Environment.NewLine + DoHandleFileSpec(AFileSpecs[i], AMapInfos, AIndentCount);
             }
 
