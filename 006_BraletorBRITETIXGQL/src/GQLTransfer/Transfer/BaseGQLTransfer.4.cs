@@ -471,9 +471,12 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
             else
             {
                 result = string.Format(GEPUtils.Indent(AIndentCount) + "DROP FUNCTION {0}", AStatement.FunctionNames[0]);
-                for (int i = 1; i <= AStatement.FunctionNames.Count - 1; i++)
+                for (int i = 0; i <= AStatement.FunctionNames.Count - 1; i++)
                 {
-                    result = result + ";\r\n" + string.Format(GEPUtils.Indent(AIndentCount) + "DROP FUNCTION {0}", AStatement.FunctionNames[i]);
+                    if (i > 0)
+                    {
+                        result = result + ";\r\n" + string.Format(GEPUtils.Indent(AIndentCount) + "DROP FUNCTION {0}", AStatement.FunctionNames[i]);
+                    }
                     FuncTables.Remove(AStatement.FunctionNames[i]);
                     TempTables.Remove(AStatement.FunctionNames[i]);
                     TGQLParser.UnregisterGEPFunction(AStatement.FunctionNames[i], null);
@@ -620,9 +623,9 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
         private bool IsOutput(int AIndex, TGQLCreateProcedureStatement ACreateProcedureStatement)
         {
             // Output flags are matched to argument values by position. The procedure's Params must
-            // have at least as many entries as values are passed, and the create statement must
-            // have been found.
-            return ACreateProcedureStatement.Params[AIndex].Output;
+            // have at least as many entries as values are passed. When the create statement was
+            // not found, no argument is treated as output.
+            return ACreateProcedureStatement != null && ACreateProcedureStatement.Params[AIndex].Output;
         }
 
         ///<summary>生成参数值</summary>
