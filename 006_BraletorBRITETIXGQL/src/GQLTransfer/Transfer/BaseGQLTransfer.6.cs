@@ -31,9 +31,10 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
 				throw new GQLException.GQLTransferException(String.Format("表名{0}非法", AStatement.SourceTableName), 1);
 			// Each field of the source table goes through DoRenameFieldConstraint, which throws if
 			// either table or any of the field names cannot be found in the model.
+			Result = "";
 			for (I = 0; I <= LTable.TableSchema.FieldSchemas.Count - 1; I++)
-				DoRenameFieldConstraint(AStatement.SourceTableName, AStatement.TargetTableName, LTable.TableSchema.FieldSchemas[I].FieldName, LTable.TableSchema.FieldSchemas[I].FieldName, AIndentCount);
-			Result = LSQL;
+				Result = Result + DoRenameFieldConstraint(AStatement.SourceTableName, AStatement.TargetTableName, LTable.TableSchema.FieldSchemas[I].FieldName, LTable.TableSchema.FieldSchemas[I].FieldName, AIndentCount);
+			Result = (Result + Environment.NewLine + LSQL).TrimStart('\r', '\n');
 			return Result;
 		}
 
@@ -203,8 +204,11 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
 			Result = null;
 			// Merging starts from null, so the result may be null when neither the WHERE parser
 			// nor any assignment parser references master fields.
-			Result = TransferUtils.MergeRefMasterFieldInfos(Result, AExprInfo.Parser.RefMasterFieldInfos);
-			Result = TransferUtils.MergeRefMasterFieldInfos(Result, AExprInfo.Parser.ParamRefMasterFieldInfos);
+			if (AExprInfo != null)
+			{
+				Result = TransferUtils.MergeRefMasterFieldInfos(Result, AExprInfo.Parser.RefMasterFieldInfos);
+				Result = TransferUtils.MergeRefMasterFieldInfos(Result, AExprInfo.Parser.ParamRefMasterFieldInfos);
+			}
 			for (I = 0; I <= AAssignVarCompileInfos.Count - 1; I++)
 				if (AAssignVarCompileInfos[I].Parser != null)
 				{
@@ -239,15 +243,14 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
 			LAssignVarInfos = new GQLAssignVarCompileInfos(AStatement.Fields, FBizModel, ModelScriptsCenter, AStatement.TableName, AStatement.TableName, null, null,
 				Params, TempTables, LJoinTableMap, 0, AStatement.Fields, AMapInfos, FSimplifyExpr, OnAnalyzeVarCode);
 			// The WHERE expression is compiled up front only to collect master-field references.
-			// Without a WHERE, only the assignment references are ignored here, because
-			// LRefMasterFieldInfos stays null.
+			// Without a WHERE, only the assignment references are collected.
 			if (!String.IsNullOrEmpty(AStatement.Where.Expression))
 			{
 				LSrcTable = FindTable(AStatement.TableName);
 				LWhereInfo = new GQLExprCompileInfo(AStatement.Where.Expression, GQLReturnType.rtBoolean, FBizModel, ModelScriptsCenter, AStatement.TableName, AStatement.TableName,
 					LSrcTable, LSrcTable, this.Params, this.TempTables, LJoinTableMap, 0, AStatement, AMapInfos, FSimplifyExpr, OnAnalyzeVarCode);
-				LRefMasterFieldInfos = BuildRefMasterFieldInfos(LWhereInfo, LAssignVarInfos);
 			}
+			LRefMasterFieldInfos = BuildRefMasterFieldInfos(LWhereInfo, LAssignVarInfos);
 			// The plain "UPDATE t SET ... WHERE ..." form is used only when there are no master
 			// references and no alias mapping.
 			if (LRefMasterFieldInfos == null || LRefMasterFieldInfos.Count < 1)
@@ -373,14 +376,15 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
 					TransferUtils.QuotedStr(String.Format("CHECK_{0}_{1}", AOrgTableName, AOrgFieldName), '\''),
 					TransferUtils.QuotedStr(String.Format("CHECK_{0}_{1}", ADstTableName, ADstFieldName), '\''));
 			// Indexes are addressed by a table-qualified name, "T.IDX_T_F", and renamed with the
-			// 'INDEX' object type. The existence check compares that same string against
+			// 'INDEX' object type. The existence check compares the bare index name against
 			// SYS.INDEXES.
 			if (LOrgFieldSchema.IsIndexField)
 				Result = Result + Environment.NewLine + GEPUtils.Indent(AIndentCount) +
-					String.Format("IF EXISTS(SELECT 1 FROM SYS.INDEXES WHERE NAME = {0}) SP_RENAME {0}, {1}, {2}",
+					String.Format("IF EXISTS(SELECT 1 FROM SYS.INDEXES WHERE NAME = {3}) SP_RENAME {0}, {1}, {2}",
 					TransferUtils.QuotedStr(String.Format("{0}.IDX_{0}_{1}", AOrgTableName, AOrgFieldName), '\''),
 					TransferUtils.QuotedStr(String.Format("IDX_{0}_{1}", ADstTableName, ADstFieldName), '\''),
-					TransferUtils.QuotedStr("INDEX", '\''));
+					TransferUtils.QuotedStr("INDEX", '\''),
+					TransferUtils.QuotedStr(String.Format("IDX_{0}_{1}", AOrgTableName, AOrgFieldName), '\''));
 			return Result;
 		}
 
@@ -606,7 +610,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
 					for (int J = 0; J <= LFieldTable.TableSchema.FieldSchemas.Count - 1; J++)
 					{
 						IGSPFieldSchema LFieldSchema = LFieldTable.TableSchema.FieldSchemas[J];
-						if (LMaskList.IndexOf(LFieldSchema.FieldName) == -1)
+						if (LMaskList.IndexOf(LFieldSchema.FieldName.ToLower()) == -1)
 						{
 							GQLSubSelectField lField = new GQLSubSelectField();
 							lField.TableName = ATableName;
