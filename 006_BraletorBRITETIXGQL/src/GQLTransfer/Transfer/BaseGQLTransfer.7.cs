@@ -332,8 +332,8 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
         /// <param name="ATables">返回账表列表</param>
         protected void GetFuncTables(List<string> AFuncNames, List<IGSPTable> ATables)
         {
-            AFuncNames = new List<string>();
-            ATables = new List<IGSPTable>();
+            AFuncNames.Clear();
+            ATables.Clear();
             foreach (string item in FuncTables.Keys)
             {
                 AFuncNames.Add(item);
@@ -363,9 +363,9 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
         /// <param name="ATables">账表</param>
         protected void GetViewTables(List<string> AViewNames, List<IGSPTable> ATables)
         {
-            AViewNames = new List<string>();
-            ATables = new List<IGSPTable>();
-            foreach (Object oTableName in ViewTables)
+            AViewNames.Clear();
+            ATables.Clear();
+            foreach (Object oTableName in ViewTables.Keys)
             {
                 AViewNames.Add(oTableName.ToString());
                 ATables.Add(ViewTables[oTableName] as IGSPTable);
