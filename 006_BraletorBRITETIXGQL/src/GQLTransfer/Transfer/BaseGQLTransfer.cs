@@ -652,6 +652,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
             IGSPFieldSchema fieldSchema = table.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkNormalData);
             fieldSchema.FieldName = "DATA";
             fieldSchema.DataType = dataType;
+            table.Mode = TGSPMode.gmRuntime;
 
             DoAddTempTable(tableName, table);
 
