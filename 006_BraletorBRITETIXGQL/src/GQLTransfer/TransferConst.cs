@@ -320,9 +320,9 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer {
             List<string> LFieldNames = Braletor.BRITETIX.Core.BRITETIXHelper.ExtractDelimitedStrings(AFieldnames, ',');
             for (int i = 0; i <= LFieldNames.Count - 1; i++)
             {
-                if (LFieldNames[i].IndexOf('.') == 0)
+                if (LFieldNames[i].IndexOf('.') < 0)
                 {
-                    LFieldNames[i] = Bracket(ATableName + '.' + Bracket(LFieldNames[i].ToString()));
+                    LFieldNames[i] = Bracket(ATableName) + '.' + Bracket(LFieldNames[i].ToString());
                 }
             }
             AFieldnames = "";
