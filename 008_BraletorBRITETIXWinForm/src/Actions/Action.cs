@@ -445,6 +445,8 @@ namespace Braletor.BRITETIX.WinForm.Actions
             if (info != null)
             {
                 object val = info.GetValue(component, null);
+                if (val == null)
+                    return true;
                 if (this.ActionList.ActionControls.TryGetValue(val, out isVisible))
                 {
                     return isVisible;
