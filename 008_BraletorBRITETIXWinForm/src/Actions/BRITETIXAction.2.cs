@@ -43,7 +43,7 @@ namespace Braletor.BRITETIX.WinForm.Actions
 
         [Category("BRITETIX")]
         [Browsable(true)]
-        [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
         public BRITETIXFieldValueCollection FieldValues { get; private set; }
 
         public event BRITETIXExecuteUpdateExcelFieldEventHandler ExecuteUpdateField;
