@@ -225,6 +225,7 @@ namespace Braletor.BRITETIX.WinForm.Actions
             // The old handler is freed first, so activating again does not leave a second handler
             // attached to this action.
             BRITETIXComponentStateHandler.FreeHandler(EnableStateHandler);
+            EnableStateHandler = null;
             // With an empty expression no new handler is made, and the state properties then fall
             // back on true.
             if (!String.IsNullOrEmpty(EnableExpr))
@@ -239,6 +240,7 @@ namespace Braletor.BRITETIX.WinForm.Actions
         private void CreateVisibleStateHandler()
         {
             BRITETIXComponentStateHandler.FreeHandler(VisibleStateHandler);
+            VisibleStateHandler = null;
             if (!String.IsNullOrEmpty(VisibleExpr))
             {
                 VisibleStateHandler = new BRITETIXComponentStateHandler(this, "Visible", _visibleExpr, GetDataSource(), null, false, this);
