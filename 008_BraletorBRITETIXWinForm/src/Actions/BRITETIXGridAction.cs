@@ -104,9 +104,8 @@ namespace Braletor.BRITETIX.WinForm.Actions
                         }
                     }
                 }
-                // Returns true whenever the base is false as well, so the base visibility is
-                // overridden.
-                return true;
+                // Otherwise the base visibility decides.
+                return base.VisibleState;
             }
         }
 
