@@ -33,8 +33,8 @@ namespace Braletor.BRITETIX.WinForm.Actions
       // this action's ClipbrdBeforeInsert run.
       Operator.ClipbrdBeforeInsert += new TGSPClipbrdBeforeInsertEventHandler(OnClipbrdBeforeInsert);
 
-      // Unlike the insert action, FieldValues is serialized as Visible rather than Content, so its
-      // items may not be written out by the designer.
+      // As in the insert action, FieldValues is serialized as Content, so its items are written
+      // out by the designer.
       FieldValues = new BRITETIXFieldValueCollection();
     }
 
@@ -44,7 +44,7 @@ namespace Braletor.BRITETIX.WinForm.Actions
 
     [Browsable(true)]
     [Category("BRITETIX")]
-    [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
+    [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
     public BRITETIXFieldValueCollection FieldValues { get; private set; }
     
     #endregion
