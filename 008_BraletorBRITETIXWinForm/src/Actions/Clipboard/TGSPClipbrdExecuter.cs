@@ -235,7 +235,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Clipboard
         /// <param name="stream"></param>
         public void DoPaste(int rowNo, IGSPTable table, int index, Stream stream)
         {
-            if (!this.CanPaste(rowNo, table))
+            if (stream == null && !this.CanPaste(rowNo, table))
             {
                 return;
             }
