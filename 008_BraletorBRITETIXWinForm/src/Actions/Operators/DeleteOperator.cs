@@ -27,7 +27,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
         /// </summary>
         private ParentKeyValResult GetNewParentKeyVal(ViewNode viewNode, int rowNo)
         {
-            GetPrevSiblingRowNo(viewNode.ViewIntf, rowNo);
+            Int32 prevSiblingRowNo = GetPrevSiblingRowNo(viewNode.ViewIntf, rowNo);
             RowNode prevSibling = GetPrevSibling(viewNode.ViewIntf, rowNo);
             if (prevSibling != null)
             {
@@ -36,7 +36,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
                                ID = prevSibling.RecordIntf.ID,
                                IsParent = false,
                                IsParentKeyNull = false,
-                               Node = GetLastChild(viewNode.ViewIntf, rowNo)
+                               Node = GetLastChild(viewNode.ViewIntf, prevSiblingRowNo)
                            };
             }
             RowNode parentNode = GetParent(viewNode.ViewIntf, rowNo); //获得父亲的ID
@@ -225,9 +225,9 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
             Int32 parentRowNo = -1;
 
             Boolean isParentKeyNull = true;
-            // Without a previous sibling, the detail records go to the parent row, and only in
-            // that case can the foreign key be kept non-null. A previous sibling in list style
-            // always takes the detail records, but isParentKeyNull stays true on that path.
+            // Without a previous sibling, the detail records go to the parent row, and the foreign
+            // key is kept non-null when that parent exists. A previous sibling in list style
+            // always takes the detail records and keeps the foreign key non-null.
             if (prevSibling == null)
             {
                 if (viewNode.ParentKeyIndex >= 0)
@@ -243,6 +243,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
             else
             {
                 parentRowNo = GetPrevSiblingRowNoByListStyle(viewNode.ViewIntf, rowNo);
+                isParentKeyNull = false;
             }
 
 
@@ -567,11 +568,13 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
             CheckCanDelete(rowNoArray, isTree, checkAll);
             Int32[] newRowNoArray = BuildDeleteRows(rowNoArray, isTree);
             IGSPRecordList recordList = BRITETIXEngine.Instance().CreateRecordList();
+            List<Int32> deleteRowNoList = new List<Int32>();
             for (Int32 i = 0; i < newRowNoArray.Length; i++)
             {
                 if (this.CanDelete(newRowNoArray[i], isTree))
                 {
                     recordList.Add(GetRowNode(newRowNoArray[i]).RecordIntf);
+                    deleteRowNoList.Add(newRowNoArray[i]);
                 }
             }
             if (recordList.Count == 0)
@@ -584,9 +587,8 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
                 BeginTransaction();
                 try
                 {
-                    // The original rowNoArray is passed here, not the expanded list. Its in-place
-                    // sort also changes the caller's array.
-                    DoPrevDelete(rowNoArray, isTree);
+                    // Only the rows that passed the check are passed here.
+                    DoPrevDelete(deleteRowNoList.ToArray(), isTree);
                     for (Int32 i = 0; i < recordList.Count; i++)
                     {
                         // -1 is passed as the row number because row positions no longer match the
@@ -613,6 +615,10 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
                 EndUpdate();
             }
             DoLogCommand();
+            for (Int32 i = 0; i < recordList.Count; i++)
+            {
+                DoDSAfterDelete(recordList[i]);
+            }
         }
         #endregion
 
