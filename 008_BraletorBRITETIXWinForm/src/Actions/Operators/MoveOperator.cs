@@ -328,9 +328,9 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
             {
                 currentView.Table.Move(GetRowNode(rowNo).RecordIntf.RecNo, GetRowNode(nextRowNo).RecordIntf.RecNo);
             }
-            // Only rows on the same level can be swapped. Any other combination throws
-            // SInvalidOperator.
-            if (GetRowNode(rowNo).Level == GetRowNode(nextRowNo).Level) // 如果下条记录的层次与当前记录的层次相同
+            // With a parent key, only rows on the same level can be swapped. Any other combination
+            // throws SInvalidOperator.
+            else if (GetRowNode(rowNo).Level == GetRowNode(nextRowNo).Level) // 如果下条记录的层次与当前记录的层次相同
             {
                 currentView.Table.Move(GetRowNode(rowNo).RecordIntf.RecNo, GetRowNode(nextRowNo).RecordIntf.RecNo);
             }
@@ -342,6 +342,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
             // 取得下条记录的子记录
             Int32 id = GetRowNode(rowNo).RecordIntf.ID;
             List<RowNode> childRowNodes = GetChildren(currentView, nextRowNo);
+            if (keyIndex != -1)
             for (Int32 i = 0; i < childRowNodes.Count; i++)
             {
                 childRowNodes[i].RecordIntf.SetValue(childRowNodes[i].RecordIntf.GetFields(keyIndex).FieldName, id); // 将下条记录的子记录的关联键值设置为当前记录值
@@ -379,7 +380,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
             //跨表操作修改
             IGSPDataSource dataSource = this.DataSource;
             //子表记录上移，下移 
-            if (this.IsAloneRowNo(rowNo) && rowNo == -1 && rowNo + 1 < dataSource.RowNodes.Count
+            if (this.IsAloneRowNo(rowNo) && rowNo != -1 && rowNo + 1 < dataSource.RowNodes.Count
                 && this.IsMasterDetailView(rowNo + 1, rowNo))
             {
                 DoMoveDownByListStyle(rowNo, includeChild);
@@ -484,7 +485,8 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
                     DoDetailToMasterMoveUp(rowNo, prevRowNo, orderFieldName);
                 }
             }
-            DoMoveDownByListStyle(GetPrevRecordRowNo(rowNo), includeChild);
+            else
+                DoMoveDownByListStyle(GetPrevRecordRowNo(rowNo), includeChild);
         }
 
         /// <summary>上移记录（记录自身的层次和顺序改变，详见项目策划案）</summary>
