@@ -324,6 +324,8 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
                 // GetCanPasteView may change rowNo to a parent row. The anchor below is taken from
                 // the updated value.
                 _pasteInfo.View = GetCanPasteView(ref rowNo);
+                if (_pasteInfo.View == null)
+                    throw new BRITETIXException(SInvalidClipbrdData);
             }
             else
             {
