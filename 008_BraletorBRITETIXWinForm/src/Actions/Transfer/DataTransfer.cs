@@ -120,8 +120,9 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer
             {
                 if (NeedLoadModeInTransfer || (_originMode == TGSPMode.gmLoad))
                 {
-                    if (_originData == null)
-                        _originData = new MemoryStreamEx();
+                    if (_originData != null)
+                        _originData.Dispose();
+                    _originData = new MemoryStreamEx();
                     BRITETIXModelHelper.SaveModelToXMLStream(_targetModel, _originData, true, true);
                 }
                 else
@@ -461,9 +462,9 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer
                 sourceView = sourceTable.CreateStaticView(tableRule.SourceTable.Filter, null);
             // The mapping lists are indexed by source RecNo. Both lists grow together so the two
             // stay the same length.
-            if (tableRule.SourceTable.TargetRecordLists.Count != sourceView.RecordCount)
+            if (tableRule.SourceTable.TargetRecordLists.Count < sourceView.Table.RecordCount)
             {
-                for (int i = 0; i < sourceView.RecordCount; i++)
+                for (int i = tableRule.SourceTable.TargetRecordLists.Count; i < sourceView.Table.RecordCount; i++)
                 {
                     tableRule.SourceTable.TargetRecordLists.Add(null);
                     tableRule.SourceTable.TargetRecordListTransferModes.Add(null);
@@ -576,7 +577,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer
             {
                 for (int i = 0; i < tableRule.NestedMasterTables.Count; i++)
                 {
-                    for (int j = 0; j < tableRule.NestedFKIndexs.Count; j++)
+                    for (int j = 0; j < tableRule.NestedFKIndexs[i].Count; j++)
                     {
                         int fkFieldIndex = tableRule.NestedFKIndexs[i][j];
                         IGSPRecord masterRecord = sourceRecord.GetFields(fkFieldIndex).MasterRecord;
@@ -951,6 +952,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer
                         _exprFieldBuffer.RemoveAt(i);
                     }
                 }
+                return false;
             }
 
             //插入纪录
@@ -1251,7 +1253,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer
             // level-2 row. A new level-3 row right after a level-1 row finds no parent and raises
             // etInvalidRecordLevel.
             int parentKeyFieldIndex = tableRule.TargetTable.ParentKeyFieldIndex;
-            if (targetRecord.GetFields(parentKeyFieldIndex).IsNull && (parentKeyFieldIndex != -1) && (level != -1))
+            if ((parentKeyFieldIndex != -1) && targetRecord.GetFields(parentKeyFieldIndex).IsNull && (level != -1))
             {
                 int currentParentRecordID = -1;
                 if (level != NoLevel)
