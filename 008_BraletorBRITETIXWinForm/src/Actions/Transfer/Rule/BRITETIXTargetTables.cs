@@ -56,7 +56,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer.Rule
           if ((this[j].TableSchema == tableSchemas[i]) && (i != j))
           {
             Insert(i, this[j]);
-            RemoveAt(j);
+            RemoveAt(j + 1);
             break;
           }
         }
