@@ -369,7 +369,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer.Rule {
 			if (node.Attributes["a:CheckTargetTableName"] != null) {
 				_checkTargetTableName = node.Attributes["a:CheckTargetTableName"].AsBoolean;
 			}
-			if (node.Attributes["a:Name"] != null) {
+			if (node.Attributes["Name"] != null) {
 				_name = node.Attributes["Name"].AsString;
 			}
             IXMLNode xSrcTables = node.Childs["o:SourceTables"];
