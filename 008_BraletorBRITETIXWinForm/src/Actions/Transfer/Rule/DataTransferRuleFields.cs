@@ -281,10 +281,9 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer.Rule {
 			}
 			IGSPFieldSchema sourceField;
 			string sourceExpr = this._sourceExpr;
-			// The character at position 1 selects the form: '&' is a constructed foreign key
-			// field, '?' a custom variable, and anything else a plain source field name. The
-			// expression must have at least two characters.
-			if (sourceExpr[1] == '&') { // 构造的外键字段
+			// A leading '&' marks a constructed foreign key field, a leading '?' ("?" or "??") a
+			// custom variable, and anything else a plain source field name.
+			if (sourceExpr[0] == '&') { // 构造的外键字段
 				sourceExpr = this._sourceExpr.Substring(1);
 				sourceField = context.SourceTable.TableSchema.FieldSchemas.Find(sourceExpr);
 				// The constructed form must name a foreign key field; any other kind is
@@ -294,7 +293,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer.Rule {
 					context.FieldRule, context.RecordRule, context.TableRule, context.RecordRules is BRITETIXExtendRecordRules);
 				}
 			}
-			else if (sourceExpr[1]=='?'){ //自定义变量
+			else if (sourceExpr[0]=='?'){ //自定义变量
                 sourceField = null;
             }
 			else{
@@ -325,7 +324,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Transfer.Rule {
 
             // A foreign key target needs an integer source expression, except for custom
             // variables.
-            if (_targetFieldIsForeignKey && SourceExpr[1] != '?' && !context.SourceTable.TableSchema.CheckExpr(_sourceExpr, TGSPDataType.dtLongInt)) {
+            if (_targetFieldIsForeignKey && SourceExpr[0] != '?' && !context.SourceTable.TableSchema.CheckExpr(_sourceExpr, TGSPDataType.dtLongInt)) {
 			    throw new BRITETIXException(String.Format(SSourceExprIsNotInt, _sourceExpr));
 			}
 		}
