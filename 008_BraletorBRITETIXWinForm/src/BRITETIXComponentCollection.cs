@@ -54,10 +54,10 @@ namespace Braletor.BRITETIX.WinForm
 			{
 				// Controls go to index 0, so the newest control comes before older ones and before
 				// all non-control items. Existing entries each shift up by one.
-				InnerList.Insert(0, item);
+				List.Insert(0, item);
 				return 0;
 			}
-			else return InnerList.Add(item);
+			else return List.Add(item);
 		}
 
 		/// <summary>
@@ -65,7 +65,9 @@ namespace Braletor.BRITETIX.WinForm
 		/// </summary>
 		public void Remove(IGSPComponent item)
 		{
-			InnerList.Remove(item);
+			int index = InnerList.IndexOf(item);
+			if (index >= 0)
+				List.RemoveAt(index);
 		}
         
 		/// <summary>
