@@ -130,9 +130,9 @@ namespace Braletor.BRITETIX.WinForm
                 _dataSource.BeforeDispose += this.OnDataSourceBeforeDispose;
                 _dataSource.AttachObserver(this);
             }
-            // The event field is passed by its current value, so handlers added to OnQueryVarValue
-            // later are not seen until the next Initialize.
-            _dataSourceVarHandler = new BRITETIXDataSourceVarHandler(_owner, _condition, this.DoDataSourceVarChanged, OnQueryVarValue, null);
+            // The stored callback is combined with the event field's current value, so handlers added
+            // to OnQueryVarValue later are not seen until the next Initialize.
+            _dataSourceVarHandler = new BRITETIXDataSourceVarHandler(_owner, _condition, this.DoDataSourceVarChanged, (GSPDSVQueryVarValueEventHandler)Delegate.Combine(_queryVarValueCallBack, OnQueryVarValue), null);
 
             if (_dataSourceVarHandler.CanTransExpr)
             {
