@@ -366,11 +366,11 @@ namespace Braletor.BRITETIX.WinForm
             {
                 RowNodes.Add(viewNode, viewNode.ViewIntf.GetRecords(0), level, displayLevel);
                 ViewNode firstNode = viewNode.FirstChild;
-                if (firstNode.IsTreeWithMasterView)
+                if (firstNode != null && firstNode.IsTreeWithMasterView)
                 {
                     BuildRowNodes(firstNode, level + 1, displayLevel + 1, null);
                 }
-                else
+                else if (firstNode != null)
                 {
                     BuildRowNodes(firstNode, level + 1, displayLevel, null);
                 }
