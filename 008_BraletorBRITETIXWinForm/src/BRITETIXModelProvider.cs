@@ -70,6 +70,12 @@ namespace Braletor.BRITETIX.WinForm
 				// means the log points at no other provider afterwards.
 				if (value != null) value.TargetModel = null;
 
+				// Unbinds the log being replaced, so it no longer points at this provider. The field
+				// is cleared first, so the log's call back to this setter returns at once.
+				GSPDBCommandLog oldLog = this._commandLog;
+				this._commandLog = null;
+				if (oldLog != null) oldLog.TargetModel = null;
+
 				this._commandLog = value;
 
 				// Binds the log back to this provider. When null is assigned, no log is bound.
