@@ -44,6 +44,7 @@ namespace Braletor.BRITETIX.WinForm
                 // Setting the same value does not rebuild the sub-model.
                 if (this.PersistentStyle==value) { return;}
                 base.PersistentStyle = value;
+                _subModelInfo = null;
                 Rebuild();
             }
         }
@@ -60,6 +61,7 @@ namespace Braletor.BRITETIX.WinForm
             set { 
                 if (this.PersistentValue==value){return;}
                 base.PersistentValue = value;
+                _subModelInfo = null;
                 // An empty value deactivates and returns without a rebuild.
                 if(string.IsNullOrEmpty(this.PersistentValue)) { Deactive();return;}
                 Rebuild();
