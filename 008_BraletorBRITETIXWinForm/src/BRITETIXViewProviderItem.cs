@@ -389,6 +389,8 @@ namespace Braletor.BRITETIX.WinForm
                 this.DetachViewEvents();
                 this._view.Filter = string.Empty;
                 this._view.Deactive();
+                this.DetachViewProviderEvents();
+                this.AttachViewProviderEvents();
             }
         }
 
