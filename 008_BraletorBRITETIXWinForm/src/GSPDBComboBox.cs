@@ -49,6 +49,7 @@ namespace Braletor.BRITETIX.WinForm
         public GSPDBComboBox()
         {
             AutoFetchCommand = true;
+            AutoComplete = true;
 
             _controlHandler = new BRITETIXControlHandler(this);
             _lookupFields = new ArrayList();
@@ -403,7 +404,10 @@ namespace Braletor.BRITETIX.WinForm
         protected override void OnKeyPress(KeyPressEventArgs e)
         {
             base.OnKeyPress(e);
-            OnAutoComplete(this, e, AutoComplete);
+            if (AutoComplete)
+            {
+                OnAutoComplete(this, e, AutoComplete);
+            }
         }
 
         /// <summary>
@@ -501,7 +505,7 @@ namespace Braletor.BRITETIX.WinForm
         protected override void OnSelectedIndexChanged(EventArgs e)
         {
             IGSPField field = _controlHandler.Field;
-            if (field == null)
+            if (field == null || _inRefresh)
             {
                 base.OnSelectedIndexChanged(e);
                 return;
@@ -668,6 +672,7 @@ namespace Braletor.BRITETIX.WinForm
                     }
                     else
                     {
+                        bool matched = false;
                         if (_pickList != null)
                         {
                             for (int i = 0; i < _pickList.Count; i++)
@@ -676,13 +681,14 @@ namespace Braletor.BRITETIX.WinForm
                                 {
                                     Text = _pickList[i].DisplayText;
                                     _oldText = Text;
+                                    matched = true;
                                     break;
                                 }
                             }
                         }
                         // When no pick result matches, the raw value is shown and becomes the
                         // baseline.
-                        if (_oldText != Text)
+                        if (!matched)
                         {
                             Text = value;
                             _oldText = value;
