@@ -58,7 +58,7 @@ namespace Braletor.BRITETIX.WinForm
             BRITETIXParamVarCodeBuilder builder = new BRITETIXParamVarCodeBuilder();
             try
             {
-                builder._varCodes = null;
+                builder._varCodes = new System.Collections.ArrayList();
                 builder._parser = parser;
                 // Bracketed sections are skipped as code and braced text is read as comments, so
                 // neither is passed to the token handler as a variable.
@@ -67,7 +67,7 @@ namespace Braletor.BRITETIX.WinForm
                 builder._parser.SetExpression(expr, null, null, null, null, null);
                 // Tokens are reported through DoTransToken during this call; the list taken from
                 // the builder afterwards holds whatever was gathered by then.
-                builder._parser.GetExpression(new DoTransToken(), null);
+                builder._parser.GetExpression(new DoTransToken { Builder = builder }, null);
                 result = builder._varCodes;
             }
             finally
@@ -101,6 +101,7 @@ namespace Braletor.BRITETIX.WinForm
         /// </summary>
         public class DoTransToken : Braletor.GEP.Core.IGEPTransTokenEvent
         {
+            internal BRITETIXParamVarCodeBuilder Builder;
             public void OnTransToken(Braletor.GEP.Core.IGEPNode node,
                                      ref string token,
                                      object info)
@@ -108,13 +109,12 @@ namespace Braletor.BRITETIX.WinForm
                 string expr;
                 System.Collections.ArrayList varCodes2;
 
-                BRITETIXParamVarCodeBuilder builder = new BRITETIXParamVarCodeBuilder();
+                BRITETIXParamVarCodeBuilder builder = Builder;
 
                 if (token.StartsWith("?"))
                 {
-                    // Substring(2, token.Length) asks for more characters than remain after index
-                    // 2, so .NET throws for any token here.
-                    builder._varCodes.Add(token.Substring(2, token.Length));
+                    // The leading "?" is stripped and the rest is kept as the variable code.
+                    builder._varCodes.Add(token.Substring(1));
                 }
                 else
                 {
@@ -123,7 +123,8 @@ namespace Braletor.BRITETIX.WinForm
                         // The condition of a macro is itself scanned for variable codes, so nested
                         // macros are handled by recursion through ExtractParamVarCode.
                         varCodes2 = builder.ExtractParamVarCode(expr);
-                        builder._varCodes.AddRange(varCodes2);
+                        if (varCodes2 != null)
+                            builder._varCodes.AddRange(varCodes2);
                     }
                 }
             }
@@ -574,9 +575,8 @@ namespace Braletor.BRITETIX.WinForm
             base.OnActive();
             if (TableIntf != null)
             {
-                // A table left from an earlier activation is disposed before it is looked up
-                // again.
-                Braletor.Common.GrandSysUtils.DisposeObject(TableIntf, true);
+                // A table left from an earlier activation belongs to the database, so only the
+                // reference is dropped before it is looked up again.
                 TableIntf = null;
             }
 
