@@ -122,8 +122,8 @@ namespace Braletor.BRITETIX.WinForm
         }
 
         /// <summary>
-        /// Writes CheckedFieldValue into the field on every Checked change, including a change to
-        /// unchecked. With no bound field only the base event runs.
+        /// Writes CheckedFieldValue into the field when this button becomes checked; a change to
+        /// unchecked writes nothing. With no bound field only the base event runs.
         /// </summary>
         protected override void OnCheckedChanged(EventArgs e)
         {
@@ -131,7 +131,7 @@ namespace Braletor.BRITETIX.WinForm
             {
                 return;
             }
-            if (_controlHandler.Field != null)
+            if (_controlHandler.Field != null && this.Checked)
             {
                 _inToggle = true;
                 try
@@ -231,12 +231,12 @@ namespace Braletor.BRITETIX.WinForm
 
         /// <summary>
         /// Refresh from the handler: checks the button when the field text equals
-        /// CheckedFieldValue, ignoring case. It is skipped while disposing or when no field is
-        /// bound.
+        /// CheckedFieldValue, ignoring case. It is skipped while disposing, during a user toggle,
+        /// or when no field is bound.
         /// </summary>
         void IGSPControl.SetDisplayText(string value)
         {
-            if (this.Disposing)
+            if (this.Disposing || _inToggle)
             {
                 return;
             }
