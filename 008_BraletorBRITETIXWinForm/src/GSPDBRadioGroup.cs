@@ -269,7 +269,7 @@ namespace Braletor.BRITETIX.WinForm
 
         /// <summary>
         /// Selects the item whose Tag matches the value by case-sensitive comparison; when no item
-        /// matches, the selection is left unchanged, because SelectedIndex ignores -1.
+        /// matches, every item is unchecked.
         /// </summary>
         void IGSPControl.SetDisplayText(string value)
         {
@@ -293,7 +293,10 @@ namespace Braletor.BRITETIX.WinForm
                         }
                     }
                     if (i == Items.Count)
-                    { SelectedIndex = -1; }
+                    {
+                        for (i = 0; i < Items.Count; i++)
+                        { Items[i].Checked = false; }
+                    }
                 }
                 finally
                 {
@@ -568,6 +571,7 @@ namespace Braletor.BRITETIX.WinForm
             {
                 this[i].CheckedChanged -= new EventHandler(OnButtonCheckedChanged);
             }
+            _selectedIndex = -1;
             base.OnClear();
         }
 
@@ -612,12 +616,18 @@ namespace Braletor.BRITETIX.WinForm
 
         /// <summary>
         /// Raises the event only when the checked button's index differs from the stored one;
-        /// unchecking a button also arrives here with that button's index.
+        /// unchecking the stored button clears the stored index without raising the event.
         /// </summary>
         private void OnButtonCheckedChanged(object sender, EventArgs e)
         {
             RadioGroupItem item = sender as RadioGroupItem;
             int newIndex = IndexOf(item);
+            if (!item.Checked)
+            {
+                if (newIndex == _selectedIndex)
+                { _selectedIndex = -1; }
+                return;
+            }
             if (newIndex != _selectedIndex)
             {
                 _selectedIndex = newIndex;
@@ -771,14 +781,15 @@ namespace Braletor.BRITETIX.WinForm
         }
 
         /// <summary>
-        /// Applies the new value to the field on every value change, including spinner clicks.
+        /// Applies the new value to the field on every value change outside a refresh, including
+        /// spinner clicks.
         /// </summary>
         protected override void OnValueChanged(EventArgs eventargs)
         {
             base.OnValueChanged(eventargs);
             //ValueChanged事件会在刷新的时候调用，导致循环调用错误
             //此处再加入ReadOnly判断
-            if (!ReadOnly)
+            if (!ReadOnly && !_inRefresh)
             {
                 DoSetText();
             }
