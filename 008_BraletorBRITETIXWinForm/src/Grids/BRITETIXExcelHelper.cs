@@ -25,12 +25,11 @@ namespace Braletor.BRITETIX.WinForm.Grids
             DateTime value;
 			try
 			{
-                // A purely numeric cell does not reach the string parser; value is left at the
-                // default DateTime (year 1, January 1, midnight) and written as that, not as the
-                // number in the cell.
+                // A purely numeric cell does not reach the string parser; it is read as an Excel
+                // serial date number.
                 if (GrandStrUtils.IsNumeric(ACellValue))
                 {
-                    value = new DateTime();
+                    value = DateTime.FromOADate(Convert.ToDouble(ACellValue));
                 }
                 else
                     value = GrandStrUtils.ChsStrToDateTime(ACellValue);
