@@ -305,6 +305,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
         private void cbSheets_SelectedIndexChanged(object sender, EventArgs e)
         {
             this.FSheet = this.FXlS.Sheets[cbSheets.SelectedIndex];
+            this.ProcessMergedCell();
             this.SetSheet(this.FSheet);
         }
 
