@@ -67,6 +67,8 @@ namespace Braletor.BRITETIX.WinForm.Grids
         {
             if (ALength <= 0)
             {
+                for (int i = 0; i < this.Count; i++)
+                    this[i].ClearTriggers();
                 this.Clear();
                 return;
             }
@@ -76,6 +78,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
             {
                 for (int i = oldLen - 1; i >= ALength; i--)
                 {
+                    this[i].ClearTriggers();
                     this.RemoveAt(i);
                 }
                 for (int i = 0; i < ALength; i++)
