@@ -369,7 +369,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
                 if ((fieldSetting.DisplayFieldSchema != null) ||
                     (fieldSetting.DisplayParser != null))
                 {
-                    return _ColCanFilters[_Grid.GetColSettingIndex(ACol)];
+                    return (_ColCanFilters != null) && _ColCanFilters[_Grid.GetColSettingIndex(ACol)];
                 }
             }
 
