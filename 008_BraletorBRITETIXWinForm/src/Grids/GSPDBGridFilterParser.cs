@@ -76,9 +76,9 @@ public void OnQueryVarDataType(IGEPVarNode ANode,
 
 void DoCheckExpr()
 {
-  // This returns early when '@' is absent or is the very first character. Only a condition with
-  // '@' after its first character is parsed, and it must then yield a boolean result.
-  if (FCondition.ToUpper().IndexOf(GSPDBGridFilterUtils.CCurrValue) <= 0)
+  // This returns early when '@' is absent. Any condition containing '@' is parsed, and it must
+  // then yield a boolean result.
+  if (FCondition.ToUpper().IndexOf(GSPDBGridFilterUtils.CCurrValue) < 0)
     return;
   FParser.SetExpression(FCondition, this, null, 0, null, null);
   // 布尔
@@ -320,9 +320,9 @@ static public bool ParserEnumCondition(GSPDBFieldSetting AFieldSetting,
   AEnumValues = new List<int>();
   result = false;
   if (String.IsNullOrEmpty(ACondition)) return result;
-  // Only a '@' after the first character takes the parser path. There, only "@ = n" with an
+  // Any '@' in the condition takes the parser path. There, only "@ = n" with an
   // integer constant or "@ in [..]" with an integer list fills the values.
-  if (ACondition.IndexOf('@') > 0)
+  if (ACondition.IndexOf('@') >= 0)
   {
     using (GSPDBGridFilterParser vParser = new GSPDBGridFilterParser(AFieldSetting,
       ATable, AIsRemoteFilter, ACondition))
@@ -392,7 +392,7 @@ static public bool ParserStringListCondition(GSPDBFieldSetting AFieldSetting,
   AStringList = new List<string>();
   bool result = false;
   if (String.IsNullOrEmpty(ACondition)) return result;
-  if (ACondition.IndexOf(GSPDBGridFilterUtils.CCurrValue) > 0)
+  if (ACondition.IndexOf(GSPDBGridFilterUtils.CCurrValue) >= 0)
   {
     using (GSPDBGridFilterParser vParser =
       new GSPDBGridFilterParser(AFieldSetting, ATable, AIsRemoteFilter, ACondition))
