@@ -129,8 +129,8 @@ namespace Braletor.BRITETIX.WinForm.Grids
 
         /// <summary>
         /// Follows next siblings past further header rows in the same view. Returns a negative
-        /// value when there is no sibling and -1 when the view differs; every other branch also
-        /// ends at -1.
+        /// value when there is no sibling and -1 when the view differs or the sibling holds no
+        /// record.
         /// </summary>
         public override Int32 GetHeaderRowAssocRecordRow(Int32 ACol, Int32 ARow)
         {
@@ -146,7 +146,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
                 return GetHeaderRowAssocRecordRow(ACol, rowIndex);
             if (GetRecord(ACol, rowIndex) == null)
                 return -1;
-            return -1;
+            return rowIndex;
         }
 
         public override GSPDBHeaderRowFieldSetting GetHeaderRowFieldSetting(Int32 ACol, Int32 ARow)
@@ -202,7 +202,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
         /// </summary>
         public override Boolean GetIsFilter(Int32 ACol, Int32 ARow)
         {
-            if (_Owner.GridSetting.FilterRows.Count <= 0)
+            if (_Owner.GridSetting == null || _Owner.GridSetting.FilterRows.Count <= 0)
                 return false;
             return (ARow >= _Owner.TitleRowCount) && (ARow < (_Owner.TitleRowCount + _Owner.FilterRowCount));
         }
@@ -341,7 +341,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
                 return GetTotalRowAssocRecordRow(ACol, rowIndex);
             if (GetRecord(ACol, rowIndex) == null)
                 return -1;
-            return -1;
+            return rowIndex;
         }
 
         public override GSPDBTotalRowFieldSetting GetTotalRowFieldSetting(Int32 ACol, Int32 ARow)
