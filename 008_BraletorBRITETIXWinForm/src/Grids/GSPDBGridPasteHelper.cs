@@ -158,11 +158,13 @@ namespace Braletor.BRITETIX.WinForm.Grids
         /// <summary>
         /// Captures the current master record of each aggregate foreign key before rows are
         /// inserted. The names and records lists stay index-aligned, and null is stored when no
-        /// current record exists. Entries are appended on every paste and never cleared.
+        /// current record exists. Entries from an earlier paste are cleared first.
         /// </summary>
         public void DoBeforePaste(object Sender, TGSPBeforePasteFromClipbrdEventArgs e)
         {
             IGSPTable table = e.Model.TableByName(e.Rule.TableName, "");
+            FAggregateMasterTableNames.Clear();
+            FAggregateMasterRecords.Clear();
             for (int i = 0; i < table.TableSchema.FieldSchemas.Count; i++)
             {
                 if (table.TableSchema.FieldSchemas[i].FieldKind == TGSPFieldKind.fkForeignKey)
