@@ -565,6 +565,8 @@ namespace Braletor.BRITETIX.WinForm.Grids
         /// </summary>
         private void UnRegisterExprs()
         {
+            for (int i = 0; i < _MacroTriggers.Count; i++)
+                _MacroTriggers[i].Dispose();
             _MacroTriggers.Clear();
 
             for (int i = 0; i < _FieldTriggers.Count; i++)
