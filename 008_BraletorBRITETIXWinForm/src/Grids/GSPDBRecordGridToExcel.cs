@@ -174,9 +174,8 @@ namespace Braletor.BRITETIX.WinForm.Grids
             Int32 LExcelRow = 0;
             for (Int32 LRow = 0; LRow < AGrid.RowCount; LRow++)
             {
-                // Every grid column gets an Excel column, whether or not fixed columns are
-                // excluded. Columns past the mapped range are still read through
-                // ExcelColToGridCol.
+                // Excel columns cover the exported grid columns plus the tree column, and each
+                // one is mapped back to a grid column through ExcelColToGridCol.
                 for (Int32 LExcelCol = 0; LExcelCol < ExcelColCount(AGrid); LExcelCol++)
                 {
                     Boolean LStrField = false;
@@ -311,7 +310,16 @@ namespace Braletor.BRITETIX.WinForm.Grids
         /// </summary>
         private Int32 ExcelColCount(GSPDBRecordGrid AGrid)
         {
-            return AGrid.ColCount;
+            Int32 LCount = AGrid.ColCount;
+            if (!FIncludeFixedCol)
+            {
+                LCount -= AGrid.FixedCols - AGrid.FixedEditCols;
+            }
+            if (ShowAsTree(AGrid))
+            {
+                LCount++;
+            }
+            return LCount;
         }
 
         /// <summary>
