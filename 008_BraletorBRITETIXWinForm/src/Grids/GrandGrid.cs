@@ -334,15 +334,16 @@ namespace Braletor.BRITETIX.WinForm.Grids
     }
 
     /// <summary>
-    /// The value is passed by ref but the handler's result is not copied back, so a subscriber
-    /// changing args.Value has no effect here. Only the IGrandFilterGridEvents path below returns
-    /// the handler's value to the grid.
+    /// The value is passed by ref and the handler's result is copied back, so a subscriber
+    /// changing args.Value sets the text the grid shows, as on the IGrandFilterGridEvents path below.
     /// </summary>
     void IGrandFilterGridCallBack.PartQueryCellValue(TGridPart AGridPart, int ACol, int ARow, ref string AValue)
     {
       if (OnQueryCellValue != null)
       {
-        OnQueryCellValue(this, new TOnQueryCellValueEventArgs(ACol, ARow, AValue));
+        var args = new TOnQueryCellValueEventArgs(ACol, ARow, AValue);
+        OnQueryCellValue(this, args);
+        AValue = args.Value;
       }
     }
 
