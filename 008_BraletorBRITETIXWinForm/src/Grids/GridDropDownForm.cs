@@ -88,8 +88,9 @@ namespace Braletor.BRITETIX.WinForm.Grids {
         /// Waits until either the dialog is closed or CloseDropDown is called.
         /// </summary>
         public void WaitForClose() {
-            // Reset so a CloseDropDown from an earlier wait cannot end this one at once.
+            // Reset so a CloseDropDown or cancel from an earlier wait cannot affect this one.
             _closeDropDownCalled = false;
+            _canceled = false;
 
             while (!_closeDropDownCalled) {
                 Common.Win32.MSG msg = new Common.Win32.MSG();
@@ -138,8 +139,10 @@ namespace Braletor.BRITETIX.WinForm.Grids {
             base.OnDeactivate(e);
 
             // Losing focus counts as cancelling, same as Escape.
-            _canceled = true;
-            CloseDropDown();
+            if (!_closeDropDownCalled) {
+                _canceled = true;
+                CloseDropDown();
+            }
         }
 
         #endregion
