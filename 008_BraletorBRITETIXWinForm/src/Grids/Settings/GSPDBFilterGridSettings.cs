@@ -343,6 +343,14 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
                     Cells.Add(new GSPDBFilterCell(this));
                 }
             }
+            else
+            {
+                for (int i = oldCount - 1; i >= count; i--)
+                {
+                    Cells[i].ClearCompileInfo();
+                    Cells.RemoveAt(i);
+                }
+            }
         }
 
     }
