@@ -187,14 +187,14 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
 				{
 					_fieldConditionParser = null;
 					throw new GSPDBGridRuleInternalException(
-						 string.Format(Strings.SInvalidRuleFieldCondition, table.FullName, this.RuleName, _fieldCondition));
+						 string.Format(Strings.SInvalidRuleFieldCondition, (table != null) ? table.FullName : string.Empty, this.RuleName, _fieldCondition));
 				}
 				// A field condition must produce result type 13.
 				if (_fieldConditionParser.Parser.ResultDataType != 13)
 				{
 					_fieldConditionParser = null;
 					throw new GSPDBGridRuleInternalException(
-						 string.Format(Strings.SInvalidRuleFieldConditionDataType, table.FullName, this.RuleName, _fieldCondition));
+						 string.Format(Strings.SInvalidRuleFieldConditionDataType, (table != null) ? table.FullName : string.Empty, this.RuleName, _fieldCondition));
 				}
 			}
 		}
