@@ -255,7 +255,7 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
 			// Inserting first shifts the source up by one when the target lies before it, hence
 			// the adjusted removal index: moving index 5 to 2 inserts at 2 and then removes index
 			// 6.
-			base.Insert(toIndex, base[fromIndex]);
+			base.Insert(toIndex > fromIndex ? toIndex + 1 : toIndex, base[fromIndex]);
 			this.RemoveAt(toIndex < fromIndex ? fromIndex + 1 : fromIndex);
 			this.BuildRuleArray(rt);
 		}
