@@ -117,6 +117,9 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
                     case fvReadonly:
                         node.Data.AsBoolean = Field.Readonly;
                         break;
+                    case fvIsCalcField:
+                        node.Data.AsBoolean = Field.FieldSchema.FieldKind == TGSPFieldKind.fkCalc;
+                        break;
                     case fvIsExprField:
                         // Both calculated and expression fields count as expression fields.
                         node.Data.AsBoolean = (new ArrayList(new TGSPFieldKind[] { TGSPFieldKind.fkCalc, TGSPFieldKind.fkExpr }).Contains(Field.FieldSchema.FieldKind));
