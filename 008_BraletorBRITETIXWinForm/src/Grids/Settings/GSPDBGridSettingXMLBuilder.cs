@@ -212,9 +212,9 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
                 case BRITETIXGridRuleType.grtEditForm:
                     {
                         GSPDBEditFormRule rule12 = (GSPDBEditFormRule)rule;
-                        // The EditForm flag is read from the Enable attribute on the node, the
-                        // same attribute the common rule fields use from 2.2.3 on.
-                        rule12.Enable = XmlHelper.ReadBoolFromXMLAttr(node, "Enable", false);
+                        // The EditForm flag is read from the Enable child element, which
+                        // WriteGridRule writes for this rule type in every version.
+                        rule12.Enable = XmlHelper.ReadBoolFromXML(node, "a:Enable", false);
                         break;
                     }
                 default:
