@@ -262,7 +262,7 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
             get
             {
                 int idx = RecordGridSetting.FieldSettings.IndexOf(this);
-                return idx / RecordGridSetting.RowCount;
+                return idx / RecordGridSetting.ColCount;
             }
         }
 		
