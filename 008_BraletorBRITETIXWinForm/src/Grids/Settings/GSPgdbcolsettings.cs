@@ -744,8 +744,8 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
 
         public void SetCount(int count)
         {
-            // Only growth adds columns here; a smaller count trims the field, title and filter
-            // rows but leaves this list as it is, and header and total rows are not touched.
+            // A larger count adds columns and a smaller one removes trailing columns; field,
+            // title and filter rows follow, but header and total rows are not touched.
             if (count == Count) return;
 
             int oldCount;
@@ -756,6 +756,13 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
                 for (int i = oldCount; i < count; i++)
                 {
                     Add(new GSPDBColSetting(this));
+                }
+            }
+            else
+            {
+                for (int i = oldCount - 1; i >= count; i--)
+                {
+                    RemoveAt(i);
                 }
             }
 
