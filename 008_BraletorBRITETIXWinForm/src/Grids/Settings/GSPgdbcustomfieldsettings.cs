@@ -267,6 +267,7 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
         {
             string temp;
             _displayExprIsFieldName = false;
+            IsLabel = false;
 
             if (TableSchema == null)
             {
@@ -475,6 +476,7 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
 
             DisplayParser = null;
             SaveRuleParser = null;
+            _displayExprIsFieldName = false;
             ExtPropDefs.ClearCompileInfo();
         }
 
