@@ -581,7 +581,11 @@ namespace CALMELIOExporterForRevit
         /// </summary>
         protected void IdlingHandler(object sender, Autodesk.Revit.UI.Events.IdlingEventArgs e)
         {
-            Document document = m_commandData.Application.ActiveUIDocument.Document;
+            UIDocument activeUiDoc = m_commandData.Application.ActiveUIDocument;
+            if (activeUiDoc == null) {
+                return;
+            }
+            Document document = activeUiDoc.Document;
             m_dlgEleTypeSet?.SaveExpandData(document);
             m_dlgEleType_Spe?.SaveExpandData(document);
             m_dlgConfig?.SaveExpandData(document);
