@@ -64,7 +64,7 @@ namespace CALMELIOExporterForRevit
                 }
                 // A type without a compound structure can only be picked by the words "0", "1" or
                 // "2", which map to fixed layer indexes.
-                if (hostObjAttributes == null)
+                if (hostObjAttributes == null || hostObjAttributes.GetCompoundStructure() == null)
                 {
                     if (m_Filter.Contains("0"))
                     {
