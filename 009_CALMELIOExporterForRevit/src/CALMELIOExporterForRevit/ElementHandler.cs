@@ -438,7 +438,11 @@ namespace CALMELIOExporterForRevit
             {
                 if ((layersToSplit != null))
                 {
-                    this.HandleProperty(eData);
+                    if (!this.HandleProperty(eData))
+                    {
+                        this.m_bodies = null;
+                        return false;
+                    }
                     cliext.IntTreeIterator q = new cliext.IntTreeIterator();
                     q._Mynode = layersToSplit._Myhead._Left;
                     while (true)
@@ -470,7 +474,11 @@ namespace CALMELIOExporterForRevit
 
             }
             // 楼板、楼梯等对象均是单层的，不支持同时输出墙面装饰的功能，忽略所有的层
-            this.HandleProperty(eData);
+            if (!this.HandleProperty(eData))
+            {
+                this.m_bodies = null;
+                return false;
+            }
             // Elements without layers, or without a split list, write only layer 0.
             List<GeoPool.Geo> layeredGeometries = bodies.GetLayeredGeometries(0);
             if (layeredGeometries != null)
@@ -504,7 +512,8 @@ namespace CALMELIOExporterForRevit
 
                         // Properties are rebuilt for each body, so every body gets a new record
                         // before it is written.
-                        this.HandleProperty(eData);
+                        if (!this.HandleProperty(eData))
+                            continue;
 
                         WriteBody(geo);
                     }
