@@ -26,7 +26,7 @@ namespace CALMELIOExporterForRevit
                     {
                         // The first construction parameter whose value string contains 50x50 sets
                         // both sides to 50 and ends the search.
-                        if (i.AsValueString().Contains("50x50"))
+                        if (i.AsValueString()?.Contains("50x50") == true)
                         {
                             height = "50";
                             width = height;
