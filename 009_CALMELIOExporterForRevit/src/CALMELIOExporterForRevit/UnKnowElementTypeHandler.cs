@@ -138,9 +138,8 @@ namespace CALMELIOExporterForRevit
                 }
                 if (App.Manager.IsMep)
                 {
-                    // This is written only when the system type parameter itself is absent, since
-                    // a present one was already captured; empty fallbacks are not written.
-                    if (strSystemType == null && SystemType != null && !SystemType.Equals(""))
+                    // The chosen system type is written here; empty fallbacks are not written.
+                    if (SystemType != null && !SystemType.Equals(""))
                     {
                         CreateAttribute("SystemType", "系统类型", 0, 5, SystemType);
                     }
