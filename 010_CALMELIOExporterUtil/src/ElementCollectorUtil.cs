@@ -400,11 +400,10 @@ namespace CALMELIOExporterUtil
                             if (w != null)
                             {
                                 // The cache stores visible-by-default or open. The element being
-                                // checked now, though, is skipped only when the workset is not
-                                // visible by default.
+                                // checked now is skipped by the same rule as later elements.
                                 dicWokset[wkid] = (w.IsVisibleByDefault || w.IsOpen);
 
-                                if (!w.IsVisibleByDefault)
+                                if (!dicWokset[wkid])
                                 {
                                     continue;
                                 }
