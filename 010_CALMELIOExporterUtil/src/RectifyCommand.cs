@@ -117,7 +117,7 @@ namespace CALMELIOExporterUtil
         }
         /// <summary>
         /// Adds a family row keyed by caption only when none exists yet, and stores propList as its
-        /// PropList text. It returns 0 on both paths. The remark argument is not written.
+        /// PropList text. It returns the ID of the new or existing row. The remark argument is not written.
         /// </summary>
         int WriteFamily(string caption, string propList, string remark)
         {
@@ -129,9 +129,9 @@ namespace CALMELIOExporterUtil
                 rec.SetAsString(pfnCaption, caption);
                 rec.SetAsString("PropList", propList);
                 m_tabFamily.Append(rec);
-                return 0;
+                return rec.ID;
             }
-            return 0;
+            return recs[0].ID;
         }
 
         /// <summary>
@@ -284,8 +284,18 @@ namespace CALMELIOExporterUtil
             Autodesk.Revit.DB.XYZ xyzOrigin = new Autodesk.Revit.DB.XYZ(0, 0, 0);
             // The instance exists only so its instance parameters can be read. It is placed at the
             // origin as non-structural and disappears when the caller rolls back.
-            Autodesk.Revit.DB.FamilyInstance fi = doc.Create.NewFamilyInstance(xyzOrigin, fs,
-                Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
+            Autodesk.Revit.DB.FamilyInstance fi = null;
+            try
+            {
+                fi = doc.Create.NewFamilyInstance(xyzOrigin, fs,
+                    Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
+            }
+            catch (System.Exception)
+            {
+                // Families that cannot be placed by point keep their type parameters only.
+                tableRec.SetAsString("PropList", sPropList);
+                return;
+            }
 
 
             ParameterSet pset1 = fi.Parameters;
@@ -330,8 +340,8 @@ namespace CALMELIOExporterUtil
                 try
                 {
                     trans.Start();
-                    // WriteFamily returns 0, and WriteParameter writes nothing for family 0. The
-                    // type id passed to the calls below is therefore always 0.
+                    // WriteFamily returns the ID of the family row, which the calls below use as
+                    // the type id.
                     int pipeType = WriteFamily("系统族:圆形软管", "FlexPipeType", "");
                     ParameterSet pset = f.FlexPipeType.Parameters;
                     int nsize = pset.Size;
@@ -561,8 +571,7 @@ namespace CALMELIOExporterUtil
                 {
                     trans.Start();
                     // Reads the same FootPrintRoof elements as Exec_AddFootPrintRoof but files
-                    // them under a different caption. Whichever method runs, both write to family
-                    // id 0.
+                    // them under a different caption.
                     int pipeType = WriteFamily("系统族:玻璃斜窗", "RoofType", "");
                     ParameterSet pset = f.RoofType.Parameters;
                     int nsize = pset.Size;
@@ -739,7 +748,7 @@ namespace CALMELIOExporterUtil
                 try
                 {
                     trans.Start();
-                    // -1 means no shape was recognised. It is kept apart from WriteFamily's 0 so
+                    // -1 means no shape was recognised. It is kept apart from WriteFamily's row IDs so
                     // ducts whose first connector is of another shape skip the parameter loops.
                     int ductType = -1;
                     // Only the first connector decides the caption. Every branch breaks, so later
@@ -1355,7 +1364,7 @@ namespace CALMELIOExporterUtil
         public bool Exec_AddElement(Document doc)
         {
             FilteredElementCollector ff = new FilteredElementCollector((doc));
-            ff.OfClass(typeof(Autodesk.Revit.DB.FamilyInstance));
+            ff.OfCategory(BuiltInCategory.OST_Ramps).WhereElementIsNotElementType();
             ICollection<Element> families = ff.ToElements();
             Transaction trans = new Transaction(doc, "loadfamily");
 
@@ -1364,10 +1373,8 @@ namespace CALMELIOExporterUtil
                 try
                 {
                     trans.Start();
-                    // The element is looked up by a fixed id, not from f. Every iteration
-                    // processes that same element once per FamilyInstance in the document, and a
-                    // document without that id throws inside the try.
-                    ElementId familyID = new ElementId(236172);
+                    // The element is looked up by the id of the current element f.
+                    ElementId familyID = f.Id;
                     Element lightFamily = doc.GetElement(familyID);
 
                     // This compares against a localized category name, so it only matches in a UI
@@ -1546,8 +1553,8 @@ namespace CALMELIOExporterUtil
                      try
                      {
                          // LoadFamily returns false without throwing when the file cannot be
-                         // loaded. That case gets a dialog and a Fail state, while exceptions go
-                         // to the empty catch and leave the item state unchanged.
+                         // loaded. That case gets a dialog and a Fail state, while exceptions are
+                         // shown in a message box and also set a Fail state.
                          if (doc.LoadFamily(s, out family))
                          {
                              dlg.SetItemState(s, LoadState.Succeed);
@@ -1580,8 +1587,10 @@ namespace CALMELIOExporterUtil
                              dlg.SetItemState(s, LoadState.Fail);
                          }
                      }
-                     catch (System.Exception)
+                     catch (System.Exception e)
                      {
+                         MessageBox.Show(e.ToString());
+                         dlg.SetItemState(s, LoadState.Fail);
                      }
                      finally
                      {

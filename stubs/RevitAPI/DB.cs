@@ -459,6 +459,14 @@ namespace Autodesk.Revit.DB
         internal override bool Passes(Element element) => element.Category != null && element.Category.m_builtInCategory == m_category;
     }
 
+    /// <summary>
+    /// Stand-in's own: passes the elements that are not types (WhereElementIsNotElementType).
+    /// </summary>
+    internal class ElementIsNotElementTypeFilter : ElementFilter
+    {
+        internal override bool Passes(Element element) => !(element is ElementType);
+    }
+
     public class LogicalOrFilter : ElementFilter
     {
         private readonly List<ElementFilter> m_filters;
@@ -489,6 +497,8 @@ namespace Autodesk.Revit.DB
         public FilteredElementCollector OfClass(Type type) => WherePasses(new ElementClassFilter(type));
 
         public FilteredElementCollector OfCategory(BuiltInCategory category) => WherePasses(new ElementCategoryFilter(category));
+
+        public FilteredElementCollector WhereElementIsNotElementType() => WherePasses(new ElementIsNotElementTypeFilter());
 
         public FilteredElementCollector WherePasses(ElementFilter filter)
         {
