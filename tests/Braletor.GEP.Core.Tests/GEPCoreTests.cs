@@ -55,6 +55,7 @@ public class GEPCoreTests
         Assert.Equal(true, Eval("(dt > \"2020-01-01\") Or Not b"));
         Assert.Equal("three", Eval("Case(a, 1, 'one', 3, 'three', 'other')"));
         Assert.Equal(2020, Eval("YearOf(dt)"));
+        Assert.Equal("x", Eval("Copy(s, 1, 10)"));
     }
 
     [Fact]
