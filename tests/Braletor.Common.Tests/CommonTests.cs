@@ -78,4 +78,10 @@ public class CommonTests
         Assert.Equal("零", GrandStrUtils.Num2ChsNum(0));
         Assert.Equal("zg1", GrandStrUtils.GetHZPY("中国1"));
     }
+
+    [Fact]
+    public void SysUtils_DoubleAddKeepsSmallDecimals()
+    {
+        Assert.Equal(1.5E-05, GrandSysUtils.DoubleAdd(0.00001, 0.000005));
+    }
 }
