@@ -798,6 +798,10 @@ namespace CALMELIOExporterUtil
             }
 
             Autodesk.Revit.DB.CompoundStructure structure = type.GetCompoundStructure();
+            if (structure == null)
+            {
+                return null;
+            }
             XYZ center_normal;
 
             if (floorOrWall is Autodesk.Revit.DB.Floor)
