@@ -83,4 +83,17 @@ public class AddInTests
             picked.Add(node._Value);
         Assert.Equal(expected, picked);
     }
+
+    [Fact]
+    public void ALayerConditionOnATypeWithoutLayersPicksTheNumberedLayer()
+    {
+        // a curtain wall's type has no compound structure
+        Document doc = new Document("model", "");
+        Wall wall = doc.AddElement(new Wall());
+        wall.ChangeTypeId(doc.AddElement(new WallType()).Id);
+        CALMELIOElementTypeMatchingRule rule = new CALMELIOElementTypeMatchingRule { Condition = "layer 1" };
+        bool isEqual = false;
+        Assert.True(rule.IsMatch(wall, "Curtain Wall", "Exterior", ref isEqual));
+        Assert.Equal(1, rule.GetLayersToSplit(wall)._Myhead._Left._Value);
+    }
 }
