@@ -39,6 +39,19 @@ namespace CALMELIOExporterUtil.Tests
         }
 
         [Fact]
+        public void EveryElementOfAnOpenWorksetIsCollected()
+        {
+            Document doc = new Document("model", "");
+            Level level = doc.AddElement(new Level { Name = "L1", ProjectElevation = 0 });
+            doc.GetWorksetTable().Add(new Workset(0) { IsOpen = true, IsVisibleByDefault = false });
+            Wall first = NewWall(doc, Line.CreateBound(new XYZ(0, 0, 0), new XYZ(10, 0, 0)), new XYZ(0, 1, 0));
+            Wall second = NewWall(doc, Line.CreateBound(new XYZ(0, 5, 0), new XYZ(10, 5, 0)), new XYZ(0, 1, 0));
+            var items = ElementCollectorUtil.Collect(doc, new[] { level }, false);
+            Assert.Contains(items, item => item.Element == first);
+            Assert.Contains(items, item => item.Element == second);
+        }
+
+        [Fact]
         public void TheLevelsChosenInTheWizardPutAGridOnTheLevelBelowIt()
         {
             Document doc = new Document("model", "");
