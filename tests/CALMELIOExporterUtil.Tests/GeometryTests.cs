@@ -85,6 +85,17 @@ namespace CALMELIOExporterUtil.Tests
         }
 
         [Fact]
+        public void AWallTypeWithoutLayersGivesNoSplitter()
+        {
+            // a curtain wall's type has no compound structure
+            Document doc = new Document("model", "");
+            Wall wall = NewWall(doc, Line.CreateBound(new XYZ(0, 0, 0), new XYZ(10, 0, 0)), new XYZ(0, 1, 0));
+            ((WallType)doc.GetElement(wall.GetTypeId())).SetCompoundStructure(null);
+            Assert.Null(GeometryUtils.TrySplitCompondStucture(wall, out GeometryUtils.SplitType st, out Curve curve, out double thickness, out double height));
+            Assert.Equal(GeometryUtils.SplitType.ST_None, st);
+        }
+
+        [Fact]
         public void CurvedWallSplitsAtTheLayerRadius()
         {
             Document doc = new Document("model", "");
