@@ -87,6 +87,7 @@ namespace Braletor.BRITETIX.Core
 				{
 					if ( ( FValue = value as IGEPData ) == null )
 					{
+						IsNull = true;
 						BRITETIXException.BRITETIXError( "参数必须是IGEPData类型", 92 );
 					}
 				}
