@@ -225,6 +225,58 @@ public class EngineTests
         Assert.Equal("Roof!", AddRow(t2, "Roof", 3, false).GetAsString("Label"));   // issue 18: the reloaded model is in runtime
     }
 
+    // A custom macro's ExtData is saved as itself and read back.
+    [Fact]
+    public void SaveToXml_KeepsACustomMacrosExtData()
+    {
+        IGSPTable t = Filled();
+        t.Database.Model.Mode = TGSPMode.gmDesign;
+        IGSPCustomMacroDef macro = t.TableSchema.CustomMacroDefs.Insert();
+        macro.Code = "M";
+        macro.ValueExpr = "3";
+        macro.ExtData = "ext";
+        t.Database.Model.Mode = TGSPMode.gmRuntime;
+        string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".BRITETIX");
+        try
+        {
+            BRITETIXModelHelper.SaveModelToXMLFile(t.Database.Model, file, false, false);
+            IGSPModel model = BRITETIXEngine.Instance().CreateModel(true, (IGEPEngine)null);
+            BRITETIXModelHelper.LoadModelFromFile(model, file, false, false);
+            Assert.Equal("ext", model.GetDatabases(0).TableByName("ElementType").TableSchema.CustomMacroDefs[0].ExtData);
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
+
+    // Clearing a model is recorded as a command that undoes and redoes.
+    [Fact]
+    public void ClearModel_UndoAndRedo()
+    {
+        TGSPModel model = (TGSPModel)Filled().Database.Model;
+        model.FetchCommand();
+        model.Clear();
+        IGSPCommand cmd = model.FetchCommand();
+        cmd.Undo();
+        Assert.Equal("Door", model[0].TableByName("ElementType")[1].GetAsString("Name"));
+        cmd.Redo();
+        Assert.Equal(0, model.DatabaseCount);
+    }
+
+    // A table value as text (Base64 of the table XML) reads back into a table.
+    [Fact]
+    public void TableValueAsText_ReadsBack()
+    {
+        TGEPTableData data = new TGEPTableData();
+        data.AsInterface = Filled();
+        TGEPTableData copy = new TGEPTableData();
+        copy.AsString = data.AsString;
+        IGSPTable t2 = (IGSPTable)copy.AsInterface;
+        Assert.Equal(3, t2.RecordCount);
+        Assert.Equal("Door", t2[1].GetAsString("Name"));
+    }
+
     // A file written by hand in the reader's format, as the add-in's configuration files are.
     static IGSPTable LoadXml(string fields, string records, bool simple)
     {
