@@ -154,10 +154,9 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
 				{
 					_recordConditionParser = null;
 					// Parser errors are replaced with a message naming the table, rule and
-					// condition; table is dereferenced here, so a null table raises a different
-					// exception.
+					// condition; a null table gives an empty table name.
 					throw new GSPDBGridRuleInternalException(
-						 string.Format(Strings.SInvalidRuleRecordCondition, table.FullName, this.RuleName, _recordCondition));
+						 string.Format(Strings.SInvalidRuleRecordCondition, (table != null) ? table.FullName : string.Empty, this.RuleName, _recordCondition));
 				}
 
 				// Accepted result type codes for a record condition; any other result type rejects
@@ -172,7 +171,7 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
 				{
 					_recordConditionParser = null;
 					throw new GSPDBGridRuleInternalException(
-						string.Format(Strings.SInvalidRuleRecordConditionDataType, table.FullName, this.RuleName, _recordCondition));
+						string.Format(Strings.SInvalidRuleRecordConditionDataType, (table != null) ? table.FullName : string.Empty, this.RuleName, _recordCondition));
 				}
 			}
 			if (!string.IsNullOrEmpty(_fieldCondition))
