@@ -81,7 +81,7 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings {
 			}
 		}
 		/// <summary>
-		/// This only grows the row; a smaller count leaves the extra cells in place.
+		/// A larger count adds cells and a smaller one removes trailing cells.
 		/// </summary>
 		public void SetCellCount(int count) {
 			if(count == Cells.Count) {
@@ -91,6 +91,11 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings {
 			if(count > nOldCount) {
 				for (var i = nOldCount; i < count; i++) {
 					Cells.Add(new GSPDBTitleCell(this));
+				}
+			} else {
+				for (var i = nOldCount - 1; i >= count; i--) {
+					Cells[i].ClearCompileInfo();
+					Cells.RemoveAt(i);
 				}
 			}
 		}
