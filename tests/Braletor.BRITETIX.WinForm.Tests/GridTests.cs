@@ -105,6 +105,21 @@ public class GridTests
     }
 
     [Fact]
+    public void Grid_ColumnTurnedFromLabelBackToFieldIsFocusableAgain()
+    {
+        GSPDBGrid grid = Grid(DataSource(CreateModel(), "Items"));
+        grid.Active = false;
+        grid.GridSetting.TableSettings[0].FieldSettings[2].DisplayExpr = "-";
+        grid.Active = true;
+        Assert.False(grid.GetCellFocusable(2, 1));
+        grid.Active = false;
+        grid.GridSetting.TableSettings[0].FieldSettings[2].DisplayExpr = "=Name";
+        grid.Active = true;
+        Assert.True(grid.GetCellFocusable(2, 1));
+        Assert.Equal("A", grid.GetCellValue(2, 1));
+    }
+
+    [Fact]
     public void Grid_SettingsSaveToAGsfFileAndLoadBack()
     {
         BRITETIXModelProxy model = CreateModel();
@@ -115,6 +130,7 @@ public class GridTests
         GSPDBTableSetting items = grid.GridSetting.TableSettings[0];
         items.TotalRows.Add(new GSPDBTotalRowFieldSettings(items));
         items.TotalRows[0][2].Value = "'合计'";
+        ((GSPDBEditFormRule)items.Rules.Insert(-1, BRITETIXGridRuleType.grtEditForm)).Enable = false;
         string file = Path.Combine(Path.GetTempPath(), "GridTests.GSF");
         grid.GridSetting.SaveToFile(file);
         GSPDBGrid loaded = Grid(DataSource(model, "Items"), file);
@@ -125,6 +141,7 @@ public class GridTests
         Assert.Equal("2", loaded.GetCellValue(3, 2));
         Assert.Equal(GSPDBGridRowType.grtTotal, loaded.GetNodeType(3));
         Assert.Equal("合计", loaded.GetCellValue(2, 3));
+        Assert.False(((GSPDBEditFormRule)loaded.GridSetting.TableSettings[0].Rules[0]).Enable);
         // An old-format file keeps its options in one packed integer.
         File.WriteAllText(file, NameQtySetting.Replace("Version=\"2.2.3\">", "Version=\"2.0.2\"><a:Options>" + (1 << (int)BRITETIXGridOption.ggoShowAsTree) + "</a:Options>"));
         Assert.True(Grid(DataSource(model, "Items"), file).GridSetting.ShowAsTree);
@@ -191,7 +208,7 @@ public class GridTests
         red.RecordCondition = "=Qty>1";
         red.BackColor = System.Drawing.Color.Red;
         grid.Active = true;
-        Assert.True(grid.GetCellEditable(2, 1));
+        Assert.True(grid.GetCellFocusable(2, 1));
         Assert.False(grid.GetCellEditable(2, 2));
         Assert.Equal(System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Red), grid.GetCellAttr(2, 2, TCellAttributes.caBackColor).BackColor);
         Assert.NotEqual(System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Red), grid.GetCellAttr(2, 1, TCellAttributes.caBackColor).BackColor);
