@@ -571,7 +571,7 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
                     + string.Format("FILENAME = {0}", AFileSpec.FileName) + @",";
             }
 
-            // A size of 1 is left out of the output, and so are a MAXSIZE or FILEGROWTH of 0.
+            // A size of 1 is left out of the output, and so is a MAXSIZE of 0.
             if (AFileSpec.Size != 1)
             {
                 Result = Result + Environment.NewLine + GEPUtils.Indent(AIndentCount + 2)
@@ -584,22 +584,19 @@ namespace Braletor.BRITETIX.GQL.GQLTransfer.Transfer
                     + string.Format("MAXSIZE = {0}", AFileSpec.MaxSize) + @",";
             }
 
-            if (AFileSpec.FileGrowth != 0)
+            // A growth of 10 percent is left out, while 10 without a percent sign is still
+            // written. For example, growth 5 with percent gives "FILEGROWTH = 5%".
+            if ((AFileSpec.FileGrowth != 10) || (!AFileSpec.FileGrowthPercent))
             {
-                // A growth of 10 percent is left out, while 10 without a percent sign is still
-                // written. For example, growth 5 with percent gives "FILEGROWTH = 5%".
-                if ((AFileSpec.FileGrowth != 10) || (!AFileSpec.FileGrowthPercent))
+                Result = Result + Environment.NewLine + GEPUtils.Indent(AIndentCount + 2)
+                    + string.Format("FILEGROWTH = {0}", AFileSpec.FileGrowth);
+                if (AFileSpec.FileGrowthPercent)
                 {
-                    Result = Result + Environment.NewLine + GEPUtils.Indent(AIndentCount + 2)
-                        + string.Format("FILEGROWTH = {0}", AFileSpec.FileGrowth);
-                    if (AFileSpec.FileGrowthPercent)
-                    {
-                        Result += @"%,";
-                    }
-                    else
-                    {
-                        Result = Result + @",";
-                    }
+                    Result += @"%,";
+                }
+                else
+                {
+                    Result = Result + @",";
                 }
             }
 
