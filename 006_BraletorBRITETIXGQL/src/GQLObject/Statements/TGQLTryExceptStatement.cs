@@ -145,9 +145,15 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements{
             TGQLParser.ParseGQL(s, this.TryStatements, mapInfos, offset - 1 + begin);
             begin = textParser.Position;
             token = textParser.ReadNext();
-            // The first End token after Except closes the statement; an End belonging to a nested
-            // block would close it early.
-            while (!string.IsNullOrEmpty(token) && !string.Equals(token, "End", StringComparison.OrdinalIgnoreCase)) {
+            // The first End not claimed by a nested Begin or Try closes the statement; each nested
+            // block consumes its own End.
+            int blockDepth = 0;
+            while (!string.IsNullOrEmpty(token) && (blockDepth > 0 || !string.Equals(token, "End", StringComparison.OrdinalIgnoreCase))) {
+                if (string.Equals(token, "Begin", StringComparison.OrdinalIgnoreCase) || string.Equals(token, "Try", StringComparison.OrdinalIgnoreCase)) {
+                    blockDepth++;
+                } else if (string.Equals(token, "End", StringComparison.OrdinalIgnoreCase)) {
+                    blockDepth--;
+                }
                 token = textParser.ReadNext();
             }
             if (string.IsNullOrEmpty(token)) {
