@@ -76,6 +76,18 @@ public class GQLTests
         Assert.Equal(s.AsString, Parse(s.AsString).AsString);   // the printed text parses back to itself
     }
 
+    // A Try nested in either part keeps its own Except and End; a clause word after a joined
+    // table is no alias.
+    [Fact]
+    public void ParseScript_NestedTryAndClauseAfterJoin()
+    {
+        TGQLStatements s = Parse("TRY TRY @a := 1; EXCEPT @a := 2; END; EXCEPT TRY @a := 3; EXCEPT @a := 4; END; END;");
+        var t = (Braletor.BRITETIX.GQL.GQLObject.Statements.TGQLTryExceptStatement)s[0];
+        Assert.Equal(TGQLType.gtTryExcept, t.TryStatements[0].GQLType);
+        Assert.Equal(TGQLType.gtTryExcept, t.ExceptStatements[0].GQLType);
+        Assert.Contains("CROSS JOIN Customer WHERE A.Amount > 1", Parse("SELECT A.Code FROM Orders A CROSS JOIN Customer WHERE A.Amount > 1;").AsString);
+    }
+
     [Fact]
     public void SyntaxErrorsRaiseEGQLExceptionAtTheirPosition()
     {
@@ -104,6 +116,9 @@ public class GQLTests
         s.LoadFromFile(Path.Combine(dir, "main.gql"));
         TGQLRefFiles.Expand(s, dir, null, null);
         Assert.Equal(new[] { TGQLType.gtDeclareVar, TGQLType.gtAssignVar, TGQLType.gtSelect }, new[] { s[0].GQLType, s[1].GQLType, s[2].GQLType });
+        TGQLStatements f = Parse("IF 1 > 0 THEN @y := 1 ELSE BEGIN INCLUDE inc.gql; END;");
+        TGQLRefFiles.Expand(f, dir, null, null);
+        Assert.DoesNotContain("INCLUDE", f.AsString);   // the last branch is expanded too
 
         TGQLStatements c = new TGQLStatements(null);
         c.LoadFromFile(Path.Combine(dir, "a.gql"));
@@ -139,6 +154,16 @@ public class GQLTests
             + "SELECT Orders.Code FROM Orders WHERE (Orders.ID IN (SELECT Data FROM @L));", sql);
         Assert.ThrowsAny<EGQLException>(() => transfer.GenerateSQL("SELECT Nothing FROM Orders;"));
         Assert.Throws<NotSupportedException>(() => { GQLTransferFactory.Create(GQLProviderType.ptOracle, CreateModel(), null, null); });
+    }
+
+    // An operand that is itself an operation keeps its grouping; database files are comma separated.
+    [Fact]
+    public void GenerateSQL_KeepsGroupingAndSeparatesFiles()
+    {
+        BaseGQLTransfer transfer = GQLTransferFactory.Create(GQLProviderType.ptSQLServer, CreateModel(), null, null);
+        Assert.Equal("SELECT (Orders.ID * (Orders.CustID%3)) AS X FROM Orders;", OneLine(transfer.GenerateSQL("SELECT ID * (CustID MOD 3) AS X FROM Orders;")));
+        Assert.Equal("CREATE DATABASE D1 ON PRIMARY ( NAME = a, FILENAME = 'a.mdf' ), ( NAME = b, FILENAME = 'b.ndf', FILEGROWTH = 0 );",
+            OneLine(transfer.GenerateSQL("CREATE DATABASE D1 (Name = a, FileName = 'a.mdf', IsPrimaryFile = True), (Name = b, FileName = 'b.ndf', FileGrowth = 0);")));
     }
 
     // A joined table's fields are its columns, not one-row property values.
