@@ -153,9 +153,8 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Fields
             }
             else
             {
-                // Everything before the AS token is the expression. The -1 suggests TokenStartPos
-                // is 1-based.
-                expr = gqlText.Substring(0, parser.TokenStartPos - 1);
+                // Everything before the AS token is the expression; TokenStartPos is 0-based.
+                expr = gqlText.Substring(0, parser.TokenStartPos);
                 GQLParserUtils.ParseRefForeignKeyFieldExpr(expr, out this._refForeignKeyFieldName);
                 // Skips the AS token so TokenStartPos points at the alias that follows.
                 parser.ReadNext();

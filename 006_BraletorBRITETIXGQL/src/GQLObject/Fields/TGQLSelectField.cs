@@ -129,9 +129,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Fields
             else
             {
                 this.HasAs = true;
-                // Unlike TGQLGetTableField no 1 is subtracted here, so the expression substring
-                // may include the first character of "As". The expression parser receives it as
-                // is.
+                // TokenStartPos is 0-based, so the expression is the text before "As".
                 text2 = gqlText.Substring(0, parser.TokenStartPos);
                 string refForeignKeyFieldName = string.Empty;
                 GQLParserUtils.ParseRefForeignKeyFieldExpr(text2, out refForeignKeyFieldName);
