@@ -77,7 +77,7 @@ public class GQLTests
     }
 
     // A Try nested in either part keeps its own Except and End; a clause word after a joined
-    // table is no alias.
+    // table is no alias; a field in brackets right before AS keeps its bracket.
     [Fact]
     public void ParseScript_NestedTryAndClauseAfterJoin()
     {
@@ -86,6 +86,7 @@ public class GQLTests
         Assert.Equal(TGQLType.gtTryExcept, t.TryStatements[0].GQLType);
         Assert.Equal(TGQLType.gtTryExcept, t.ExceptStatements[0].GQLType);
         Assert.Contains("CROSS JOIN Customer WHERE A.Amount > 1", Parse("SELECT A.Code FROM Orders A CROSS JOIN Customer WHERE A.Amount > 1;").AsString);
+        Assert.Contains("(Amount) AS X", Parse("GET Code, (Amount)AS X FROM Orders;").AsString);
     }
 
     [Fact]
