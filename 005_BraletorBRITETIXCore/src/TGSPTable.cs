@@ -3597,7 +3597,7 @@ namespace Braletor.BRITETIX.Core
 
 		public virtual void Append(ICollection<IGSPRecord> ARecords)
 		{
-			TGSPRecordList vRecords = ARecords as TGSPRecordList;
+			TGSPRecordList vRecords = ARecords as TGSPRecordList ?? new TGSPRecordList(ARecords);
 			if (FMode == TGSPMode.gmDesign)
 			{
 				BRITETIXException.BRITETIXTableError("当前操作不允许在设计期执行", this, 43);
