@@ -88,7 +88,7 @@ namespace Braletor.BRITETIX.Core {
                         result = field.AsInt64.ToString();
                         break;
                     case TGSPBaseDataType.bdtFloat:
-                        result = Convert.ToString(field.AsFloat);
+                        result = Convert.ToString(field.AsFloat, System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     case TGSPBaseDataType.bdtDatetime:
                         // Datetimes are stored as OLE dates and emitted double-quoted, while
@@ -120,7 +120,7 @@ namespace Braletor.BRITETIX.Core {
                         result = aVariable.Value.AsInteger.ToString();
                         break;
                     case TGEPBaseDataType.bdtFloat:
-                        result = Convert.ToString(aVariable.Value.AsFloat);
+                        result = Convert.ToString(aVariable.Value.AsFloat, System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     case TGEPBaseDataType.bdtDatetime:
                         result = '"' + GrandStrUtils.DateTimeToChsStr(DateTime.FromOADate(aVariable.Value.AsFloat)) + '"';
