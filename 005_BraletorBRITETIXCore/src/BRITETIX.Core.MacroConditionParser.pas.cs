@@ -90,7 +90,7 @@ namespace Braletor.BRITETIX.Core
 						AToken = ANode.AsInteger.ToString();
 						break;
 					case 11:
-						AToken = Convert.ToString(ANode.AsFloat);
+						AToken = Convert.ToString(ANode.AsFloat, System.Globalization.CultureInfo.InvariantCulture);
 						break;
 					case 14:
 						AToken = ('"' + GrandStrUtils.DateTimeToChsStr(DateTime.FromOADate(ANode.AsFloat)) + '"');
