@@ -95,6 +95,50 @@ public class EngineCommandTests
     }
 
     [Fact]
+    public void ADuplicateDatabaseNameIsRefusedAndTheOthersStayFindable()
+    {
+        TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t);
+        m.Add(m.New("DB2"));
+        BRITETIXException e = Assert.ThrowsAny<BRITETIXException>(() => m.Add(m.New("DB")));
+        Assert.Equal(2002, e.ErrorCode);
+        Assert.Same(db, m.FindDatabase("DB"));
+    }
+
+    [Fact]
+    public void AnIndexedFilterWithTheConstantOnTheLeftFindsTheRightRows()
+    {
+        TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t, false);
+        t.TableSchema.FieldSchemas[1].IsIndexField = true;
+        m.Mode = TGSPMode.gmRuntime;
+        for (int i = 1; i <= 5; i++)
+            AddRecord(t, i, "r");
+        Assert.Equal(3, t.CreateRecordList("2 < Qty").Count);
+        Assert.Equal(4, t.CreateRecordList("4 >= Qty").Count);
+    }
+
+    [Fact]
+    public void RenamingAForeignKeyRewritesTheExpressionsThatGoThroughIt()
+    {
+        TGSPModel m = (TGSPModel)BRITETIXEngine.Instance().CreateModel(true, null);
+        m.Mode = TGSPMode.gmDesign;
+        TGSPDatabase db = m.New("DB");
+        m.Add(db);
+        TGSPTable master = NewTable(db, "M");
+        TGSPTable detail = NewTable(db, "D", "C", "~MID.Name");
+        ((IGSPFieldSchema)detail.TableSchema.FieldSchemas[3]).DataType = TGSPDataType.dtString;
+        IGSPForeignKeyFieldSchema fk = (IGSPForeignKeyFieldSchema)detail.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkForeignKey);
+        fk.FieldName = "MID";
+        fk.MasterTableName = "M";
+        db.Tables.Add(new IGSPTable[] { master, detail });
+        fk.Rename("MK");
+        Assert.Equal("~MK.Name", ((IGSPCalcFieldSchema)detail.TableSchema.FieldSchemas[3]).CalcExpr);
+        m.Mode = TGSPMode.gmRuntime;
+        TGSPRecord d = AddRecord(detail, 0, "d");
+        d.SetAsInteger("MK", AddRecord(master, 1, "A").ID);
+        Assert.Equal("A", d.GetAsString("C"));
+    }
+
+    [Fact]
     public void DuplicateTableNamesAreRefusedWhenTheModelCompiles()
     {
         TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t, false);
