@@ -279,6 +279,22 @@ public class WinFormTests
     }
 
     [Fact]
+    public void CommandLog_AReplacedLogNoLongerRecords()
+    {
+        BRITETIXModelProxy model;
+        GSPDBDataSource ds = MasterDetail(out model);
+        model.AllowLogCommand = true;
+        GSPDBStreamCommandLog old = new GSPDBStreamCommandLog { TargetModel = model };
+        old.Active();
+        GSPDBStreamCommandLog log = new GSPDBStreamCommandLog { TargetModel = model };
+        log.Active();
+        ds.Last();
+        new BRITETIXDeleteAction { DataSource = ds }.Execute();
+        Assert.True(log.CanUndo);
+        Assert.False(old.CanUndo);
+    }
+
+    [Fact]
     public void Actions_InsertNumbersTheRecordInTheOrderField()
     {
         BRITETIXModelProxy model = new BRITETIXModelProxy { ModelIntf = CreateModel() };
