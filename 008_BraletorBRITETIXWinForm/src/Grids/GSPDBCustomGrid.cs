@@ -2449,6 +2449,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
 			// The old handler is freed even when the new expression is empty, which leaves the
 			// grid with no state handler.
 			BRITETIXComponentStateHandler.FreeHandler(_EnableStateHandler);
+			_EnableStateHandler = null;
 			if (!string.IsNullOrEmpty(_EnableExpr))
 				_EnableStateHandler = new BRITETIXComponentStateHandler(this, "Enabled", _EnableExpr, GetDataSource(), null, false, this);
 		}
@@ -2456,6 +2457,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
 		protected void CreateVisibleStateHandler()
 		{
 			BRITETIXComponentStateHandler.FreeHandler(_VisibleStateHandler);
+			_VisibleStateHandler = null;
 			if (!string.IsNullOrEmpty(_VisibleExpr))
 				_VisibleStateHandler = new BRITETIXComponentStateHandler(this, "Visible", _VisibleExpr, GetDataSource(), null, false, this);
 		}
@@ -2463,6 +2465,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
 		protected void CreateReadonlyStateHandler()
 		{
 			BRITETIXComponentStateHandler.FreeHandler(_ReadonlyStateHandler);
+			_ReadonlyStateHandler = null;
 			if (!string.IsNullOrEmpty(_ReadonlyExpr))
 				_ReadonlyStateHandler = new BRITETIXComponentStateHandler(this, "_Readonly_", _ReadonlyExpr, GetDataSource(), null, false, this);
 		}
