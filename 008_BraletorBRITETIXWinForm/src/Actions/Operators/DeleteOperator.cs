@@ -48,7 +48,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
                                ID = parentNode.RecordIntf.ID,
                                IsParent = true,
                                IsParentKeyNull = false,
-                               Node = GetFirstChild(viewNode.ViewIntf, rowNo)
+                               Node = GetFirstChild(viewNode.ViewIntf, parentRowNo)
                            };
             }
             // With no previous sibling and no parent, the children become top-level rows: the
