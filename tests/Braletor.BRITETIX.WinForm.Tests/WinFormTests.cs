@@ -278,6 +278,50 @@ public class WinFormTests
         Assert.Equal("a2", ds.RowNodes[1].RecordIntf.GetAsString("Name"));
     }
 
+    static string Rows(GSPDBDataSource ds)
+    {
+        string names = "";
+        for (int i = 0; i < ds.RowNodes.Count; i++)
+            names += ds.RowNodes[i].Level + ds.RowNodes[i].RecordIntf.GetAsString("Name") + " ";
+        return names.Trim();
+    }
+
+    // Tree in record order r, c1, c2, then g2 (under c2), g1 (under c1) and z (under r); the grid shows r c1 g1 c2 g2 z.
+    static GSPDBDataSource TreeWithGrandchildren()
+    {
+        BRITETIXModelProxy model = new BRITETIXModelProxy { ModelIntf = CreateModel() };
+        BRITETIXTable tree = Table(model, "Tree");
+        GSPDBDataSource ds = new GSPDBDataSource();
+        ds.ViewProviders.Add(new BRITETIXViewProviderItem { ViewProvider = tree });
+        ds.Active();
+        AddRow(tree.TableIntf, "g2", ds.RowNodes[2].RecordIntf);
+        AddRow(tree.TableIntf, "g1", ds.RowNodes[1].RecordIntf);
+        AddRow(tree.TableIntf, "z", ds.RowNodes[0].RecordIntf);
+        ds.First();
+        return ds;
+    }
+
+    [Fact]
+    public void Actions_DeletingATreeRowHandsItsChildrenToThePreviousSiblingAfterItsOwn()
+    {
+        GSPDBDataSource ds = TreeWithGrandchildren();
+        Assert.Equal("0r 1c1 2g1 1c2 2g2 1z", Rows(ds));
+        ds.Next();
+        ds.Next();
+        ds.Next();
+        new BRITETIXDeleteAction { DataSource = ds, IsTree = false }.Execute();
+        Assert.Equal("0r 1c1 2g1 2g2 1z", Rows(ds));
+    }
+
+    [Fact]
+    public void Actions_DeletingAFirstTreeRowHandsItsChildrenToItsParentInItsPlace()
+    {
+        GSPDBDataSource ds = TreeWithGrandchildren();
+        ds.Next();
+        new BRITETIXDeleteAction { DataSource = ds, IsTree = false }.Execute();
+        Assert.Equal("0r 1g1 1c2 2g2 1z", Rows(ds));
+    }
+
     [Fact]
     public void CommandLog_AReplacedLogNoLongerRecords()
     {
