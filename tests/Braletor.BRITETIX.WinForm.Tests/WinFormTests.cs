@@ -447,6 +447,21 @@ public class WinFormTests
         Assert.Equal("b1", ds.RowNodes[4].RecordIntf.GetAsString("Name"));
     }
 
+    [Fact]
+    public void Actions_MoveRowsOfAListTable()
+    {
+        BRITETIXModelProxy model = new BRITETIXModelProxy { ModelIntf = CreateModel() };
+        GSPDBDataSource ds = new GSPDBDataSource();
+        ds.ViewProviders.Add(new BRITETIXViewProviderItem { ViewProvider = Table(model, "Orders") });
+        ds.Active();
+        ds.Last();
+        new BRITETIXMoveUpAction { DataSource = ds, IsTree = false }.Execute();
+        Assert.Equal("0B 0A", Rows(ds));
+        ds.First();
+        new BRITETIXMoveDownAction { DataSource = ds, IsTree = false, IncludeChild = false }.Execute();
+        Assert.Equal("0A 0B", Rows(ds));
+    }
+
     const string OrdersRule =
         "<BRITETIXClipbrdRule xmlns:a=\"attribute\" xmlns:c=\"collection\" xmlns:o=\"object\">" +
         "<c:ClipbrdTables><o:ClipbrdTable>" +
