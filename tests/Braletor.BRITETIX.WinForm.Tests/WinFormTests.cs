@@ -4,6 +4,8 @@ using System.Windows.Forms;
 using Braletor.BRITETIX.Core;
 using Braletor.BRITETIX.WinForm;
 using Braletor.BRITETIX.WinForm.Actions;
+using Braletor.BRITETIX.WinForm.Actions.Clipboard;
+using Braletor.Common.Xml;
 using Braletor.GEP.Core;
 using Xunit;
 
@@ -196,6 +198,31 @@ public class WinFormTests
             Assert.False(check.Visible);
             ds.Prior();
             Assert.Equal(CheckState.Checked, check.CheckState);
+        }
+    }
+
+    [Fact]
+    public void RadioButtons_WriteTheValueOfTheOneChecked()
+    {
+        BRITETIXModelProxy model = new BRITETIXModelProxy { ModelIntf = CreateModel() };
+        GSPDBDataSource ds = new GSPDBDataSource { ModelProvider = model };
+        ds.ViewProviders.Add(new BRITETIXViewProviderItem { ViewProvider = Table(model, "Orders") });
+        ds.Active();
+        using (Form form = new Form())
+        {
+            GSPDBRadioButton a = new GSPDBRadioButton { DataSource = ds, FieldName = "Name", CheckedFieldValue = "A" };
+            GSPDBRadioButton b = new GSPDBRadioButton { DataSource = ds, FieldName = "Name", CheckedFieldValue = "B" };
+            form.Controls.Add(a);
+            form.Controls.Add(b);
+            form.Show();
+            ds.Last();
+            Assert.True(b.Checked);
+            ds.First();
+            Assert.Equal("A", ds.CurrentRecord.GetAsString("Name"));
+            Assert.True(a.Checked);
+            b.Checked = true;
+            Assert.Equal("B", ds.CurrentRecord.GetAsString("Name"));
+            Assert.False(a.Checked);
         }
     }
 
@@ -468,6 +495,27 @@ public class WinFormTests
         "<a:DatabaseName>Cfg</a:DatabaseName><a:TableName>Orders</a:TableName>" +
         "<c:Fields><o:Field><a:FieldName>Name</a:FieldName></o:Field></c:Fields>" +
         "</o:ClipbrdTable></c:ClipbrdTables></BRITETIXClipbrdRule>";
+
+    [Fact]
+    public void ClipboardExecuter_PastesFromAStreamWithoutTheClipboard()
+    {
+        BRITETIXModelProxy model = new BRITETIXModelProxy { ModelIntf = CreateModel() };
+        IGSPTable orders = model.ModelIntf.GetDatabases(0).TableByName("Orders");
+        BRITETIXClipbrdRule rule = new BRITETIXClipbrdRule();
+        IXMLDocument doc = XMLUtils.Create(false);
+        doc.XML = OrdersRule;
+        rule.LoadFromXML(doc.DocumentElement);
+        TGSPClipbrdExecuter executer = new TGSPClipbrdExecuter();
+        using (System.IO.MemoryStream stream = new System.IO.MemoryStream())
+        {
+            executer.DoCopy(0, orders.GetRecords(1), rule, stream);
+            stream.Position = 0;
+            Clipboard.Clear();
+            executer.DoPaste(0, orders, -1, stream);
+        }
+        Assert.Equal(3, orders.RecordCount);
+        Assert.Equal("B", orders.GetRecords(2).GetAsString("Name"));
+    }
 
     [Fact]
     public void Actions_CopyAndPasteARecordByAClipboardRule()
