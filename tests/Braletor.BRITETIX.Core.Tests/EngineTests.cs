@@ -5,7 +5,7 @@ using Braletor.BRITETIX.Core;
 using Braletor.GEP.Core;
 using Xunit;
 
-// Issue 4: create, load, query, edit and save a model through BRITETIXEngine.Instance() and
+// Create, load, query, edit and save a model through BRITETIXEngine.Instance() and
 // BRITETIXModelHelper, the way the add-in uses the engine.
 public class EngineTests
 {
@@ -222,7 +222,7 @@ public class EngineTests
         IGSPTable t2 = model.GetDatabases(0).TableByName("ElementType");
         Assert.Equal(new[] { "Wall", "Door", "Window" }, new[] { t2[0].GetAsString("Name"), t2[1].GetAsString("Name"), t2[2].GetAsString("Name") });
         Assert.Equal("Door!", t2[1].GetAsString("Label"));
-        Assert.Equal("Roof!", AddRow(t2, "Roof", 3, false).GetAsString("Label"));   // issue 18: the reloaded model is in runtime
+        Assert.Equal("Roof!", AddRow(t2, "Roof", 3, false).GetAsString("Label"));   // the reloaded model is in runtime
     }
 
     // A custom macro's ExtData is saved as itself and read back.
@@ -358,7 +358,7 @@ public class EngineTests
         }
     }
 
-    // Issue 18: a file that is no model, neither XML, binary nor encrypted.
+    // A file that is no model, neither XML, binary nor encrypted.
     [Fact]
     public void LoadJunkFile_RaisesTheEnginesError()
     {

@@ -13,7 +13,7 @@ using Braletor.BRITETIX.GQL.GQLType;
 using Braletor.GEP.Core;
 using Xunit;
 
-// Issue 11: GQL scripts parse, print back, check, expand and translate to SQL Server text.
+// GQL scripts parse, print back, check, expand and translate to SQL Server text.
 public class GQLTests
 {
     static TGQLStatements Parse(string gql, bool check = false)

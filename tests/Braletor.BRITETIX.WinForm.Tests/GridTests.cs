@@ -11,7 +11,7 @@ using Braletor.BRITETIX.WinForm.Grids.Settings;
 using Braletor.GEP.Core;
 using Xunit;
 
-// Issue 13: GSPDBGrid and GSPDBRecordGrid over a model made here, drawn by the managed stand-in
+// GSPDBGrid and GSPDBRecordGrid over a model made here, drawn by the managed stand-in
 // of the native grid engine; the grid actions; Excel export and import. Run under xvfb-run.
 public class GridTests
 {

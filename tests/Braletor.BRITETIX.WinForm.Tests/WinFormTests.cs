@@ -9,7 +9,7 @@ using Braletor.Common.Xml;
 using Braletor.GEP.Core;
 using Xunit;
 
-// Issue 12: the components, data source, bound controls, actions and dataset mirror of
+// The components, data source, bound controls, actions and dataset mirror of
 // Braletor.BRITETIX.WinForm over a model made here. WinForms parts run under xvfb-run.
 public class WinFormTests
 {

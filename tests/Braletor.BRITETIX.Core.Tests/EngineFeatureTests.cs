@@ -5,9 +5,9 @@ using Braletor.BRITETIX.Core;
 using Braletor.GEP.Core;
 using Xunit;
 
-// Issue 5: structure design, rules, macros, functions, command logs, SQL, sub-models, observers
+// Structure design, rules, macros, functions, command logs, SQL, sub-models, observers
 // and variables, through BRITETIXEngine.Instance() as the add-in gets it.
-public class EngineIssue5Tests
+public class EngineFeatureTests
 {
     static IGSPFieldSchema AddField(TGSPTable t, TGSPFieldKind kind, string name, TGSPDataType type = TGSPDataType.dtString)
     {
