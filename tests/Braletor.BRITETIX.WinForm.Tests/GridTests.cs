@@ -115,7 +115,7 @@ public class GridTests
         grid.Active = false;
         grid.GridSetting.TableSettings[0].FieldSettings[2].DisplayExpr = "=Name";
         grid.Active = true;
-        Assert.True(grid.GetCellFocusable(2, 1));
+        Assert.True(grid.GetCellEditable(2, 1));
         Assert.Equal("A", grid.GetCellValue(2, 1));
     }
 
@@ -208,7 +208,7 @@ public class GridTests
         red.RecordCondition = "=Qty>1";
         red.BackColor = System.Drawing.Color.Red;
         grid.Active = true;
-        Assert.True(grid.GetCellFocusable(2, 1));
+        Assert.True(grid.GetCellEditable(2, 1));
         Assert.False(grid.GetCellEditable(2, 2));
         Assert.Equal(System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Red), grid.GetCellAttr(2, 2, TCellAttributes.caBackColor).BackColor);
         Assert.NotEqual(System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Red), grid.GetCellAttr(2, 1, TCellAttributes.caBackColor).BackColor);
