@@ -217,12 +217,12 @@ namespace CALMELIOExporterUtil
                         // Instances whose family or type name matches these markers keep their
                         // subcomponents. For other instances, the subcomponents are queued for
                         // removal so that only the parent is exported.
-                        bool zct = symbol.Family.Name.Contains("桩基承台");
-                        if (!zct)
+                        bool isPileCap = symbol.Family.Name.Contains("桩基承台");
+                        if (!isPileCap)
                         {
-                            zct = symbol.Name.Contains("承台") || symbol.Name.Contains("zct");
+                            isPileCap = symbol.Name.Contains("承台") || symbol.Name.Contains("zct");
                         }
-                        if (!zct)
+                        if (!isPileCap)
                         {
                             foreach (var item in instanse.GetSubComponentIds())
                             {

@@ -51,7 +51,7 @@ namespace GeoPool
             return m_triangles;
         }
 
-        private unsafe void fyx()
+        private unsafe void ReleaseMatrix()
         {
             if (m_mat != null)
             {

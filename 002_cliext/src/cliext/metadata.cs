@@ -90,7 +90,7 @@ namespace GeoPool
         {
             if (!disposing)
             {
-                this.fyx();
+                this.ReleaseMatrix();
             }
         }
     }

@@ -53,9 +53,9 @@ namespace CALMELIOExporterForRevit
             Document curdoc = commandData.Application.ActiveUIDocument.Document;
             // The closing and idling handlers are attached only once per session, guarded by the
             // shared flag.
-            if (Module1.cqs) {
+            if (Module1.eventsNotHooked) {
                 curdoc.DocumentClosing+=doc_Closing;
-                Module1.cqs = false;
+                Module1.eventsNotHooked = false;
                commandData.Application.Idling+=IdlingHandler;
             }
             FileLog.Instance.WriteLine(string.Format("StartLOG - {0}", curdoc.PathName));

@@ -406,8 +406,8 @@ namespace CALMELIOExporterForRevit
                     UInt64 hfloor = eData.OwnerFloor;
                     m_hFloor = hfloor;
                     this.EdoId = CALMELIOWriter.Instance.CreateEDO(eData.FamilyName, ElementTypeEnum.CALMELIO3_Model_Category, hfloor, 0);
-                    var xxb = GeoPool.GeoBuilder.CreateAuxAxis(gridseg);
-                    CALMELIOWriter.Instance.AddAuxAxisEdo(EdoId, gridseg.Name, xxb);
+                    var axis = GeoPool.GeoBuilder.CreateAuxAxis(gridseg);
+                    CALMELIOWriter.Instance.AddAuxAxisEdo(EdoId, gridseg.Name, axis);
                     return true;
                 }
                 else

@@ -14,7 +14,7 @@ namespace CALMELIOExporterForRevit
         /// <summary>
         /// True until the command has hooked the document-closing and idling events once.
         /// </summary>
-        internal static bool cqs = true;
+        internal static bool eventsNotHooked = true;
 
         /// <summary>
         /// Elapsed milliseconds, as clock() gives them; the callers only take differences.
@@ -25,12 +25,12 @@ namespace CALMELIOExporterForRevit
         }
 
         // less<> of the STL/CLR containers
-        internal static bool dko(GeoPool.ElementTypeEnum a, GeoPool.ElementTypeEnum b)
+        internal static bool less(GeoPool.ElementTypeEnum a, GeoPool.ElementTypeEnum b)
         {
             return a < b;
         }
 
-        internal static bool dkp(string a, string b)
+        internal static bool lessOrdinal(string a, string b)
         {
             return string.CompareOrdinal(a, b) < 0;
         }

@@ -20,10 +20,10 @@ namespace cliext.impl
         }
 
         /// <summary>
-        /// Defaults to the key ordering supplied by Module1.dko.
+        /// Defaults to the key ordering supplied by Module1.less.
         /// </summary>
         public MapComparer()
-            : this(new BinaryDelegate<GeoPool.ElementTypeEnum, GeoPool.ElementTypeEnum, bool>(Module1.dko))
+            : this(new BinaryDelegate<GeoPool.ElementTypeEnum, GeoPool.ElementTypeEnum, bool>(Module1.less))
         {
         }
 

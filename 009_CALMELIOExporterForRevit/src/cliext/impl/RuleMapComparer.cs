@@ -6,7 +6,7 @@ namespace cliext.impl
 {
 	internal class StringRuleMapTraits
 	{
-		internal BinaryDelegate<string, string, bool> comp = new BinaryDelegate<string, string, bool>(Module1.dkp);
+		internal BinaryDelegate<string, string, bool> comp = new BinaryDelegate<string, string, bool>(Module1.lessOrdinal);
 
 		/// <summary>
 		/// Set in both constructors, so keys may repeat and several rules can share one
