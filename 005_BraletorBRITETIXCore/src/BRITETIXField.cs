@@ -101,7 +101,7 @@ namespace Braletor.BRITETIX.Core
             // 0 fails with 7012.
             if (result && Braletor.Common.GrandSysUtils.ChangeTagToInt(AValue) < this.TFieldSchema.TableSchema.PKMinVal)
             {
-                AErrMsg = string.Format("主键值必须大于等于{0}", (object)this.TFieldSchema.TableSchema.PKMinVal);              
+                AErrMsg = string.Format("主键值必须大于等于{0}", this.TFieldSchema.TableSchema.PKMinVal);              
                 AErrCode = 7012;
                 result = false;
             }

@@ -448,9 +448,9 @@ namespace Braletor.BRITETIX.Core
             try
             {
                 if (condParser == null)
-                    condition = (string)"";
+                    condition = "";
                 else if (condParser.ParamCount == 0)
-                    condition = (string)condParser.Expression;
+                    condition = condParser.Expression;
                 else
                 {
                     paramValues = new object[condParser.ParamCount];
@@ -482,9 +482,9 @@ namespace Braletor.BRITETIX.Core
                                             // Booleans are passed as the integers 2 for true and 1
                                             // for false, not as 0 and 1.
                                             if (dataRecord.GetBooleanVal(fieldSchema))
-                                                paramValues[i] = (int)2;
+                                                paramValues[i] = 2;
                                             else
-                                                paramValues[i] = (int)1;
+                                                paramValues[i] = 1;
                                             break;
                                         }
                                     case TGSPBaseDataType.bdtFloat:

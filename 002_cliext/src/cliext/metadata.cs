@@ -56,12 +56,12 @@ namespace GeoPool
         /// </summary>
         public GeoInstance AsGeoInstance()
         {
-            return (Geo) this as GeoInstance;
+            return this as GeoInstance;
         }
 
         public GeoObject AsGeoObject()
         {
-            return (Geo) this as GeoObject;
+            return this as GeoObject;
         }
     }
 
@@ -110,7 +110,7 @@ namespace GeoPool
             if (affine != null)
             {
                 Module1.delete((void*) affine);
-                this.m_affine = (ggp.di*) 0L;
+                this.m_affine = null;
             }
         }
 

@@ -207,18 +207,18 @@ namespace CALMELIOExporterForRevit
             switch (m_currStep) {
             case 0:
                 {
-                    ((Form)m_dlgFloor).TopLevel = false;
-                    ((Form)m_dlgFloor).FormBorderStyle = FormBorderStyle.None;
+                    m_dlgFloor.TopLevel = false;
+                    m_dlgFloor.FormBorderStyle = FormBorderStyle.None;
                     m_dlgFloor.Dock = DockStyle.Fill;
-                    m_dlgMainForm.AddChildForm((Control)m_dlgFloor);
-                    ((Control)m_dlgFloor).Show();
-                    ((Control)m_dlgFloor).BringToFront();
+                    m_dlgMainForm.AddChildForm(m_dlgFloor);
+                    m_dlgFloor.Show();
+                    m_dlgFloor.BringToFront();
                     // The main form is shown only once, owned by the Revit main window, so later
                     // steps reuse the same window. A host process without a main window (no
                     // handle, which Mono cannot take as owner) shows it unowned.
-                    if (!((Control)m_dlgMainForm).Visible) {
+                    if (!m_dlgMainForm.Visible) {
                         CALMELIOExporterUtil.WindowWrapper owner = new CALMELIOExporterUtil.WindowWrapper(Process.GetCurrentProcess().MainWindowHandle);
-                        ((Form)m_dlgMainForm).Show(owner.Handle != IntPtr.Zero ? owner : null);
+                        m_dlgMainForm.Show(owner.Handle != IntPtr.Zero ? owner : null);
                     }
                     return;
                 }
@@ -354,12 +354,12 @@ namespace CALMELIOExporterForRevit
                             if (m_progress != null) {
                                 m_progress.Dispose();
                             }
-                            ((Form)m_dlgEleTypeSet).TopLevel = false;
-                            ((Form)m_dlgEleTypeSet).FormBorderStyle = FormBorderStyle.None;
+                            m_dlgEleTypeSet.TopLevel = false;
+                            m_dlgEleTypeSet.FormBorderStyle = FormBorderStyle.None;
                             m_dlgEleTypeSet.Dock = DockStyle.Fill;
-                            m_dlgMainForm.AddChildForm((Control)m_dlgEleTypeSet);
-                            ((Control)m_dlgEleTypeSet).Show();
-                            ((Control)m_dlgEleTypeSet).BringToFront();
+                            m_dlgMainForm.AddChildForm(m_dlgEleTypeSet);
+                            m_dlgEleTypeSet.Show();
+                            m_dlgEleTypeSet.BringToFront();
                         } else {
                             m_dlgConfig.Clear();
                             bool isSite=m_isSite;
@@ -372,7 +372,7 @@ namespace CALMELIOExporterForRevit
                                 // Grids, grid types and multi-segment grids are never put in the
                                 // configuration dialog; they are always exported as known
                                 // elements.
-                                if (!(((object)elementData3.Element_D).GetType()==typeof(Grid)) && !(((object)elementData3.Element_D).GetType()==typeof(GridType)) && !(((object)elementData3.Element_D).GetType()==typeof(MultiSegmentGrid))) {
+                                if (!(elementData3.Element_D.GetType()==typeof(Grid)) && !(elementData3.Element_D.GetType()==typeof(GridType)) && !(elementData3.Element_D.GetType()==typeof(MultiSegmentGrid))) {
                                     if (elementData3.IsKnow()) {
                                         // Only elements flagged 2 by the rules are listed with a
                                         // suggested spec and element name.
@@ -404,12 +404,12 @@ namespace CALMELIOExporterForRevit
                             }
                             m_progress = null;
                             m_dlgConfig.InitUi();
-                            ((Form)m_dlgConfig).TopLevel = false;
-                            ((Form)m_dlgConfig).FormBorderStyle = FormBorderStyle.None;
+                            m_dlgConfig.TopLevel = false;
+                            m_dlgConfig.FormBorderStyle = FormBorderStyle.None;
                             m_dlgConfig.Dock = DockStyle.Fill;
-                            m_dlgMainForm.AddChildForm((Control)m_dlgConfig);
-                            ((Control)m_dlgConfig).Show();
-                            ((Control)m_dlgConfig).BringToFront();
+                            m_dlgMainForm.AddChildForm(m_dlgConfig);
+                            m_dlgConfig.Show();
+                            m_dlgConfig.BringToFront();
                         }
                     } finally {
                         ((IDisposable)scopeGuard).Dispose();
@@ -446,12 +446,12 @@ namespace CALMELIOExporterForRevit
                 if (m_progress!=null) {
                     m_progress.Dispose();
                 }
-                ((Form)m_dlgEleType_Spe).TopLevel = false;
-                ((Form)m_dlgEleType_Spe).FormBorderStyle = FormBorderStyle.None;
+                m_dlgEleType_Spe.TopLevel = false;
+                m_dlgEleType_Spe.FormBorderStyle = FormBorderStyle.None;
                 m_dlgEleType_Spe.Dock = DockStyle.Fill;
-                m_dlgMainForm.AddChildForm((Control)m_dlgEleType_Spe);
-                ((Control)m_dlgEleType_Spe).Show();
-                ((Control)m_dlgEleType_Spe).BringToFront();
+                m_dlgMainForm.AddChildForm(m_dlgEleType_Spe);
+                m_dlgEleType_Spe.Show();
+                m_dlgEleType_Spe.BringToFront();
                 break;
             case 3:
                 m_dlgEleType_Spe.OkSet();
@@ -464,7 +464,7 @@ namespace CALMELIOExporterForRevit
                     m_progress.UpdateProgressBar();
                     Element element_D3=elementData5.Element_D;
                     cliext.RuleVector vecRule2=elementData5.VecRule;
-                    if (!(((object)element_D3).GetType()==typeof(Grid)) && !(((object)elementData5.Element_D).GetType()==typeof(GridType)) && !(((object)elementData5.Element_D).GetType()==typeof(MultiSegmentGrid))) {
+                    if (!(element_D3.GetType()==typeof(Grid)) && !(elementData5.Element_D.GetType()==typeof(GridType)) && !(elementData5.Element_D.GetType()==typeof(MultiSegmentGrid))) {
                         int num4;
                         // Unknown elements fall back to the unknown label when no spec dialog is
                         // present or it maps the system type to an empty string.
@@ -566,12 +566,12 @@ namespace CALMELIOExporterForRevit
                 if (m_progress!=null) {
                     m_progress.Dispose();
                 }
-                ((Form)m_dlgConfigMep).TopLevel = false;
-                ((Form)m_dlgConfigMep).FormBorderStyle = FormBorderStyle.None;
+                m_dlgConfigMep.TopLevel = false;
+                m_dlgConfigMep.FormBorderStyle = FormBorderStyle.None;
                 m_dlgConfigMep.Dock = DockStyle.Fill;
-                m_dlgMainForm.AddChildForm((Control)m_dlgConfigMep);
-                ((Control)m_dlgConfigMep).Show();
-                ((Control)m_dlgConfigMep).BringToFront();
+                m_dlgMainForm.AddChildForm(m_dlgConfigMep);
+                m_dlgConfigMep.Show();
+                m_dlgConfigMep.BringToFront();
                 break;
             }
         }
@@ -630,7 +630,7 @@ namespace CALMELIOExporterForRevit
 
         protected void button_Close_Click(object sender, EventArgs e)
         {
-            ((Control)m_dlgMainForm).Hide();
+            m_dlgMainForm.Hide();
             CALMELIOExporterUtil.SelectFloorForm selectFloorForm = m_dlgFloor;
             if (selectFloorForm != null) {
                 selectFloorForm.StopTimer();

@@ -104,7 +104,7 @@ namespace CALMELIOExporterForRevit
             }
 
             // 系统类型
-            RevitPropertySet.Instance.ReplaceParameter("系统分类", (object)eData.SystemType, 12, "");
+            RevitPropertySet.Instance.ReplaceParameter("系统分类", eData.SystemType, 12, "");
                         
             // 尺寸标注和元素族属性
             string dimension = "";
@@ -172,9 +172,9 @@ namespace CALMELIOExporterForRevit
             // 添加固定的实例属性
             RevitPropertySet.Instance.ReplaceParameter("族名称", eData.FamilyName, 12, "");
             RevitPropertySet.Instance.ReplaceParameter("类型名称", eData.TypeName, 12, "");
-            RevitPropertySet.Instance.ReplaceParameter("材质和装饰", (object)material, 12, "");
+            RevitPropertySet.Instance.ReplaceParameter("材质和装饰", material, 12, "");
 
-            RevitPropertySet.Instance.ReplaceParameter("尺寸标注", (object)dimension, 12, "");
+            RevitPropertySet.Instance.ReplaceParameter("尺寸标注", dimension, 12, "");
 
             // Each listed level parameter is replaced with its elevation form by name.
             RevitPropertySet.Instance.ReplaceParameter_Elev("标高");
