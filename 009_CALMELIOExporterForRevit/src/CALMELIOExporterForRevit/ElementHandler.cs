@@ -583,7 +583,7 @@ namespace CALMELIOExporterForRevit
                         pieces.Clear();
                         foreach (GeometryUtils.GeometrySplitter splitter in splitters)
                         {
-                            XYZ origin = splitter.Pnt / 304.8;
+                            XYZ origin = splitter.Pnt / GeometryUtils.FT2MM;
                             pieces.Add(BooleanOperationsUtils.CutWithHalfSpace(rest, Plane.CreateByNormalAndOrigin(-splitter.Normal, origin)));
                             rest = BooleanOperationsUtils.CutWithHalfSpace(rest, Plane.CreateByNormalAndOrigin(splitter.Normal, origin));
                         }

@@ -114,7 +114,7 @@ namespace CALMELIOExporterForRevit
             // ProjectElevation is in feet; 304.8 converts to millimetres, adding 0.5 then flooring
             // rounds half up to a whole millimetre, and dividing by 1000 gives metres. Example:
             // 10.0 ft is 3048 mm, so 3.048.
-            return Math.Floor(l.ProjectElevation * 304.8 + 0.5) / 1000.0;
+            return Math.Floor(l.ProjectElevation * CALMELIOExporterUtil.GeometryUtils.FT2MM + 0.5) / 1000.0;
         }
 
         internal static bool ccp_Level_WithElevation(Autodesk.Revit.DB.Level a, Autodesk.Revit.DB.Level b)
@@ -122,8 +122,8 @@ namespace CALMELIOExporterForRevit
             // Both levels are rounded to whole millimetres before comparing, so elevations that
             // differ by less than about half a millimetre count as equal and this returns false in
             // both directions.
-            double high_a = Math.Floor(a.ProjectElevation * 304.8 + 0.5) / 1000.0;
-            double high_b = Math.Floor(b.ProjectElevation * 304.8 + 0.5) / 1000.0;
+            double high_a = Math.Floor(a.ProjectElevation * CALMELIOExporterUtil.GeometryUtils.FT2MM + 0.5) / 1000.0;
+            double high_b = Math.Floor(b.ProjectElevation * CALMELIOExporterUtil.GeometryUtils.FT2MM + 0.5) / 1000.0;
             if (high_a < high_b)
             {
                 return true;

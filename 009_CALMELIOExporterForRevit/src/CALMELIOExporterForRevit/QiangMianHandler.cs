@@ -24,9 +24,7 @@ namespace CALMELIOExporterForRevit
             if (boundBox != null)
             {
                 // Converts feet to millimetres. For example, Min.Z of -0.5 ft gives -152.4 mm.
-                double doubleVariable = (boundBox.Min.Z) * 304.8;
-                System.Object objectToSet = doubleVariable;
-                RevitPropertySet.Instance.ReplaceParameter("底标高", objectToSet, 11, "mm");
+                RevitPropertySet.Instance.ReplaceParameter("底标高", boundBox.Min.Z * CALMELIOExporterUtil.GeometryUtils.FT2MM, 11, "mm");
             }
         }
 

@@ -80,7 +80,7 @@ namespace CALMELIOExporterForRevit
                     switch (parameter.Definition.ParameterType)
                     {
                         case Autodesk.Revit.DB.ParameterType.Length:
-                            ReplaceParameter(name, parameter.AsDouble() * 304.8, 11, "mm");
+                            ReplaceParameter(name, parameter.AsDouble() * CALMELIOExporterUtil.GeometryUtils.FT2MM, 11, "mm");
                             break;
                         case Autodesk.Revit.DB.ParameterType.Area:
                             ReplaceParameter(name, parameter.AsDouble() * 92903.04, 11, "mm2");

@@ -23,7 +23,7 @@ namespace CALMELIOExporterForRevit
             {
                 // Revit internal units are feet; 304.8 mm per foot, so Min.Z of 1.5 ft gives 457.2
                 // mm.
-                object bottomHeight = box.Min.Z * 304.8;
+                object bottomHeight = box.Min.Z * GeometryUtils.FT2MM;
                 RevitPropertySet.Instance.ReplaceParameter("底标高", bottomHeight, 11, "mm");
             }
 

@@ -21,7 +21,7 @@ namespace CALMELIOExporterForRevit
             if (box != null)
             {
                 // Feet to millimetres: Min.Z of -2 ft gives -609.6 mm.
-                object bottomHeight = box.Min.Z * 304.8;
+                object bottomHeight = box.Min.Z * GeometryUtils.FT2MM;
                 RevitPropertySet.Instance.ReplaceParameter("底标高", bottomHeight, 11, "mm");
             }
 
