@@ -41,7 +41,7 @@ namespace CALMELIOExporterForRevit
         public void Clear() { m_mapProp.clear(); }
 
         // 替换或新增参数
-        public void ReplaceParameter(string name, object vaule, Byte dataType, string sUnit)
+        public void ReplaceParameter(string name, object value, Byte dataType, string sUnit)
         {
             TreeIterator2 iter = m_mapProp.find(name);
             TreeIterator2 nil;
@@ -54,7 +54,7 @@ namespace CALMELIOExporterForRevit
             TreeIterator2 iterNil = nil;
             if (iter_mapProp.equal_to(ref iterNil))
             {
-                stProperty prop = new stProperty(name, vaule, dataType, sUnit);
+                stProperty prop = new stProperty(name, value, dataType, sUnit);
                 GenericPair<TreeIterator2, bool> bret = null;
                 m_mapProp.insert(ref bret, PropertyMap.make_value(name, prop));
             }
@@ -62,7 +62,7 @@ namespace CALMELIOExporterForRevit
             {
                 // An existing entry is changed in place, so its key and position in the map stay
                 // the same.
-                iter_mapProp._Mynode._Value.second.data = vaule;
+                iter_mapProp._Mynode._Value.second.data = value;
                 iter_mapProp._Mynode._Value.second.dataType = dataType;
                 iter_mapProp._Mynode._Value.second.sUnit = sUnit;
             }

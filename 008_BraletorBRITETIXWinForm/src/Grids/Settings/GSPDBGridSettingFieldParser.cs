@@ -235,9 +235,9 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
         /// Binds the evaluation context before evaluating. Everything stays bound afterwards, so
         /// the result depends on the last call.
         /// </summary>
-        public void Evaluate(BRITETIXGetGridRecordVarValueEventHandler getVarValueHnalder, GSPDBCustomFieldSetting setting, IGSPField field, int row, int col)
+        public void Evaluate(BRITETIXGetGridRecordVarValueEventHandler getVarValueHandler, GSPDBCustomFieldSetting setting, IGSPField field, int row, int col)
         {
-            GetVarValue = getVarValueHnalder;
+            GetVarValue = getVarValueHandler;
             FieldSetting = setting;
             Field = field;
             Row = row;
