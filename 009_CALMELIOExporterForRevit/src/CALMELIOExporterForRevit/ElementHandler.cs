@@ -466,8 +466,7 @@ namespace CALMELIOExporterForRevit
                     // m_bodies only holds the cache during this call.
                     this.m_bodies = null;
 
-                    double n = Module1.clock() - countStart;
-                    TickCount_Handle += n;
+                    TickCount_Handle += Module1.clock() - countStart;
 
                     return true;
                 }
@@ -492,8 +491,7 @@ namespace CALMELIOExporterForRevit
             }
 
             this.m_bodies = null;
-            double nn = Module1.clock() - countStart;
-            TickCount_Handle += nn;
+            TickCount_Handle += Module1.clock() - countStart;
 
             return true;
         }
