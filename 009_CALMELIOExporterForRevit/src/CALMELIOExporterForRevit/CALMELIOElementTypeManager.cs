@@ -102,33 +102,33 @@ namespace CALMELIOExporterForRevit
         /// </summary>
         protected void HandlKnownElements()
         {
-            int num = 0;
+            int count = 0;
             for (int i = 0; i < (int)m_vecElementData._Mysize; i++) {
                 ElementData elementData = m_vecElementData[i];
                 if (elementData.IsExport) {
                     if (elementData.IsGrid()) {
-                        num++;
+                        count++;
                     } else if (elementData.IsKnow() || elementData.ResRule != null) {
-                        num++;
+                        count++;
                     }
                 }
             }
             // The count is stored in a shared static for use outside this class; 0 returns before
             // the progress bar is touched.
-            ElementData.s_nKnowElementCount=num;
-            if (num == 0) {
+            ElementData.s_nKnowElementCount=count;
+            if (count == 0) {
                 return;
             }
-            m_progress.SetCount(num, Resources.export_processknowelement);
+            m_progress.SetCount(count, Resources.export_processknowelement);
             for (int j = 0; j < m_vecElementData._Mysize; j++) {
-                ElementData elementData2 = m_vecElementData[j];
-                if (elementData2.IsExport) {
-                    if (elementData2.IsGrid()) {
+                ElementData elementData = m_vecElementData[j];
+                if (elementData.IsExport) {
+                    if (elementData.IsGrid()) {
                         m_progress.UpdateProgressBar();
-                        elementData2.Handle(m_isSite, m_isMep);
-                    } else if (elementData2.IsKnow() || elementData2.ResRule != null) {
+                        elementData.Handle(m_isSite, m_isMep);
+                    } else if (elementData.IsKnow() || elementData.ResRule != null) {
                         m_progress.UpdateProgressBar();
-                        elementData2.Handle(m_isSite, m_isMep);
+                        elementData.Handle(m_isSite, m_isMep);
                     }
                 }
             }
@@ -140,23 +140,23 @@ namespace CALMELIOExporterForRevit
         /// </summary>
         protected void HandleUnknownElements()
         {
-            int num = 0;
+            int count = 0;
             for (int i = 0; i < m_vecElementData._Mysize; i++) {
                 ElementData elementData = m_vecElementData[i];
                 if (elementData.IsExport && !elementData.IsGrid() && !elementData.IsKnow() && elementData.ResRule == null) {
-                    num++;
+                    count++;
                 }
             }
-            ElementData.s_nUnknowElementCount = num;
-            if (num == 0) {
+            ElementData.s_nUnknowElementCount = count;
+            if (count == 0) {
                 return;
             }
-            m_progress.SetCount(num, Resources.export_processunknowelement);
+            m_progress.SetCount(count, Resources.export_processunknowelement);
             for (int j = 0; j < m_vecElementData._Mysize; j++) {
-                ElementData elementData2 = m_vecElementData[j];
-                if (elementData2.IsExport && !elementData2.IsGrid() && !elementData2.IsKnow() && elementData2.ResRule == null) {
+                ElementData elementData = m_vecElementData[j];
+                if (elementData.IsExport && !elementData.IsGrid() && !elementData.IsKnow() && elementData.ResRule == null) {
                     m_progress.UpdateProgressBar();
-                    elementData2.Handle(m_isSite, m_isMep);
+                    elementData.Handle(m_isSite, m_isMep);
                 }
             }
         }
@@ -287,7 +287,7 @@ namespace CALMELIOExporterForRevit
                     try {
                         // Releases element data from a previous run before refilling the vector.
                         Clear();
-                        double num = Module1.clock();
+                        double matchingStart = Module1.clock();
                         foreach (CALMELIOExporterUtil.ElementCollectorUtil.CollectedItem item2 in list) {
                             m_progress.UpdateProgressBar();
                             Element element = item2.Element;
@@ -318,8 +318,8 @@ namespace CALMELIOExporterForRevit
                             CALMELIOExporterUtil.ElementCalculator.s_levels.Add(item3);
                             iter = cliext.LevelListIterator.op_Increment(ref iter);
                         }
-                        double num2 = Module1.clock() - num;
-                        string text = string.Format(Resources.export_matchingusetime, num2);
+                        double matchingTime = Module1.clock() - matchingStart;
+                        string text = string.Format(Resources.export_matchingusetime, matchingTime);
                         FileLog.Instance.WriteLine(text);
                         if (m_isMep) {
                             m_dlgEleTypeSet.Clear();
@@ -327,27 +327,27 @@ namespace CALMELIOExporterForRevit
                             m_progress.SetCount(i2, Resources.export_generating);
                             for (int j = 0; j < (int)m_vecElementData._Mysize; j++) {
                                 m_progress.UpdateProgressBar();
-                                ElementData elementData2 = m_vecElementData[j];
-                                elementData2.InitMepSystem();
-                                Element element_D=elementData2.Element_D;
+                                ElementData elementData = m_vecElementData[j];
+                                elementData.InitMepSystem();
+                                Element element_D=elementData.Element_D;
                                 // Elements with no system type or with type -1 are skipped. Type 1
                                 // goes to the element-type dialog only when its system type lists
                                 // several values split by comma or semicolon, so the user must
                                 // choose one.
-                                if (!(elementData2.SystemType=="") && elementData2.GetType()!=-1) {
-                                    if (elementData2.GetType()==1) {
-                                        int num3=element_D.Id.IntegerValue;
-                                        string key=elementData2.FamilyName+"_"+$"{num3}";
-                                        var splited=elementData2.SystemType.Split(',');
+                                if (!(elementData.SystemType=="") && elementData.GetType()!=-1) {
+                                    if (elementData.GetType()==1) {
+                                        int elementId=element_D.Id.IntegerValue;
+                                        string key=elementData.FamilyName+"_"+$"{elementId}";
+                                        var splited=elementData.SystemType.Split(',');
                                         if (splited.Length > 1) {
-                                            m_dlgEleTypeSet.AddFamilyType(element_D, key, elementData2.SystemType);
-                                        } else if (elementData2.SystemType.Split(';').Length > 1) {
-                                            m_dlgEleTypeSet.AddFamilyType(element_D, key, elementData2.SystemType);
+                                            m_dlgEleTypeSet.AddFamilyType(element_D, key, elementData.SystemType);
+                                        } else if (elementData.SystemType.Split(';').Length > 1) {
+                                            m_dlgEleTypeSet.AddFamilyType(element_D, key, elementData.SystemType);
                                         }
                                     } else {
                                         // Every other type adds its single system type to the spec
                                         // mapping list.
-                                        m_dlgEleType_Spe.AddFamilyType(elementData2.SystemType);
+                                        m_dlgEleType_Spe.AddFamilyType(elementData.SystemType);
                                     }
                                 }
                             }
@@ -368,16 +368,16 @@ namespace CALMELIOExporterForRevit
                             m_progress.SetCount(i, Resources.export_generating);
                             for (int k = 0; k < (int)m_vecElementData._Mysize; k++) {
                                 m_progress.UpdateProgressBar();
-                                ElementData elementData3 = m_vecElementData[k];
+                                ElementData elementData = m_vecElementData[k];
                                 // Grids, grid types and multi-segment grids are never put in the
                                 // configuration dialog; they are always exported as known
                                 // elements.
-                                if (!(elementData3.Element_D.GetType()==typeof(Grid)) && !(elementData3.Element_D.GetType()==typeof(GridType)) && !(elementData3.Element_D.GetType()==typeof(MultiSegmentGrid))) {
-                                    if (elementData3.IsKnow()) {
+                                if (!(elementData.Element_D.GetType()==typeof(Grid)) && !(elementData.Element_D.GetType()==typeof(GridType)) && !(elementData.Element_D.GetType()==typeof(MultiSegmentGrid))) {
+                                    if (elementData.IsKnow()) {
                                         // Only elements flagged 2 by the rules are listed with a
                                         // suggested spec and element name.
-                                        if (elementData3.GetFlagRule()==2) {
-                                            cliext.RuleVector vecRule=elementData3.VecRule;
+                                        if (elementData.GetFlagRule()==2) {
+                                            cliext.RuleVector vecRule=elementData.VecRule;
                                             if (vecRule.size()!=0) {
                                                 // Among several rules, the one with the longest spec
                                                 // name wins; on a tie the earlier rule is kept.
@@ -387,15 +387,15 @@ namespace CALMELIOExporterForRevit
                                                         calmeLioElementTypeMatchingRule = vecRule[l];
                                                     }
                                                 }
-                                                m_dlgConfig.AddFamilyTypeAndSpecAndElement(elementData3.FamilyName, elementData3.TypeName, calmeLioElementTypeMatchingRule.m_specName, calmeLioElementTypeMatchingRule.m_ElementName);
+                                                m_dlgConfig.AddFamilyTypeAndSpecAndElement(elementData.FamilyName, elementData.TypeName, calmeLioElementTypeMatchingRule.m_specName, calmeLioElementTypeMatchingRule.m_ElementName);
                                             }
                                         }
                                     } else if (IsSite) {
                                         // Site exports label unknown elements with the fixed site
                                         // labels instead of the generic unknown label.
-                                        m_dlgConfig.AddUnKnowElementFamily(elementData3.FamilyName, elementData3.TypeName, "场地", "场地构件");
+                                        m_dlgConfig.AddUnKnowElementFamily(elementData.FamilyName, elementData.TypeName, "场地", "场地构件");
                                     } else {
-                                        m_dlgConfig.AddUnKnowElementFamily(elementData3.FamilyName, elementData3.TypeName, Resources.mainForm_unknow, Resources.mainForm_unknow);
+                                        m_dlgConfig.AddUnKnowElementFamily(elementData.FamilyName, elementData.TypeName, Resources.mainForm_unknow, Resources.mainForm_unknow);
                                     }
                                 }
                             }
@@ -428,18 +428,18 @@ namespace CALMELIOExporterForRevit
                 m_progress.SetCount(count2, Resources.export_generating);
                 for (int m = 0; m < (int)m_vecElementData._Mysize; m++) {
                     m_progress.UpdateProgressBar();
-                    ElementData elementData4 = m_vecElementData[m];
-                    Element element_D2=elementData4.Element_D;
+                    ElementData elementData = m_vecElementData[m];
+                    Element element_D=elementData.Element_D;
                     // Elements of type -1 have no system type to map.
-                    if (elementData4.GetType()!=-1) {
-                        string elementExpandData=GetElementExpandData(element_D2);
+                    if (elementData.GetType()!=-1) {
+                        string elementExpandData=GetElementExpandData(element_D);
                         // The user's choice from the element-type dialog replaces the system type;
                         // an empty string from that dialog also overwrites it.
                         if (elementExpandData!=null) {
-                            elementData4.SystemType=elementExpandData;
+                            elementData.SystemType=elementExpandData;
                         }
-                        if (!(elementData4.SystemType=="")) {
-                            m_dlgEleType_Spe.AddFamilyType(elementData4.SystemType);
+                        if (!(elementData.SystemType=="")) {
+                            m_dlgEleType_Spe.AddFamilyType(elementData.SystemType);
                         }
                     }
                 }
@@ -460,39 +460,39 @@ namespace CALMELIOExporterForRevit
                 m_progress=new ProgressWorker(m_dlgMainForm);
                 m_progress.SetCount(count3, Resources.export_generating);
                 for (int n = 0; n < (int)m_vecElementData._Mysize; n++) {
-                    ElementData elementData5 = m_vecElementData[n];
+                    ElementData elementData = m_vecElementData[n];
                     m_progress.UpdateProgressBar();
-                    Element element_D3=elementData5.Element_D;
-                    cliext.RuleVector vecRule2=elementData5.VecRule;
-                    if (!(element_D3.GetType()==typeof(Grid)) && !(elementData5.Element_D.GetType()==typeof(GridType)) && !(elementData5.Element_D.GetType()==typeof(MultiSegmentGrid))) {
-                        int num4;
+                    Element element_D=elementData.Element_D;
+                    cliext.RuleVector vecRule2=elementData.VecRule;
+                    if (!(element_D.GetType()==typeof(Grid)) && !(elementData.Element_D.GetType()==typeof(GridType)) && !(elementData.Element_D.GetType()==typeof(MultiSegmentGrid))) {
+                        int elementId;
                         // Unknown elements fall back to the unknown label when no spec dialog is
                         // present or it maps the system type to an empty string.
-                        if (!elementData5.IsKnow()) {
+                        if (!elementData.IsKnow()) {
                             string unknow=Resources.mainForm_unknow;
                             CALMELIOExporterUtil.ElementSystemType_Spec dlgEleType_Spe = m_dlgEleType_Spe;
                             if (dlgEleType_Spe!=null) {
-                                unknow=dlgEleType_Spe.GetEleType(elementData5.SystemType);
+                                unknow=dlgEleType_Spe.GetEleType(elementData.SystemType);
                             }
                             if (unknow=="") {
                                 unknow=Resources.mainForm_unknow;
                             }
-                            num4=element_D3.Id.IntegerValue;
+                            elementId=element_D.Id.IntegerValue;
                             // The key joins family name and element id, so two instances of one
                             // family stay separate rows. Example: family "Pipe" with id 1234 gives
                             // "Pipe_1234".
-                            string familyName=elementData5.FamilyName+"_"+$"{num4}";
-                            m_dlgConfigMep.AddUnKnowElementFamily(element_D3, familyName, elementData5.SystemType, unknow, Resources.mainForm_unknow);
+                            string familyName=elementData.FamilyName+"_"+$"{elementId}";
+                            m_dlgConfigMep.AddUnKnowElementFamily(element_D, familyName, elementData.SystemType, unknow, Resources.mainForm_unknow);
                             continue;
                         }
                         // Cleared so that only this step's matching decides whether the element
                         // counts as resolved; a non-null ResRule makes it handled as a known
                         // element.
-                        elementData5.ResRule=null;
+                        elementData.ResRule=null;
                         string text2="";
                         CALMELIOExporterUtil.ElementSystemType_Spec dlgEleType_Spe2 = m_dlgEleType_Spe;
                         if (dlgEleType_Spe2!=null) {
-                            text2=dlgEleType_Spe2.GetEleType(elementData5.SystemType);
+                            text2=dlgEleType_Spe2.GetEleType(elementData.SystemType);
                         }
                         // With one candidate rule, the user's system-type choice stands for its
                         // spec name (the rule itself, shared by all elements, keeps its own); an
@@ -501,65 +501,65 @@ namespace CALMELIOExporterForRevit
                             if (text2==null || text2=="") {
                                 continue;
                             }
-                            num4=element_D3.Id.IntegerValue;
-                            string text3=elementData5.FamilyName+"_"+$"{num4}";
-                            m_dlgConfigMep.AddFamilyTypeAndSpec(element_D3, text3, elementData5.FamilyName, elementData5.SystemType, text2);
-                            m_dlgConfigMep.AddFamilyTypeAndSpec(element_D3, text3, elementData5.FamilyName, elementData5.SystemType, text2, vecRule2[0].m_ElementName);
+                            elementId=element_D.Id.IntegerValue;
+                            string text3=elementData.FamilyName+"_"+$"{elementId}";
+                            m_dlgConfigMep.AddFamilyTypeAndSpec(element_D, text3, elementData.FamilyName, elementData.SystemType, text2);
+                            m_dlgConfigMep.AddFamilyTypeAndSpec(element_D, text3, elementData.FamilyName, elementData.SystemType, text2, vecRule2[0].m_ElementName);
                         }
                         string text4=null;
                         string text5=null;
                         string text6=text5;
                         bool flag=false;
                         if (m_dlgEleType_Spe!=null) {
-                            int num5=0;
-                            int num2 = -1;
+                            int elementNameCount=0;
+                            int matchedIndex = -1;
                             // Pick the single rule whose spec name equals the chosen system-type
                             // spec. The counter stays at 1 while every match has the same element
                             // name; a second, different element name raises it to 2 and later
                             // matches are skipped.
-                            for (int num6 = 0; num6 < (int)vecRule2.size(); num6++) {
-                                if (text2 != null && text2 != "" && (vecRule2.size()==1 || vecRule2[num6].m_specName==text2)) {
+                            for (int ruleIndex = 0; ruleIndex < (int)vecRule2.size(); ruleIndex++) {
+                                if (text2 != null && text2 != "" && (vecRule2.size()==1 || vecRule2[ruleIndex].m_specName==text2)) {
                                     flag=true;
-                                    if (num5>=1 && vecRule2[num6].m_ElementName!=text4) {
-                                        num5++;
+                                    if (elementNameCount>=1 && vecRule2[ruleIndex].m_ElementName!=text4) {
+                                        elementNameCount++;
                                     }
-                                    if (num5==0) {
-                                        num5=1;
-                                    } else if (num5!=1) {
+                                    if (elementNameCount==0) {
+                                        elementNameCount=1;
+                                    } else if (elementNameCount!=1) {
                                         continue;
                                     }
-                                    text4=vecRule2[num6].m_ElementName;
-                                    num2=num6;
+                                    text4=vecRule2[ruleIndex].m_ElementName;
+                                    matchedIndex=ruleIndex;
                                     text6=text2;
-                                    text5=vecRule2[num6].m_ElementName;
+                                    text5=vecRule2[ruleIndex].m_ElementName;
                                 }
                             }
                             // Exactly one distinct element name under the chosen spec settles the
                             // element automatically, so it is not offered in the MEP configuration
                             // dialog.
-                            if (num5==1) {
-                                elementData5.ResRule=vecRule2[num2];
+                            if (elementNameCount==1) {
+                                elementData.ResRule=vecRule2[matchedIndex];
                                 continue;
                             }
                         }
                         // Otherwise the element stays ambiguous: its rule vector and system type
                         // are kept, keyed by element, for the later export step.
-                        num4=element_D3.Id.IntegerValue;
-                        text4=elementData5.FamilyName+"_"+$"{num4}";
-                        m_mapElementRes[element_D3]=vecRule2;
-                        m_mapElement_SystemType[element_D3]=elementData5.SystemType;
+                        elementId=element_D.Id.IntegerValue;
+                        text4=elementData.FamilyName+"_"+$"{elementId}";
+                        m_mapElementRes[element_D]=vecRule2;
+                        m_mapElement_SystemType[element_D]=elementData.SystemType;
                         // The chosen spec has no matching rule, so it is offered as a spec-only
                         // row.
                         if (text2!="" && !flag) {
-                            m_dlgConfigMep.AddFamilyTypeAndSpec(element_D3, text4, elementData5.FamilyName, elementData5.SystemType, text2);
+                            m_dlgConfigMep.AddFamilyTypeAndSpec(element_D, text4, elementData.FamilyName, elementData.SystemType, text2);
                         }
                         // Only set when exactly the earlier loop found a match, so the matched
                         // pair is listed ahead of the full rule list.
                         if (text6!=null && text5!=null && vecRule2.size() > 0) {
-                            m_dlgConfigMep.AddFamilyTypeAndSpec(element_D3, text4, elementData5.FamilyName, elementData5.SystemType, text6, text5);
+                            m_dlgConfigMep.AddFamilyTypeAndSpec(element_D, text4, elementData.FamilyName, elementData.SystemType, text6, text5);
                         }
-                        for (int num7 = 0; num7 < (int)vecRule2.size(); num7++) {
-                            m_dlgConfigMep.AddFamilyTypeAndSpec(element_D3, text4, elementData5.FamilyName, elementData5.SystemType, vecRule2[num7].m_specName, vecRule2[num7].m_ElementName);
+                        for (int ruleIndex = 0; ruleIndex < (int)vecRule2.size(); ruleIndex++) {
+                            m_dlgConfigMep.AddFamilyTypeAndSpec(element_D, text4, elementData.FamilyName, elementData.SystemType, vecRule2[ruleIndex].m_specName, vecRule2[ruleIndex].m_ElementName);
                         }
                     }
                 }
