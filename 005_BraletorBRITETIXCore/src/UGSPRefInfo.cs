@@ -514,7 +514,7 @@ namespace Braletor.BRITETIX.Core
                     condParser.ParamValues = new List<object>(paramValues);
                     try
                     {
-                        condition = (string)condParser.Expression;
+                        condition = condParser.Expression;
                     }
                     finally
                     {

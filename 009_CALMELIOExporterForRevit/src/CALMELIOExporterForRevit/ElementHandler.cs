@@ -160,7 +160,7 @@ namespace CALMELIOExporterForRevit
                     // Revit reports volume in cubic feet; 1 ft³ is 304.8³ ≈ 2.8317e7 mm³, so 0.5
                     // ft³ becomes about 1.416e7 mm³.
                     double doubleValue = volume.AsDouble() * 2.8316846592e+07;
-                    object value = (object)doubleValue;
+                    object value = doubleValue;
                     string unit = "mm3";
                     RevitPropertySet.Instance.ReplaceParameter("体积", value, 11, unit);
                 }             
