@@ -31,6 +31,12 @@ public class CommonTests
     }
 
     [Fact]
+    public void XmlString_EncodeDecodeKeepsLineFeeds()
+    {
+        Assert.Equal("a\nb", XMLUtils.DecodeXMLString(XMLUtils.EncodeXMLString("a\nb", true), true));
+    }
+
+    [Fact]
     public void TextParser_TokenizesAndTransforms()
     {
         IGrandTextParser parser = TGrandTextParser.CreateTextParser("a // c\n b[1] (x) 'q'", TGTPOption.tpoBracketBlock | TGTPOption.tpoSquareBracketBlock);

@@ -74,7 +74,7 @@ namespace Braletor.Common.Xml
         /// </summary>
         None = 0,
         /// <summary>
-        /// XMLUtils.DecodeXMLString with CR/LF decoding turns &amp;#xA; into \r only.
+        /// XMLUtils.DecodeXMLString with CR/LF decoding turns &amp;#xA; into \n.
         /// </summary>
         xoDecodeCrLf = 1,
         /// <summary>

@@ -260,7 +260,7 @@ namespace Braletor.Common.Xml
             aRet = aRet.Replace(conQuotTag, "\"");
             if (decodeCrLf)
             {
-                aRet = aRet.Replace(conXATag, "\r");
+                aRet = aRet.Replace(conXATag, "\n");
             }
             return aRet;
         }
