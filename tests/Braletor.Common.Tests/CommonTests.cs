@@ -31,9 +31,10 @@ public class CommonTests
     }
 
     [Fact]
-    public void XmlString_EncodeDecodeKeepsLineFeeds()
+    public void XmlString_EncodeDecodeKeepsLineBreaks()
     {
         Assert.Equal("a\nb", XMLUtils.DecodeXMLString(XMLUtils.EncodeXMLString("a\nb", true), true));
+        Assert.Equal("a\r\nb", XMLUtils.DecodeXMLString(XMLUtils.EncodeXMLString("a\r\nb", true), true));
     }
 
     [Fact]

@@ -74,12 +74,11 @@ namespace Braletor.Common.Xml
         /// </summary>
         None = 0,
         /// <summary>
-        /// XMLUtils.DecodeXMLString with CR/LF decoding turns &amp;#xA; into \n.
+        /// XMLUtils.DecodeXMLString with CR/LF decoding turns &amp;#xA; into \n and &amp;#xD; into \r.
         /// </summary>
         xoDecodeCrLf = 1,
         /// <summary>
-        /// XMLUtils.EncodeXMLString with CR/LF encoding turns both \r and \n into &amp;#xA;. A \r\n
-        /// pair therefore becomes two entities.
+        /// XMLUtils.EncodeXMLString with CR/LF encoding turns \r into &amp;#xD; and \n into &amp;#xA;.
         /// </summary>
         xoEncodeCrLf = 2,
         xoIgnoreCData = 4,

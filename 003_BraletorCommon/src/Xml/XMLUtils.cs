@@ -36,6 +36,7 @@ namespace Braletor.Common.Xml
         public const string conAposTag = "&apos;";
         public const string conQuotTag = "&quot;";
         public const string conXATag = "&#xA;"; // #10
+        public const string conXDTag = "&#xD;"; // #13
 
         #region 错误提示字符
         public const string rsMissingChildNode = "节点{0}子节点{1}不存在";
@@ -261,6 +262,7 @@ namespace Braletor.Common.Xml
             if (decodeCrLf)
             {
                 aRet = aRet.Replace(conXATag, "\n");
+                aRet = aRet.Replace(conXDTag, "\r");
             }
             return aRet;
         }
@@ -276,7 +278,7 @@ namespace Braletor.Common.Xml
             aRet = aRet.Replace("\"", conQuotTag);
             if (encodeCrLf)
             {
-                aRet = aRet.Replace("\r", conXATag);
+                aRet = aRet.Replace("\r", conXDTag);
                 aRet = aRet.Replace("\n", conXATag);
             }
             return aRet;
