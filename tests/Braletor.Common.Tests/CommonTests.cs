@@ -38,6 +38,12 @@ public class CommonTests
     }
 
     [Fact]
+    public void XmlString_EncodeDecodeKeepsEntityText()
+    {
+        Assert.Equal("a &lt; b", XMLUtils.DecodeXMLString(XMLUtils.EncodeXMLString("a &lt; b", false), false));
+    }
+
+    [Fact]
     public void TextParser_TokenizesAndTransforms()
     {
         IGrandTextParser parser = TGrandTextParser.CreateTextParser("a // c\n b[1] (x) 'q'", TGTPOption.tpoBracketBlock | TGTPOption.tpoSquareBracketBlock);

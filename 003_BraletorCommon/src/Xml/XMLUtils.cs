@@ -254,7 +254,6 @@ namespace Braletor.Common.Xml
         {
             if (string.IsNullOrEmpty(xmlString)) return xmlString;
             string aRet = xmlString;
-            aRet = aRet.Replace(conAmpTag, "&");
             aRet = aRet.Replace(conLtTag, "<");
             aRet = aRet.Replace(conGtTag, ">");
             aRet = aRet.Replace(conAposTag, "'");
@@ -264,6 +263,7 @@ namespace Braletor.Common.Xml
                 aRet = aRet.Replace(conXATag, "\n");
                 aRet = aRet.Replace(conXDTag, "\r");
             }
+            aRet = aRet.Replace(conAmpTag, "&");
             return aRet;
         }
 
