@@ -31,6 +31,12 @@ public class CommonTests
     }
 
     [Fact]
+    public void XmlDataString_SkipsLeadingBlanks()
+    {
+        Assert.True(XMLUtils.IsXMLDataString("\r\n  <?xml version=\"1.0\"?><a/>"));
+    }
+
+    [Fact]
     public void XmlString_EncodeDecodeKeepsLineBreaks()
     {
         Assert.Equal("a\nb", XMLUtils.DecodeXMLString(XMLUtils.EncodeXMLString("a\nb", true), true));

@@ -145,7 +145,6 @@ namespace Braletor.Common.Xml
                 char aChar = dataString[aPos];
                 if (aChar != '\r' && aChar != '\n' && aChar != '\t' && aChar != ' ') break;
             }
-            if (aPos > 0) aPos--;
             if (aPos + defXMLUtf8Header.Length <= dataString.Length && dataString.Substring(aPos, defXMLUtf8Header.Length) == defXMLUtf8Header)
                 aPos += defXMLUtf8Header.Length;
             return aPos + defXMLDataHeader.Length <= dataString.Length && dataString.Substring(aPos, defXMLDataHeader.Length) == defXMLDataHeader;
