@@ -71,9 +71,7 @@ namespace Braletor.GEP.Core
 					asString
 				});
 			}
-			// The text goes through single precision before widening to double, so about seven
-			// significant digits survive; "123456789" comes back as 123456792.
-			AResult.AsFloat = (double)Convert.ToSingle(asString);
+			AResult.AsFloat = Convert.ToDouble(asString);
 		}
 	}
 	public class TGEPIntToStrFunc : TGEPStringCustomFunc

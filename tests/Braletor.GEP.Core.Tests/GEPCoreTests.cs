@@ -160,6 +160,7 @@ public class GEPCoreTests
         Assert.Equal(1.5, Eval("Float('1.5')"));
         Assert.Equal(43831, Eval("Integer(\"2020-01-01\")"));
         Assert.Equal(1.1, Eval("ExtractNumeric('1.1')"));
+        Assert.Equal(123456789.5, Eval("StrToFloat('123456789.5')"));
     }
 
     [Fact]
