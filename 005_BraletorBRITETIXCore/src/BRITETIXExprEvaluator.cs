@@ -82,12 +82,12 @@ namespace Braletor.BRITETIX.Core
             FModel = AModel;
             FProvider = new TGSPExprProvider(this, AExpr);
 
-            // The parser is built inside a BeginUpdate/EndUpdate pair. Only the EndUpdate call is
-            // guarded, and a failure there cancels the batch and rethrows.
+            // The parser is built inside a BeginUpdate/EndUpdate pair. A failure in either cancels
+            // the batch and rethrows.
             Context.BeginUpdate();
-            FProvider.BuildParser();
             try
             {
+                FProvider.BuildParser();
                 Context.EndUpdate();
             }
             catch

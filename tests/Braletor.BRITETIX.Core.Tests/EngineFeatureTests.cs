@@ -209,6 +209,14 @@ public class EngineFeatureTests
         Assert.Equal(20, r.GetAsFloat("E"));
     }
 
+    [Fact]
+    public void AnExpressionThatFailsToParseLeavesNoUpdateOpen()
+    {
+        TGSPModel m = NewModel(out TGSPTable t);
+        Assert.ThrowsAny<EGEPError>(() => t.RegisterExpr("Qty +"));
+        Assert.False(m.InUpdate());
+    }
+
     // The file log outlives the program: a model saved at the save point gets the edits back,
     // also when an undo before the save point started a new branch.
     [Fact]
