@@ -47,6 +47,7 @@ namespace Braletor.BRITETIX.Core
             FNestedTableSchema = new TGSPNestedTableSchema(this);
             FDataType = TGSPDataType.dtTable;
             FBaseDataType = TGSPBaseDataType.bdtTable;
+            FieldKind = TGSPFieldKind.fkNestedTable;
         }
 
         public override void Assign(IGSPFieldSchema ASource)

@@ -101,6 +101,27 @@ public class EngineFeatureTests
         Assert.Equal(11, t2.EvalExpr("MX").AsFloat);
     }
 
+    // Adds nested table field N (NID) to T and returns its schema.
+    static TGSPTableSchema AddNested(TGSPTable t)
+    {
+        TGSPTableSchema n = ((TGSPFieldSchema)AddField(t, TGSPFieldKind.fkNestedTable, "N", TGSPDataType.dtTable)).NestedTableSchema;
+        IGSPFieldSchema id = n.FieldSchemas.Add(TGSPFieldKind.fkPrimaryKey);
+        id.FieldName = "NID";
+        id.DataType = TGSPDataType.dtLongInt;
+        return n;
+    }
+
+    [Fact]
+    public void ATableWithANestedTableFieldCompilesAndItsRecordsHoldNestedRecords()
+    {
+        TGSPModel m = NewModel(out TGSPTable t, false);
+        AddNested(t);
+        m.Mode = TGSPMode.gmRuntime;
+        TGSPTable nested = Add(t, 1, "a").GetAsTable("N");
+        nested.Append(nested.NewRecord());
+        Assert.Equal(1, nested.RecordCount);
+    }
+
     [Fact]
     public void ACycleBetweenCalcFieldsIsTheEnginesError()
     {
