@@ -745,27 +745,25 @@ namespace Braletor.BRITETIX.Core
 
           foreach (TGSPTable lTable in ATables)
           {
-              // Nested table schemas are scanned once per custom macro of the outer table, so a
-              // nested macro can be added more than once; Compiled turns true after its first
-              // success, and the copies leave the list in the same pass.
+              // The nested table schemas are scanned once per table, after its own macros.
               for (I = 0; I < lTable.TableSchema.CustomMacroDefs.Count; I++)
               {
                   if (!lTable.TableSchema.CustomMacroDefs[I].Compiled)
                   {
                       lCustomMacroDefs.Add(lTable.TableSchema.CustomMacroDefs[I]);
                   }
+              }
 
-                  if (lTable.TableSchema.NestedTableFields != null)
+              if (lTable.TableSchema.NestedTableFields != null)
+              {
+                  foreach (int II in lTable.TableSchema.NestedTableFields)
                   {
-                      foreach (int II in lTable.TableSchema.NestedTableFields)
+                      lTableSchema = lTable.TableSchema.FieldSchemas[II].NestedTableSchema;
+                      for (J = 0; J < lTableSchema.CustomMacroDefs.Count; J++)
                       {
-                          lTableSchema = lTable.TableSchema.FieldSchemas[II].NestedTableSchema;
-                          for (J = 0; J < lTableSchema.CustomMacroDefs.Count; J++)
+                          if (!lTableSchema.CustomMacroDefs[J].Compiled)
                           {
-                              if (!lTableSchema.CustomMacroDefs[J].Compiled)
-                              {
-                                  lCustomMacroDefs.Add(lTableSchema.CustomMacroDefs[J]);
-                              }
+                              lCustomMacroDefs.Add(lTableSchema.CustomMacroDefs[J]);
                           }
                       }
                   }

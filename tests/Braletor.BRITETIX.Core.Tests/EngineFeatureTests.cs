@@ -123,6 +123,22 @@ public class EngineFeatureTests
     }
 
     [Fact]
+    public void ANestedTablesMacroCompilesWhenItsOuterTableHasNone()
+    {
+        TGSPModel m = NewModel(out TGSPTable t, false);
+        TGSPTableSchema n = AddNested(t);
+        // The first macro reads the second, so it compiles only on a later pass.
+        TGSPCustomMacroDef macro = n.CustomMacroDefs.Insert();
+        macro.Code = "M1";
+        macro.ValueExpr = "M2 + 1";
+        macro = n.CustomMacroDefs.Insert();
+        macro.Code = "M2";
+        macro.ValueExpr = "2 + 3";
+        m.Mode = TGSPMode.gmRuntime;
+        Assert.Equal(6, Add(t, 1, "a").GetAsTable("N").EvalExpr("M1").AsFloat);
+    }
+
+    [Fact]
     public void ACycleBetweenCalcFieldsIsTheEnginesError()
     {
         TGSPModel m = NewModel(out TGSPTable t, false);
