@@ -699,8 +699,8 @@ namespace Braletor.BRITETIX.Core
         }
 
         /// <summary>
-        /// Redo and undo both call UnExecute on the adjust data. Only the order of the two record
-        /// positions passed to Move differs.
+        /// Redo re-applies the adjust data with Execute and undo reverts it with UnExecute. The
+        /// order of the two record positions passed to Move differs as well.
         /// </summary>
         internal override void DoRedo()
         {
@@ -709,7 +709,7 @@ namespace Braletor.BRITETIX.Core
             // table.
             LTable.Move(LTable.FindByID(FromRecordID).RecNo, LTable.FindByID(RecordCommandInfo.RecordID).RecNo);
             if (AdjustExprFieldCommand != null)
-                AdjustExprFieldCommand.UnExecute(this.Model);
+                AdjustExprFieldCommand.Execute(this.Model);
         }
 
         internal override void DoUndo()

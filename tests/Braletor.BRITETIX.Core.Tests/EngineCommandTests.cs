@@ -175,6 +175,29 @@ public class EngineCommandTests
     }
 
     [Fact]
+    public void RedoOfAMoveReappliesTheAdjustedRowReferences()
+    {
+        TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t, false);
+        t.TableSchema.RowRefEnable = true;
+        IGSPFieldSchema e = t.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkExpr);
+        e.FieldName = "E";
+        e.DataType = TGSPDataType.dtDouble;
+        m.Mode = TGSPMode.gmRuntime;
+        AddRecord(t, 3, "a");
+        TGSPRecord r = AddRecord(t, 4, "b");
+        r.SetExpression("E", "Qty1 * 10");
+        m.FetchCommand();
+        t.Move(0, 1);
+        IGSPCommand cmd = m.FetchCommand();
+        Assert.Equal("Qty2 * 10", r.GetExpression("E"));
+        cmd.Undo();
+        Assert.Equal("Qty1 * 10", r.GetExpression("E"));
+        cmd.Redo();
+        Assert.Equal("Qty2 * 10", r.GetExpression("E"));
+        Assert.Equal(30, r.GetAsFloat("E"));
+    }
+
+    [Fact]
     public void RollbackUndoesTheTransactionAndPausedCommandsAreNotHandedOn()
     {
         TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t);
