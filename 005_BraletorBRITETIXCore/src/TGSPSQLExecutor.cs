@@ -2364,7 +2364,7 @@ namespace Braletor.BRITETIX.Core
                 int ivalue = 0;
                 // A source primary key tagged as generated is not copied. The target keeps its own
                 // key value, which is recorded in the hash.
-                if ((sourceField.FieldKind == TGSPFieldKind.fkPrimaryKey) && int.TryParse(sourceField.FieldSchema.Tag as string, out ivalue) && ivalue == 1)
+                if ((sourceField.FieldKind == TGSPFieldKind.fkPrimaryKey) && int.TryParse(Convert.ToString(sourceField.FieldSchema.Tag), out ivalue) && ivalue == AddByCodeTag)
                 {
                     oIDHash.Add(targetField.AsInteger, targetField.AsInteger);
                 }

@@ -139,6 +139,18 @@ public class EngineCommandTests
     }
 
     [Fact]
+    public void ATableCreatedFromAUnionOfUnlikeSelectsGetsItsOwnKeys()
+    {
+        TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t);
+        AddRecord(t, 1, "a");
+        AddRecord(t, 2, "b");
+        m.ExecuteSQL("create table R select Qty * 1.5 as Q from T where Qty = 1 union select Qty as Q from T", false);
+        TGSPTable r = db.TableByName("R");
+        Assert.Equal(3, r.RecordCount);
+        Assert.Equal(2, r[2].GetAsFloat("Q"));
+    }
+
+    [Fact]
     public void DuplicateTableNamesAreRefusedWhenTheModelCompiles()
     {
         TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t, false);
