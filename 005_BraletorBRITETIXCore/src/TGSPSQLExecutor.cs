@@ -2287,8 +2287,10 @@ namespace Braletor.BRITETIX.Core
                 {
                     if (AToTable.TableSchema.FieldSchemas[index].FieldKind != TGSPFieldKind.fkNormalData)
                     {
-                        // The array starts as null, so whether any conversion happens depends on
-                        // AppendIntegerArray's handling of a null list.
+                        // The array is made on the first field to convert, so it stays null when
+                        // there is none.
+                        if (convertToNormalArray == null)
+                            convertToNormalArray = new List<int>();
                         BRITETIXHelper.AppendIntegerArray<int>(index, convertToNormalArray, false);
                     }
                 }

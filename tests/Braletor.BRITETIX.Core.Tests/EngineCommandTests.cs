@@ -151,6 +151,17 @@ public class EngineCommandTests
     }
 
     [Fact]
+    public void AUnionOfAKeyColumnWithAPlainColumnKeepsEveryRow()
+    {
+        TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t);
+        AddRecord(t, 5, "a");
+        AddRecord(t, 6, "b");
+        TGSPTable r = m.ExecuteSQL("select ID, Name from T where Qty = 5 union select Qty, Name from T where Qty = 6", false);
+        Assert.Equal(2, r.RecordCount);
+        Assert.Equal(6, r[1].GetAsInteger("ID"));
+    }
+
+    [Fact]
     public void DuplicateTableNamesAreRefusedWhenTheModelCompiles()
     {
         TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t, false);
