@@ -254,7 +254,7 @@ namespace Braletor.BRITETIX.Core
             }
 			else
 			{
-				result = FModel.Context.VariableRegister;
+				result = (FModel == null ? Context : FModel.Context).VariableRegister;
 			}
 			return result;
 		}

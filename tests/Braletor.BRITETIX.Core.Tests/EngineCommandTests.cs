@@ -69,6 +69,17 @@ public class EngineCommandTests
     }
 
     [Fact]
+    public void ATempTableWithoutAModelReadsTheVariablesOfItsOwnContext()
+    {
+        TGSPTable t = (TGSPTable)BRITETIXEngine.Instance().CreateTempTable("Temp");
+        t.Mode = TGSPMode.gmDesign;
+        t.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkPrimaryKey).FieldName = "ID";
+        t.Mode = TGSPMode.gmRuntime;
+        t.ContextModel.RegisterVar("N", Braletor.GEP.Core.TGEPDataType.dtInteger).Value.AsInteger = 5;
+        Assert.Equal(10, t.EvalExpr("@N * 2").AsFloat);
+    }
+
+    [Fact]
     public void RuntimeTablesAreAddedMovedAndRemovedWithEventsAndAVeto()
     {
         TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t);
