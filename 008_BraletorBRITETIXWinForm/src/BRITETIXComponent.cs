@@ -560,6 +560,10 @@ namespace Braletor.BRITETIX.WinForm
             }
             try
             {
+                // Set before BeforeActive, so a BeforeActive handler that calls Active again
+                // returns at the guard above.
+                this._activing = true;
+
                 CancelEventArgs e1 = new CancelEventArgs(false);
 
                 this.OnBeforeActive(e1);
@@ -568,10 +572,6 @@ namespace Braletor.BRITETIX.WinForm
                 {
                     return;
                 }
-
-                // Set only after BeforeActive, so a BeforeActive handler that calls Active again
-                // is not blocked by this flag.
-                this._activing = true;
 
                 this.OnActive();
 

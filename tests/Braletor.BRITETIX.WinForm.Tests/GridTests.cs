@@ -73,6 +73,17 @@ public class GridTests
         return ds;
     }
 
+    [Fact]
+    public void DataSource_BeforeActiveHandlerCallingActiveIsNotReentered()
+    {
+        GSPDBDataSource ds = DataSource(CreateModel(), "Items");
+        int calls = 0;
+        ds.BeforeActive += (s, e) => { if (++calls < 3) ds.Active(); };
+        ds.Active();
+        Assert.Equal(1, calls);
+        Assert.True(ds.Actived);
+    }
+
     static GSPDBGrid Grid(GSPDBDataSource ds, string settingFile = null, bool tree = false)
     {
         Form form = new Form();
