@@ -600,6 +600,8 @@ namespace Braletor.BRITETIX.WinForm
             }
             try
             {
+                this._deactiving = true;
+
                 CancelEventArgs e1 = new CancelEventArgs(false);
 
                 this.OnBeforeDeactive(e1);
@@ -608,8 +610,6 @@ namespace Braletor.BRITETIX.WinForm
                 {
                     return;
                 }
-
-                this._deactiving = true;
 
                 this.OnDeactive();
 

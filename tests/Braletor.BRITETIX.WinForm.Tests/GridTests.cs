@@ -84,6 +84,18 @@ public class GridTests
         Assert.True(ds.Actived);
     }
 
+    [Fact]
+    public void DataSource_BeforeDeactiveHandlerCallingDeactiveIsNotReentered()
+    {
+        GSPDBDataSource ds = DataSource(CreateModel(), "Items");
+        ds.Active();
+        int calls = 0;
+        ds.BeforeDeactive += (s, e) => { if (++calls < 3) ds.Deactive(); };
+        ds.Deactive();
+        Assert.Equal(1, calls);
+        Assert.False(ds.Actived);
+    }
+
     static GSPDBGrid Grid(GSPDBDataSource ds, string settingFile = null, bool tree = false)
     {
         Form form = new Form();
