@@ -720,6 +720,7 @@ namespace Braletor.BRITETIX.WinForm
             }
             try
             {
+                this._activing = true;
                 System.ComponentModel.CancelEventArgs e = new System.ComponentModel.CancelEventArgs();
 
                 OnBeforeActive(e);
@@ -727,7 +728,6 @@ namespace Braletor.BRITETIX.WinForm
                 {
                     return;
                 }
-                this._activing = true;
 
                 OnActive();
                 Actived = true;
@@ -752,6 +752,7 @@ namespace Braletor.BRITETIX.WinForm
             }
             try
             {
+                this._deactiving = true;
                 CancelEventArgs e = new CancelEventArgs();
 
                 OnBeforeDeactive(e);
@@ -760,7 +761,6 @@ namespace Braletor.BRITETIX.WinForm
                 {
                     return;
                 }
-                this._deactiving = true;
 
                 OnDeactive();
                 Actived = false;

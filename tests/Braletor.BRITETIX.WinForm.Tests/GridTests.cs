@@ -96,6 +96,20 @@ public class GridTests
         Assert.False(ds.Actived);
     }
 
+    [Fact]
+    public void DataSet_BeforeActiveAndBeforeDeactiveHandlersCallingAgainAreNotReentered()
+    {
+        BRITETIXDatabase db = new BRITETIXDatabase { Model = CreateModel(), DatabaseName = "Cfg" };
+        BRITETIXDataSet set = new BRITETIXDataSet { ViewProvider = new BRITETIXTable { Database = db, TableName = "Items" } };
+        int active = 0, deactive = 0;
+        set.BeforeActive += (s, e) => { if (++active < 3) set.Active(); };
+        set.BeforeDeactive += (s, e) => { if (++deactive < 3) set.Deactive(); };
+        set.Active();
+        Assert.Equal(1, active);
+        set.Deactive();
+        Assert.Equal(1, deactive);
+    }
+
     static GSPDBGrid Grid(GSPDBDataSource ds, string settingFile = null, bool tree = false)
     {
         Form form = new Form();
