@@ -342,6 +342,9 @@ namespace Braletor.BRITETIX.WinForm
             set
             {
                 if (_dataSource == value) return;
+                // The observer leaves the old source here; Rebuild attaches it to the new one.
+                if (Actived)
+                    UnBind();
                 DetachDataSourceEvents();
                 _dataSource = value;
                 AttachDataSourceEvents();

@@ -110,6 +110,25 @@ public class GridTests
         Assert.Equal(1, deactive);
     }
 
+    [Fact]
+    public void TreeView_DataSourceChangedWhileActiveFollowsTheNewSource()
+    {
+        BRITETIXModelProxy model = CreateModel();
+        GSPDBDataSource items = DataSource(model, "Items"), tree = DataSource(model, "Tree");
+        using (Form form = new Form())
+        {
+            GSPDBTreeView view = new GSPDBTreeView { DataSource = items };
+            view.DisplayExprList.Add(new BRITETIXTreeViewDisplayExprItem { DisplayExpr = "Name" });
+            form.Controls.Add(view);
+            form.Show();
+            view.Active();
+            view.DataSource = tree;
+            Assert.Equal("r", view.Nodes[0].Text);
+            tree.Last();
+            Assert.Equal("c2", view.SelectedNode.Text);
+        }
+    }
+
     static GSPDBGrid Grid(GSPDBDataSource ds, string settingFile = null, bool tree = false)
     {
         Form form = new Form();
