@@ -532,4 +532,30 @@ public class WinFormTests
         Assert.Equal(3, ds.RowNodes.Count);
         Assert.Equal("B", ds.RowNodes[2].RecordIntf.GetAsString("Name"));
     }
+
+    [Fact]
+    public void Actions_CutAnsweredNoLeavesTheRecordAndTheClipboard()
+    {
+        BRITETIXModelProxy model = new BRITETIXModelProxy { ModelIntf = CreateModel() };
+        GSPDBDataSource ds = new GSPDBDataSource { ModelProvider = model };
+        ds.ViewProviders.Add(new BRITETIXViewProviderItem { ViewProvider = Table(model, "Orders") });
+        ds.Active();
+        BRITETIXCutAction cut = new BRITETIXCutAction { DataSource = ds, PersistentStyle = PersistentStyle.psFromDFM, ConfirmMsg = "Cut?" };
+        cut.PersistentValue = OrdersRule;
+        ds.Last();
+        Clipboard.SetText("kept");
+        using (Timer no = new Timer { Interval = 100 })
+        {
+            no.Tick += (s, e) =>
+            {
+                foreach (Form form in new System.Collections.ArrayList(Application.OpenForms))
+                    if (form is MsgBox)
+                        form.DialogResult = DialogResult.No;
+            };
+            no.Start();
+            cut.Execute();
+        }
+        Assert.Equal(2, ds.RowNodes.Count);
+        Assert.Equal("kept", Clipboard.GetText());
+    }
 }

@@ -93,11 +93,12 @@ namespace Braletor.BRITETIX.WinForm.Actions
         /// <param name="e">该事件的参数</param>
         override protected void OnExecuteTarget(object sender, EventArgs e)
         {
-            base.OnExecuteTarget(sender, e);
-            // An empty confirmation message skips the dialog; otherwise only a Yes answer cuts.
+            // An empty confirmation message skips the dialog; otherwise only a Yes answer copies
+            // and cuts, so a No leaves the clipboard as it was.
             if (String.IsNullOrEmpty(ConfirmMsg) ||
                 MsgBox.ConfirmDlgYesNo(ConfirmMsg) == DialogResult.Yes)
             {
+                base.OnExecuteTarget(sender, e);
                 // IsTree decides whether the cut acts as a tree.
                 Operator.Cut(DataSource.Cursor, ClipbrdRule, IsTree);
             }
