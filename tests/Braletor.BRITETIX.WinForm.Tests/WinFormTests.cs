@@ -517,6 +517,32 @@ public class WinFormTests
         Assert.Equal("B", orders.GetRecords(2).GetAsString("Name"));
     }
 
+    static BRITETIXClipbrdRule LoadRule(string xml)
+    {
+        BRITETIXClipbrdRule rule = new BRITETIXClipbrdRule();
+        IXMLDocument doc = XMLUtils.Create(false);
+        doc.XML = xml;
+        rule.LoadFromXML(doc);
+        return rule;
+    }
+
+    [Fact]
+    public void ClipboardExecuter_ABeforePasteHandlerVetoesThePaste()
+    {
+        BRITETIXModelProxy model = new BRITETIXModelProxy { ModelIntf = CreateModel() };
+        IGSPTable orders = model.ModelIntf.GetDatabases(0).TableByName("Orders");
+        BRITETIXClipbrdRule rule = LoadRule(OrdersRule);
+        TGSPClipbrdExecuter executer = new TGSPClipbrdExecuter();
+        executer.OnBeforePasteFromClipbrd += (s, e) => e.CanPaste = false;
+        using (System.IO.MemoryStream stream = new System.IO.MemoryStream())
+        {
+            executer.DoCopy(0, orders.GetRecords(1), rule, stream);
+            stream.Position = 0;
+            executer.DoPaste(0, orders, -1, stream);
+        }
+        Assert.Equal(2, orders.RecordCount);
+    }
+
     [Fact]
     public void Actions_CopyAndPasteARecordByAClipboardRule()
     {

@@ -287,9 +287,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Clipboard
                 this._curClipbrdRule.LoadFromStream(copyStream);
                 this._curClipbrdRule.RefModel = model;
                 canPaste = true;
-                // canPaste is passed by value into the event args and is never read back. A
-                // handler cannot veto the paste through this call, so the return below never
-                // fires.
+                // A handler of the before-paste event can veto the paste by clearing CanPaste.
                 DoBeforePasteFromClipbrd(this._curClipbrdRule, model, ref canPaste);
                 if (!canPaste)
                 {
@@ -407,6 +405,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Clipboard
                 TGSPBeforePasteFromClipbrdEventArgs args = new TGSPBeforePasteFromClipbrdEventArgs(subModel, rule,
                                                                                          canPaste);
                 OnBeforePasteFromClipbrd(this, args);
+                canPaste = args.CanPaste;
             }
         }
 
