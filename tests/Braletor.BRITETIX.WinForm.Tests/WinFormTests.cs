@@ -543,6 +543,27 @@ public class WinFormTests
         Assert.Equal(2, orders.RecordCount);
     }
 
+    // Orders gets a nested table field Items. A rule on Orders listing "*" or "Items" gives the
+    // transfer rule a source and a target table for it, named like the nested table schema.
+    [Fact]
+    public void ClipboardRule_NamesTheTransferTablesOfANestedTable()
+    {
+        IGSPModel model = CreateModel();
+        model.Mode = TGSPMode.gmDesign;
+        IGSPTable orders = model.GetDatabases(0).TableByName("Orders");
+        IGSPNestedTableFieldSchema items = (IGSPNestedTableFieldSchema)AddField(orders, TGSPFieldKind.fkNestedTable, "Items", TGSPDataType.dtTable);
+        items.NestedTableSchema.FieldSchemas.Add(TGSPFieldKind.fkPrimaryKey).FieldName = "ID";
+        model.Mode = TGSPMode.gmRuntime;
+        BRITETIXClipbrdRule rule = LoadRule(OrdersRule.Replace(">Name<", ">*<"));
+        rule.RefModel = model;
+        Braletor.BRITETIX.WinForm.Actions.Transfer.Rule.BRITETIXDataTransferRule transfer = rule.BuildDataTransferRule();
+        Assert.Equal("Cfg.Orders.Items", transfer.SourceTables[1].FullName);
+        Assert.Equal("Cfg.Orders.Items", transfer.TargetTables[1].FullName);
+        rule = LoadRule(OrdersRule.Replace(">Name<", ">Items<"));
+        rule.RefModel = model;
+        Assert.Equal("Cfg.Orders.Items", rule.BuildDataTransferRule().SourceTables[1].FullName);
+    }
+
     [Fact]
     public void Actions_CopyAndPasteARecordByAClipboardRule()
     {

@@ -280,12 +280,12 @@ namespace Braletor.BRITETIX.WinForm.Actions.Clipboard
                                 { continue; }
                                 BRITETIXSourceTable t1 = new BRITETIXSourceTable();
                                 BRITETIXDataTransferRule1.SourceTables.Add(t1);
-                                _databaseName = Tables[i].DatabaseName;
-                                _tableName = Tables[i].TableName + '.' + fieldName;//假定嵌套字段为数据表，通配符根据数据表规则进行数据导入导出
+                                t1.DatabaseName = Tables[i].DatabaseName;
+                                t1.TableName = Tables[i].TableName + '.' + fieldName;//假定嵌套字段为数据表，通配符根据数据表规则进行数据导入导出
                                 BRITETIXTargetTable tt1 = new BRITETIXTargetTable();
                                 BRITETIXDataTransferRule1.TargetTables.Add(tt1);
-                                _databaseName = Tables[i].DatabaseName;
-                                _tableName = Tables[i].TableName + '.' + fieldName;
+                                tt1.DatabaseName = Tables[i].DatabaseName;
+                                tt1.TableName = Tables[i].TableName + '.' + fieldName;
                                 BRITETIXTableRule tableRule1 = new BRITETIXTableRule(BRITETIXDataTransferRule1.TableRules);
                                 BRITETIXDataTransferRule1.TableRules.Add(tableRule1);
                                 tableRule1.SourceTable = BRITETIXDataTransferRule1.SourceTables[BRITETIXDataTransferRule1.SourceTables.Count - 1];
@@ -300,12 +300,12 @@ namespace Braletor.BRITETIX.WinForm.Actions.Clipboard
                     {
                         BRITETIXSourceTable t1 = new BRITETIXSourceTable();
                         BRITETIXDataTransferRule1.SourceTables.Add(t1);
-                        _databaseName = Tables[i].DatabaseName;
-                        _tableName = Tables[i].TableName + '.' + field.FieldName;
+                        t1.DatabaseName = Tables[i].DatabaseName;
+                        t1.TableName = Tables[i].TableName + '.' + field.FieldName;
                         BRITETIXTargetTable tt1 = new BRITETIXTargetTable();
                         BRITETIXDataTransferRule1.TargetTables.Add(tt1);
-                        _databaseName = Tables[i].DatabaseName;
-                        _tableName = Tables[i].TableName + '.' + field.FieldName;
+                        tt1.DatabaseName = Tables[i].DatabaseName;
+                        tt1.TableName = Tables[i].TableName + '.' + field.FieldName;
                         BRITETIXTableRule tableRule1 = new BRITETIXTableRule(BRITETIXDataTransferRule1.TableRules);
                         BRITETIXDataTransferRule1.TableRules.Add(tableRule1);
                         tableRule1.SourceTable = BRITETIXDataTransferRule1.SourceTables[BRITETIXDataTransferRule1.SourceTables.Count - 1];
