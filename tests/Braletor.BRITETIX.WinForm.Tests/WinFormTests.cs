@@ -544,7 +544,8 @@ public class WinFormTests
     }
 
     // Orders gets a nested table field Items. A rule on Orders listing "*" or "Items" gives the
-    // transfer rule a source and a target table for it, named like the nested table schema.
+    // transfer rule a source and a target table for it, named like the nested table schema, and a
+    // table rule with one record rule of its own.
     [Fact]
     public void ClipboardRule_NamesTheTransferTablesOfANestedTable()
     {
@@ -559,9 +560,13 @@ public class WinFormTests
         Braletor.BRITETIX.WinForm.Actions.Transfer.Rule.BRITETIXDataTransferRule transfer = rule.BuildDataTransferRule();
         Assert.Equal("Cfg.Orders.Items", transfer.SourceTables[1].FullName);
         Assert.Equal("Cfg.Orders.Items", transfer.TargetTables[1].FullName);
+        Assert.Equal(1, transfer.TableRules[0].RecordRules.Count);
+        Assert.Equal(1, transfer.TableRules[1].RecordRules.Count);
         rule = LoadRule(OrdersRule.Replace(">Name<", ">Items<"));
         rule.RefModel = model;
-        Assert.Equal("Cfg.Orders.Items", rule.BuildDataTransferRule().SourceTables[1].FullName);
+        transfer = rule.BuildDataTransferRule();
+        Assert.Equal("Cfg.Orders.Items", transfer.SourceTables[1].FullName);
+        Assert.Equal(1, transfer.TableRules[1].RecordRules.Count);
     }
 
     [Fact]

@@ -261,8 +261,8 @@ namespace Braletor.BRITETIX.WinForm.Actions.Clipboard
                 tableRule.RecordRules.Add(recordRule);
                 BuildFieldRules(recordRule.FieldRules, Tables[i]);
 
-                // Nested-table fields are added as extra record rules, either expanded from a
-                // wildcard or listed explicitly. Their rules copy every field ("*").
+                // Nested-table fields, expanded from a wildcard or listed explicitly, each get a
+                // table rule of their own, whose one record rule copies every field ("*").
                 for (int k = 0; k < Tables[i].Fields.Count; k++)
                 {
                     TGSPClipbrdField field = Tables[i].Fields[k];
@@ -291,7 +291,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Clipboard
                                 tableRule1.SourceTable = BRITETIXDataTransferRule1.SourceTables[BRITETIXDataTransferRule1.SourceTables.Count - 1];
                                 tableRule1.TargetTable = BRITETIXDataTransferRule1.TargetTables[BRITETIXDataTransferRule1.TargetTables.Count - 1];
                                 BRITETIXRecordRule recordRule1 = new BRITETIXRecordRule();
-                                tableRule.RecordRules.Add(recordRule1);
+                                tableRule1.RecordRules.Add(recordRule1);
                                 BuildNestedTableFieldRules(recordRule1.FieldRules, field);
                             }
                         }
@@ -311,7 +311,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Clipboard
                         tableRule1.SourceTable = BRITETIXDataTransferRule1.SourceTables[BRITETIXDataTransferRule1.SourceTables.Count - 1];
                         tableRule1.TargetTable = BRITETIXDataTransferRule1.TargetTables[BRITETIXDataTransferRule1.TargetTables.Count - 1];
                         BRITETIXRecordRule recordRule1 = new BRITETIXRecordRule();
-                        tableRule.RecordRules.Add(recordRule1);
+                        tableRule1.RecordRules.Add(recordRule1);
                         BuildNestedTableFieldRules(recordRule1.FieldRules, field);
                     }
                 }
