@@ -677,10 +677,10 @@ namespace Braletor.BRITETIX.Core
       BRITETIXHelper.WriteStrToXML(node, "a:ExtPropDefs", _extPropDefs.AsString, null);
       BRITETIXHelper.WriteBoolToXML(node, "a:CommandEnable", _commandEnable, true);
       BRITETIXHelper.WriteBoolToXML(node, "a:ApplyUpdateEnable", _applyUpdateEnable, true);
-      BRITETIXHelper.WriteBoolToXML(node, "a:IsPropTable", _isPropTable, true);
+      BRITETIXHelper.WriteBoolToXML(node, "a:IsPropTable", _isPropTable, false);
       BRITETIXHelper.WriteStrToXML(node, "a:SortFieldNames", _sortFieldNames.AsString, null);
-      BRITETIXHelper.WriteBoolToXML(node, "a:DiscardMacroDefs", _discardMacroDefs, true);
-      BRITETIXHelper.WriteBoolToXML(node, "a:IsIntersectionSet", _isIntersectionSet, true);
+      BRITETIXHelper.WriteBoolToXML(node, "a:DiscardMacroDefs", _discardMacroDefs, false);
+      BRITETIXHelper.WriteBoolToXML(node, "a:IsIntersectionSet", _isIntersectionSet, false);
       if (!IsNewTable)
       {
         BRITETIXHelper.WriteStrToXML(node, "a:Filter", _filter, null);

@@ -374,4 +374,22 @@ public class EngineTests
             File.Delete(file);
         }
     }
+
+    // A sub-model's table flags set to true survive a save to XML and a load.
+    [Fact]
+    public void SubModelInfoXml_KeepsTrueTableFlags()
+    {
+        TGSPSubModelInfo info = (TGSPSubModelInfo)BRITETIXEngine.Instance().CreateSubModelInfo();
+        TGSPSubModelTableInfo table = info.TableInfos.Add("Cfg", "ElementType");
+        table.IsPropTable = true;
+        table.DiscardMacroDefs = true;
+        table.IsIntersectionSet = true;
+        Braletor.Common.Xml.IXMLDocument doc = Braletor.Common.Xml.XMLUtils.Create(true, true);
+        info.SaveToXML(doc);
+        TGSPSubModelInfo copy = (TGSPSubModelInfo)BRITETIXEngine.Instance().CreateSubModelInfo();
+        copy.LoadFromXML(doc);
+        Assert.True(copy.TableInfos[0].IsPropTable);
+        Assert.True(copy.TableInfos[0].DiscardMacroDefs);
+        Assert.True(copy.TableInfos[0].IsIntersectionSet);
+    }
 }
