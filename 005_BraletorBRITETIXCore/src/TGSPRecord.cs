@@ -4305,12 +4305,12 @@ namespace Braletor.BRITETIX.Core
 
         public byte[] GetAsBlob(string AFieldName)
         {
-            return this.GetAsBlob(AFieldName);
+            return this.FieldByName(AFieldName).AsBlob;
         }
 
         public void SetAsBlob(string AFieldName, byte[] AValue)
         {
-            this.SetAsBlob(AFieldName, AValue);
+            this.FieldByName(AFieldName).AsBlob = AValue;
         }
 
         public IGSPField FieldByName(string AFieldName)

@@ -164,6 +164,20 @@ public class EngineTests
         Assert.Equal("Wall", t[0].GetAsString("Name"));
     }
 
+    // A blob field set and read by its name.
+    [Fact]
+    public void Edit_BlobFieldByName()
+    {
+        IGSPTable t = BRITETIXEngine.Instance().CreateTempTable("Temp");
+        t.Mode = TGSPMode.gmDesign;
+        AddField(t, TGSPFieldKind.fkPrimaryKey, "ID", TGSPDataType.dtLongInt);
+        AddField(t, TGSPFieldKind.fkNormalData, "Data", TGSPDataType.dtBlob);
+        t.Mode = TGSPMode.gmRuntime;
+        IGSPRecord r = t.NewRecord();
+        r.SetAsBlob("Data", new byte[] { 1, 2, 3 });
+        Assert.Equal(new byte[] { 1, 2, 3 }, r.GetAsBlob("Data"));
+    }
+
     [Theory]
     [InlineData(false, false)]
     [InlineData(true, true)]
