@@ -44,9 +44,9 @@ namespace Braletor.BRITETIX.Core
             set
             {
                 // Changing the type replaces the value with a new, null one of that type, so the
-                // previous value is lost. The owner chain must reach an engine, so an owner is
-                // needed.
-                _value = _owner._owner.FGEPEngine.DataTypeCenter.CreateData((byte)value);
+                // previous value is lost. The engine comes through the owner chain, or is the
+                // engine's default one when there is no owner.
+                _value = (_owner != null ? _owner._owner.FGEPEngine : BRITETIXEngine.Instance().DefaultGEPEngine).DataTypeCenter.CreateData((byte)value);
                 _value.IsNull = true;
             }
         }
@@ -132,8 +132,8 @@ namespace Braletor.BRITETIX.Core
         }
 
         /// <summary>
-        /// This constructor sets no owner, but the DataType setter reaches the engine through the
-        /// owner.
+        /// This constructor sets no owner, so the DataType setter takes the engine's default GEP
+        /// engine.
         /// </summary>
         public TGSPSubModelParameter(string code, int dataType)
         {

@@ -406,4 +406,13 @@ public class EngineTests
         Assert.True(copy.TableInfos[0].DiscardMacroDefs);
         Assert.True(copy.TableInfos[0].IsIntersectionSet);
     }
+
+    // A sub-model parameter made without an owner list takes the engine's data types.
+    [Fact]
+    public void SubModelParameterWithoutOwner()
+    {
+        TGSPSubModelParameter p = new TGSPSubModelParameter("MinQty", TGEPDataType.dtInteger);
+        p.AsInteger = 2;
+        Assert.Equal(2, p.Value.AsInteger);
+    }
 }
