@@ -79,7 +79,10 @@ namespace Braletor.BRITETIX.Core
                       }
                       break;
                   case TGSPBaseDataType.bdtInteger:
-                      if (AFromFieldSchema.BaseDataType == TGSPBaseDataType.bdtInteger)
+                      // A float source is written through the field's conversion, which takes a
+                      // whole value (3.0 gives 3) and rejects a fraction with an engine error.
+                      if (AFromFieldSchema.BaseDataType == TGSPBaseDataType.bdtInteger ||
+                          AFromFieldSchema.BaseDataType == TGSPBaseDataType.bdtFloat)
                       {
                           lToField.Value = AFromRecord[AFromFieldSchema.Index].Value;
                       }

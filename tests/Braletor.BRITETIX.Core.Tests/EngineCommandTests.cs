@@ -162,6 +162,15 @@ public class EngineCommandTests
     }
 
     [Fact]
+    public void AnIntegerUnionColumnTakesAWholeFloatFromALaterSelect()
+    {
+        TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t);
+        AddRecord(t, 2, "a");
+        TGSPTable r = m.ExecuteSQL("select Qty as Q from T union all select Qty * 1.5 as Q from T", false);
+        Assert.Equal(3, r[1].GetAsInteger("Q"));
+    }
+
+    [Fact]
     public void AUnionOfAKeyColumnWithAPlainColumnKeepsEveryRow()
     {
         TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t);
