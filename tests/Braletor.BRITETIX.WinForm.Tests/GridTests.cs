@@ -74,25 +74,17 @@ public class GridTests
     }
 
     [Fact]
-    public void DataSource_BeforeActiveHandlerCallingActiveIsNotReentered()
+    public void DataSource_BeforeActiveAndBeforeDeactiveHandlersCallingAgainAreNotReentered()
     {
         GSPDBDataSource ds = DataSource(CreateModel(), "Items");
-        int calls = 0;
-        ds.BeforeActive += (s, e) => { if (++calls < 3) ds.Active(); };
+        int active = 0, deactive = 0;
+        ds.BeforeActive += (s, e) => { if (++active < 3) ds.Active(); };
+        ds.BeforeDeactive += (s, e) => { if (++deactive < 3) ds.Deactive(); };
         ds.Active();
-        Assert.Equal(1, calls);
+        Assert.Equal(1, active);
         Assert.True(ds.Actived);
-    }
-
-    [Fact]
-    public void DataSource_BeforeDeactiveHandlerCallingDeactiveIsNotReentered()
-    {
-        GSPDBDataSource ds = DataSource(CreateModel(), "Items");
-        ds.Active();
-        int calls = 0;
-        ds.BeforeDeactive += (s, e) => { if (++calls < 3) ds.Deactive(); };
         ds.Deactive();
-        Assert.Equal(1, calls);
+        Assert.Equal(1, deactive);
         Assert.False(ds.Actived);
     }
 

@@ -37,15 +37,10 @@ public class CommonTests
     }
 
     [Fact]
-    public void XmlString_EncodeDecodeKeepsLineBreaks()
+    public void XmlString_EncodeDecodeKeepsLineBreaksAndEntityText()
     {
         Assert.Equal("a\nb", XMLUtils.DecodeXMLString(XMLUtils.EncodeXMLString("a\nb", true), true));
         Assert.Equal("a\r\nb", XMLUtils.DecodeXMLString(XMLUtils.EncodeXMLString("a\r\nb", true), true));
-    }
-
-    [Fact]
-    public void XmlString_EncodeDecodeKeepsEntityText()
-    {
         Assert.Equal("a &lt; b", XMLUtils.DecodeXMLString(XMLUtils.EncodeXMLString("a &lt; b", false), false));
     }
 
