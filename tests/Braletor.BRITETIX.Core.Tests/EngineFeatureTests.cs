@@ -439,6 +439,8 @@ public class EngineFeatureTests
         Assert.Empty(o.Log);
         m.EndLockObservers();
         Assert.NotEmpty(o.Log);
+        // The view's wrapper disposes the view from its finalizer, so it must outlive the checks.
+        GC.KeepAlive(view);
     }
 
     [Fact]
