@@ -2231,11 +2231,16 @@ namespace Braletor.GEP.Core
                             {
                                 if (Simplify_DoApplyNotOp(ANode.RightChild, out ATransNode, oSimplifyOps))
                                 {
-                                    Result = ATransNode;
+                                    // The NOT is gone; the exposed subtree may itself be a NOT that
+                                    // is removed in turn, so its simplified form is the result.
+                                    Result = Simplify_DoSimplifyNotOp(ATransNode, oSimplifyOps);
                                 }
-                                // The result is discarded; any changes are made in place on that
-                                // subtree.
-                                Simplify_DoSimplifyNotOp(ATransNode, oSimplifyOps);
+                                else
+                                {
+                                    // The NOT stays; its operand is not a NOT, so any changes are
+                                    // made in place on that subtree.
+                                    Simplify_DoSimplifyNotOp(ATransNode, oSimplifyOps);
+                                }
                             }
                         }
                     }

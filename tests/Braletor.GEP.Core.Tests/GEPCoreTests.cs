@@ -92,6 +92,9 @@ public class GEPCoreTests
         IGEPParser p = Parse("Not ((a > 1) And (s = 'x') Or Not b)");
         p.Simplify();
         Assert.Equal("((a <= 1) Or (s <> 'x')) And b", p.GetExpression());
+        p = Parse("Not Not Not ((a > 1) And b)");
+        p.Simplify();
+        Assert.Equal("(a <= 1) Or Not b", p.GetExpression());
         p = Parse("IIF(1 > 2, a, a * 2) + (1 + 2)");
         p.Simplify();
         Assert.Equal("a * 2 + 3", p.GetExpression());
