@@ -57,6 +57,18 @@ public class CommonTests
         parser.SymbolPrefix = '@';
         parser.TransTokens((sender, e) => e.Token = e.Token == "@p" ? "42" : e.Token);
         Assert.Equal("begin x := 42; // @p\n end", parser.Text);
+
+        // A blank body gives empty text, ending just before its start.
+        parser = TGrandTextParser.CreateTextParser("Begin x End; Begin \n End;", TGTPOption.tpoBeginEndBlock);
+        parser.ReadNext();
+        Assert.Equal("x", parser.ExtractBeginEndBlock().Text);
+        parser.ReadNext();
+        parser.ReadNext();
+        TextBlock block = parser.ExtractBeginEndBlock();
+        Assert.Equal(new object[] { 21, 20, "" }, new object[] { block.Start, block.End, block.Text });
+        int start, end;
+        Assert.Equal("", parser.ExtractBeginEndBlock(out start, out end));
+        Assert.Equal(new[] { 21, 20 }, new[] { start, end });
     }
 
     [Fact]

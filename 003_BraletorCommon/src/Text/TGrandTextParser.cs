@@ -828,7 +828,10 @@ namespace Braletor.Common.Text
                     this._position = this._tokenEndPos - 4;
                 else
                     this._position = this._tokenEndPos - 3;
-                DoSkipBackwardSpaceChar();
+                // A blank body leaves the position just before Start, so End is Start - 1 and
+                // the text is empty.
+                if (this._position >= result.Start)
+                    DoSkipBackwardSpaceChar();
                 result.End = this._position;
                 result.Text = Text.Substring(result.Start, result.End - result.Start + 1);
             }
@@ -865,7 +868,8 @@ namespace Braletor.Common.Text
                 else
                     this._position = this._tokenEndPos - 3;
 
-                DoSkipBackwardSpaceChar();
+                if (this._position >= AStartPos)
+                    DoSkipBackwardSpaceChar();
                 AEndPos = this._position;
 
                 return this.Text.Substring(AStartPos, AEndPos - AStartPos + 1);
