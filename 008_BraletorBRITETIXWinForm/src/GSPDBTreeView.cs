@@ -850,16 +850,16 @@ namespace Braletor.BRITETIX.WinForm
         }
 
         /// <summary>
-        /// 获取父节点下的最后一个节点
+        /// 获取与该节点同层的最后一个节点下的最后一个节点（传入第一个顶层节点即得整棵树的最后一个节点）
         /// </summary>
-        /// <param name="parent">父节点参数</param>
+        /// <param name="parent">起始节点参数</param>
         /// <returns></returns>
         public TreeNode GetLastNode(TreeNode parent)
         {
             TreeNode last = null,temp=null;
             if (Nodes.Count > 0)
             {
-               temp = parent.FirstNode;
+               temp = parent;
                for(last= temp.NextNode; last != null; last = temp.NextNode)
                {
                    temp = last;

@@ -121,6 +121,27 @@ public class GridTests
         }
     }
 
+    [Fact]
+    public void TreeView_LastNodeIsTheLastNodeOfTheTree()
+    {
+        BRITETIXModelProxy model = CreateModel();
+        IGSPTable table = model.ModelIntf.Find("Cfg").Tables.Find("Tree");
+        IGSPRecord s = table.NewRecord();
+        table.Append(s);
+        s.SetAsString("Name", "s");
+        using (Form form = new Form())
+        {
+            GSPDBTreeView view = new GSPDBTreeView { DataSource = DataSource(model, "Items") };
+            view.DisplayExprList.Add(new BRITETIXTreeViewDisplayExprItem { DisplayExpr = "Name" });
+            form.Controls.Add(view);
+            form.Show();
+            view.Active();
+            Assert.Equal("B", view.GetLastNode(view.Nodes[0]).Text); // the first node has no children
+            view.DataSource = DataSource(model, "Tree");
+            Assert.Equal("s", view.GetLastNode(view.Nodes[0]).Text); // not c2, the last node under r
+        }
+    }
+
     static GSPDBGrid Grid(GSPDBDataSource ds, string settingFile = null, bool tree = false)
     {
         Form form = new Form();
