@@ -174,6 +174,16 @@ public class GridTests
     }
 
     [Fact]
+    public void Grid_DropDownItemSelectedInADataCellIsHandedItsField()
+    {
+        GSPDBGrid grid = Grid(DataSource(CreateModel(), "Items"));
+        IGSPField field = null;
+        grid.DropDownListSelectedEvents += (s, e) => field = e.Field;
+        ((IGrandFilterGridCallBack)grid).PartDropDownListSelected(TGridPart.gpBody, 2, 1, "A");
+        Assert.Equal("Name", field?.FieldSchema.FieldName);
+    }
+
+    [Fact]
     public void Grid_ColumnTurnedFromLabelBackToFieldIsFocusableAgain()
     {
         GSPDBGrid grid = Grid(DataSource(CreateModel(), "Items"));

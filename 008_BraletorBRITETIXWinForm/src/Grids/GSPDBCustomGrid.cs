@@ -992,7 +992,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
 			try
 			{
 				IGSPField field = null;
-				if( _GridHandler.GetIsTotal(ACol, ARow) )
+				if( !_GridHandler.GetIsTotal(ACol, ARow) )
 					field = _GridHandler.GetField(ACol,ARow,GSPDBFieldSettingType.gftEdit) ;
 				OnDropDownListSelected(ACol,ARow,field,record,ASelItem) ;		
 			}
