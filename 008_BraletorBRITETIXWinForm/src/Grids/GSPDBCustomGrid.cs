@@ -3715,7 +3715,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
                 if (ARow - HeaderGrid.RowCount >= 0)
                     return NativeGrid.GetMergeRect(ACol, ARow - HeaderGrid.RowCount);
                 else
-                    return NativeGrid.GetMergeRect(ACol, ARow);
+                    return NativeGrid.HeaderGrid.GetMergeRect(ACol, ARow);
             }
         }
 
