@@ -256,7 +256,7 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
 #if false // 005 has no Guid, NText or XML type
 			if (ADataType == TGSPDataType.dtGuid)
 			{
-				result = 12;
+				result = 32;
 			}
 			else
 			{
