@@ -194,6 +194,14 @@ public class GQLTests
         Assert.Equal("SELECT V1.Code, dbo.F2(V1.Amount) AS X FROM V1;", sql);
     }
 
+    // A rule's EXISTS or NOT EXISTS stays as written through a copy.
+    [Fact]
+    public void RuleStatement_KeepsExistsOrNotExists()
+    {
+        TGQLStatements s = Parse("CREATE CONSTRAINT RULE R1 ON Orders AS EXISTS(SELECT ID FROM Customer WHERE Customer.ID = Orders.CustID) MESSAGE 'x';");
+        Assert.Contains("AS  EXISTS(", s[0].Clone().AsString);
+    }
+
     [Fact]
     public void StatTypeKeywords_AsTheGridFilterReadsThem()
     {

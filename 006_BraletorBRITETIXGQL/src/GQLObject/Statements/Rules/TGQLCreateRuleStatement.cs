@@ -500,6 +500,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Rules
                 this._constraint = null;
             else
                 this.Constraint = rule.Constraint.Clone() as TGQLStatement;
+            this.Exists = rule.Exists;
 
             //约束、修改规则中存在Fields
             this.Fields.Assign(rule.Fields);
