@@ -194,12 +194,15 @@ public class GQLTests
         Assert.Equal("SELECT V1.Code, dbo.F2(V1.Amount) AS X FROM V1;", sql);
     }
 
-    // A rule's EXISTS or NOT EXISTS stays as written through a copy.
+    // A rule's EXISTS or NOT EXISTS stays as written through a copy and through printing.
     [Fact]
     public void RuleStatement_KeepsExistsOrNotExists()
     {
         TGQLStatements s = Parse("CREATE CONSTRAINT RULE R1 ON Orders AS EXISTS(SELECT ID FROM Customer WHERE Customer.ID = Orders.CustID) MESSAGE 'x';");
         Assert.Contains("AS  EXISTS(", s[0].Clone().AsString);
+        s = Parse("CREATE CONSTRAINT RULE R1 ON Orders AS NOT EXISTS(Amount > 0) MESSAGE 'x';");
+        Assert.Contains("AS NOT EXISTS(  Amount > 0", Parse(s.AsString).AsString);
+        Assert.Contains("AS Amount > 0", Parse("CREATE CONSTRAINT RULE R1 ON Orders AS Amount > 0 MESSAGE 'x';").AsString);
     }
 
     [Fact]

@@ -352,6 +352,7 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Rules
             bool notExists = string.Equals(word, "Not", StringComparison.OrdinalIgnoreCase);
             if (notExists)
                 word = parser.ReadNext();
+            Exists = true;
 
             if (string.Equals(word, "Exists", StringComparison.OrdinalIgnoreCase))
             {
@@ -368,8 +369,8 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Rules
                     // The step of 1 accounts for the stripped opening bracket when the source
                     // offset is passed to the constraint.
                     step = 1;
-                    // Exists is set only in the unwrapped EXISTS case. For a plain expression it
-                    // keeps its prior value.
+                    // In the unwrapped case Exists follows the NOT. For a plain expression it
+                    // stays true.
                     Exists = !notExists;
                 }
             }
@@ -429,9 +430,9 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Statements.Rules
             }
             if (Constraint != null)
             {
-                // An expression is written after AS as it stands. A Select is wrapped in EXISTS or
-                // NOT EXISTS according to Exists.
-                if (Constraint.GQLType == TGQLType.gtExpression)
+                // An expression is written after AS as it stands while Exists holds. A Select, or
+                // an expression under NOT, is wrapped in EXISTS or NOT EXISTS according to Exists.
+                if ((Constraint.GQLType == TGQLType.gtExpression) && Exists)
                 {
                     gqlsb.AppendLine(GEPUtils.Indent(indentSpace)).Append("AS ").Append(Constraint.AsString);
                 }
