@@ -125,6 +125,11 @@ public class GQLTests
         c.LoadFromFile(Path.Combine(dir, "a.gql"));
         Assert.Throws<EGSPGraphCircularRefError>(() => TGQLRefFiles.Expand(c, dir, null, null));
 
+        // A later GET of the same table adds its new fields and order-by items to the first.
+        TGQLStatements g = Parse("GET Code FROM Orders ORDER BY Code; GET Amount FROM Orders ORDER BY Amount, Code;");
+        TGQLRefFiles.Expand(g, dir, null, null);
+        Assert.Equal("GET Code, Amount FROM Orders ORDER BY Code, Amount;", OneLine(g.AsString));
+
         // GB2312 text (a Chinese comment) survives LoadFromFile, SaveToFile and the stream form.
         File.WriteAllText(Path.Combine(dir, "cn.gql"), "//订单\nSELECT ID FROM Orders;", Encoding.GetEncoding("GB2312"));
         TGQLStatements cn = new TGQLStatements(null);

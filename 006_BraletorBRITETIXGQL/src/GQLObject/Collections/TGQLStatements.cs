@@ -448,17 +448,10 @@ namespace Braletor.BRITETIX.GQL.GQLObject.Collections
             for (int i = 0; i < from.Count; i++)
             {
                 string key = from[i].Expression;
-                for (int j = 0; j < to.Count; j++)
-                {
-                    // An order-by item is copied only when the target already has an item whose
-                    // text matches the source expression. Source items with no such match are
-                    // dropped.
-                    if (to[j].AsString == key)
-                    {
-                        to.Items.Add(from.Items[i].Clone() as TGQLOrderBy);
-                        break;
-                    }
-                }
+                // An order-by item is copied only when the target has no item with the same
+                // expression, as the string lists above are merged.
+                if (to.IndexOf(key) == -1)
+                    to.Items.Add(from.Items[i].Clone() as TGQLOrderBy);
             }
         }
 
