@@ -2425,9 +2425,10 @@ namespace Braletor.BRITETIX.Core
                 if (j < i)
                 {
                     // Only records added by the union are removed from duplicate runs, so rows
-                    // that were already in the target always survive. The bound n >= j means the
-                    // first row of a run is also removed when it came from the union.
-                    for (n = i; n >= j; n--)
+                    // that were already in the target always survive. The bound n > j keeps the
+                    // first row of a run: equal rows sort by RecNo, so it is a row already in the
+                    // target if the run has one, else the first one the union added.
+                    for (n = i; n > j; n--)
                     {
                         if (AAddRecordHash.ContainsKey(AToTable[n]))
                         {

@@ -324,6 +324,8 @@ public class EngineFeatureTests
         TGSPTable sums = m.ExecuteSQL("insert into T (Qty, Name) values (4, 'a'); select Name, Sum(Qty) as S from T group by Name having S > 1", false);
         Assert.Equal(new[] { "a", "c" }, Names(sums));
         Assert.Equal(7, sums[0].GetAsFloat("S"));
+        // Both 'a' rows come from the second select: one of them stays.
+        Assert.Equal(new[] { "b", "a" }, Names(m.ExecuteSQL("select Name from T where Qty = 1 union select Name from T where Qty > 2", false)));
         m.ExecuteSQL("delete from T where Qty = 4", false);
 
         m.ExecuteSQL("update T set Qty = Qty + 10 where Name = 'b'; delete from T where Qty > 10", false);
