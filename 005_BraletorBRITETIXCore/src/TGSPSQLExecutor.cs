@@ -1536,13 +1536,13 @@ namespace Braletor.BRITETIX.Core
                                         oStatInfo.StatBuffer = GrandSysUtils.DoubleAdd(oStatInfo.StatBuffer, oCurrValue);
                                         break;
                                     case TGSPStatType.stMax:
-                                        if (GrandSysUtils.CompareValue(oStatInfo.StatBuffer, oCurrValue) == -1)
+                                        if (count[n] == 1 || GrandSysUtils.CompareValue(oStatInfo.StatBuffer, oCurrValue) == -1)
                                         {
                                             oStatInfo.StatBuffer = oCurrValue;
                                         }
                                         break;
                                     case TGSPStatType.stMin:
-                                        if (GrandSysUtils.CompareValue(oStatInfo.StatBuffer, oCurrValue) == 1)
+                                        if (count[n] == 1 || GrandSysUtils.CompareValue(oStatInfo.StatBuffer, oCurrValue) == 1)
                                         {
                                             oStatInfo.StatBuffer = oCurrValue;
                                         }

@@ -327,6 +327,11 @@ public class EngineFeatureTests
         // Both 'a' rows come from the second select: one of them stays.
         Assert.Equal(new[] { "b", "a" }, Names(m.ExecuteSQL("select Name from T where Qty = 1 union select Name from T where Qty > 2", false)));
         m.ExecuteSQL("delete from T where Qty = 4", false);
+        // A group whose first row is null takes Max and Min from its other rows only.
+        TGSPTable stats = NewModel(out TGSPTable g).ExecuteSQL("insert into T (Name) values ('n'); insert into T (Qty, Name) values (-5, 'n'); insert into T (Qty, Name) values (-2, 'n');"
+            + "insert into T (Name) values ('p'); insert into T (Qty, Name) values (5, 'p'); insert into T (Qty, Name) values (2, 'p');"
+            + "select Name, Max(Qty) as X, Min(Qty) as Y from T group by Name", false);
+        Assert.Equal(new[] { -2, -5, 5, 2 }, new[] { stats[0].GetAsInteger("X"), stats[0].GetAsInteger("Y"), stats[1].GetAsInteger("X"), stats[1].GetAsInteger("Y") });
 
         m.ExecuteSQL("update T set Qty = Qty + 10 where Name = 'b'; delete from T where Qty > 10", false);
         Assert.Equal(new[] { "a", "c" }, Names(t));
