@@ -338,10 +338,10 @@ namespace Braletor.BRITETIX.Core
         /// Removes one common term, AList1[AIndex], from the Or. If the term's parent is the Or
         /// item itself, the term takes the Or's place, the other branch is dropped, and true stops
         /// the loop. Otherwise the term is unlinked from both sides and the lists are relinked
-        /// around oNewItem.
+        /// around oNewItem. oNewItem returns the head of the rewritten expression.
         /// </summary>
         public bool DealWithOr_DealWithCommonExpr(List<TGSPLogicalExprItem> AList1, List<TGSPLogicalExprItem> AList2,
-                                                  Int32 AIndex, ref TGSPLogicalExprItem AItem, TGSPLogicalExprItem oNewItem)
+                                                  Int32 AIndex, ref TGSPLogicalExprItem AItem, ref TGSPLogicalExprItem oNewItem)
         {
             bool ret;
             TGSPLogicalExprItem P = AList1[AIndex];
@@ -441,7 +441,7 @@ namespace Braletor.BRITETIX.Core
             ret = AList1.Count > 0;
             for (Int32 I = 0; I < AList1.Count; I++)
             {
-                if (DealWithOr_DealWithCommonExpr(AList1, AList2, I, ref AItem, oItem))
+                if (DealWithOr_DealWithCommonExpr(AList1, AList2, I, ref AItem, ref oItem))
                 {
                     break;
                 }

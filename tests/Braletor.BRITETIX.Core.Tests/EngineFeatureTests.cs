@@ -254,6 +254,30 @@ public class EngineFeatureTests
         Assert.False(m.InUpdate());
     }
 
+    // (x And y) Or (x And z), as the prefix list Or, And, x, y, And, x, z, becomes x And (y Or z).
+    [Fact]
+    public void AnOrWithACommonTermIsRewrittenWithTheTermAtItsHead()
+    {
+        object[] values = { TGSPLogicalOperatorType.lotOr, TGSPLogicalOperatorType.lotAnd, "x", "y", TGSPLogicalOperatorType.lotAnd, "x", "z" };
+        TGSPLogicalExprItem[] items = new TGSPLogicalExprItem[values.Length];
+        for (int i = 0; i < values.Length; i++)
+        {
+            items[i] = new TGSPLogicalExprItem { ItemType = values[i] is string ? TGSPLogicalExprItemType.itData : TGSPLogicalExprItemType.itOperator, Value = values[i] };
+            if (i > 0)
+            {
+                items[i].Prev = items[i - 1];
+                items[i - 1].Next = items[i];
+            }
+        }
+        TGSPLogicalExprItem or = items[0], head = items[0];
+        Assert.False(new TGSPLogicalExprOptimal().DealWithOr_DealWithCommonExpr(new List<TGSPLogicalExprItem> { items[2] },
+            new List<TGSPLogicalExprItem> { items[5] }, 0, ref or, ref head));
+        List<object> list = new List<object>();
+        for (TGSPLogicalExprItem item = head; item != null; item = item.Next)
+            list.Add(item.Value);
+        Assert.Equal(new object[] { TGSPLogicalOperatorType.lotAnd, "x", TGSPLogicalOperatorType.lotOr, "y", "z" }, list);
+    }
+
     // The file log outlives the program: a model saved at the save point gets the edits back,
     // also when an undo before the save point started a new branch.
     [Fact]
