@@ -2531,6 +2531,9 @@ namespace CALMELIOExporterUtil
                     if (iData.GetDataPresent(DataFormats.Text))
                     {
                         dataElementProp.CurrentCell.Value = (string)iData.GetData(DataFormats.Text);
+                        // A value set by code raises no CellEndEdit, so the pasted text is stored
+                        // as a typed one would be.
+                        dataElementProp_CellEndEdit(dataElementProp, new DataGridViewCellEventArgs(dataElementProp.CurrentCell.ColumnIndex, dataElementProp.CurrentCell.RowIndex));
                     }
                 }
             }

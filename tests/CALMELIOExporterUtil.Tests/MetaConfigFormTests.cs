@@ -143,6 +143,28 @@ namespace CALMELIOExporterUtil.Tests
         }
 
         [Fact]
+        public void AnExpressionPastedByMenuOrCtrlVIsSaved()
+        {
+            string dir = NewRules();
+            using (MetaConfigForm form = OpenForm(dir))
+            {
+                DataGridView families = Field<DataGridView>(form, "dataGridViewFamily");
+                DataGridView props = Field<DataGridView>(form, "dataElementProp");
+                Clipboard.SetDataObject("Width + 1");
+                props.CurrentCell = props.Rows[0].Cells["_PropValue"];
+                Call(form, "contextMenuPropPro", Field<ContextMenuStrip>(form, "contextMenuProp").Items[2].Text);
+                Clipboard.SetDataObject("Width + 2");
+                families.CurrentCell = families.Rows[1].Cells[1];
+                props.CurrentCell = props.Rows[0].Cells["_PropValue"];
+                Call(form, "dataElementProp_KeyDown", props, new KeyEventArgs(Keys.Control | Keys.V));
+                AnsweringModals(() => Call(form, "saveToolStripButton_Click", null, EventArgs.Empty));
+            }
+            string saved = File.ReadAllText(dir + "Revit2BIM5DCfg_EN.BRITETIX");
+            Assert.Contains(",1,1,'Width + 1',", saved);
+            Assert.Contains(",1,2,'Width + 2',", saved);
+        }
+
+        [Fact]
         public void AMoveUpOrDownAloneIsSaved()
         {
             string dir = NewRules();
