@@ -2468,6 +2468,7 @@ namespace CALMELIOExporterUtil
                                 if (recordListList.Count > 0)
                                 {
                                     recordListList[0].SetAsString("ModelProp", sValue);
+                                    isModifed = true;
                                 }
                                 else
                                 {
@@ -2496,6 +2497,7 @@ namespace CALMELIOExporterUtil
                                 if (recordListList.Count > 0)
                                 {
                                     recordListList[0].SetAsString("ModelQty", sValue);
+                                    isModifed = true;
                                 }
                                 else
                                 {

@@ -143,7 +143,7 @@ namespace CALMELIOExporterUtil.Tests
         }
 
         [Fact]
-        public void AnExpressionPastedByMenuOrCtrlVIsSaved()
+        public void AnExpressionPastedOrClonedIsSaved()
         {
             string dir = NewRules();
             using (MetaConfigForm form = OpenForm(dir))
@@ -158,10 +158,15 @@ namespace CALMELIOExporterUtil.Tests
                 props.CurrentCell = props.Rows[0].Cells["_PropValue"];
                 Call(form, "dataElementProp_KeyDown", props, new KeyEventArgs(Keys.Control | Keys.V));
                 AnsweringModals(() => Call(form, "saveToolStripButton_Click", null, EventArgs.Empty));
+                string saved = File.ReadAllText(dir + "Revit2BIM5DCfg_EN.BRITETIX");
+                Assert.Contains(",1,1,'Width + 1',", saved);
+                Assert.Contains(",1,2,'Width + 2',", saved);
+
+                // a clone onto families that have an expression already is saved too
+                Call(form, "contextMenuPropPro", Field<ContextMenuStrip>(form, "contextMenuProp").Items[0].Text);
+                AnsweringModals(() => Call(form, "saveToolStripButton_Click", null, EventArgs.Empty));
+                Assert.Contains(",1,1,'Width + 2',", File.ReadAllText(dir + "Revit2BIM5DCfg_EN.BRITETIX"));
             }
-            string saved = File.ReadAllText(dir + "Revit2BIM5DCfg_EN.BRITETIX");
-            Assert.Contains(",1,1,'Width + 1',", saved);
-            Assert.Contains(",1,2,'Width + 2',", saved);
         }
 
         [Fact]
