@@ -2561,9 +2561,10 @@ namespace CALMELIOExporterUtil
                     }
                 }
             }
-            else if (e.KeyCode == Keys.W)
+            else if (e.Control && e.KeyCode == Keys.W)
             {
-                // This is the plain W key, without a modifier, and only in the _PropValue column.
+                // Ctrl+W, as the menu item names it, and only in the _PropValue column; a plain W
+                // starts typing an expression.
                 if (null != dataElementProp.CurrentCell && dataElementProp.Columns[dataElementProp.CurrentCell.ColumnIndex].Name == ("_PropValue"))
                 {
                     if ((isCustom&&this.tabControl1.SelectedIndex != 0) || !isCustom)

@@ -166,6 +166,16 @@ namespace CALMELIOExporterUtil.Tests
                 Call(form, "contextMenuPropPro", Field<ContextMenuStrip>(form, "contextMenuProp").Items[0].Text);
                 AnsweringModals(() => Call(form, "saveToolStripButton_Click", null, EventArgs.Empty));
                 Assert.Contains(",1,1,'Width + 2',", File.ReadAllText(dir + "Revit2BIM5DCfg_EN.BRITETIX"));
+
+                // typing an expression that starts with W clones nothing; Ctrl+W clones
+                Clipboard.SetDataObject("Width + 3");
+                Call(form, "dataElementProp_KeyDown", props, new KeyEventArgs(Keys.Control | Keys.V));
+                Call(form, "dataElementProp_KeyDown", props, new KeyEventArgs(Keys.W));
+                AnsweringModals(() => Call(form, "saveToolStripButton_Click", null, EventArgs.Empty));
+                Assert.Contains(",1,1,'Width + 2',", File.ReadAllText(dir + "Revit2BIM5DCfg_EN.BRITETIX"));
+                Call(form, "dataElementProp_KeyDown", props, new KeyEventArgs(Keys.Control | Keys.W));
+                AnsweringModals(() => Call(form, "saveToolStripButton_Click", null, EventArgs.Empty));
+                Assert.Contains(",1,1,'Width + 3',", File.ReadAllText(dir + "Revit2BIM5DCfg_EN.BRITETIX"));
             }
         }
 
