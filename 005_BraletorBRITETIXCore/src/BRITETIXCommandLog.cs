@@ -526,6 +526,7 @@ namespace Braletor.BRITETIX.Core
             _savePoint = Position;
             _invalidLength = 0;
             WriteSavePoint();
+            WritePosition();
             WriteInvalidLength();
         }
 

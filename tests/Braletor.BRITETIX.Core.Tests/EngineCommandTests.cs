@@ -281,6 +281,35 @@ public class EngineCommandTests
     }
 
     [Fact]
+    public void ASavePointAfterAnEditPastTheOldSavePointKeepsTheLoggedPosition()
+    {
+        TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t);
+        TGSPRecord r = AddRecord(t, 1, "a");
+        m.FetchCommand();
+        using (BRITETIXMemoryCommandLog log = new BRITETIXMemoryCommandLog(m))
+        {
+            r.SetAsString("Name", "b");
+            log.LogCommand(m.FetchCommand());
+            r.SetAsString("Name", "c");
+            log.LogCommand(m.FetchCommand());
+            log.MakeSavePoint();
+            log.Undo();
+            r.SetAsString("Name", "d");
+            log.LogCommand(m.FetchCommand());
+            log.MakeSavePoint();
+            int position = log.Position;
+
+            // Loading the log reads the position back from its header.
+            IGSPApplyUpdateCommands commands = BRITETIXEngine.Instance().CreateApplyUpdateCommands();
+            commands.LoadFromCommandLog(log);
+            Assert.Equal(position, log.Position);
+            Assert.False(log.IsDirty);
+            Assert.Equal(BRITETIXCommandType.cmdUpdateField, log.Undo());
+            Assert.Equal("b", r.GetAsString("Name"));
+        }
+    }
+
+    [Fact]
     public void CustomMacrosCompileInDependencyOrderAndACycleIsReported()
     {
         TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t, false);
