@@ -288,6 +288,7 @@ namespace Braletor.BRITETIX.Core
             IGSPRecord LRecord = null;
             for (int i = 0; i < FCommandInfos.Count; i++)
             {
+                LRecord = null;
                 try
                 {
                     LRecord = Execute_DoBuildRecord(AModel, this[i]);

@@ -409,4 +409,29 @@ public class EngineCommandTests
         Assert.Equal("b", ct[0].GetAsString("Name"));
         Assert.Equal(4, ct[1].GetAsFloat("Total"));
     }
+
+    [Fact]
+    public void AnApplyUpdateErrorThatIsIgnoredSkipsOnlyWhatFailed()
+    {
+        TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t);
+        BRITETIXApplyUpdateCommands commands = (BRITETIXApplyUpdateCommands)BRITETIXEngine.Instance().CreateApplyUpdateCommands();
+        // A handler that keeps the default result: lookup and build errors are ignored.
+        commands.Except += (s, e) => { };
+
+        // The second record names a field without a stored value, so it cannot be built.
+        BRITETIXApplyAppendRecordsCommand append = new BRITETIXApplyAppendRecordsCommand(commands);
+        foreach (string fields in new[] { "", "Qty" })
+        {
+            BRITETIXApplyInsertRecordInfo info = new BRITETIXApplyInsertRecordInfo();
+            info.RecordInfo.DatabaseName = "DB";
+            info.RecordInfo.TableName = "T";
+            info.RecordInfo.RecordID = -1;
+            info.FieldNames = fields;
+            append.Add(info);
+        }
+        commands.Add(append);
+        m.ApplyUpdate(commands);
+        Assert.Equal(1, t.RecordCount);
+        Assert.Equal(GSPAUCExecuteState.gaesIgnore, append.ExecuteState);
+    }
 }
