@@ -579,7 +579,8 @@ namespace Braletor.BRITETIX.Core
         /// </summary>
         /// <param name="AModel">命令执行的模型</param>
         /// <param name="ACommand">需要执行的命令</param>
-        public void DoBuildCommand_BuildTableSortCommand(IGSPModel AModel, IGSPCommand ACommand)
+        /// <param name="AForward">是否为正向执行命令</param>
+        public void DoBuildCommand_BuildTableSortCommand(IGSPModel AModel, IGSPCommand ACommand, bool AForward)
         {
             BRITETIXRecordCommandInfo vRecordInfo = new BRITETIXRecordCommandInfo();
             {
@@ -598,10 +599,10 @@ namespace Braletor.BRITETIX.Core
                 IGSPTableSortCommand vS = (IGSPTableSortCommand)ACommand;
                 vApply.DatabaseName = vS.DatabaseName;
                 vApply.TableName = vS.TableName;
-                // The new order is copied into the list, so later changes to the log do not affect
-                // it.
+                // The new order, or the old one when going backwards, is copied into the list, so
+                // later changes to the log do not affect it.
                 vApply.IDList = new BRITETIXIntegerList();
-                vApply.IDList.AddRange(vS.NewIDs);
+                vApply.IDList.AddRange(AForward ? vS.NewIDs : vS.OldIDs);
             };
             Add(vApply);
         }
@@ -651,8 +652,8 @@ namespace Braletor.BRITETIX.Core
                     DoBuildCommand_BuildMoveRecordCommand(AModel, ACommand, AForward);
                     break;
                 case BRITETIXCommandType.cmdTableSort:
-                    // A table sort always replays the new ID order, whatever the direction.
-                    DoBuildCommand_BuildTableSortCommand(AModel, ACommand);
+                    // Going backwards restores the ID order from before the sort.
+                    DoBuildCommand_BuildTableSortCommand(AModel, ACommand, AForward);
                     break;
             }
         }

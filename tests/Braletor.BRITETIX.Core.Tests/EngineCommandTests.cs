@@ -411,6 +411,32 @@ public class EngineCommandTests
     }
 
     [Fact]
+    public void ApplyUpdateOfASortUndoneBeforeTheSavePointRestoresTheOldOrder()
+    {
+        TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t, false);
+        t.TableSchema.ApplyUpdateEnabled = true;
+        m.Mode = TGSPMode.gmRuntime;
+        AddRecord(t, 3, "a");
+        AddRecord(t, 1, "b");
+        AddRecord(t, 2, "c");
+        m.FetchCommand();
+        using (BRITETIXMemoryCommandLog log = new BRITETIXMemoryCommandLog(m))
+        {
+            t.Sort("Qty");
+            log.LogCommand(m.FetchCommand());
+            log.MakeSavePoint();
+            // The copy is the saved, sorted state; the log then goes back before the sort.
+            TGSPModel copy = m.Clone(true, false);
+            log.Undo();
+            IGSPApplyUpdateCommands commands = BRITETIXEngine.Instance().CreateApplyUpdateCommands();
+            commands.LoadFromCommandLog(log);
+            copy.ApplyUpdate(commands);
+            TGSPTable ct = copy[0].TableByName("T");
+            Assert.Equal(new[] { "a", "b", "c" }, new[] { ct[0].GetAsString("Name"), ct[1].GetAsString("Name"), ct[2].GetAsString("Name") });
+        }
+    }
+
+    [Fact]
     public void AnApplyUpdateErrorThatIsIgnoredSkipsOnlyWhatFailed()
     {
         TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t);
