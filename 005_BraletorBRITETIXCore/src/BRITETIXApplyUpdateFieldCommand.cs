@@ -162,8 +162,7 @@ namespace Braletor.BRITETIX.Core
             String vErrMsg = null;
             try
             {
-                // If the failure is ignored, vRecord stays null and the FindField call below
-                // throws a NullReferenceException.
+                // If the failure is ignored, the command is skipped.
                 vRecord = FRecordInfo.GetRecord(AModel);
             }
             catch (Exception E)
@@ -173,9 +172,10 @@ namespace Braletor.BRITETIX.Core
                 {
                     throw new BRITETIXException(E.Message, -103, E);
                 }
+                return;
             }
             // The live field is the one that gets written. If the name is missing and the error is
-            // ignored, vField stays null.
+            // ignored, the command is skipped.
             vField = vRecord.FindField(FFieldName);
             if (vField == null)
             {
@@ -184,6 +184,7 @@ namespace Braletor.BRITETIX.Core
                 {
                     throw new BRITETIXException(String.Format(SInvalidFieldName, FFieldName), -104);
                 }
+                return;
             }
             try
             {

@@ -106,6 +106,7 @@ namespace Braletor.BRITETIX.Core
                 {
                     throw new BRITETIXException(E.Message, -102, E);
                 }
+                return;
             }
 
             // 添加记录
@@ -254,6 +255,7 @@ namespace Braletor.BRITETIX.Core
                 {
                     throw new BRITETIXException(E.Message, -102, E);
                 }
+                return LResult;
             }
 
             // 添加记录
@@ -390,6 +392,7 @@ namespace Braletor.BRITETIX.Core
                 {
                     throw new BRITETIXException(E.Message, -102, E);
                 }
+                return;
             }
 
             // 移动纪录
@@ -401,6 +404,7 @@ namespace Braletor.BRITETIX.Core
                 {
                     throw new BRITETIXException(String.Format(SInvalidRecordID, FFromRecordID), -103);
                 }
+                return;
             }
 
             FromRecNo = LRecord.RecNo;
@@ -412,6 +416,7 @@ namespace Braletor.BRITETIX.Core
                 {
                     throw new BRITETIXException(String.Format(SInvalidRecordID, FRecordInfo.RecordID), -103);
                 }
+                return;
             }
 
             ToRecNo = LRecord.RecNo;
@@ -475,6 +480,7 @@ namespace Braletor.BRITETIX.Core
                 {
                     throw new BRITETIXException(String.Format(SInvalidDatabaseName, FDatabaseName), -101);
                 }
+                return;
             }
 
             IGSPTable LTable = LDatabase.Tables.Find(FTableName);
@@ -485,6 +491,7 @@ namespace Braletor.BRITETIX.Core
                 {
                     throw new BRITETIXException(String.Format(SInvalidTableName, FTableName), -102);
                 }
+                return;
             }
 
             try

@@ -440,24 +440,64 @@ public class EngineCommandTests
     public void AnApplyUpdateErrorThatIsIgnoredSkipsOnlyWhatFailed()
     {
         TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t);
+        TGSPRecord r = AddRecord(t, 1, "a");
         BRITETIXApplyUpdateCommands commands = (BRITETIXApplyUpdateCommands)BRITETIXEngine.Instance().CreateApplyUpdateCommands();
         // A handler that keeps the default result: lookup and build errors are ignored.
-        commands.Except += (s, e) => { };
+        List<int> codes = new List<int>();
+        commands.Except += (s, e) => codes.Add(e.ErrorCode);
 
-        // The second record names a field without a stored value, so it cannot be built.
+        // The second record names a field without a stored value, so it cannot be built; the third
+        // names a table the model does not have.
         BRITETIXApplyAppendRecordsCommand append = new BRITETIXApplyAppendRecordsCommand(commands);
-        foreach (string fields in new[] { "", "Qty" })
+        foreach (string fields in new[] { "", "Qty", "" })
         {
             BRITETIXApplyInsertRecordInfo info = new BRITETIXApplyInsertRecordInfo();
             info.RecordInfo.DatabaseName = "DB";
-            info.RecordInfo.TableName = "T";
+            info.RecordInfo.TableName = append.CommandInfoCount < 2 ? "T" : "X";
             info.RecordInfo.RecordID = -1;
             info.FieldNames = fields;
             append.Add(info);
         }
         commands.Add(append);
+
+        // Commands whose database, table, record or field is missing.
+        BRITETIXApplyInsertRecordCommand insert = new BRITETIXApplyInsertRecordCommand(commands);
+        insert.CommandInfo = new BRITETIXApplyInsertRecordInfo();
+        insert.CommandInfo.RecordInfo.DatabaseName = "DB";
+        insert.CommandInfo.RecordInfo.TableName = "X";
+        commands.Add(insert);
+        void Move(string table, int to, int from)
+        {
+            BRITETIXApplyMoveRecordCommand move = new BRITETIXApplyMoveRecordCommand(commands);
+            move.RecordInfo.DatabaseName = "DB";
+            move.RecordInfo.TableName = table;
+            move.RecordInfo.RecordID = to;
+            move.FromRecordID = from;
+            commands.Add(move);
+        }
+        Move("T", r.ID, 99);
+        Move("T", 99, r.ID);
+        Move("X", r.ID, r.ID);
+        foreach (string name in new[] { "Y", "DB" })
+        {
+            BRITETIXApplyTableSortCommand sort = new BRITETIXApplyTableSortCommand(commands);
+            sort.DatabaseName = name;
+            sort.TableName = "X";
+            commands.Add(sort);
+        }
+        foreach (int id in new[] { 99, r.ID })
+        {
+            BRITETIXApplyUpdateFieldCommand update = new BRITETIXApplyUpdateFieldCommand(commands);
+            update.RecordInfo.DatabaseName = "DB";
+            update.RecordInfo.TableName = "T";
+            update.RecordInfo.RecordID = id;
+            update.FieldName = "Z";
+            commands.Add(update);
+        }
+
         m.ApplyUpdate(commands);
-        Assert.Equal(1, t.RecordCount);
+        Assert.Equal(2, t.RecordCount);
         Assert.Equal(GSPAUCExecuteState.gaesIgnore, append.ExecuteState);
+        Assert.Equal(new[] { -103, -102, -102, -103, -103, -102, -101, -102, -103, -104 }, codes);
     }
 }
