@@ -14,12 +14,12 @@ public class TGSPConditionMacro_Stat : TGSPConditionMacro {
             TGSPDataType Result;
             if ((FVarInfo.MacroDef.StatType == TGSPStatType.stCount))
                 Result = TGSPDataType.dtLongInt;
+            else if ((FVarInfo.MacroDef.StatType == TGSPStatType.stExist) || (FVarInfo.MacroDef.StatType == TGSPStatType.stUnique))
+                Result = TGSPDataType.dtBoolean;
             else if ((FVarInfo.MacroDef.FieldSchema.BaseDataType == TGSPBaseDataType.bdtInteger) && (FVarInfo.MacroDef.StatType != TGSPStatType.stAverage))
                 Result = TGSPDataType.dtLongInt;
             else if ((FVarInfo.MacroDef.FieldSchema.BaseDataType == TGSPBaseDataType.bdtInt64) && (FVarInfo.MacroDef.StatType != TGSPStatType.stAverage))
                 Result = TGSPDataType.dtInt64;
-            else if ((FVarInfo.MacroDef.StatType == TGSPStatType.stExist) || (FVarInfo.MacroDef.StatType == TGSPStatType.stUnique))
-                Result = TGSPDataType.dtBoolean;
             else Result = TGSPDataType.dtDouble;
             return Result;
         }

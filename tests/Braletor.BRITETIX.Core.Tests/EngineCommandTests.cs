@@ -324,6 +324,9 @@ public class EngineCommandTests
         AddRecord(t, 1, "o");
         AddRecord(t, 3, "o");
         Assert.Equal(4, t.EvalExpr("Qty[name = 'o'].Sum + Qty[NAME = 'x'].Count").AsFloat);
+        Assert.Equal("True", t.EvalExpr("Qty[name = 'o'].Exist").AsString);
+        Assert.Equal("False", t.EvalExpr("Qty[name = 'x'].Exist").AsString);
+        Assert.Equal("True", t.EvalExpr("Qty[name = 'o'].Unique").AsString);
 
         m.Mode = TGSPMode.gmDesign;
         b.ValueExpr = "MA + 1";
