@@ -369,6 +369,7 @@ namespace Braletor.BRITETIX.Core
                         case TGSPDataType.dtDouble:
                         case TGSPDataType.dtDecimal:
                         case TGSPDataType.dtDateTime:
+                        case TGSPDataType.dtInt64:
                             vLen = 9;
                             break;
                         case TGSPDataType.dtText:

@@ -391,6 +391,9 @@ public class EngineCommandTests
     {
         TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t, false);
         t.TableSchema.ApplyUpdateEnabled = true;
+        IGSPFieldSchema big = t.TableSchema.FieldSchemas.Add(TGSPFieldKind.fkNormalData);
+        big.FieldName = "Big";
+        big.DataType = TGSPDataType.dtInt64;
         for (int i = 0; i < t.TableSchema.FieldSchemas.Count; i++)
             t.TableSchema.FieldSchemas[i].ApplyUpdateEnabled = true;
         m.Mode = TGSPMode.gmRuntime;
@@ -401,7 +404,10 @@ public class EngineCommandTests
         {
             r.SetAsString("Name", "b");
             log.LogCommand(m.FetchCommand());
-            AddRecord(t, 2, "c");
+            TGSPRecord n = t.NewRecord();
+            n.SetAsInt64("Big", 5000000000L);
+            t.Append(n);
+            n.SetAsInteger("Qty", 2);
             log.LogCommand(m.FetchCommand());
             IGSPApplyUpdateCommands commands = BRITETIXEngine.Instance().CreateApplyUpdateCommands();
             commands.LoadFromCommandLog(log);
@@ -411,6 +417,7 @@ public class EngineCommandTests
         Assert.Equal(2, ct.RecordCount);
         Assert.Equal("b", ct[0].GetAsString("Name"));
         Assert.Equal(4, ct[1].GetAsFloat("Total"));
+        Assert.Equal(5000000000L, ct[1].GetAsInt64("Big"));
     }
 
     [Fact]
