@@ -265,13 +265,13 @@ namespace Braletor.BRITETIX.Core
         public int DoBuildCommand_GetStrFieldValueLen(Stream AStream)
         {
             int vResult;
-            byte vLen = 0;
-            BRITETIXHelper.ReadByteFromStream(AStream, ref vLen);
-            // The string value is stored as a one-byte length followed by that many bytes, so the
-            // total is 1 + length; a length byte of 10 gives 11.
-            vResult = 1 + vLen;
+            int vLen = 0;
+            vLen = BRITETIXHelper.ReadWordFromStream(AStream);
+            // The string value is stored as a two-byte length followed by that many bytes, so the
+            // total is 2 + length; a length of 10 gives 12.
+            vResult = 2 + vLen;
             // The position is stepped back so the caller still sits at the start of the value.
-            AStream.Position = AStream.Position - 1;
+            AStream.Position = AStream.Position - 2;
             return vResult;
         }
 

@@ -406,6 +406,7 @@ public class EngineCommandTests
             log.LogCommand(m.FetchCommand());
             TGSPRecord n = t.NewRecord();
             n.SetAsInt64("Big", 5000000000L);
+            n.SetAsString("Name", "c");
             t.Append(n);
             n.SetAsInteger("Qty", 2);
             log.LogCommand(m.FetchCommand());
@@ -418,6 +419,7 @@ public class EngineCommandTests
         Assert.Equal("b", ct[0].GetAsString("Name"));
         Assert.Equal(4, ct[1].GetAsFloat("Total"));
         Assert.Equal(5000000000L, ct[1].GetAsInt64("Big"));
+        Assert.Equal("c", ct[1].GetAsString("Name"));
     }
 
     [Fact]
