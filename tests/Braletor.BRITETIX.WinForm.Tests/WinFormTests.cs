@@ -349,6 +349,20 @@ public class WinFormTests
         Assert.Equal("0r 1g1 1c2 2g2 1z", Rows(ds));
     }
 
+    // c1 and its child g1 deleted in one batch: g1 goes with c1 and is not handed on to r first.
+    [Fact]
+    public void Actions_ABatchDeleteLeavesTheKeysOfRowsDeletedWithIt()
+    {
+        GSPDBDataSource ds = TreeWithGrandchildren();
+        int c1 = ds.RowNodes[1].RecordIntf.ID;
+        string seen = "";
+        var delete = new Braletor.BRITETIX.WinForm.Actions.Operators.DeleteOperator { DataSource = ds.DataSource };
+        delete.BeforeDelete += (s, e) => seen += e.Record.GetAsString("Name") + (e.Record.GetAsInteger("MasterID") == c1 ? "<c1 " : " ");
+        delete.Delete(new[] { 1, 2 }, false, true);
+        Assert.Equal("c1 g1<c1", seen.Trim());
+        Assert.Equal("0r 1c2 2g2 1z", Rows(ds));
+    }
+
     [Fact]
     public void CommandLog_AReplacedLogNoLongerRecords()
     {

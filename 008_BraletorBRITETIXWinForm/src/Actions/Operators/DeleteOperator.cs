@@ -299,7 +299,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
             //这里要求不可向上移动
             for (Int32 i = rowNoArray.Length - 1; i >= 0; i--)
             {
-                DoPrevDelete(rowNoArray[i], isTree);
+                DoPrevDelete(rowNoArray[i], isTree, (sender, e) => DoConfirmModifyKeyVal(e.Record));
             }
         }
 
