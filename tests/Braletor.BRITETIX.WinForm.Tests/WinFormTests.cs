@@ -349,6 +349,16 @@ public class WinFormTests
         Assert.Equal("0r 1g1 1c2 2g2 1z", Rows(ds));
     }
 
+    [Fact]
+    public void Actions_DeletingAnOrderInListModeHandsItsLinesToThePreviousOrder()
+    {
+        GSPDBDataSource ds = MasterDetail(out _);
+        ds.Last();
+        ds.Prior();
+        new BRITETIXDeleteAction { DataSource = ds, IsTree = false }.Execute();
+        Assert.Equal("0A 1a1 1a2 1b1", Rows(ds));
+    }
+
     // c1 and its child g1 deleted in one batch: g1 goes with c1 and is not handed on to r first.
     [Fact]
     public void Actions_ABatchDeleteLeavesTheKeysOfRowsDeletedWithIt()

@@ -136,7 +136,8 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
             IGSPTable childTable = childViewNode.TableIntf;
             Int32 childForeignKeyIndex = childViewNode.ForeignKeyIndex;
             IGSPIndexFile foreignKeyIndexFile = childTable.IndexFiles[childViewNode.ForeignKeyIndexFileIndex];
-            Object key = oldForeignKeyVal;
+            // The index is searched with the key as typed; an integer key given as text fails there.
+            Object key = GetRowNode(rowNo).RecordIntf.GetValueOf(childViewNode.MasterViewKeyIndex);
             List<IGSPRecord> childRecords = foreignKeyIndexFile.GetRecords(key);
             if (childRecords == null || childRecords.Count == 0)
             {
