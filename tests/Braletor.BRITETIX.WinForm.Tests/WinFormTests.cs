@@ -513,6 +513,18 @@ public class WinFormTests
         Assert.Equal("0A 0B", Rows(ds));
     }
 
+    // A moved down past its first line a1: with no order before A, a listener of the foreign-key query gives a1 to B.
+    [Fact]
+    public void Actions_MovingAMasterDownPastItsLineKeepsTheMasterAListenerGives()
+    {
+        GSPDBDataSource ds = MasterDetail(out _);
+        var move = new Braletor.BRITETIX.WinForm.Actions.Operators.MoveDownOperator { DataSource = ds.DataSource };
+        int b = ds.RowNodes[3].RecordIntf.ID;
+        move.QueryForeignKeyVal += (s, e) => { e.Record.SetAsInteger("MasterID", b); e.IsDone = true; };
+        move.MoveDown(0, false, false, "");
+        Assert.Equal("0A 1a2 0B 1a1 1b1", Rows(ds));
+    }
+
     const string OrdersRule =
         "<BRITETIXClipbrdRule xmlns:a=\"attribute\" xmlns:c=\"collection\" xmlns:o=\"object\">" +
         "<c:ClipbrdTables><o:ClipbrdTable>" +

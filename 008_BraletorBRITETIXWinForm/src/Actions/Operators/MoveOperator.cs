@@ -157,7 +157,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
             // 设置NextRec的关联项
             IGSPRecord nextRowRecrod = GetRowNode(nextRowNo).RecordIntf;
             // Without a previous sibling there is no master to attach to, so the next record's
-            // foreign key is cleared. Listeners are notified before the clear.
+            // foreign key is cleared, unless a listener set it and marked the event done.
             if (prevSibling == null)
             {
                 Boolean vCalcuated = false;
@@ -165,6 +165,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
                 {
                     TGSPDataSourceQueryForeignKeyValEventArgs eventArgs = new TGSPDataSourceQueryForeignKeyValEventArgs(GetRowNode(nextRowNo).RecordIntf, rowNo, false);
                     FQueryForeignKeyVal(this, eventArgs);
+                    vCalcuated = eventArgs.IsDone;
                     if (!vCalcuated)
                         nextRowRecrod.SetIsNull(nextRowRecrod.GetFields(nextRowKeyFieldIndex).FieldName, true);
                 }
