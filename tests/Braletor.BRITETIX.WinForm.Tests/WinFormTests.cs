@@ -579,6 +579,21 @@ public class WinFormTests
         Assert.Equal(2, orders.RecordCount);
     }
 
+    [Fact]
+    public void ClipboardExecuter_AQueryHandlerNamesTheClipboardFormat()
+    {
+        BRITETIXModelProxy model = new BRITETIXModelProxy { ModelIntf = CreateModel() };
+        IGSPTable orders = model.ModelIntf.GetDatabases(0).TableByName("Orders");
+        TGSPClipbrdExecuter executer = new TGSPClipbrdExecuter();
+        executer.OnQueryClipbrdFmtStr += (s, e) => e.FmtStr = "OrdersOfQueryTest";
+        Clipboard.Clear();
+        executer.DoCopy(0, orders.GetRecords(1), LoadRule(OrdersRule));
+        Assert.True(Clipboard.ContainsData("OrdersOfQueryTest"));
+        Assert.True(executer.CanPaste(0, orders));
+        executer.DoPaste(0, orders, -1);
+        Assert.Equal("B", orders.GetRecords(2).GetAsString("Name"));
+    }
+
     // Orders gets a nested table field Items. A rule on Orders listing "*" or "Items" gives the
     // transfer rule a source and a target table for it, named like the nested table schema, and a
     // table rule with one record rule of its own.

@@ -353,7 +353,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Clipboard
 
         /// <summary>
         /// The rule's ClipbrdName overrides the default "BRITETIX_{db}_{table}" name. Paste and CanPaste
-        /// always use the default, so a custom name only lines up when it equals that default.
+        /// start from the default, so a custom name only lines up when it equals the name they end up with.
         /// </summary>
         private string GetClipbrdFmt(int rowNo, Braletor.BRITETIX.WinForm.Actions.Clipboard.BRITETIXClipbrdRule rule)
         {
@@ -365,11 +365,12 @@ namespace Braletor.BRITETIX.WinForm.Actions.Clipboard
                                                 rule.TableName);
             }
 
-            // The event args receive a copy of the name, and the returned name ignores anything
-            // the handler does with it.
+            // A handler of the query event may change the name through the args' FmtStr.
             if (this.OnQueryClipbrdFmtStr != null)
             {
-                this.OnQueryClipbrdFmtStr(this, new TGSPQueryClipbrdFmtStrEventArgs(rowNo, clipName));
+                TGSPQueryClipbrdFmtStrEventArgs args = new TGSPQueryClipbrdFmtStrEventArgs(rowNo, clipName);
+                this.OnQueryClipbrdFmtStr(this, args);
+                clipName = args.FmtStr;
             }
             return clipName;
         }
@@ -393,6 +394,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Clipboard
             {
                 TGSPQueryClipbrdFmtStrEventArgs args = new TGSPQueryClipbrdFmtStrEventArgs(rowNo, clipName);
                 this.OnQueryClipbrdFmtStr(this, args);
+                clipName = args.FmtStr;
             }
             return clipName;
         }
