@@ -338,6 +338,15 @@ public class WinFormTests
         ds.Next();
         new BRITETIXDeleteAction { DataSource = ds, IsTree = false }.Execute();
         Assert.Equal("0r 1c1 2g1 2g2 1z", Rows(ds));
+        // Also when the sibling's last child is the last record of the table: w (under z) is added before y (under c2).
+        ds = TreeWithGrandchildren();
+        IGSPTable tree = ds.RowNodes[0].RecordIntf.Table;
+        AddRow(tree, "w", ds.RowNodes[5].RecordIntf);
+        AddRow(tree, "y", ds.RowNodes[3].RecordIntf);
+        ds.Last();
+        ds.Prior();
+        new BRITETIXDeleteAction { DataSource = ds, IsTree = false }.Execute();
+        Assert.Equal("0r 1c1 2g1 1c2 2g2 2y 2w", Rows(ds));
     }
 
     [Fact]

@@ -86,10 +86,11 @@ namespace Braletor.BRITETIX.WinForm.Actions.Operators
                 }
 
 
-                // An insert index equal to RecordCount is one past the end; it is pulled back onto
-                // the last valid record number before Move is called. For example, with 10 records
-                // and a last sibling at RecNo 9, 9 + 1 = 10 becomes 9.
-                if (insertRecNo == viewNode.TableIntf.RecordCount)
+                // An insert index equal to RecordCount is one past the end; the loop below pulls it
+                // back onto the last record number, as every moved record lies before it. For
+                // example, with 10 records and a last sibling at RecNo 9, the first record moved
+                // goes to 9, after that sibling. Only an index past that is pulled back here.
+                if (insertRecNo > viewNode.TableIntf.RecordCount)
                 {
                     insertRecNo--;
                 }
