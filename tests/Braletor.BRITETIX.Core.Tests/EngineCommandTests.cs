@@ -277,19 +277,9 @@ public class EngineCommandTests
             Assert.Equal(1, r.GetAsInteger("Qty"));
             log.Redo();
             Assert.Equal(8, r.GetAsFloat("Total"));
-        }
-    }
 
-    [Fact]
-    public void ASavePointAfterAnEditPastTheOldSavePointKeepsTheLoggedPosition()
-    {
-        TGSPModel m = NewModel(out TGSPDatabase db, out TGSPTable t);
-        TGSPRecord r = AddRecord(t, 1, "a");
-        m.FetchCommand();
-        using (BRITETIXMemoryCommandLog log = new BRITETIXMemoryCommandLog(m))
-        {
-            r.SetAsString("Name", "b");
-            log.LogCommand(m.FetchCommand());
+            // A save point made after an edit past the old one is written to the header, which
+            // loading the log reads back.
             r.SetAsString("Name", "c");
             log.LogCommand(m.FetchCommand());
             log.MakeSavePoint();
@@ -298,10 +288,7 @@ public class EngineCommandTests
             log.LogCommand(m.FetchCommand());
             log.MakeSavePoint();
             int position = log.Position;
-
-            // Loading the log reads the position back from its header.
-            IGSPApplyUpdateCommands commands = BRITETIXEngine.Instance().CreateApplyUpdateCommands();
-            commands.LoadFromCommandLog(log);
+            BRITETIXEngine.Instance().CreateApplyUpdateCommands().LoadFromCommandLog(log);
             Assert.Equal(position, log.Position);
             Assert.False(log.IsDirty);
             Assert.Equal(BRITETIXCommandType.cmdUpdateField, log.Undo());
