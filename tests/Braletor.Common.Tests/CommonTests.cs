@@ -37,6 +37,15 @@ public class CommonTests
     }
 
     [Fact]
+    public void XmlAttributeList_ParsesNameValuePairs()
+    {
+        Assert.Equal("a b", XMLUtils.CopyTrimXMLString(" a b ", 0, 4));   // the end is inclusive
+        var list = new Braletor.Common.Xml.Impl2.XMLAttributeList(XMLOptions.None);
+        list.XML = "a = \"1\" bc=\"2\"";
+        Assert.Equal(new[] { "a=1", "bc=2" }, list.ConvertAll(a => a.Name + "=" + a.Text));
+    }
+
+    [Fact]
     public void XmlString_EncodeDecodeKeepsLineBreaksAndEntityText()
     {
         Assert.Equal("a\nb", XMLUtils.DecodeXMLString(XMLUtils.EncodeXMLString("a\nb", true), true));

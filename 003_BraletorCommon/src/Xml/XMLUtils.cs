@@ -646,7 +646,7 @@ namespace Braletor.Common.Xml
             }
             else
             {
-                aLen = end - start;
+                aLen = end - start + 1;
                 aRet = s.Substring(start, aLen);
             }
             return aRet;

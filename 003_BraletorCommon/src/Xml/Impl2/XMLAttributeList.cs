@@ -48,7 +48,7 @@ namespace Braletor.Common.Xml.Impl2
                     int equalPos = XMLUtils.PosExcludeQuotationMark('=', value, startPost);
                     if (equalPos < 0)
                         break;
-                    String attrName = XMLUtils.CopyTrimXMLString(value, startPost, equalPos);
+                    String attrName = XMLUtils.CopyTrimXMLString(value, startPost, equalPos - 1);
                     startPost = equalPos + 1;
                     String strValue = string.Empty;
                     int attrValuePost = equalPos;
