@@ -28,6 +28,11 @@ public class CommonTests
         Assert.Equal("t2", doc2.FindSingleChildByPath("o:Model/c:Tables/o:Table").Attributes["Name"].AsString);
         Assert.Equal(10, doc2.FindSingleChildByPath("//o:Field").Attributes["a:Size"].AsInteger);
         Assert.False(XMLUtils.IsXMLStream(new MemoryStream(Encoding.ASCII.GetBytes("xyz"))));
+
+        string file = Path.GetTempFileName();
+        doc.SaveToFile(file);
+        Assert.Equal(XMLOptions.None, XMLUtils.LoadFromFile(file, true, false, false).Options);   // comments not ignored
+        File.Delete(file);
     }
 
     [Fact]

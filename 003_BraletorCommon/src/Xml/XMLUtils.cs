@@ -96,7 +96,7 @@ namespace Braletor.Common.Xml
             IXMLDocument doc = Create();
             doc.AutoIndent = autoIndent;
             doc.IncludeHeader = includeHeader;
-            doc.Options |= XMLOptions.xoIgnoreComment;
+            if (ignoreComment) doc.Options |= XMLOptions.xoIgnoreComment;
             doc.LoadFromFile(fileName);
             return doc;
         }
