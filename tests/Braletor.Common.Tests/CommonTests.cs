@@ -27,6 +27,7 @@ public class CommonTests
         Assert.True(doc2.Validate());
         Assert.Equal("t2", doc2.FindSingleChildByPath("o:Model/c:Tables/o:Table").Attributes["Name"].AsString);
         Assert.Equal(10, doc2.FindSingleChildByPath("//o:Field").Attributes["a:Size"].AsInteger);
+        Assert.Equal(new[] { XMLOptions.None, XMLOptions.None }, new[] { doc.Options, doc2.Options });   // comments not ignored
         Assert.False(XMLUtils.IsXMLStream(new MemoryStream(Encoding.ASCII.GetBytes("xyz"))));
 
         string file = Path.GetTempFileName();

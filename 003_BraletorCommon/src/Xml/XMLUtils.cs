@@ -106,7 +106,7 @@ namespace Braletor.Common.Xml
             IXMLDocument doc = Create();
             doc.AutoIndent = autoIndent;
             doc.IncludeHeader = includeHeader;
-            doc.Options |= XMLOptions.xoIgnoreComment;
+            if (ignoreComment) doc.Options |= XMLOptions.xoIgnoreComment;
             using (MemoryStreamEx sm = new MemoryStreamEx())
             {
                 using (StreamWriter sr = new StreamWriter(sm))
@@ -126,7 +126,7 @@ namespace Braletor.Common.Xml
             IXMLDocument doc = Create();
             doc.AutoIndent = autoIndent;
             doc.IncludeHeader = includeHeader;
-            doc.Options |= XMLOptions.xoIgnoreComment;
+            if (ignoreComment) doc.Options |= XMLOptions.xoIgnoreComment;
             doc.LoadFromStream(stream);
             return doc;
         }
