@@ -47,7 +47,7 @@ public class CommonTests
     {
         Assert.Equal("a b", XMLUtils.CopyTrimXMLString(" a b ", 0, 4));   // the end is inclusive
         var list = new Braletor.Common.Xml.Impl2.XMLAttributeList(XMLOptions.None);
-        list.XML = "a = \"1\" bc=\"2\"";
+        list.XML = "a = \"1\" bc=\"2\" ";   // no further "=" ends the list
         Assert.Equal(new[] { "a=1", "bc=2" }, list.ConvertAll(a => a.Name + "=" + a.Text));
     }
 

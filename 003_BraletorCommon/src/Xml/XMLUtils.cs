@@ -427,7 +427,7 @@ namespace Braletor.Common.Xml
 
         public static int PosExcludeQuotationMark(char c, string s, int Offset = 0)
         {
-            int aRet = 0;
+            int aRet = -1;
             if (c == ' ' || s == "")
                 return aRet;
             int aLen = s.Length;
