@@ -173,6 +173,25 @@ public class GridTests
         Assert.Equal("Bee", grid.GetCellValue(2, 2));
     }
 
+    // A save rule on a '&' date-time field with a value saves the rule's date, not the typed text.
+    [Fact]
+    public void Grid_SaveRuleResultIsSavedIntoADateTimeField()
+    {
+        BRITETIXModelProxy model = CreateModel();
+        model.ModelIntf.Mode = TGSPMode.gmDesign;
+        IGSPTable items = model.ModelIntf.Find("Cfg").Tables.Find("Items");
+        AddField(items, TGSPFieldKind.fkNormalData, "When", TGSPDataType.dtDateTime);
+        model.ModelIntf.Mode = TGSPMode.gmRuntime;
+        items[0].FindField("When").AsDateTime = new DateTime(2020, 1, 1);
+        GSPDBGrid grid = Grid(DataSource(model, "Items"));
+        grid.Active = false;
+        grid.GridSetting.TableSettings[0].FieldSettings[4].SaveFieldName = "&When";
+        grid.GridSetting.TableSettings[0].FieldSettings[4].SaveRule = "'2021-03-04'";
+        grid.Active = true;
+        grid.SetCellValue(4, 1, "2022-05-06");
+        Assert.Equal(new DateTime(2021, 3, 4), items[0].FindField("When").AsDateTime);
+    }
+
     [Fact]
     public void Grid_DropDownItemSelectedInADataCellIsHandedItsField()
     {

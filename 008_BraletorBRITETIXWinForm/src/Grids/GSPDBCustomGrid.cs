@@ -3497,7 +3497,7 @@ namespace Braletor.BRITETIX.WinForm.Grids
 
 					if((field.DataType == TGSPDataType.dtDateTime) && (!field.IsInvalid) && (!field.IsNull)) 
 					{
-						field.AsFloat = Convert.ToDouble(GrandStrUtils.ChsStrToDateTime(AValue));
+						field.AsFloat = GrandStrUtils.ChsStrToDateTime(AParser.Parser.Result.AsString).ToOADate();
 						return;
 					}
 
