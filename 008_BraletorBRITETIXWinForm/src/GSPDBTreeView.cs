@@ -629,18 +629,18 @@ namespace Braletor.BRITETIX.WinForm
         #endregion
         #region ==========TreeView========
         /// <summary>
-        /// Maps a node to its row through node.Index, which is its position among its own siblings
-        /// only, so this matches the flat row list only for nodes whose sibling position equals
-        /// their flat position.
+        /// Maps a node to the first row that shows its record; null for the root node, which
+        /// shows no record.
         /// </summary>
         private RowNode FindRowNode(TreeNode node)
         {
             RowNode rn;
-            if (_hasRootNode)
-                rn = _dataSource.RowNodes[node.Index - 1];
+            IList<int> rows = _dataSource.RowNodes.FindRows((node as BRITETIXTreeNode).BRITETIXRecord);
+            if (rows.Count == 0)
+                rn = null;
             else
             {
-                rn = _dataSource.RowNodes[node.Index];
+                rn = _dataSource.RowNodes[rows[0]];
             }
             return rn;
         }

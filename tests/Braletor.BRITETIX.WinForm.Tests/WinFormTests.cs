@@ -437,6 +437,37 @@ public class WinFormTests
         }
     }
 
+    class TestTreeView : GSPDBTreeView
+    {
+        public void EditLabel(TreeNode node, string label)
+        {
+            NodeLabelEditEventArgs e = new NodeLabelEditEventArgs(node, label);
+            OnBeforeLabelEdit(e);
+            if (!e.CancelEdit)
+                OnAfterLabelEdit(e);
+        }
+    }
+
+    // Under a root node, which shows no record, a top row's label edit writes its own field.
+    [Fact]
+    public void TreeView_LabelEditUnderARootNodeWritesTheRowsField()
+    {
+        BRITETIXModelProxy model = new BRITETIXModelProxy { ModelIntf = CreateModel() };
+        GSPDBDataSource ds = new GSPDBDataSource();
+        ds.ViewProviders.Add(new BRITETIXViewProviderItem { ViewProvider = Table(model, "Tree") });
+        ds.Active();
+        using (Form form = new Form())
+        {
+            TestTreeView tree = new TestTreeView { HasRootNode = true, DataSource = ds };
+            tree.DisplayExprList.Add(new BRITETIXTreeViewDisplayExprItem { DisplayExpr = "Name" });
+            form.Controls.Add(tree);
+            form.Show();
+            tree.Active();
+            tree.EditLabel(tree.Nodes[0].Nodes[0], "q");
+            Assert.Equal("q", ds.RowNodes[0].RecordIntf.GetAsString("Name"));
+        }
+    }
+
     const string TempTableXml =
         "<BRITETIXTempTable DataFormatVersion=\"2.3.11\" xmlns:a=\"attribute\" xmlns:c=\"collection\" xmlns:o=\"object\">" +
         "<o:TableSchema>" +
