@@ -660,6 +660,17 @@ public class WinFormTests
         Assert.Equal(1, transfer.TableRules[1].RecordRules.Count);
     }
 
+    // A rule on Lines whose table has no schema yet takes in its master table Orders ahead of it.
+    [Fact]
+    public void ClipboardRule_BuildsTheMasterTablesOfItsTable()
+    {
+        BRITETIXClipbrdRule rule = LoadRule(OrdersRule.Replace(">Orders<", ">Lines<"));
+        rule.RefModel = CreateModel();
+        rule.BuildMasterTables();
+        Assert.Equal("Orders", rule.Tables[0].TableName);
+        Assert.Equal("Lines", rule.Tables[1].TableName);
+    }
+
     [Fact]
     public void Actions_CopyAndPasteARecordByAClipboardRule()
     {

@@ -203,11 +203,12 @@ namespace Braletor.BRITETIX.WinForm.Actions.Clipboard
             if (_clipbrdTables[0].TableSchema == null)
             {
                 IGSPDatabase db = _refModel.Find(_clipbrdTables[0].DatabaseName);
-                if (_databaseName == null)
+                if (db == null)
                     return;
                 IGSPTable table = db.Tables.Find(_clipbrdTables[0].TableName);
                 if (table == null)
                     return;
+                _clipbrdTables[0].Compile(_refModel);
             }
             // Master tables not yet in the list are inserted at index i. Each one goes ahead of
             // the copied table, which moves further down the list.
