@@ -193,6 +193,13 @@ public class GridTests
     }
 
     [Fact]
+    public void Settings_ExtPropCodeIsReadFromExtPropsVariablesOnly()
+    {
+        Assert.Equal("Abc", ConfigurationHelper.ExtractExtPropCode("ExtProps[Abc]"));
+        Assert.Equal("", ConfigurationHelper.ExtractExtPropCode("ColNo"));
+    }
+
+    [Fact]
     public void Grid_DropDownItemSelectedInADataCellIsHandedItsField()
     {
         GSPDBGrid grid = Grid(DataSource(CreateModel(), "Items"));

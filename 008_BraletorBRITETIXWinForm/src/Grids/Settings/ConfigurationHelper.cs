@@ -299,9 +299,10 @@ namespace Braletor.BRITETIX.WinForm.Grids.Settings
 		public static string ExtractExtPropCode(string AVarCode)
 		{
 			string result;
-			// Expects the form "ExtProps[code]"; for "ExtProps[Abc]" the result is "Abc". Input
-			// shorter than "ExtProps[" makes Substring throw instead of returning "".
+			// Expects the form "ExtProps[code]"; for "ExtProps[Abc]" the result is "Abc". Any
+			// other code, a short one included, gives "".
 			if (
+				"ExtProps[".Length <= AVarCode.Length &&
 				AVarCode.Substring(0, "ExtProps[".Length).ToLower().Equals("ExtProps[".ToLower())
 				&&
 				AVarCode.Substring(AVarCode.Length - ("]".Length)).ToLower().Equals(("]").ToLower())
