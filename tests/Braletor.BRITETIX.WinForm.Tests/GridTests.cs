@@ -317,6 +317,10 @@ public class GridTests
         Assert.False(grid.GetCellEditable(2, 2));
         Assert.Equal(System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Red), grid.GetCellAttr(2, 2, TCellAttributes.caBackColor).BackColor);
         Assert.NotEqual(System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Red), grid.GetCellAttr(2, 1, TCellAttributes.caBackColor).BackColor);
+        grid.ReadonlyExpr = "1=1";
+        Assert.False(grid.GetCellEditable(2, 1));
+        grid.ReadonlyExpr = "";
+        Assert.True(grid.GetCellEditable(2, 1));
     }
 
     [Fact]
