@@ -63,6 +63,9 @@ namespace Braletor.BRITETIX.Core
                                 break;
 
                             case TGSPDataType.dtShortInt:
+                                FDataRec = new TGSPExprFieldDataRec_ShortInt();
+                                break;
+
                             case TGSPDataType.dtByte:
                                 FDataRec = new TGSPExprFieldDataRec_Byte();
                                 break;
@@ -76,7 +79,7 @@ namespace Braletor.BRITETIX.Core
                                 break;
 
                             case TGSPDataType.dtSmallInt:
-                                FDataRec = new TGSPExprFieldDataRec_ShortInt();
+                                FDataRec = new TGSPExprFieldDataRec_SmallInt();
                                 break;
 
                             case TGSPDataType.dtInt64:
@@ -120,6 +123,9 @@ namespace Braletor.BRITETIX.Core
                                 break;
 
                             case TGSPDataType.dtShortInt:
+                                FDataRec = new TGSPFieldDataRec_ShortInt();
+                                break;
+
                             case TGSPDataType.dtByte:
                                 FDataRec = new TGSPFieldDataRec_Byte();
                                 break;

@@ -178,6 +178,27 @@ public class EngineTests
         Assert.Equal(new byte[] { 1, 2, 3 }, r.GetAsBlob("Data"));
     }
 
+    // A signed ShortInt field holds a negative value: it, and calc fields of the small integer
+    // types, read as a float and an Int64.
+    [Fact]
+    public void Edit_NegativeShortInt()
+    {
+        IGSPTable t = BRITETIXEngine.Instance().CreateTempTable("Temp");
+        t.Mode = TGSPMode.gmDesign;
+        AddField(t, TGSPFieldKind.fkPrimaryKey, "ID", TGSPDataType.dtLongInt);
+        AddField(t, TGSPFieldKind.fkNormalData, "Level", TGSPDataType.dtShortInt);
+        ((IGSPCalcFieldSchema)AddField(t, TGSPFieldKind.fkCalc, "Same", TGSPDataType.dtShortInt)).CalcExpr = "Level";
+        ((IGSPCalcFieldSchema)AddField(t, TGSPFieldKind.fkCalc, "Twice", TGSPDataType.dtSmallInt)).CalcExpr = "Level * 2";
+        t.Mode = TGSPMode.gmRuntime;
+        IGSPRecord r = t.NewRecord();
+        r.SetAsInteger("Level", -5);
+        t.Append(r);
+        Assert.Equal(-5.0, r.GetAsFloat("Level"));
+        Assert.Equal(-5L, r.GetAsInt64("Level"));
+        Assert.Equal(-5.0, r.GetAsFloat("Same"));
+        Assert.Equal(-10.0, r.GetAsFloat("Twice"));
+    }
+
     [Theory]
     [InlineData(false, false)]
     [InlineData(true, true)]
