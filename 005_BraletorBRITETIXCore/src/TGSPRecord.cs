@@ -3340,6 +3340,9 @@ namespace Braletor.BRITETIX.Core
                     break;
 
                 case TGSPDataType.dtShortInt:
+                    ADataAddr.Value = (sbyte)BRITETIXHelper.ReadByteFromStream(AStream);
+                    break;
+
                 case TGSPDataType.dtByte:
                     ADataAddr.Value = BRITETIXHelper.ReadByteFromStream(AStream);
                     break;
@@ -3571,7 +3574,7 @@ namespace Braletor.BRITETIX.Core
 
                     case TGSPDataType.dtShortInt:
                     case TGSPDataType.dtByte:
-                        BRITETIXHelper.WriteByteToStream(AStream, byte.Parse(ADataAddr.Value.ToString()));
+                        BRITETIXHelper.WriteByteToStream(AStream, (byte)int.Parse(ADataAddr.Value.ToString()));
                         return;
 
                     case TGSPDataType.dtWord:

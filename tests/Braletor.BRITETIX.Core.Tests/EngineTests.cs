@@ -179,7 +179,7 @@ public class EngineTests
     }
 
     // A signed ShortInt field holds a negative value: it, and calc fields of the small integer
-    // types, read as a float and an Int64.
+    // types, read as a float and an Int64, and it survives the compressed (binary record) table XML.
     [Fact]
     public void Edit_NegativeShortInt()
     {
@@ -197,6 +197,12 @@ public class EngineTests
         Assert.Equal(-5L, r.GetAsInt64("Level"));
         Assert.Equal(-5.0, r.GetAsFloat("Same"));
         Assert.Equal(-10.0, r.GetAsFloat("Twice"));
+        Braletor.Common.Xml.IXMLDocument doc = Braletor.Common.Xml.XMLUtils.Create();
+        BRITETIXEngine.Instance().CreateTableXMLWriter().Write(doc, t, true);
+        IGSPTable t2 = BRITETIXEngine.Instance().CreateTempTable();
+        BRITETIXEngine.Instance().CreateTableXMLReader().Read(doc, t2);
+        Assert.Equal(-5, t2[0].GetAsInteger("Level"));
+        Assert.Equal(-5.0, t2[0].GetAsFloat("Level"));
     }
 
     [Theory]
