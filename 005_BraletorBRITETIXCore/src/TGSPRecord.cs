@@ -3455,9 +3455,7 @@ namespace Braletor.BRITETIX.Core
                         }
                         if (!ASimpleDataIntf)
                         {
-                            // This reads FFieldsData[i] with the loop counter rather than
-                            // FieldSchemaIndex, so it only hits the right record when both agree.
-                            TempFieldDataRec = FFieldsData[i];
+                            TempFieldDataRec = FFieldsData[FieldSchemaIndex];
                             (TempFieldDataRec as IGSPExprFieldDataRec).Expr = BRITETIXHelper.ReadMemoFromStream(AStream);
                         }
                         else
@@ -3650,7 +3648,7 @@ namespace Braletor.BRITETIX.Core
                         {
                             SaveToStream_DoSaveFieldStatus(AStream, FieldDataRec);
                         }
-                        // As in LoadFromStream, the expression record is taken by loop index i.
+                        // The expression record is taken by loop index i, the field's schema index.
                         TempFieldDataRec = FFieldsData[i];
                         BRITETIXHelper.WriteMemoToStream(AStream, (TempFieldDataRec as IGSPExprFieldDataRec).Expr);
                         break;
