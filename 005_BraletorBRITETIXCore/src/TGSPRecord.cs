@@ -3348,11 +3348,11 @@ namespace Braletor.BRITETIX.Core
                     break;
 
                 case TGSPDataType.dtWord:
-                    ADataAddr.Value = BRITETIXHelper.ReadWordFromStream(AStream);
+                    ADataAddr.Value = (ushort)BRITETIXHelper.ReadWordFromStream(AStream);
                     break;
 
                 case TGSPDataType.dtSmallInt:
-                    ADataAddr.Value = BRITETIXHelper.ReadSmallIntFromStream(AStream);
+                    ADataAddr.Value = (short)BRITETIXHelper.ReadSmallIntFromStream(AStream);
                     break;
 
                 case TGSPDataType.dtInt64:

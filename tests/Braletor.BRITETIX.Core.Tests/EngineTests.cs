@@ -179,7 +179,8 @@ public class EngineTests
     }
 
     // A signed ShortInt field holds a negative value: it, and calc fields of the small integer
-    // types, read as a float and an Int64, and it survives the compressed (binary record) table XML.
+    // types, read as a float and an Int64, and it and the other small integers survive the
+    // compressed (binary record) table XML.
     [Fact]
     public void Edit_NegativeShortInt()
     {
@@ -187,11 +188,15 @@ public class EngineTests
         t.Mode = TGSPMode.gmDesign;
         AddField(t, TGSPFieldKind.fkPrimaryKey, "ID", TGSPDataType.dtLongInt);
         AddField(t, TGSPFieldKind.fkNormalData, "Level", TGSPDataType.dtShortInt);
+        AddField(t, TGSPFieldKind.fkNormalData, "Depth", TGSPDataType.dtSmallInt);
+        AddField(t, TGSPFieldKind.fkNormalData, "Width", TGSPDataType.dtWord);
         ((IGSPCalcFieldSchema)AddField(t, TGSPFieldKind.fkCalc, "Same", TGSPDataType.dtShortInt)).CalcExpr = "Level";
         ((IGSPCalcFieldSchema)AddField(t, TGSPFieldKind.fkCalc, "Twice", TGSPDataType.dtSmallInt)).CalcExpr = "Level * 2";
         t.Mode = TGSPMode.gmRuntime;
         IGSPRecord r = t.NewRecord();
         r.SetAsInteger("Level", -5);
+        r.SetAsInteger("Depth", -300);
+        r.SetAsInteger("Width", 60000);
         t.Append(r);
         Assert.Equal(-5.0, r.GetAsFloat("Level"));
         Assert.Equal(-5L, r.GetAsInt64("Level"));
@@ -203,6 +208,8 @@ public class EngineTests
         BRITETIXEngine.Instance().CreateTableXMLReader().Read(doc, t2);
         Assert.Equal(-5, t2[0].GetAsInteger("Level"));
         Assert.Equal(-5.0, t2[0].GetAsFloat("Level"));
+        Assert.Equal(-300.0, t2[0].GetAsFloat("Depth"));
+        Assert.Equal(60000L, t2[0].GetAsInt64("Width"));
     }
 
     [Theory]
