@@ -703,7 +703,7 @@ namespace Braletor.BRITETIX.Core
                 }
                 if (this.FObservers != null)
                 {
-                    this.FObservers.NotifyUpdateField(AView, AField);
+                    this.FObservers.NotifyUpdateField(this.Wrapper ?? this, AField);
                 }
             }
         }

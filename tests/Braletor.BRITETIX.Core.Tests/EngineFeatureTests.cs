@@ -442,7 +442,8 @@ public class EngineFeatureTests
         public void OnInsertRecord(IGSPView AView, int AIndex) { Log.Add("+" + AIndex); }
         public void OnDeleteRecord(IGSPView AView, IGSPRecord ARecord) { Log.Add("-" + ARecord.GetAsString("Name")); }
         public void OnMoveRecord(IGSPView AView, int AFromIndex, int AToIndex) { Log.Add(AFromIndex + ">" + AToIndex); }
-        public void OnUpdateField(IGSPView AView, IGSPField AField) { Log.Add(AField.FieldName); }
+        public IGSPView Sender;
+        public void OnUpdateField(IGSPView AView, IGSPField AField) { Log.Add(AField.FieldName); Sender = AView; }
         public void OnRebuild(IGSPView AView) { Log.Add("rebuild"); }
         public void OnException(Exception AExceptObject) { Log.Add("error"); }
         public void OnBeginUpdate() { }
@@ -456,6 +457,9 @@ public class EngineFeatureTests
         IGSPView view = t.CreateView("Qty < 5");
         Observer o = new Observer();
         view.AttachObserver(o);
+        IGSPView fixedView = t.CreateStaticView("Qty < 5");
+        Observer f = new Observer();
+        fixedView.AttachObserver(f);
         // A record entering a filtered view rebuilds it; edits and removals are told one by one.
         TGSPRecord d = Add(t, 4, "d");
         Assert.Equal("rebuild", o.Log[0]);
@@ -463,6 +467,8 @@ public class EngineFeatureTests
         t[0].SetAsString("Name", "x");
         t.Remove(d);
         Assert.Equal(new[] { "Name", "-d" }, o.Log.ToArray());
+        // A view's observers are told of an edit by the view they watch, not by its table.
+        Assert.Same(fixedView, f.Sender);
 
         o.Log.Clear();
         m.BeginLockObservers();
