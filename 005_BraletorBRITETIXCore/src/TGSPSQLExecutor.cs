@@ -1594,7 +1594,7 @@ namespace Braletor.BRITETIX.Core
                                 }
                                 else if (oFieldValue.BaseDataType == TGSPBaseDataType.bdtInt64)
                                 {
-                                    oFieldValue.AsInt64 = (int)GrandSysUtils.Round(oStatInfo.StatBuffer);
+                                    oFieldValue.AsInt64 = (long)GrandSysUtils.Round(oStatInfo.StatBuffer);
                                 }
                                 else
                                 {
@@ -1615,7 +1615,7 @@ namespace Braletor.BRITETIX.Core
                                 }
                                 else if (oFieldValue.BaseDataType == TGSPBaseDataType.bdtInt64)
                                 {
-                                    oFieldValue.AsInt64 = (int)GrandSysUtils.Round(oStatInfo.StatBuffer);
+                                    oFieldValue.AsInt64 = (long)GrandSysUtils.Round(oStatInfo.StatBuffer);
                                 }
                                 else
                                 {

@@ -356,6 +356,9 @@ public class EngineFeatureTests
             + "insert into T (Name) values ('p'); insert into T (Qty, Name) values (5, 'p'); insert into T (Qty, Name) values (2, 'p');"
             + "select Name, Max(Qty) as X, Min(Qty) as Y from T group by Name", false);
         Assert.Equal(new[] { -2, -5, 5, 2 }, new[] { stats[0].GetAsInteger("X"), stats[0].GetAsInteger("Y"), stats[1].GetAsInteger("X"), stats[1].GetAsInteger("Y") });
+        // Max and Sum of a 64-bit value keep it whole.
+        TGSPTable big = g.ExecuteSQL("select Name, Max(3000000000) as X, Sum(3000000000) as S from T group by Name", false);
+        Assert.Equal(new[] { 3000000000L, 9000000000L }, new[] { big[0].GetAsInt64("X"), big[0].GetAsInt64("S") });
 
         m.ExecuteSQL("update T set Qty = Qty + 10 where Name = 'b'; delete from T where Qty > 10", false);
         Assert.Equal(new[] { "a", "c" }, Names(t));
