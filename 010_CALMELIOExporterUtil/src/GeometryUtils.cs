@@ -1204,9 +1204,10 @@ namespace CALMELIOExporterUtil
             }
             catch (System.Exception)
             {
-                // The transaction is committed even on failure, so any changes made before the
-                // exception persist, while the method still reports false.
-                trans.Commit();
+                // On failure whatever the transaction changed is rolled back, and false is
+                // returned; a transaction that never started is left alone.
+                if (trans != null && trans.HasStarted() && !trans.HasEnded())
+                    trans.RollBack();
                 return false;
             }
         }

@@ -68,6 +68,13 @@ namespace CALMELIOExporterUtil.Tests
                 dlg.SaveExpandData(doc);
             }
             Assert.Equal("Water", GeometryUtils.GetExpandData(pipe));
+
+            // while another transaction holds the document nothing is stored, and false is returned
+            Transaction other = new Transaction(doc, "other");
+            other.Start();
+            Assert.False(GeometryUtils.SetExpandData(pipe, "Gas", doc));
+            other.RollBack();
+            Assert.Equal("Water", GeometryUtils.GetExpandData(pipe));
         }
 
         [Fact]
