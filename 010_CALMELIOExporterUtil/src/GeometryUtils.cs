@@ -1347,9 +1347,10 @@ namespace CALMELIOExporterUtil
             }
             catch (System.Exception)
             {
-                // As with element data, the transaction is committed on failure, and false is
+                // As with element data, the transaction is rolled back on failure, and false is
                 // returned.
-                trans.Commit();
+                if (trans != null && trans.HasStarted() && !trans.HasEnded())
+                    trans.RollBack();
                 return false;
             }
         }

@@ -93,6 +93,13 @@ namespace CALMELIOExporterUtil.Tests
                 dlg.SaveExpandData(doc);
             }
             Assert.Equal("湿式喷淋系统:采暖燃气;消火栓系统:消防", GeometryUtils.GetDocExpandData(doc, "FamilyToSpec"));
+
+            // while another transaction holds the document nothing is stored, and false is returned
+            Transaction other = new Transaction(doc, "other");
+            other.Start();
+            Assert.False(GeometryUtils.SetDocExpandData(doc, "FamilyToSpec", ""));
+            other.RollBack();
+            Assert.Equal("湿式喷淋系统:采暖燃气;消火栓系统:消防", GeometryUtils.GetDocExpandData(doc, "FamilyToSpec"));
         }
 
         [Fact]
