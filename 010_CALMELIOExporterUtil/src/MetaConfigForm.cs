@@ -2618,6 +2618,7 @@ namespace CALMELIOExporterUtil
             {
                 rec1.SetAsInteger("Index", index0);
             }
+            isModifed = true;
             List<object> Values0 = new List<Object>();
             for (int i = 0; i < dataRow.Cells.Count; i++)
             {

@@ -59,7 +59,7 @@ namespace CALMELIOExporterUtil.Tests
                 RuleModel.Table("ModelElementType", new[] { "ModelElementTypeID:0:2", "ModelType:2:0", "Condition:2:0", "ElementTypeID:2:2", "IsBlur:2:1", "IsCustomFamily:2:1", "Remark:2:0", "ModelSoftwareID:2:2" },
                     "1,'系统族:基本墙','true',5,0,0,'',0", "2,'系统族:叠层墙','true',5,0,0,'',0"),
                 RuleModel.Table("ElementTypeProp", new[] { "ElementTypePropID:0:2", "ElementTypeID:2:2", "Code:2:0", "Name:2:0", "ValueType:2:2", "Unit:2:0", "IsSpec:2:1", "Index:2:2" },
-                    "1,5,'Thick','Thickness',11,'m',0,1"),
+                    "1,5,'Thick','Thickness',11,'m',0,1", "2,5,'High','Height',11,'m',0,2"),
                 RuleModel.Table("ElementTypeQty", new[] { "ElementTypeQtyID:0:2", "ElementTypeID:2:2", "Code:2:0", "Name:2:0", "ValueType:2:2", "Unit:2:0", "IsEnableSum:2:1", "Index:2:2" }),
                 RuleModel.Table("ModelProp", new[] { "ID:0:2", "ElementTypePropID:2:2", "ModelElementTypeID:2:2", "ModelProp:2:0", "Remark:2:0" }),
                 RuleModel.Table("ModelQty", new[] { "ID:0:2", "ElementTypeQtyID:2:2", "ModelElementTypeID:2:2", "ModelQty:2:0", "Remark:2:0" }),
@@ -194,6 +194,13 @@ namespace CALMELIOExporterUtil.Tests
                     string saved = File.ReadAllText(dir + "Revit2BIM5DCfg_EN.BRITETIX");
                     Assert.Equal(move.Contains("Up"), saved.IndexOf("叠层墙") < saved.IndexOf("基本墙"));
                 }
+
+                // a property row moved up is saved: the two properties swap their Index
+                DataGridView props = Field<DataGridView>(form, "dataElementProp");
+                props.CurrentCell = props.Rows[1].Cells[1];
+                Call(form, "MoveUP_Click", null, EventArgs.Empty);
+                AnsweringModals(() => Call(form, "saveToolStripButton_Click", null, EventArgs.Empty));
+                Assert.Contains("'Thickness',11,'m',0,2", File.ReadAllText(dir + "Revit2BIM5DCfg_EN.BRITETIX"));
             }
         }
 
