@@ -1001,7 +1001,7 @@ namespace CALMELIOExporterUtil
                 Autodesk.Revit.DB.CompoundStructure structure = type.GetCompoundStructure();
                 List<int> structruralLayers = new List<int>();
 
-                for (int i = 0; i < structure.LayerCount; i++)
+                for (int i = 0; structure != null && i < structure.LayerCount; i++)
                 {
                     // These are indices into the compound structure, in its layer order. Null is
                     // returned when the type is not a HostObjAttributes.
@@ -1026,7 +1026,7 @@ namespace CALMELIOExporterUtil
         public static double GetLayerThickness(Element floorOrWall, int[] layers, bool onlyStructruerLayer)
         {
             Autodesk.Revit.DB.HostObjAttributes type = floorOrWall.Document.GetElement(floorOrWall.GetTypeId()) as Autodesk.Revit.DB.HostObjAttributes;
-            if (type != null)
+            if (type != null && type.GetCompoundStructure() != null)
             {
                 Autodesk.Revit.DB.CompoundStructure structure = type.GetCompoundStructure();
 

@@ -93,6 +93,8 @@ namespace CALMELIOExporterUtil.Tests
             ((WallType)doc.GetElement(wall.GetTypeId())).SetCompoundStructure(null);
             Assert.Null(GeometryUtils.TrySplitCompondStucture(wall, out GeometryUtils.SplitType st, out Curve curve, out double thickness, out double height));
             Assert.Equal(GeometryUtils.SplitType.ST_None, st);
+            Assert.Empty(GeometryUtils.GeStructrualLayers(wall));
+            Assert.Equal(0, GeometryUtils.GetLayerThickness(wall, new[] { 0 }, false));
         }
 
         [Fact]
