@@ -52,6 +52,12 @@ public class CommonTests
     }
 
     [Fact]
+    public void XmlString_PosFindsMatchAfterPartialAndAtEnd()
+    {
+        Assert.Equal(new[] { 2, 0 }, new[] { XMLUtils.PosXMLString("ab", "aab", 1), XMLUtils.PosXMLString("ab", "xa", 1) });
+    }
+
+    [Fact]
     public void XmlString_EncodeDecodeKeepsLineBreaksAndEntityText()
     {
         Assert.Equal("a\nb", XMLUtils.DecodeXMLString(XMLUtils.EncodeXMLString("a\nb", true), true));

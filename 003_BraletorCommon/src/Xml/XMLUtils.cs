@@ -381,7 +381,7 @@ namespace Braletor.Common.Xml
             for (int i = start; i <= strLen; i++)
             {
                 int j = 1;
-                while (j <= subStrLen && subStr[j - 1] == str[i - 1])
+                while (j <= subStrLen && i <= strLen && subStr[j - 1] == str[i - 1])
                 {
                     j++;
                     i++;
@@ -391,6 +391,7 @@ namespace Braletor.Common.Xml
                     aRet = i - subStrLen;
                     break;
                 }
+                i -= j - 1;
             }
             return aRet;
         }
