@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Threading;
 using Braletor.Common;
 using Braletor.Common.Text;
 using Braletor.Common.Xml;
@@ -55,6 +57,21 @@ public class CommonTests
     public void XmlString_PosFindsMatchAfterPartialAndAtEnd()
     {
         Assert.Equal(new[] { 2, 0 }, new[] { XMLUtils.PosXMLString("ab", "aab", 1), XMLUtils.PosXMLString("ab", "xa", 1) });
+    }
+
+    [Fact]
+    public void XmlFloat_UsesDotUnderCommaCulture()
+    {
+        CultureInfo old = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal("1.5", XMLUtils.FloatToXMLString(1.5));
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = old;
+        }
     }
 
     [Fact]

@@ -498,14 +498,14 @@ namespace Braletor.Common.Xml
         public static string FloatToXMLString(double v)
         {
             char aDecSeparator;
-            aDecSeparator = defXMLDecimalSeparator; // '.';
+            aDecSeparator = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0];
             string aRet = v.ToString();
             if (aDecSeparator != '.')
             {
                 int aPos = 0;
-                aPos = PosXMLString(aDecSeparator.ToString(), aRet, 0);
+                aPos = PosXMLString(aDecSeparator.ToString(), aRet, 1);
                 if (aPos != 0)
-                    aRet = aRet.Substring(0, aPos) + '.' + aRet.Substring(aPos + 1);
+                    aRet = aRet.Substring(0, aPos - 1) + '.' + aRet.Substring(aPos);
             }
             return aRet;
         }
