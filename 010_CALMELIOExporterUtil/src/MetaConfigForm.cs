@@ -2069,12 +2069,12 @@ namespace CALMELIOExporterUtil
         {
             string searchElementCode = toolStripTextBox1SearchElement.Text;
 
+            List<DataGridViewRow> list = new List<DataGridViewRow>();
             foreach (DataGridViewRow row in dataGridViewElementType.Rows)
             {
-                List<DataGridViewRow> list = new List<DataGridViewRow>();
                 // A collapsed group is expanded so its rows can be searched and selected. If none
-                // of its rows matches, it is collapsed again; the group holding the match stays
-                // open.
+                // of its rows matches, it is collapsed again after its last row; the group holding
+                // the match stays open.
                 if (row is CollapseDataGridViewRow && (row as CollapseDataGridViewRow).IsCollapse)
                 {
                     dataGridViewElementType.Expand(row.Index);
@@ -2093,7 +2093,8 @@ namespace CALMELIOExporterUtil
 
                 foreach (DataGridViewRow rowitem in list)
                 {
-                    dataGridViewElementType.Collapse(rowitem.Index);
+                    if (rowitem.Index + (rowitem as CollapseDataGridViewRow).GroupCount == row.Index)
+                        dataGridViewElementType.Collapse(rowitem.Index);
                 }
             }
         }

@@ -235,6 +235,24 @@ namespace CALMELIOExporterUtil.Tests
         }
 
         [Fact]
+        public void SearchingFindsATypeInACollapsedGroupAndShowsIt()
+        {
+            string dir = RuleModel.NewFolder();
+            foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.BRITETIX"))
+                File.Copy(file, dir + Path.GetFileName(file));
+            using (MetaConfigForm form = OpenForm(dir))
+            {
+                CollapseDataGridView types = Field<CollapseDataGridView>(form, "dataGridViewElementType");
+                types.ClearSelection();   // Mono keeps a row selected when another is, though MultiSelect is off
+                types.Collapse(0);
+                Field<ToolStripTextBox>(form, "toolStripTextBox1SearchElement").TextBox.Text = "Beam";
+                DataGridViewRow found = Assert.Single(types.SelectedRows.Cast<DataGridViewRow>());
+                Assert.Equal("Beam", found.Cells[1].Value);
+                Assert.True(found.Visible);
+            }
+        }
+
+        [Fact]
         public void TheFamilyIdIsHiddenAndTheSearchBoxHasRoom()
         {
             using (MetaConfigForm form = OpenForm(NewRules()))
