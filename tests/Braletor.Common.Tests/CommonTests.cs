@@ -67,6 +67,7 @@ public class CommonTests
         try
         {
             Assert.Equal("1.5", XMLUtils.FloatToXMLString(1.5));
+            Assert.Equal(new[] { 1.5, 15 }, new[] { XMLUtils.XMLStringToFloat("1.5"), XMLUtils.XMLStringToFloat("15") });
         }
         finally
         {

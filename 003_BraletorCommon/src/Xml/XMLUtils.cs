@@ -515,7 +515,7 @@ namespace Braletor.Common.Xml
             double aRet;
             int aPos;
             string aStr;
-            char aOldDecSeparator = '.';
+            char aOldDecSeparator = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0];
             aRet = 0;
             if (s == "")
             {
@@ -526,12 +526,12 @@ namespace Braletor.Common.Xml
             if (aOldDecSeparator != '.')
             {
                 aStr = s;
-                aPos = PosXMLString('.'.ToString(), aStr, 0);
+                aPos = PosXMLString('.'.ToString(), aStr, 1);
                 if (aPos != 0)
                 {
-                    aStr = aStr.Substring(0, aPos) + aOldDecSeparator + aStr.Substring(aPos + 1);
-                    aRet = Convert.ToDouble(aStr);
+                    aStr = aStr.Substring(0, aPos - 1) + aOldDecSeparator + aStr.Substring(aPos);
                 }
+                aRet = Convert.ToDouble(aStr);
             }
             else
                 aRet = Convert.ToDouble(s);
