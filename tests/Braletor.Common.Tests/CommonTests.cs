@@ -60,6 +60,13 @@ public class CommonTests
     }
 
     [Fact]
+    public void XmlString_DateRoundTrips()
+    {
+        var date = new System.DateTime(2024, 3, 4, 10, 20, 30);
+        Assert.Equal(date, XMLUtils.FromXmlString<System.DateTime>(XMLUtils.ToXMLString(date)));
+    }
+
+    [Fact]
     public void XmlFloat_UsesDotUnderCommaCulture()
     {
         CultureInfo old = Thread.CurrentThread.CurrentCulture;

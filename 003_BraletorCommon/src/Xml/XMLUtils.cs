@@ -296,7 +296,7 @@ namespace Braletor.Common.Xml
                 aInfo.LongDatePattern = "yyyy-MM-dd";
                 aInfo.LongTimePattern = "HH-mm-ss";
                 aInfo.ShortTimePattern = "HH-mm-ss";
-                if (DateTime.TryParse(xmlString, aInfo, DateTimeStyles.None, out aV))
+                if (DateTime.TryParseExact(xmlString, aInfo.ShortDatePattern + "T" + aInfo.LongTimePattern, aInfo, DateTimeStyles.None, out aV) || DateTime.TryParse(xmlString, aInfo, DateTimeStyles.None, out aV))
                 {
                     aRet = (T)Convert.ChangeType(aV, aType);
                 }
