@@ -1745,12 +1745,13 @@ namespace CALMELIOExporterUtil
                 {
                     String strFilter = String.Format("(ElementTypePropID = {0:d}) and (ModelElementTypeID = {1:d})", ID, rvtFamilyId);
                     Braletor.BRITETIX.Core.IGSPRecordList recordList = iBritetixModelProp.CreateRecordList(strFilter);
-                    // An empty text deletes the whole record, expression and remark together.
-                    if (recordList.Count > 0 && model == "")
+                    // An empty expression deletes the whole record, expression and remark together;
+                    // an empty remark deletes it only when it holds no expression.
+                    if (recordList.Count > 0 && model == "" && (dataElementProp.Columns[e.ColumnIndex].Name == "_PropValue" || recordList[0].GetAsString("ModelProp") == ""))
                     {
                         m_storage.BRITETIXModel.BatchRemoveRecord(recordList);
                     }
-                    else if (recordList.Count > 0 && model != "")
+                    else if (recordList.Count > 0)
                     {
                         if (dataElementProp.Columns[e.ColumnIndex].Name == "_PropValue")
                         {
@@ -1781,11 +1782,11 @@ namespace CALMELIOExporterUtil
                 {
                     String strFilter = String.Format("(ElementTypeQtyID = {0:d}) and (ModelElementTypeID = {1:d})", ID, rvtFamilyId);
                     Braletor.BRITETIX.Core.IGSPRecordList recordList = iBritetixModelQty.CreateRecordList(strFilter);
-                    if (recordList.Count > 0 && model == "")
+                    if (recordList.Count > 0 && model == "" && (dataElementProp.Columns[e.ColumnIndex].Name == "_PropValue" || recordList[0].GetAsString("ModelQty") == ""))
                     {
                         m_storage.BRITETIXModel.BatchRemoveRecord(recordList);
                     }
-                    else if (recordList.Count > 0 && model != "")
+                    else if (recordList.Count > 0)
                     {
                         if (dataElementProp.Columns[e.ColumnIndex].Name == "_PropValue")
                         {

@@ -176,6 +176,16 @@ namespace CALMELIOExporterUtil.Tests
                 Call(form, "dataElementProp_KeyDown", props, new KeyEventArgs(Keys.Control | Keys.W));
                 AnsweringModals(() => Call(form, "saveToolStripButton_Click", null, EventArgs.Empty));
                 Assert.Contains(",1,1,'Width + 3',", File.ReadAllText(dir + "Revit2BIM5DCfg_EN.BRITETIX"));
+
+                // a remark typed and cleared again leaves the expression
+                DataGridViewCell remark = props.Rows[0].Cells["_RemarkProp"];
+                foreach (string text in new[] { "note", "" })
+                {
+                    remark.Value = text;
+                    Call(form, "dataElementProp_CellEndEdit", props, new DataGridViewCellEventArgs(remark.ColumnIndex, 0));
+                }
+                AnsweringModals(() => Call(form, "saveToolStripButton_Click", null, EventArgs.Empty));
+                Assert.Contains(",1,2,'Width + 3',</o:Record>", File.ReadAllText(dir + "Revit2BIM5DCfg_EN.BRITETIX"));
             }
         }
 
