@@ -1109,7 +1109,7 @@ namespace Braletor.Common
         public static bool UrlExtract(string sampleURL, out int port)
         {
             Regex regex = new Regex(@"^(?<proto>\w+)://[^/]+?:(?<port>\d+)?/", RegexOptions.Compiled);
-            string input = regex.Match(sampleURL).Result("${port}");
+            string input = regex.Match(sampleURL).Groups["port"].Value;
             if (!int.TryParse(input, out port))
             {
                 port = 0x1f90;

@@ -152,6 +152,14 @@ public class CommonTests
     }
 
     [Fact]
+    public void StrUtils_UrlExtractWithoutPortGivesFallback()
+    {
+        int port;
+        Assert.False(GrandStrUtils.UrlExtract("http://host/path", out port));
+        Assert.Equal(8080, port);
+    }
+
+    [Fact]
     public void SysUtils_DoubleAddKeepsSmallDecimals()
     {
         Assert.Equal(1.5E-05, GrandSysUtils.DoubleAdd(0.00001, 0.000005));
