@@ -840,17 +840,14 @@ namespace Braletor.BRITETIX.Core
                         int num;
                         if (int.TryParse(AValue.ToString(), out num))
                         {
-                            // GetIntegerVal is used for bdtInt64 fields too, and it rejects
-                            // non-bdtInteger base types; an Int64 field may therefore raise a type
-                            // error here.
-                            result = (TGSPCompareResult)Braletor.Common.GrandSysUtils.CompareValue((double)GetIntegerVal(AFieldSchema), num);
+                            result = (TGSPCompareResult)Braletor.Common.GrandSysUtils.CompareValue((double)GetInt64Val(AFieldSchema), num);
                         }
                         else
                         {
                             long lValue;
                             if (long.TryParse(AValue.ToString(), out lValue))
                             {
-                                result = (TGSPCompareResult)Braletor.Common.GrandSysUtils.CompareValue((double)GetIntegerVal(AFieldSchema), (double)lValue);
+                                result = (TGSPCompareResult)Braletor.Common.GrandSysUtils.CompareValue((double)GetInt64Val(AFieldSchema), (double)lValue);
                             }
                             else
                             {

@@ -109,6 +109,21 @@ public class EngineTests
         Assert.Equal("Window", view[0].GetAsString("Name"));
     }
 
+    // Locate compares an Int64 field with the value sought.
+    [Fact]
+    public void Query_LocateByAnInt64Field()
+    {
+        IGSPModel model = CreateCfgModel();
+        IGSPTable t = model.GetDatabases(0).TableByName("ElementType");
+        model.Mode = TGSPMode.gmDesign;
+        AddField(t, TGSPFieldKind.fkNormalData, "Size", TGSPDataType.dtInt64);
+        model.Mode = TGSPMode.gmRuntime;
+        AddRow(t, "Wall", 1, false).SetAsInt64("Size", 7);
+        IGSPRecord big = AddRow(t, "Door", 2, true);
+        big.SetAsInt64("Size", 5000000000L);
+        Assert.Same(big, t.Locate("Size", 5000000000L));
+    }
+
     // What the WinForm data source and evaluator rest on: a view sorted by a text field is sought
     // by a bare key, and a field read through an expression gives its value.
     [Fact]
