@@ -146,8 +146,18 @@ namespace Braletor.BRITETIX.Core
                 }
                 FVarList.Clear();
                 // Statements run in order. The first error stops execution, and the caller's
-                // Execute rolls back.
-                DoExecuteSQLInfos(FSQLInfos);
+                // Execute rolls back. The variables the script declared end with it.
+                try
+                {
+                    DoExecuteSQLInfos(FSQLInfos);
+                }
+                finally
+                {
+                    for (int i = 0; i < FVarList.Count; i++)
+                    {
+                        FVarList[i].Dispose();
+                    }
+                }
             }
         }
 

@@ -376,6 +376,7 @@ public class EngineFeatureTests
         TGSPModel m = Filled(out TGSPTable t);
         Assert.Equal(new[] { "c" }, Names(m.ExecuteSQL("declare @n : Integer; @n = 5;"
             + "if @n = 1 then select Name from T where Qty = 1 else if @n = 5 then select Name from T where Qty = 2 else select Name from T", false)));
+        Assert.Null(m.FindVar("n"));
         Assert.Equal(new[] { "a" }, Names(m.ExecuteSQL("declare @s : Integer; declare @r : " + TGSPDataTypes.gdRecord + "; @s = 0;"
             + "for @r in (create view from T where Qty > 1) do @s = @s + @r.Qty; select Name from T where Qty = @s - 2", false)));
         Assert.Equal(new[] { "a" }, Names(m.ExecuteSQL("declare @i : Integer; declare @s : Integer; @s = 0;"
