@@ -2251,14 +2251,14 @@ namespace Braletor.BRITETIX.Core
                 flag = false;
                 break;
             }
-            // When every part starts with '~', each part after its first two characters names a
-            // foreign key followed from record to record.
+            // When every part starts with '~', each part after that mark names a foreign key
+            // followed from record to record.
             if (flag)
             {
                 TGSPRecord record = this;
                 for (int i = 0; i < delimitedStrings.Count; i++)
                 {
-                    string str = delimitedStrings[i].Substring(2);
+                    string str = delimitedStrings[i].Substring(1);
                     int num2 = record.Table.TableSchema.FieldSchemas.IndexOf(str);
                     if (num2 == -1)
                     {

@@ -366,6 +366,8 @@ public class EngineCommandTests
         d.SetAsInteger("MID", a.ID);
         d.SetExpression("E", "~MID.Name + '!'");
         Assert.Equal("A!", d.GetAsString("E"));
+        // A chain of key steps alone names no field: the step MID is followed, and M has no key MID.
+        Assert.Null(d.FindField("~MID.~MID"));
 
         d.SetAsInteger("MID", b.ID);
         b.SetAsString("Name", "BB");
