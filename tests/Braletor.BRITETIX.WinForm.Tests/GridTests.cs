@@ -142,10 +142,11 @@ public class GridTests
         }
     }
 
-    static GSPDBGrid Grid(GSPDBDataSource ds, string settingFile = null, bool tree = false)
+    static GSPDBGrid Grid(GSPDBDataSource ds, string settingFile = null, bool tree = false, GSPDBGrid grid = null)
     {
         Form form = new Form();
-        GSPDBGrid grid = new GSPDBGrid { Dock = DockStyle.Fill };
+        grid = grid ?? new GSPDBGrid();
+        grid.Dock = DockStyle.Fill;
         form.Controls.Add(grid);
         form.Show();
         grid.PersistentValue = settingFile;
@@ -190,6 +191,19 @@ public class GridTests
         grid.Active = true;
         grid.SetCellValue(4, 1, "2022-05-06");
         Assert.Equal(new DateTime(2021, 3, 4), items[0].FindField("When").AsDateTime);
+    }
+
+    // A pasted line with an empty cell keeps the values after it in their own columns.
+    [Fact]
+    public void Grid_PastedTextWithAnEmptyCellKeepsItsColumns()
+    {
+        GSPDBGrid grid = Grid(DataSource(CreateModel(), "Items"));
+        grid.NativeGrid.SetColRow(2, 1);
+        grid.NativeGrid.Selections.Add(new TGridRect { Left = 2, Top = 1, Right = 2, Bottom = 1 }, TSelectionType.stRangeSelection);
+        Clipboard.SetText("\t5");
+        Assert.True(grid.PasteTextFromClipboard());
+        Assert.Equal("", grid.GetCellValue(2, 1));
+        Assert.Equal("5", grid.GetCellValue(3, 1));
     }
 
     [Fact]

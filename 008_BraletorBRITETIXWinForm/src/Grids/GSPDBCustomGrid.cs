@@ -2910,8 +2910,8 @@ namespace Braletor.BRITETIX.WinForm.Grids
 			try
 			{
 				// Empty lines are dropped, so a trailing newline adds no row. Tabs become line
-				// breaks before the split, so empty fields between tabs are also dropped, and
-				// later values shift left.
+				// breaks before the split, which keeps empty fields, so each value stays in its
+				// column.
 				strArr = strPaste.Split(new string[]{"\r\n"}, StringSplitOptions.RemoveEmptyEntries);
 				int rowCount = RowCount;
 				if (FooterGrid != null)
@@ -2930,14 +2930,14 @@ namespace Braletor.BRITETIX.WinForm.Grids
 					}
 				}
 
-				strLine = strArr[0].Replace("\t","\r\n").Split(new string[]{"\r\n"}, StringSplitOptions.RemoveEmptyEntries);
+				strLine = strArr[0].Replace("\t","\r\n").Split(new string[]{"\r\n"}, StringSplitOptions.None);
 				Col2 = Col;
 				for (Row2 = 0; Row2 < strArr.Length; Row2 ++ )
 				{
 					if ( Row + Row2 >= rowCount) 
 						break;
 
-					strLine = strArr[Row2].Replace("\t","\r\n").Split(new string[]{"\r\n"}, StringSplitOptions.RemoveEmptyEntries);
+					strLine = strArr[Row2].Replace("\t","\r\n").Split(new string[]{"\r\n"}, StringSplitOptions.None);
 					Col2 = Col;
 					for (int Col1 = 0; Col1 < strLine.Length; Col1 ++ )
 					{
