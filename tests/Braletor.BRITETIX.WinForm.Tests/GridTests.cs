@@ -414,6 +414,36 @@ public class GridTests
         Assert.Equal(4, tree.NativeGrid.VisibleRowCount);
     }
 
+    class ActionGrid : GSPDBGrid
+    {
+        protected override BRITETIXGridCopyAction CreateCopyAction()
+        {
+            return new BRITETIXGridCopyAction { Grid = this, PersistentStyle = PersistentStyle.psFromDFM, PersistentValue = ItemsRule };
+        }
+
+        protected override BRITETIXGridCutAction CreateCutAction()
+        {
+            return new BRITETIXGridCutAction { Grid = this };
+        }
+    }
+
+    // Ctrl+C and Ctrl+X run the grid's own copy and cut actions, whose records stay on the clipboard.
+    [Fact]
+    public void GridActions_CtrlCAndCtrlXLeaveTheRecordsOfTheGridsActions()
+    {
+        GSPDBGrid grid = Grid(DataSource(CreateModel(), "Items"), null, false, new ActionGrid());
+        SelectRow(grid, 2);
+        short key = 67;
+        ((IGrandFilterGridCallBack)grid).PartKeyDown(TGridPart.gpBody, ref key, TShiftStates.ssCtrl);
+        new BRITETIXGridPasteAction { Grid = grid }.Execute();
+        Assert.Equal("B", grid.GetCellValue(2, 3));
+        SelectRow(grid, 1);
+        key = 88;
+        ((IGrandFilterGridCallBack)grid).PartKeyDown(TGridPart.gpBody, ref key, TShiftStates.ssCtrl);
+        new BRITETIXGridPasteAction { Grid = grid }.Execute();
+        Assert.Equal("A", grid.GetCellValue(2, 3));
+    }
+
     // The export and import entry points ask for the file in a file dialog; the test hands the
     // file to the steps behind them and answers the import form and the closing message box.
     static object Call(object target, string method, params object[] args)

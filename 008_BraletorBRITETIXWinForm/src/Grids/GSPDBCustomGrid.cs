@@ -3028,7 +3028,8 @@ namespace Braletor.BRITETIX.WinForm.Grids
 								CopyTextToClipbrd();
 							else if (copyAction.Enabled)
 								copyAction.Execute();
-							CopyTextToClipbrd();
+							else
+								CopyTextToClipbrd();
 							return;
 						} 
 						if ((Key == 120) || (Key == 88)) 
@@ -3038,7 +3039,8 @@ namespace Braletor.BRITETIX.WinForm.Grids
 								CopyTextToClipbrd();
 							else if (cutAction.Enabled)
 								cutAction.Execute();
-							CopyTextToClipbrd();
+							else
+								CopyTextToClipbrd();
 							return;
 						}
 						if ((Key == 118) || (Key == 86)) 
