@@ -634,6 +634,17 @@ public class WinFormTests
         Assert.Equal("B", orders.GetRecords(2).GetAsString("Name"));
     }
 
+    [Fact]
+    public void ClipboardExecuter_CopiesUnderTheClipboardNameSetOnTheRule()
+    {
+        IGSPTable orders = CreateModel().GetDatabases(0).TableByName("Orders");
+        BRITETIXClipbrdRule rule = LoadRule(OrdersRule);
+        rule.ClipbrdName = "OrdersOfNameTest";
+        Clipboard.Clear();
+        new TGSPClipbrdExecuter().DoCopy(0, orders.GetRecords(1), rule);
+        Assert.True(Clipboard.ContainsData("OrdersOfNameTest"));
+    }
+
     // Orders gets a nested table field Items. A rule on Orders listing "*" or "Items" gives the
     // transfer rule a source and a target table for it, named like the nested table schema, and a
     // table rule with one record rule of its own.

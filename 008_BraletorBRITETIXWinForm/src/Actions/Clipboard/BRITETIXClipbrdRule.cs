@@ -32,9 +32,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Clipboard
             get { return _clipbrdName; }
             set
             {
-                // The value is only stored while the current name is non-null. A null name loaded
-                // from XML therefore cannot be replaced through this setter.
-                if (_clipbrdName != null)
+                if (_clipbrdName != value)
                     _clipbrdName = value;
             }
         }
