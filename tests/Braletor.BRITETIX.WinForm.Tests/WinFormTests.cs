@@ -671,6 +671,21 @@ public class WinFormTests
         Assert.Equal(1, transfer.TableRules[1].RecordRules.Count);
     }
 
+    // A calculated field listed in a rule on Orders gets no field rule; the listed Name does.
+    [Fact]
+    public void ClipboardRule_GivesACalculatedFieldNoFieldRule()
+    {
+        IGSPModel model = CreateModel();
+        model.Mode = TGSPMode.gmDesign;
+        ((IGSPCalcFieldSchema)AddField(model.GetDatabases(0).TableByName("Orders"), TGSPFieldKind.fkCalc, "Total", TGSPDataType.dtLongInt)).CalcExpr = "_SeqNo * 2";
+        model.Mode = TGSPMode.gmRuntime;
+        BRITETIXClipbrdRule rule = LoadRule(OrdersRule.Replace("<o:Field>", "<o:Field><a:FieldName>Total</a:FieldName></o:Field><o:Field>"));
+        rule.RefModel = model;
+        Braletor.BRITETIX.WinForm.Actions.Transfer.Rule.BRITETIXFieldRules fieldRules = rule.BuildDataTransferRule().TableRules[0].RecordRules[0].FieldRules;
+        Assert.Equal(1, fieldRules.Count);
+        Assert.Equal("Name", fieldRules[0].TargetFieldName);
+    }
+
     // A rule on Lines whose table has no schema yet takes in its master table Orders ahead of it.
     [Fact]
     public void ClipboardRule_BuildsTheMasterTablesOfItsTable()

@@ -336,7 +336,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Clipboard
         }
 
         /// <summary>
-        /// Builds the field rules for non-nested fields, in list order.
+        /// Builds the field rules for fields that are neither nested nor calculated, in list order.
         /// </summary>
         private void BuildFieldRules(BRITETIXFieldRules fieldRules, TGSPClipbrdTable table)
         {
@@ -346,7 +346,7 @@ namespace Braletor.BRITETIX.WinForm.Actions.Clipboard
                 {
                     if (table.Fields[i].FieldSchema != null)
                     {
-                        if (new ArrayList(new object[] { fieldRules }).Contains(table.Fields[i].FieldSchema.FieldKind))
+                        if (new ArrayList(new object[] { TGSPFieldKind.fkCalc, TGSPFieldKind.fkNestedTable }).Contains(table.Fields[i].FieldSchema.FieldKind))
                             continue;
                     }
                     BRITETIXFieldRule t = new BRITETIXFieldRule();
