@@ -939,9 +939,9 @@ namespace Braletor.BRITETIX.WinForm
 
         private void GMQueryFirst(ref Message msg)
         {
-            // This is 1 when the first node is already selected, which is the reverse of the other
-            // query handlers.
-            if (Nodes.Count > 0 && Nodes[0].IsSelected)
+            // Set to 1 while the selection is anywhere other than the first node, i.e. moving to
+            // the first node would change something.
+            if (Nodes.Count > 0 && !Nodes[0].IsSelected)
             {
                 msg.Result = new IntPtr(1);
             }

@@ -421,7 +421,7 @@ public class WinFormTests
         ds.Active();
         using (Form form = new Form())
         {
-            GSPDBTreeView tree = new GSPDBTreeView();
+            TestTreeView tree = new TestTreeView();
             tree.DisplayExprList.Add(new BRITETIXTreeViewDisplayExprItem { DisplayExpr = "Name + '!'" });
             form.Controls.Add(tree);
             form.Show();
@@ -432,6 +432,7 @@ public class WinFormTests
             Assert.Equal("c2!", tree.Nodes[0].Nodes[1].Text);
             ds.Last();
             Assert.Equal("c2!", tree.SelectedNode.Text);
+            Assert.Equal(1, tree.Query(CM.QUERY_FIRST).ToInt32());
             ds.RowNodes[1].RecordIntf.SetAsString("Name", "x");
             Assert.Equal("x!", tree.Nodes[0].Nodes[0].Text);
         }
@@ -439,6 +440,13 @@ public class WinFormTests
 
     class TestTreeView : GSPDBTreeView
     {
+        public IntPtr Query(CM query)
+        {
+            Message m = Message.Create(Handle, (int)query, IntPtr.Zero, IntPtr.Zero);
+            WndProc(ref m);
+            return m.Result;
+        }
+
         public void EditLabel(TreeNode node, string label)
         {
             NodeLabelEditEventArgs e = new NodeLabelEditEventArgs(node, label);
