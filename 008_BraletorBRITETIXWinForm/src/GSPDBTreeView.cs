@@ -1766,8 +1766,7 @@ namespace Braletor.BRITETIX.WinForm
         #region IGSPComponentStateSetter 成员
 
         /// <summary>
-        /// Property names are matched without case; Readonly turns off label editing whatever the
-        /// value given.
+        /// Property names are matched without case; Readonly turns label editing off or on.
         /// </summary>
         void IGSPComponentStateSetter.SetState(string propertyName, bool value)
         {
@@ -1776,7 +1775,7 @@ namespace Braletor.BRITETIX.WinForm
             else if (String.Compare(propertyName, "Visible", true) == 0)
                 this.Visible = value;
             else if (String.Compare(propertyName, "Readonly", true) == 0)
-                this.LabelEdit = false;
+                this.LabelEdit = !value;
         }
         #endregion
 

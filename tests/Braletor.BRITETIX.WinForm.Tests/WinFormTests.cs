@@ -433,6 +433,8 @@ public class WinFormTests
             ds.Last();
             Assert.Equal("c2!", tree.SelectedNode.Text);
             Assert.Equal(1, tree.Query(CM.QUERY_FIRST).ToInt32());
+            ((IGSPComponentStateSetter)tree).SetState("Readonly", false);
+            Assert.True(tree.LabelEdit);
             ds.RowNodes[1].RecordIntf.SetAsString("Name", "x");
             Assert.Equal("x!", tree.Nodes[0].Nodes[0].Text);
         }
