@@ -696,6 +696,15 @@ public class WinFormTests
         Assert.Equal("Name", fieldRules[0].TargetFieldName);
     }
 
+    // A field listed as "&MasterID" goes into the copied sub-model as MasterID.
+    [Fact]
+    public void ClipboardRule_PutsAFieldListedWithAnAmpersandIntoTheSubModel()
+    {
+        BRITETIXClipbrdRule rule = LoadRule(OrdersRule.Replace(">Orders<", ">Lines<").Replace(">Name<", ">&amp;MasterID<"));
+        rule.RefModel = CreateModel();
+        Assert.Equal("MasterID", rule.BuildSubModelInfo().TableInfos[0].FieldInfos[0].FieldName);
+    }
+
     // A rule on Lines whose table has no schema yet takes in its master table Orders ahead of it.
     [Fact]
     public void ClipboardRule_BuildsTheMasterTablesOfItsTable()

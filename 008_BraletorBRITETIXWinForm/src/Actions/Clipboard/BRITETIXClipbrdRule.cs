@@ -416,12 +416,11 @@ namespace Braletor.BRITETIX.WinForm.Actions.Clipboard
                 if (clipbrdTable.Fields[i].IsWildcard != true)
                 {
                     newFieldInfo = subModelTable.FieldInfos.Insert(-1, clipbrdTable.Fields[i].FieldName);
-                    // For a name starting with '&', the first two characters are dropped before
-                    // the schema lookup. For example, "&xPRICE" becomes "PRICE", and a name of
-                    // length 2 becomes "".
+                    // For a name starting with '&', the '&' is dropped before the schema lookup,
+                    // as when the field compiled. For example, "&PRICE" becomes "PRICE".
                     if ((!string.IsNullOrEmpty(clipbrdTable.Fields[i].FieldName)) && clipbrdTable.Fields[i].FieldName[0] == '&')
                     {
-                        newFieldInfo.FieldName = clipbrdTable.Fields[i].FieldName.Length >= 2 ? clipbrdTable.Fields[i].FieldName.Substring(2) : string.Empty;
+                        newFieldInfo.FieldName = clipbrdTable.Fields[i].FieldName.Substring(1);
                         fieldSchema = clipbrdTable.TableSchema.FieldSchemas.Find(newFieldInfo.FieldName);
                     }
                     else
